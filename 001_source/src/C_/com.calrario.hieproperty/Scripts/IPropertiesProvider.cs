@@ -1,0 +1,7 @@
+public interface IPropertiesProvider
+{
+    string PannelIdentity { get; }
+    IProperty[] GetProperties();
+    void OnPropertiesPanelActive();
+    void OnPropertiesPanelDeactive();
+}

@@ -1,0 +1,8 @@
+public enum NumberFieldType
+{
+    Integer,
+    Decimal,
+    Degree,
+    Radian,
+    Percentage
+}

@@ -1,0 +1,4 @@
+public class HieProperty_Title : Property<string>
+{
+    public override string PropertyType => "title";
+}

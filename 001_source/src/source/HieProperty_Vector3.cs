@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public class HieProperty_Vector3old : Property<Vector3>
+{
+    public override string PropertyType => "vector3old";
+}

@@ -1,0 +1,9 @@
+/// <summary>
+/// A <a href="https://docs.unity3d.com/ScriptReference/Events.UnityEvent_1.html">UnityEvent</a>
+/// that takes in a boolean as an argument (generally meant to control a panel that will go directly after the UnityEvent
+/// in an object's inspector).
+/// </summary>
+[System.Serializable]
+public class UnityBoolEvent : UnityEngine.Events.UnityEvent<bool>
+{
+}

@@ -1,0 +1,7 @@
+/// <summary>
+/// A <a href="https://docs.unity3d.com/ScriptReference/Events.UnityEvent_1.html">UnityEvent</a> that takes in a string as an argument (generally meant to control a panel that will go directly after the UnityEvent in an object's inspector).
+/// </summary>
+[System.Serializable]
+public class UnityStringEvent : UnityEngine.Events.UnityEvent<string>
+{
+}

@@ -1,0 +1,7 @@
+using System;
+
+public class MenuCreateInfo
+{
+    public string buttonName { get; set; }
+    public Action OnClick { get; set; }
+}

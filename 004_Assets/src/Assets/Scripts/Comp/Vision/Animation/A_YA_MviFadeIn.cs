@@ -1,0 +1,121 @@
+using System.Collections;
+using UnityEngine;
+using UnityEngine.UI;
+using Vision.Module;
+
+public class A_YA_MviFadeIn : YieldableAnimateClip
+{
+    Vision.Module.MonoVisionItem mvi;
+    Vision.Module.MonoVisionItem Mvi
+    {
+        get
+        {
+            if (!mvi)
+            {
+                mvi = VisionObjectEnumerator.GetMVI(ItemUid);
+                if (mvi)
+                {
+                    if (mvi is MonoVisionImage)
+                    {
+                        TargetType = "图像";
+                    }
+                    else if(mvi is MonoVisionCanvas)
+                    {
+                        TargetType = "镜头";
+                    }
+                    else if (mvi is MonoVisionText)
+                    {
+                        TargetType = "文本";
+                    }
+                    else if (mvi is MonoVisionSVG)
+                    {
+                        TargetType = "形状";
+                    }
+                    else
+                    {
+                        TargetType = "未知";
+                    }
+                }
+                else
+                {
+                    TargetType = "对象丢失";
+                    CalraRio.Unity.CoroutineHelper.DoInLater(() =>
+                    {
+                        mvi = Mvi;
+                    }, 1);
+                }
+            }
+            return mvi;
+        }
+
+    }
+
+    public override bool isAnimating
+    {
+        get
+        {
+            return Mvi&&Mvi.isAnimating;
+        }
+        set
+        {
+            if (Mvi)
+            {
+                Mvi.isAnimating = value;
+            }
+        }
+    }
+
+    public override void End()
+    {
+ 
+        if (Mvi)
+        {
+            if (Mvi?.currentManaged == this)
+            {
+                mvi.Prepare(null);
+            }
+            Mvi.GetGraphic()?.CrossFadeAlpha(1, 0, true);
+        }
+        isAnimating = false;
+        if (OnAnimateQuit != null)
+        {
+            OnAnimateQuit();
+        }
+    }
+
+    public override void Prepare()
+    {
+        if (Mvi && !Mvi.isAnimatePrepared)
+        {
+            Mvi.Prepare(this);
+            Mvi.GetGraphic().CrossFadeAlpha(0, 0, true);
+        }
+    }
+
+    public override void Reset()
+    {
+        if (Mvi)
+        {
+            Mvi.GetGraphic()?.CrossFadeAlpha(1, 0, true);
+            mvi.Prepare(null);
+        }
+    }
+
+    public override IEnumerator WaitAnimate()
+    {
+        yield return new WaitForSeconds(Delay);
+        if (Mvi)
+        {
+            Mvi.GetGraphic()?.CrossFadeAlpha(1, Duration, false);
+        }
+
+        yield return new WaitForSeconds(Duration);
+        yield return new WaitForEndOfFrame();
+        End();
+    }
+
+    public override bool CheckIfAnimateAvailable()
+    {
+        return Mvi && !Mvi.MarkAsDestroyed;
+    }
+}

@@ -1,0 +1,15 @@
+using UnityEngine;
+
+public class DragMoveGraphicWorld : MonoBehaviour
+{
+
+    void Start()
+    {
+        
+    }
+
+    void Update()
+    {
+        
+    }
+}

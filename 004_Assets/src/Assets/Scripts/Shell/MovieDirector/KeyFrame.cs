@@ -1,0 +1,10 @@
+namespace Vision.Player
+{
+    public class KeyFrame
+    {
+        public KeyFrame()
+        {
+
+        }
+    }
+}

@@ -1,0 +1,11 @@
+using UnityEngine;
+
+namespace Vision.MovieDirector
+{
+    public static class Editor
+    {
+        public static void Main()
+        {
+        }
+    }
+}

@@ -1,0 +1,14 @@
+using UnityEngine;
+
+public class FixEditorTools : MonoBehaviour
+{
+    void Start()
+    {
+
+    }
+
+    void Update()
+    {
+
+    }
+}

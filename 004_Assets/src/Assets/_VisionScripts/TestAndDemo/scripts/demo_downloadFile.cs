@@ -1,0 +1,9 @@
+using UnityEngine;
+using VisionApp;
+using CalraRio.Unity;
+public class demo_downloadFile : MonoBehaviour
+{
+    public demo_downloadFile()
+    {
+    }
+}

@@ -1,0 +1,9 @@
+using System;
+using UnityEngine;
+
+
+using ItemKey = System.String;
+public class AnimateClipContainer
+{
+
+}

@@ -1,0 +1,4 @@
+public interface ISVGRenderer 
+{
+    void Render(string svgText);
+}

@@ -1,0 +1,6 @@
+using UnityEngine.UI;
+
+[UnityEngine.RequireComponent(typeof(Image))]
+public class UIButtonColorImage : UIButtonColorItemUGUI<Image>
+{
+}

@@ -1,0 +1,6 @@
+using UnityEngine.UI;
+
+[UnityEngine.RequireComponent(typeof(Text))]
+public class UIButtonColorText : UIButtonColorItemUGUI<Text>
+{
+}

@@ -1,0 +1,50 @@
+using NetMQ;
+using NetMQ.Sockets;
+using System;
+using System.Collections.Generic;
+using System.Threading;
+using System.Threading.Tasks;
+
+public class SZMQ_S2C
+{
+    private RequestSocket socket;
+    private Stack<Request_s2c> request;
+    public SZMQ_S2C()
+    {
+        socket=new RequestSocket(@">tcp://localhost:5774");
+        request=new Stack<Request_s2c>();
+    }
+
+    public void StartClient()
+    {
+
+        Task.Run(() =>
+        {
+            using (socket)
+            {
+                while (true)
+                {
+                    if (request.Count == 0)
+                    {
+                        Thread.Sleep(10);
+                        continue;
+                    }
+
+                    var cmd = request.Pop();
+                    socket.SendFrame(cmd.request);
+                    cmd.resultHandle?.Invoke(socket.ReceiveFrameString());
+                }
+            }
+        });
+
+
+    }
+
+    public void SendString(string cmd, Action<string> handle = null)
+    {
+        if (handle == null)
+            handle = s => { };
+
+        request.Push(new Request_s2c { request = cmd, resultHandle = handle });
+    }
+}

@@ -1,0 +1,11 @@
+using UnityEngine;
+
+public class Demo_PrintCameraMask : MonoBehaviour
+{
+    [SerializeField] Camera Cam;
+
+    void Update()
+    {
+        print(Cam.cullingMask);
+    }
+}

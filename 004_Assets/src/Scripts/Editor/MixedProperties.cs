@@ -1,0 +1,112 @@
+using System;
+using UnityEngine;
+using Vision.Module;
+
+public class MixedPropertiesPanel : EditorPanel<MixedPropertiesPanel>
+{
+    public NumberBox offsetX;
+    public NumberBox offsetY;
+
+    public NumberBox width;
+    public NumberBox height;
+
+    public NumberBox Alpha;
+    public NumberBox AngleZ;
+
+    void Start()
+    {
+        offsetX.OnValueChanged.AddListener(value => SetOffsetX(value));
+        offsetY.OnValueChanged.AddListener(value => SetOffsetY(value));
+
+        width.OnValueChanged.AddListener(value => SetSizeX(value));
+        height.OnValueChanged.AddListener(value => SetSizeY(value));
+
+        Alpha.OnValueChanged.AddListener(value => SetAlphaMultiple(value));
+        AngleZ.OnValueChanged.AddListener(value => SetAngleZOffAll(value));
+        OnVisibleChanged.AddListener(SyncPanel);
+
+        SyncPanel();
+    }
+
+    private void SyncPanel(bool visible=true)
+    {
+        if (!visible)
+            return;
+        offsetX.SetValue(0); offsetY.SetValue(0);
+        Alpha.SetValue(1); AngleZ.SetValue(0);
+    }
+
+    private void EnummviMethod(Action<MonoVisionItem> method)
+    {
+        if (VisionApp.Editor?.Data?.SelectedItems == null)
+            return;
+        if (VisionApp.Editor.Data.SelectedItems.Count < 2)
+            return;
+        foreach (var mvi in VisionApp.Editor.Data.SelectedItems)
+        {
+            method?.Invoke(mvi);
+        }
+    }
+
+    void SetAngleZOffAll(float value)
+    {
+        EnummviMethod(mvi =>
+        {
+            if (!mvi) return;
+            var euler = mvi.transform.localEulerAngles;
+            euler.z = value;
+            mvi.transform.localEulerAngles = euler;
+        });
+    }
+    void SetAlphaMultiple(float value)
+    {
+        EnummviMethod(mvi=>
+        {
+            if(!mvi)return;
+            if (mvi is MonoVisionText)
+            {
+                var mvt = mvi as MonoVisionText;
+                var c = mvt.txtComponent.color;
+                c.a = value;
+                mvt.txtComponent.color = c;
+            }
+            if (mvi is MonoVisionImage)
+                (mvi as MonoVisionImage).RawImage.CrossFadeAlpha(value, 0, true);
+        });
+    }
+    void SetSizeY(float value)
+    {
+        EnummviMethod(mvi =>
+        {
+            Vector2 vector2 = mvi.Rect.sizeDelta;
+            vector2.y = value;
+            mvi.Rect.sizeDelta = vector2;
+        });
+    }
+
+    void SetSizeX(float value)
+    {
+        EnummviMethod(mvi=>
+        {
+            Vector2 vector2 = mvi.Rect.sizeDelta;
+            vector2.x = value;
+            mvi.Rect.sizeDelta = vector2;
+        });
+    }
+
+    void SetOffsetY(float value)
+    {
+        EnummviMethod(mvi=>
+        {
+            mvi.Rect.anchoredPosition += Vector2.up * value;
+        });
+    }
+
+    private void SetOffsetX(float value)
+    {
+        EnummviMethod(mvi=>
+        {
+            mvi.Rect.anchoredPosition += Vector2.right * value;
+        });
+    }
+}

@@ -1,0 +1,7 @@
+using UnityEngine;
+using UnityEngine.UI;
+using CalraRio;
+
+public class ObjectListPanel : EditorPanel<ObjectListPanel>
+{
+}

@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public class VisionModuleEditor
+{
+    public ViewInfo viewInfo { get; set; }
+}

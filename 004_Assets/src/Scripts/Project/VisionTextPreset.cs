@@ -1,0 +1,8 @@
+using Vision.Module;
+
+public class VisionTextPreset
+{
+    public VisionFontInfo Font { get; set; }
+
+    public VisionTextStyle Style { get; set; }
+}

@@ -1,0 +1,4 @@
+public interface IAnimateDisplayNameProvider
+{
+	string DisplayName { get; }
+}

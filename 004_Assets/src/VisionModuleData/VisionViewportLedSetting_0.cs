@@ -1,0 +1,9 @@
+using System;
+
+[Serializable]
+public struct BorderTD
+{
+	public float top;
+	
+	public float bottom;
+}

@@ -1,0 +1,7 @@
+using UnityEngine;
+using Vision.Module;
+
+public static class VisionWorkBench
+{
+    public static VisionProject CurrentLoaded { get; set; }
+}

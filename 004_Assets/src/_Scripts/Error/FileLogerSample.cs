@@ -1,0 +1,31 @@
+using System;
+using System.IO;
+using UnityEngine;
+
+namespace Vision.Reporter
+{
+    internal class FileLogerSample : ILogger
+    {
+        private string fileName;
+        public FileLogerSample()
+        {
+            if (!Directory.Exists("Runtime Log"))
+            {
+                Directory.CreateDirectory("Runtime Log");
+                System.Threading.Thread.Sleep(100);
+            }
+
+            fileName = VisionReporterUtility.LogRoot + "\\lwlog_" + VisionReporterUtility.Now().Replace(':', '-') + ".log";
+        }
+
+        public void AppendLog(LogType type, string message,string stackTrace)
+        {
+            File.AppendAllText(fileName, GetFormatLog(type, message, stackTrace));
+        }
+
+        internal string GetFormatLog(LogType type, string message,string stackTrace)
+        {
+            return string.Format("\n{0}\t{1}:\t{2}", type, VisionReporterUtility.Now(), message);
+        }
+    }
+}

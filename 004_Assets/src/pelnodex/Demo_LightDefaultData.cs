@@ -1,0 +1,16 @@
+using System.Text;
+using com.unity.localize;
+using LitJson;
+using UnityEngine;
+public class Demo_LightDefaultData : MonoBehaviour
+{
+    const string defaultLight = "eyJsaWdodFNoYWRvd0Nhc3Rlck1vZGUiOjAsInNoYWRvd3MiOjIsInJlbmRlck1vZGUiOjAsImxpZ2h0bWFwQmFrZVR5cGUiOjQsInR5cGUiOjEsInNoYWRvd1JhZGl1cyI6MC4wLCJzaGFkb3dBbmdsZSI6MC4wLCJzaGFkb3dTdHJlbmd0aCI6MS4wLCJsYXllclNoYWRvd0N1bGxEaXN0YW5jZXMiOlswLjAsMC4wLDAuMCwwLjAsMC4wLDAuMCwwLjAsMC4wLDAuMCwwLjAsMC4wLDAuMCwwLjAsMC4wLDAuMCwwLjAsMC4wLDAuMCwwLjAsMC4wLDAuMCwwLjAsMC4wLDAuMCwwLjAsMC4wLDAuMCwwLjAsMC4wLDAuMCwwLjAsMC4wXSwiY29va2llU2l6ZSI6MTAuMCwiY3VsbGluZ01hc2siOi0xLCJyYW5nZSI6MTAuMCwic3BvdEFuZ2xlIjozMC4wLCJjb2xvclRlbXBlcmF0dXJlIjo2NTcwLjAsImJvdW5jZUludGVuc2l0eSI6MS4wLCJzaGFkb3dDdXN0b21SZXNvbHV0aW9uIjotMSwic2hhZG93QmlhcyI6MC4wMTk5OTk5OTk1NTI5NjUyLCJzaGFkb3dOb3JtYWxCaWFzIjowLjEwMDAwMDAwMTQ5MDExNiwic2hhZG93TmVhclBsYW5lIjowLjEwMDAwMDAwMTQ5MDExNiwiaW50ZW5zaXR5IjoxLjAsImJha2luZ091dHB1dCI6eyJwcm9iZU9jY2x1c2lvbkxpZ2h0SW5kZXgiOi0xLCJvY2NsdXNpb25NYXNrQ2hhbm5lbCI6LTEsImxpZ2h0bWFwQmFrZVR5cGUiOjQsIm1peGVkTGlnaHRpbmdNb2RlIjoyLCJpc0Jha2VkIjpmYWxzZX0sImFyZWFTaXplIjp7IngiOjEuMCwieSI6MS4wfSwiY29sb3IiOnsiciI6MSwiZyI6MC45NTY4NjI3LCJiIjowLjgzOTIxNTcsImEiOjF9LCJfbV9JRF9jb29raWVfVGV4dHVyZSI6bnVsbCwiX21fSURfZmxhcmVfRmxhcmUiOm51bGx9";
+    private void Reset()
+    {
+        Light comp = GetComponent<Light>();
+        var bytes = System.Convert.FromBase64String(defaultLight);
+        var content = System.Text.Encoding.UTF8.GetString(bytes);
+        var lightData = JsonMapper.ToObject<LightData>(content);
+        VisionHelper.FromData(comp, lightData);
+    }   
+}
