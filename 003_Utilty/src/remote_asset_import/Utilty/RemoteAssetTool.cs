@@ -229,7 +229,7 @@ public partial class AssetLibTexture : AssetLib<Texture>
 
     public override Texture GetT(string addr)
     {
-        if (m_Map.ContainsKey(addr))
+        if (!m_Map.ContainsKey(addr))
         {
             CreateAsset(addr);
             

@@ -54,7 +54,7 @@ namespace CalraRio
         /// <summary>
         /// Set the PropertyDrawer with a new IProperty.
         /// </summary>
-        public void SetProperty(IProperty property) {
+        public virtual void SetProperty(IProperty property) {
             this.property = property;
             onSetPropertyDrawer();
         }

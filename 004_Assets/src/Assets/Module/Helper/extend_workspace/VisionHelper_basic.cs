@@ -9,15 +9,12 @@ using System.IO;
 using System.Threading.Tasks;
 using System.Text.RegularExpressions;
 using Ionic.Zip;
+using SQLite4Unity3d;
 using System.Collections;
 using CalraRio.Unity;
-using CalraRio.Vis.Tools.CameraEffects;
 using Vision.RRRP;
 using TMPro;
 using Vision.Module;
-using CalraRio.Vis.Unity.TMProHelper;
-using CalraRio.Common.Animation;
-using CalraRio.Vis.Unity.UIHelper;
 
 /// <summary>
 /// Vision高扩展的基本静态方法

@@ -9,9 +9,7 @@ using Debug = UnityEngine.Debug;
 using CalraRio.Unity;
 using System;
 using System.Diagnostics;
-using CalraRio.Vis.Unity.TMProHelper;
 using static VisionHelper;
-using CalraRio.Drawing;
 using CalraRio.IO;
 
 public static partial class VisionHelper

@@ -1,7 +1,5 @@
 using System.IO.Compression;
 using System;
-using CalraRio.Unity.Stuff;
-using Vision.Module.Modules;
 
 namespace Vision.Module
 {

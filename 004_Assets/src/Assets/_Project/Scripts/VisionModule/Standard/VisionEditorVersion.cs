@@ -113,7 +113,7 @@ namespace Vision.Module
         /// </summary>
         internal int toInt ()
         {
-            return (Version << 8) + (Topic << 6) + (Fixed << 4) + (Patch << 2) + (int)Mark;
+            return (Version << 24) + (Topic << 16) + (Fixed << 8) + (Patch << 3) + (int)Mark;
         }
 
         #region 重写判定 重载符号

@@ -1,4 +1,3 @@
-using Module.Managed;
 using UnityEngine;
 
 namespace Vision.Module

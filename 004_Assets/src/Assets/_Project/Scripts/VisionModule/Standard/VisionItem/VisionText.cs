@@ -1,4 +1,3 @@
-using CalraRio.Unity.Text;
 using TMPro;
 using UnityEngine;
 

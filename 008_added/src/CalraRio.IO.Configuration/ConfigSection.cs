@@ -1,0 +1,19 @@
+using IniParser.Model;
+
+namespace CalraRio.IO.Configuration
+{
+    /// <summary>
+    /// 配置文件中的一节
+    /// </summary>
+    public class ConfigSection
+    {
+        internal ConfigFile File { get; }
+        internal KeyDataCollection Keys { get; }
+
+        internal ConfigSection(ConfigFile file, KeyDataCollection keys)
+        {
+            File = file;
+            Keys = keys;
+        }
+    }
+}

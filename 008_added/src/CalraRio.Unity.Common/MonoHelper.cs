@@ -1,0 +1,58 @@
+using System;
+
+namespace CalraRio.Unity.Common
+{
+    /// <summary>
+    /// Unity常用的计算帮助
+    /// </summary>
+    public static class MonoHelper
+    {
+        /// <summary>
+        /// RGB（0~1）转HSV（H 0~360，S、V 0~1）
+        /// </summary>
+        public static HSV GetHSVFromRGB(RGB rgb)
+        {
+            float max = Math.Max(rgb.r, Math.Max(rgb.g, rgb.b));
+            float min = Math.Min(rgb.r, Math.Min(rgb.g, rgb.b));
+            float delta = max - min;
+            float h = 0;
+            if (delta > 0)
+            {
+                if (max == rgb.r)
+                    h = 60 * ((rgb.g - rgb.b) / delta);
+                else if (max == rgb.g)
+                    h = 60 * ((rgb.b - rgb.r) / delta + 2);
+                else
+                    h = 60 * ((rgb.r - rgb.g) / delta + 4);
+                if (h < 0)
+                    h += 360;
+            }
+            float s = max > 0 ? delta / max : 0;
+            return new HSV(h, s, max);
+        }
+
+        /// <summary>
+        /// HSV（H 0~360，S、V 0~1）转RGB（0~1）
+        /// </summary>
+        public static RGB GetRGBFromHSV(HSV hsv)
+        {
+            float h = hsv.H % 360;
+            if (h < 0)
+                h += 360;
+            float c = hsv.V * hsv.S;
+            float x = c * (1 - Math.Abs(h / 60 % 2 - 1));
+            float m = hsv.V - c;
+            float r, g, b;
+            switch ((int)(h / 60))
+            {
+                case 0: r = c; g = x; b = 0; break;
+                case 1: r = x; g = c; b = 0; break;
+                case 2: r = 0; g = c; b = x; break;
+                case 3: r = 0; g = x; b = c; break;
+                case 4: r = x; g = 0; b = c; break;
+                default: r = c; g = 0; b = x; break;
+            }
+            return new RGB(r + m, g + m, b + m);
+        }
+    }
+}
