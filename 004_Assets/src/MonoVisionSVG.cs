@@ -5,6 +5,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using CalraRio.SVG;
 using System.Linq.Expressions;
+using Vision.Module;
 
 public class MonoVisionSVG : MonoVisionCanvasItem
 {

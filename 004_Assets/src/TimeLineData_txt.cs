@@ -1,6 +1,5 @@
 using UnityEngine;
 using Vision.Module;
-using Vision.Module.MotionLine;
 
 public struct TimeLineData_txt
 {

@@ -1,5 +1,5 @@
 // Stand-in for LitJson's JsonMapper: handed on to Newtonsoft.Json with LitJson's rules.
-// LitJson maps every public field and every public non-indexer property (read if it has a getter, written if it has
+// LitJson maps every public non-indexer property and every public field (in that order) (read if it has a getter, written if it has
 // a setter of any visibility), ignores attributes, writes enums as numbers, compact text with non-ASCII escaped as \uXXXX,
 // and always builds new member values when reading (it never fills the objects a constructor made).
 // Unity's value types (Vector2/3/4, Quaternion, Color, Rect...) go as their public fields only ({"x":..,"y":..}), as
@@ -41,9 +41,10 @@ namespace LitJson
 
             protected override List<MemberInfo> GetSerializableMembers(Type objectType)
             {
-                var members = new List<MemberInfo>(objectType.GetFields(BindingFlags.Public | BindingFlags.Instance));
+                var members = new List<MemberInfo>();
                 if (!FieldsOnly(objectType))
                     members.AddRange(objectType.GetProperties(BindingFlags.Public | BindingFlags.Instance).Where(p => p.GetIndexParameters().Length == 0));
+                members.AddRange(objectType.GetFields(BindingFlags.Public | BindingFlags.Instance));
                 return members;
             }
 

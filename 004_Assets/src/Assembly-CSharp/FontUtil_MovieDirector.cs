@@ -26,7 +26,7 @@ public static class FontUtil_MovieDirector
 
     internal const string def_ttf_thumb_relativePath = @"Managed/SourceHanSansCN.ttf.png";
 
-    static string dbPath = "managed/font.db";
+    static string dbPath = "Managed/font.db";
     public class FontCreationDetails
     {
         [Unique]
@@ -352,7 +352,7 @@ public static class FontUtil_MovieDirector
     static void UpdateFontFilesLocal()
     {
         LocalFontFiles = new List<string>();
-        var localfloderName = "managed/fonts";
+        var localfloderName = "Managed/Fonts";
         if (Directory.Exists(localfloderName))
         {
             var localfillist = Directory.GetFiles(localfloderName, "*.ttf");
@@ -379,9 +379,9 @@ public static class FontUtil_MovieDirector
 
     public static void UpdateFontLangsDetail()
     {
-        var fontpreviewer = "Managed\\FontFilePreviewImageGenerator.exe";
+        var fontpreviewer = "Managed/FontFilePreviewImageGenerator.exe";
         var findPath = @"C:\Windows\Fonts\| ";
-        var outputFolderPath = @"Managed\Fonts";
+        var outputFolderPath = @"Managed/Fonts";
 
         DirectoryInfo od = new DirectoryInfo(outputFolderPath);
         if (!od.Exists) od.Create();

@@ -1,6 +1,5 @@
 using CalraRio.Util.Animations;
 using LitJson;
-using Ookii.Dialogs;
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -9,6 +8,7 @@ using System.Reflection;
 using System.Windows.Forms;
 using UnityEngine;
 using Vision.Module;
+using Vision.Animation.Vision;
 using Screen = UnityEngine.Screen;
 
 public class VisionAnimationSystem : MonoUISingleton<VisionAnimationSystem>

@@ -1,4 +1,5 @@
 using System;
+using UnityEngine;
 
 namespace CalraRio.Unity.Common
 {
@@ -53,6 +54,38 @@ namespace CalraRio.Unity.Common
                 default: r = c; g = 0; b = x; break;
             }
             return new RGB(r + m, g + m, b + m);
+        }
+
+        /// <summary>
+        /// 变换的RectTransform（不是则为null）
+        /// </summary>
+        public static RectTransform GetRect(this Transform transform)
+        {
+            return transform as RectTransform;
+        }
+
+        /// <summary>
+        /// 各分量取绝对值
+        /// </summary>
+        public static Vector2 abs(Vector2 v)
+        {
+            return new Vector2(Math.Abs(v.x), Math.Abs(v.y));
+        }
+
+        /// <summary>
+        /// 点（相对边的起点）是否在沿edge方向前进时的左侧（屏幕坐标，y向上）
+        /// </summary>
+        public static bool isLeftBy(Vector2 point, Vector2 edge)
+        {
+            return edge.x * point.y - edge.y * point.x > 0;
+        }
+
+        /// <summary>
+        /// 点在由xAxis、yAxis（单位向量）张成的平面坐标系中的坐标
+        /// </summary>
+        public static Vector2 CoordinateTranslate(Vector3 point, Vector3 xAxis, Vector3 yAxis)
+        {
+            return new Vector2(Vector3.Dot(point, xAxis), Vector3.Dot(point, yAxis));
         }
     }
 }

@@ -47,6 +47,20 @@ namespace CalraRio.Unity
             Host.StartCoroutine(routine);
         }
 
+        /// <summary>
+        /// 若干秒后在主线程执行
+        /// </summary>
+        public static void DoInLater(System.Action action, float seconds)
+        {
+            Run(Later(action, seconds));
+        }
+
+        static IEnumerator Later(System.Action action, float seconds)
+        {
+            yield return new WaitForSeconds(seconds);
+            action();
+        }
+
         class Runner : MonoBehaviour
         {
             void Update()

@@ -15,21 +15,12 @@ using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Vision.Animation;
 using Vision.Assets;
-using Vision.Configs;
-using Vision.Configs.Collection;
 using Vision.Editor;
-using Vision.Extension;
-using Vision.Frontend;
 using Vision.Module;
-using Vision.RTEditor;
 using Vision.Player;
 using Vision.Manager;
-using Vision.Network;
 using Vision.Reporter;
-using Vision.Sound;
 using Vision.Tools;
-using Vision.UIMenu;
-using Vision.Frontend.Checker;
 using Debug = UnityEngine.Debug;
 
 [DefaultExecutionOrder(1)]//优先加载

@@ -1,5 +1,4 @@
 using Battlehub.RTHandles;
-using Battlehub.UIControls.Samples;
 using UnityEngine;
 
 public class SceneGizmosPositionFilter : MonoBehaviour

@@ -8,7 +8,6 @@ using System.Collections.Generic;
 using System.IO;
 using UnityEngine;
 using Vision.Module;
-using VScriptableObject;
 using LitJson;
 using System.Linq;
 using CalraRio.Unity;

@@ -1,5 +1,6 @@
 public enum ApplicationState
 {
+	启动 = -1,
 	Nil = 0,
 	TmpManage = 1,
 	Edit = 2,

@@ -1,9 +1,6 @@
-using LuaExcutor;
 using System;
 using System.Collections.Generic;
 using UnityEngine;
-using Vision.DownLoad;
-using Vision.Timing;
 using VisionManager.Assets;
 
 namespace Vision.Config

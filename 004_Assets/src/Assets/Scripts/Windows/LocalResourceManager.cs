@@ -11,8 +11,6 @@ using System.Threading.Tasks;
 using System;
 using System.IO.Compression;
 using System.Text;
-using Ookii.Dialogs;
-using Mod;
 public class LocalResourceManager 
 {
     

@@ -26,7 +26,7 @@ public class VisionCursor : UnityEngine.MonoBehaviour, ICursorDriver, ICursorSta
 	}
 	void Start()
 	{
-		CustomCursor.RegisterController( this );
+		CustomCursor.RegisterController( this as ICursorDriver );
 		CustomCursor.RegisterController( this as ICursorStateDriver );
 	}
 	// Update is called once per frame

@@ -13,6 +13,7 @@ using System.Xml;
 using System.Xml.Serialization;
 using System;
 using CalraRio.Security;
+using CalraRio.IO.Configuration;
 using UnityEngine;
 using Debug = UnityEngine.Debug;
 

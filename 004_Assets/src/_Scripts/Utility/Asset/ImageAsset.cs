@@ -4,13 +4,14 @@ using LitJson;
 using System.IO;
 using System.Collections.Generic;
 using CalraRio;
+using Vision.Tools.Security;
 
 namespace VisionManager.Assets.Image
 {
     /// <summary>
     /// 图片资源
     /// </summary>
-    public class ImageAsset : Assets<Texture2D>
+    public class ImageAsset : VisionManager.Assets.Assets<Texture2D>
     {
         private Texture2D texture;
         private Texture2D _sp_thumb = null;

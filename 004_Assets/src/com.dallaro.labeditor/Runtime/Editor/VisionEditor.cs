@@ -1,4 +1,3 @@
-using CalraRio.Drawing;
 using CalraRio.Unity;
 using CalraRio.Win32;
 using System;
@@ -11,16 +10,11 @@ using UnityEngine;
 using UnityEngine.Rendering;
 using UnityEngine.UI;
 using Vision.Assets;
-using Vision.CRLink;
 using Vision.Manager;
 using Vision.Module;
-using Vision2D;
-using Vision3D;
 using VisionManager;
 using VisionManager.Assets;
 using VisionManager.Assets.Image;
-using VisionTimeLine;
-using VisionTimeLine.ObjectPoolSystem;
 using Debug = UnityEngine.Debug;
 
 namespace Vision.Editor

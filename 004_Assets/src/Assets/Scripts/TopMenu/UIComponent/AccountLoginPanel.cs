@@ -1,4 +1,5 @@
 using CalraRio.Security;
+using CalraRio.IO.Configuration;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;

@@ -8,7 +8,7 @@ public class VisionFont
     /// <summary>
     /// 默认字体
     /// </summary>
-    [System.Obsolete("NOT USE ANYMORE", true)]
+    [System.Obsolete("NOT USE ANYMORE")]
     public static readonly VisionFont Default ;
     static string s_DefaultFontName;
     readonly public string FontName;

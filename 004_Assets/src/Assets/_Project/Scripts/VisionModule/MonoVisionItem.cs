@@ -1,11 +1,7 @@
-using com.calrario.localize;
 using CalraRio.Unity;
 using CalraRio.Unity.Common;
-using CalraRio.Unity.Stuff;
-using Module.Editor.Animation;
 using UnityEngine;
 using Vision.Editor;
-using Vision.Module.Modules;
 
 namespace Vision.Module
 {

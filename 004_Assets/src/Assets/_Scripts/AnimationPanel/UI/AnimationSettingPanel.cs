@@ -7,7 +7,7 @@ using UnityEngine.UI;
 using CalraRio.Unity;
 using Vision.Module;
 using Vision.Animation.Vision;
-using static CalraRio.Unity.UserInputUtility;
+using static UserInputUtility;
 public class AnimationSettingPanel : EditorPanel<AnimationSettingPanel>, IRangeProvider
 {
     internal static AnimationClipsContainer virtualContainer;

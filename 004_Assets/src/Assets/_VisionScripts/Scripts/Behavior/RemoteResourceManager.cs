@@ -10,7 +10,6 @@ using CalraRio.Unity;
 using Ionic.Zip;
 using LitJson;
 using UnityEngine;
-using VisionApp;
 using Vision.RRRP;
 
 public class RemoteResourceManager
@@ -231,7 +230,7 @@ public class RemoteResourceManager
             } while (!downloadedFileMap["bundle"].ContainsKey(bundleName));
         }
         string fileName = downloadedFileMap["bundle"][bundleName].FullName;
-        yield return LocalBundleManager.LoadFromFileAsync(fileName, onfinished);
+        yield return VisionApp.LocalBundleManager.LoadFromFileAsync(fileName, onfinished);
         yield return null;
     }
     private static IEnumerator asyncResolveDependsBundle(string bundleName, Action OnError)
@@ -273,7 +272,7 @@ public class RemoteResourceManager
             } while (!downloadedFileMap["bundle"].ContainsKey(bundleName));
         }
         string fileName = downloadedFileMap["bundle"][bundleName].FullName;
-        yield return LocalBundleManager.LoadFromFileAsync(fileName, var => Debug.Log("managed dependence " + var.name));
+        yield return VisionApp.LocalBundleManager.LoadFromFileAsync(fileName, var => Debug.Log("managed dependence " + var.name));
         yield return null;
     }
     internal static FileInfo GetBundleFileInfo(string bundleName)

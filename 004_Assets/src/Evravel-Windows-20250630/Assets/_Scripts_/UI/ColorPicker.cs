@@ -1,5 +1,4 @@
 using Battlehub.Utils;
-using Battlehub.RTGizmos;
 using CalraRio.Streaming;
 using CalraRio.WindowsForm;
 using CalraRio.Unity.Common;

@@ -8,7 +8,6 @@ using System.Collections;
 using System.Collections.Generic;
 using System.IO;
 using System.Threading.Tasks;
-using Ookii.Dialogs;
 using UnityEngine;
 using Vision.Editor;
 using Vision.Manager;

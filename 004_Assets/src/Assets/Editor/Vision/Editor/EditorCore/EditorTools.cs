@@ -1,6 +1,5 @@
 using UnityEngine;
 using Vision.Module;
-using VisionEditor;
 
 namespace Vision.Editor
 {

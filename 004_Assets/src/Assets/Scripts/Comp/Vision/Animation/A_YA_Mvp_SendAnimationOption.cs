@@ -1,6 +1,5 @@
 using System.Collections;
 using com.unity.anim.expose;
-using Ookii.Dialogs;
 using UnityEngine;
 
 public class

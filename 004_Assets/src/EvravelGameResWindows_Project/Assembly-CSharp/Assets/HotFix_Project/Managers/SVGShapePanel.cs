@@ -3,7 +3,6 @@ using Vision.Entity;
 using Vision.PreferenceSetting;
 using UnityEngine;
 using UnityEngine.UI;
-using UnityEngine.UI.Extensions;
 
 public class SVGShapePanel : EditorPanel<SVGShapePanel>
 {

@@ -2,7 +2,6 @@ using Vision.Entity;
 using Vision.PreferenceSetting;
 using UnityEngine;
 using UnityEngine.UI;
-using UnityEngine.UI.Extensions;
 using UnityEngine.Events;
 public class SVGShapePropertiesPanel : EditorPanel<SVGShapePropertiesPanel>
 {

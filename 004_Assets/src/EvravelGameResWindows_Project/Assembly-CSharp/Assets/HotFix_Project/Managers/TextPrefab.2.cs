@@ -2,7 +2,6 @@ using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using TMPro;
-using UnityEngine.UI.Extensions;
 
 public class TextPrefab : InfinityScrollDragableItem<VisionTextPreset>, IPointerEnterHandler, IPointerExitHandler
 {

@@ -1,7 +1,6 @@
 using UnityEngine;
 using UnityEngine.UI;
 using TMPro;
-using UnityEngine.UI.Extensions;
 
 public class TextPrefabList : InfinityScrollDragableListBase<VisionTextPreset>
 {

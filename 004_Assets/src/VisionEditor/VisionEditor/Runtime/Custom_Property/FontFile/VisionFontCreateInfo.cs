@@ -2,7 +2,6 @@ using CalraRio.Network;
 using IOPath = System.IO.Path;
 
 using UnityEngine;
-using VisionLocalized;
 
 public abstract class VisionFontCreateInfo
 {

@@ -6,7 +6,6 @@ using System.Collections.Generic;
 using System.IO;
 using System.Threading.Tasks;
 using UnityEngine;
-using Vision.AssetsBundle;
 using Vision.Tools;
 using UNIT = UnityEngine;
 

@@ -8,7 +8,6 @@ using System.IO;
 using UnityEngine;
 using VisionManager.Assets;
 using VisionManager.Assets.Image;
-using VisionManager.Assets.Resources;
 
 namespace Vision.Assets
 {

@@ -1,0 +1,46 @@
+// Held out of tests/ (it would stop the test project from compiling) until FontManager, FontUtil_MovieDirector and
+// VisionApp.FontCollection (008_added/pending/VisionApp.fonts.cs) are in the build: then it goes to tests/FontStartTests.cs.
+using System.IO;
+using UnityEngine;
+using Xunit;
+
+namespace Vision.Tests
+{
+    public class FontStartTests
+    {
+        // The start's font steps (ApplicationLauncher.workStart): each font file found in Managed/Fonts gets its row in Managed/font.db
+        // with a preview drawn by Managed/FontFilePreviewImageGenerator.exe and is listed by FontManager, and the default font
+        // (Managed/SourceHanSansCN.ttf) is registered as the Chinese fallback of every unknown font name.
+        [Fact]
+        public void StartRegistersTheFontsFound()
+        {
+            EngineHost.Reset();
+            Directory.CreateDirectory("Managed/Fonts");
+            foreach (var name in new[] { "DejaVuSerif.ttf", "DejaVuSans-Bold.ttf" })
+                File.Copy("/usr/share/fonts/truetype/dejavu/" + name, "Managed/Fonts/" + name, true);
+            File.Delete("Managed/font.db");
+
+            FontManager.Initialize();
+            FontUtil_MovieDirector.UpdateFontDetailDatabase();
+            FontUtil_MovieDirector.UpdateFontLangsDetail();
+            FontUtil_MovieDirector.FetchDataFromDatabase();
+            FontManager.RegisterFonts(FontUtil_MovieDirector.ListFont());
+            FontManager.RegisterDefaultFont();
+            FontManager.SortFonts();
+
+            foreach (var (name, family) in new[] { ("DejaVuSerif.ttf", "DejaVu Serif"), ("DejaVuSans-Bold.ttf", "DejaVu Sans") })
+            {
+                string file = Path.GetFullPath("Managed/Fonts/" + name);
+                var found = FontManager.GetENFonts().Find(f => VisionApp.FontCollection.GetFilePathByFontName(f.FontName) == file);
+                Assert.NotNull(found);
+                Assert.Equal(family, found.GetVisionFont().DisplayName);
+                Assert.Contains(found.thunbnail.GetPixels32(), c => c.a > 0);
+                Assert.NotNull(found.GetVisionFont().TMPFont);
+            }
+
+            VisionFont fallback = FontManager.GetVisionFont("no such font");
+            Assert.Equal("思源黑体 简中", fallback.DisplayName);
+            Assert.Contains(FontManager.GetCNFonts(), f => f.GetVisionFont() == fallback);
+        }
+    }
+}
