@@ -2,8 +2,6 @@ using SerializeField = UnityEngine.SerializeField;
 using UnityEngine;
 using UnityEngine.UI;
 using TMPro;
-using CalraRio.Drawing;
-using SUtils = Common.StringUtils;
 
 [RequireComponent(typeof(CanvasGroup))]
 [RequireComponent(typeof(RawImage))]

@@ -7,7 +7,7 @@ using Vision.Module;
 /// 魅演3D 的全局入口：程序状态、版本、资源与各个子系统的实例。
 /// ApplicationLauncher 在启动时调用 INIT，之后各场景与面板通过这里取用。
 /// </summary>
-public static class VisionApp
+public static partial class VisionApp
 {
     #region 程序状态与版本
     /// <summary>

@@ -1,4 +1,3 @@
-using CalraRio.Util.Animations;
 using LitJson;
 using System;
 using System.Collections.Generic;

@@ -28,5 +28,17 @@ namespace CalraRio.IO.Configuration
                 return new ConfigSection(this, data[section]);
             }
         }
+
+        /// <summary>
+        /// 把改动写回文件
+        /// </summary>
+        public void Flush()
+        {
+            var folder = System.IO.Path.GetDirectoryName(Path);
+            if (!string.IsNullOrEmpty(folder))
+                Directory.CreateDirectory(folder);
+            lock (data)
+                new FileIniDataParser().WriteFile(Path, data, new UTF8Encoding(false));
+        }
     }
 }

@@ -15,5 +15,10 @@ namespace CalraRio.IO.Configuration
             File = file;
             Keys = keys;
         }
+
+        /// <summary>
+        /// 节中的一项，不存在时为空值
+        /// </summary>
+        public ConfigValue this[string key] => new ConfigValue(this, key);
     }
 }

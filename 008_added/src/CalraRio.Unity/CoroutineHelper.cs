@@ -10,7 +10,9 @@ namespace CalraRio.Unity
     public static class CoroutineHelper
     {
         static readonly Queue<IEnumerator> pushed = new Queue<IEnumerator>();
+        static readonly Queue<System.Action> jobs = new Queue<System.Action>();
         static Runner runner;
+        static System.Threading.Thread mainThread;
 
         static Runner Host
         {
@@ -40,6 +42,48 @@ namespace CalraRio.Unity
         }
 
         /// <summary>
+        /// 排入队列，在下一帧由主线程执行（可从其他线程调用）
+        /// </summary>
+        public static void PushJob(System.Action job)
+        {
+            lock (jobs)
+                jobs.Enqueue(job);
+            if (!runner)
+                _ = Host;
+        }
+
+        /// <summary>
+        /// 在主线程上执行：已在主线程时立即执行，否则排入队列（调用的线程可等待其完成）
+        /// </summary>
+        public static void PushJobImmediately(System.Action job)
+        {
+            if (System.Threading.Thread.CurrentThread == mainThread)
+                job();
+            else
+                PushJob(job);
+        }
+
+        /// <summary>
+        /// 停止排入或运行中的协程
+        /// </summary>
+        public static void Kill(IEnumerator routine)
+        {
+            if (routine == null)
+                return;
+            lock (pushed)
+            {
+                var rest = new List<IEnumerator>(pushed);
+                if (rest.Remove(routine))
+                {
+                    pushed.Clear();
+                    rest.ForEach(pushed.Enqueue);
+                }
+            }
+            if (runner)
+                runner.StopCoroutine(routine);
+        }
+
+        /// <summary>
         /// 立即开始运行协程（主线程）
         /// </summary>
         public static void Run(IEnumerator routine)
@@ -48,16 +92,17 @@ namespace CalraRio.Unity
         }
 
         /// <summary>
-        /// 若干秒后在主线程执行
+        /// 若干秒后（不给出时为下一帧）在主线程执行（可从其他线程调用）
         /// </summary>
-        public static void DoInLater(System.Action action, float seconds)
+        public static void DoInLater(System.Action action, float seconds = 0)
         {
-            Run(Later(action, seconds));
+            PushCoroutine(Later(action, seconds));
         }
 
         static IEnumerator Later(System.Action action, float seconds)
         {
-            yield return new WaitForSeconds(seconds);
+            if (seconds > 0)
+                yield return new WaitForSeconds(seconds);
             action();
         }
 
@@ -65,6 +110,18 @@ namespace CalraRio.Unity
         {
             void Update()
             {
+                mainThread = System.Threading.Thread.CurrentThread;
+                while (true)
+                {
+                    System.Action job;
+                    lock (jobs)
+                    {
+                        if (jobs.Count == 0)
+                            break;
+                        job = jobs.Dequeue();
+                    }
+                    job();
+                }
                 while (true)
                 {
                     IEnumerator routine;

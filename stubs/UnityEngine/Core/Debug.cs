@@ -73,8 +73,13 @@ namespace UnityEngine
             if (EngineHost.LogToConsole)
                 lock (s_Lock)
                 {
-                    if (type == LogType.Log) Console.Out.WriteLine(text);
-                    else Console.Error.WriteLine((type == LogType.Exception ? exception.ToString() : type + ": " + text));
+                    // as Unity's, a log never throws: at shutdown (finalizers) the console may be closed already
+                    try
+                    {
+                        if (type == LogType.Log) Console.Out.WriteLine(text);
+                        else Console.Error.WriteLine((type == LogType.Exception ? exception.ToString() : type + ": " + text));
+                    }
+                    catch (Exception) { }
                 }
             Application.RaiseLog(text, stack, type);
         }

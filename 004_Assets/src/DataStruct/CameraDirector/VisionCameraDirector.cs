@@ -1,4 +1,3 @@
-using Tool;
 using UnityEngine;
 
 public class VisionCameraDirector : MonoBehaviour, ICameraDirector

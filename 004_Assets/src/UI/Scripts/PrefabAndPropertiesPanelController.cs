@@ -1,4 +1,3 @@
-using CalraRio.DataStructure;
 
 using System;
 

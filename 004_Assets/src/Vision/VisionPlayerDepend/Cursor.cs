@@ -30,6 +30,7 @@ public enum CursorType
 	DrawRectangle = 18,
 	MoveDeny = 19,
 	HierarchyMove = 20,
+	Text_Select = 21,
 	None = -1
 }
 

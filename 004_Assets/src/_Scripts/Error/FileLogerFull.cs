@@ -15,7 +15,7 @@ namespace Vision.Reporter
                 System.Threading.Thread.Sleep(100);
             }
 
-            fileName = VisionReporterUtility.LogRoot + "\\err_" + VisionReporterUtility.Now().Replace(':','-') + ".log";
+            fileName = Path.Combine(VisionReporterUtility.LogRoot, "err_" + VisionReporterUtility.Now().Replace(':','-') + ".log");
         }
 
         public void AppendLog(LogType type, string message, string stackTrace)

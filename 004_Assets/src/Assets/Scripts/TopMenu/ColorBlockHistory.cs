@@ -1,4 +1,3 @@
-using CalraRio.Unity.Collections;
 using System;
 using System.Collections.Generic;
 using UnityEngine;

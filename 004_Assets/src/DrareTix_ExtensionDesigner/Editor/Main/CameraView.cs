@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using UnityEngine;
-using Vision.Au_ComponentProperty;
 using Debug = UnityEngine.Debug;
 
 public class CameraView : MonoBehaviour, ICameraDirector
@@ -362,7 +361,7 @@ public class CameraView : MonoBehaviour, ICameraDirector
 
         var c = CustomCursor.Current;
 
-        if (c != CursorType.Default && c != CursorType.DrawRectangle)
+        if (c != CursorType.Normal && c != CursorType.DrawRectangle)
             return true;
 
         return false;

@@ -1,4 +1,3 @@
-using CalraRio.Serialize;
 using CalraRio.Unity;
 using LitJson;
 using System;
@@ -8,7 +7,7 @@ using System.IO;
 using System.Threading.Tasks;
 using UnityEngine;
 using UnityEngine.UI;
-using Vision.Editor.VisionEditor;
+using static Vision.Editor.VisionEditor;
 using Vision.Manager;
 using Vision.Module;
 

@@ -1,8 +1,7 @@
-using StartQuest;
 using System;
 using System.Diagnostics;
 using UnityEngine;
-using Vision.Editor.VisionEditor;
+using static Vision.Editor.VisionEditor;
 
 public class EditorSystem : MonoBehaviour
 {

@@ -261,7 +261,7 @@ public class VisionTipsText : MonoBehaviour
             yield return new WaitForEndOfFrame();
         }
 
-        animationid = VisionHelper.CrossFadeAlpha(singleton.AlphaGroup, 0, fadeOutTime);
+        animationid = VisionHelper.CrossFadeAlpha(singleton.AlphaGroup, 0, fadeOutTime, EasingModel.linner);
     }
 
     public static void Close()

@@ -178,7 +178,7 @@ public class VisionFontCollection
 
         var dt = System.DateTime.Now;
 
-        DirectoryInfo di = new DirectoryInfo(@"Managed\Fonts\");
+        DirectoryInfo di = new DirectoryInfo(@"Managed/Fonts/");
         if (!di.Exists)
         {
             di.Create();
@@ -232,7 +232,7 @@ public class VisionFontCollection
 
         var dt = System.DateTime.Now;
 
-        DirectoryInfo di = new DirectoryInfo(@"Managed\Fonts\");
+        DirectoryInfo di = new DirectoryInfo(@"Managed/Fonts/");
         if (!di.Exists)
         {
             di.Create();
@@ -363,7 +363,7 @@ public class VisionFontCollection
 
         if (copy)
         {
-            string destFileName = string.Format("{0}\\{1}", "Managed\\Fonts\\", name);
+            string destFileName = string.Format("{0}/{1}", "Managed/Fonts/", name);
             FileInfo fileN = new FileInfo(destFileName);
             if (!fileN.Directory.Exists)
                 fileN.Directory.Create();

@@ -1,4 +1,4 @@
-using Mono.Reflection.VisionItem;
+using VisionItem = Mono.Reflection.VisionItem;
 using System;
 using TMPro;
 using UnityEngine;
@@ -292,13 +292,13 @@ public class MultipleTextPropertiesPanel : EditorPanel<MultipleTextPropertiesPan
     {
         var txt = mvi.txtComponent as TMP_Text;
 
-        VisionApp.Editor.UndoSystem.BeginRecordValue(txt, Property.Text.txtColorField);
+        VisionApp.Editor.UndoSystem.BeginRecordValue(txt, VisionItem.Property.Text.txtColorField);
     }
     private void SealColorPoint(MonoVisionText mvi)
     {
         var txt = mvi.txtComponent as TMP_Text;
 
-        VisionApp.Editor.UndoSystem.EndRecordValue(txt, Property.Text.txtColorField);
+        VisionApp.Editor.UndoSystem.EndRecordValue(txt, VisionItem.Property.Text.txtColorField);
     }
 
     /// <summary>

@@ -83,7 +83,7 @@ public class AnimatePropertiesPanel : MonoBehaviour
 
     private void TryDeleteAnimate()
     {
-        Vision.Animation.Vision.VisionAnimationSystem.DeleteAnimate(Animate);
+        VisionAnimationSystem.DeleteAnimate(Animate);
         setOff();
     }
 
@@ -98,7 +98,7 @@ public class AnimatePropertiesPanel : MonoBehaviour
     {
         float delay = ReadDelayValue();
 
-        Vision.Animation.Vision.VisionAnimationSystem.EnumAllAnimateInfo(delegate (AnimateInfo info) {
+        VisionAnimationSystem.EnumAllAnimateInfo(delegate (AnimateInfo info) {
            info.animate.Delay =  delay;
         });
        
@@ -111,7 +111,7 @@ public class AnimatePropertiesPanel : MonoBehaviour
     {
         float duration = ReadDurationValue();
 
-        Vision.Animation.Vision.VisionAnimationSystem.EnumAllAnimateInfo(delegate (AnimateInfo info)
+        VisionAnimationSystem.EnumAllAnimateInfo(delegate (AnimateInfo info)
         {
             info.animate.Duration = duration;
         });

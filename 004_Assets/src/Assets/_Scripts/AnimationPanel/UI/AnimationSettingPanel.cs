@@ -1,4 +1,3 @@
-using Localize;
 using System;
 using System.Collections;
 using System.Collections.Generic;

@@ -1,5 +1,4 @@
 using Battlehub.Utils;
-using CalraRio.Streaming;
 using CalraRio.WindowsForm;
 using CalraRio.Unity.Common;
 using CalraRio.Win32;

@@ -2,7 +2,6 @@ using System;
 using System.Drawing;
 using System.Reflection;
 using System.Runtime.CompilerServices;
-using App;
 using VisionItem = Mono.Reflection.VisionItem;
 using TMPro;
 using UnityEngine;
@@ -11,7 +10,6 @@ using UnityEngine.UI;
 using Vision.Module;
 using Vision.RRRP;
 using Color = UnityEngine.Color;
-using CustomGUI.Form;
 
 public class TextPropertiesPanel : EditorPanel<TextPropertiesPanel>
 {

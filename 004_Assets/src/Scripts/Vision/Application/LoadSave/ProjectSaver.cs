@@ -1,5 +1,3 @@
-using CalraRio.Compiler.Files;
-using CalraRio.Net;
 using CalraRio.Unity;
 using CalraRio.Win32;
 using LitJson;
@@ -12,7 +10,6 @@ using UnityEngine;
 using Vision.Editor;
 using Vision.Manager;
 using Vision.Module;
-using WPFItmes;
 
 public class ProjectSaver
 {

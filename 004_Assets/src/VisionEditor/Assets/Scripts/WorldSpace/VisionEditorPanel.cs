@@ -3,13 +3,8 @@ using UnityEngine.UI;
 using Vision;
 using Vision.Animation;
 using Vision.Module;
-using Vision.Module.Expressions;
 using CalraRio.Unity;
-using Vision.Module.UCI;
-using CalraRio.udpunicast;
-using Vision.Module.Runtime;
 using Newtonsoft.Json;
-using CalraRio.Data;
 
 
 public class VisionEditorPanel : EditorPanel<VisionEditorPanel>

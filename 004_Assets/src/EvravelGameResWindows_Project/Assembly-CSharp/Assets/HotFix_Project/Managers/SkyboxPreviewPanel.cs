@@ -2,7 +2,6 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using Vision.Assets;
-using Vision.Entity;
 using CalraRio.Win32;
 using UnityEngine;
 using UnityEngine.Events;

@@ -1,4 +1,3 @@
-using CalraRio.Extensions;
 using CalraRio.Unity;
 using UnityEngine;
 using UnityEngine.Events;

@@ -1,6 +1,4 @@
-// Held out of the build (outside 008_added/src): the other half of the partial AssetLibTexture is
-// 003_Utilty/.../RemoteAssetTool.cs, which is out until action_s (declared in 004 DownloadHelper.cs) is built.
-// Move back to 008_added/src/ together with RemoteAssetTool.cs.
+// AssetLibTexture 的另一半在 003_Utilty/src/remote_asset_import/Utilty/RemoteAssetTool.cs
 using System.IO;
 using UnityEngine;
 

@@ -1,5 +1,3 @@
-// Held out of the build (outside 008_added/src): needs objectDao (Database/Database.cs), FontFile and SQLDAO, which are
-// in the repo's <Compile Remove> list still. Move to 008_added/src/ with ApplicationLauncher.
 using System;
 using UnityEngine;
 

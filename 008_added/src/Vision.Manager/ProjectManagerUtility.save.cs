@@ -1,0 +1,92 @@
+using System;
+using System.Collections;
+using System.Threading.Tasks;
+using CalraRio.Unity;
+using Ionic.Zip;
+using UnityEngine;
+using Vision.Module;
+
+namespace Vision.Manager
+{
+    public static partial class ProjectManagerUtility
+    {
+        /// <summary>
+        /// 新建与保存项目
+        /// </summary>
+        public static ProjectMaster Master { get; } = new ProjectMaster();
+    }
+
+    /// <summary>
+    /// 新建空项目；把当前项目连同其依赖（字体、图片、视频、模型、地面、天空盒、背景音乐、动画）打包保存为 .fsv（zip）
+    /// </summary>
+    public class ProjectMaster
+    {
+        public void CreateNewEmptyProject()
+        {
+            VisionApp.ClearTmpFolder();
+            ProjectManagerUtility.SetProject(new VisionProject() { Data = new VisionGroup[0] }, string.Empty);
+        }
+
+        public void SaveProjectAsync(string path, VisionAsyncLogHandler log)
+        {
+            CoroutineHelper.PushCoroutine(SaveProject(ProjectManagerUtility.Current, path, log));
+        }
+
+        IEnumerator SaveProject(VisionProject project, string path, VisionAsyncLogHandler log)
+        {
+            var zip = new ZipFile(System.Text.Encoding.UTF8);
+            ISaveProjectHandler[] handlers = new ISaveProjectHandler[]
+            {
+                new SaveProjectHandlerFlush(),
+                new SaveProjectHandlerConfig(zip),
+                new SaveProjectHandlerFonts(zip),
+                new SaveProjectHandlerImageDependence(zip, log),
+                new SaveProjectHandlerMultiMedia(zip, log),
+                new SaveProjectHandlerBundleDependence(zip),
+                new SaveProjectHandlerModule(zip),
+                new SaveProjectHandlerSkybox(zip),
+                new SaveProjectHandlerAudio(zip),
+                new SaveProjectHandlerAnimateInfo(zip),
+                // SaveProjectHandlerCustomLogo(zip) 待 UserCustomLogoPanel 进入构建后加入
+            };
+
+            for (int i = 0; i < handlers.Length; i++)
+            {
+                log.Log?.Invoke(handlers[i].ActionName);
+                log.Progress?.Invoke((float)i / (handlers.Length + 1));
+                yield return handlers[i].Handle(project);
+            }
+
+            log.Log?.Invoke("写入项目文件");
+            string error = null;
+            Task task = Task.Run(() =>
+            {
+                try
+                {
+                    zip.Save(path);
+                }
+                catch (Exception e)
+                {
+                    error = $"{e}";
+                }
+                finally
+                {
+                    zip.Dispose();
+                }
+            });
+            while (!task.IsCompleted)
+                yield return new WaitForEndOfFrame();
+
+            log.Progress?.Invoke(1f);
+            if (error != null)
+            {
+                log.Error?.Invoke(error);
+                log.Finished?.Invoke(false, error);
+            }
+            else
+            {
+                log.Finished?.Invoke(true, path);
+            }
+        }
+    }
+}
