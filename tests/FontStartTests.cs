@@ -1,5 +1,3 @@
-// Held out of tests/ (it would stop the test project from compiling) until FontManager, FontUtil_MovieDirector and
-// VisionApp.FontCollection (008_added/pending/VisionApp.fonts.cs) are in the build: then it goes to tests/FontStartTests.cs.
 using System.IO;
 using UnityEngine;
 using Xunit;

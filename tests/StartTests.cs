@@ -12,19 +12,6 @@ namespace Vision.Tests
     /// </summary>
     public class StartTests
     {
-        /// <summary>
-        /// A test of the start, skipped while ApplicationLauncher is not in the build (its files are in the main project's
-        /// Compile Remove list until everything it reaches compiles).
-        /// </summary>
-        sealed class StartFactAttribute : FactAttribute
-        {
-            public StartFactAttribute()
-            {
-                if (Type.GetType("ApplicationLauncher, Assembly-CSharp") == null)
-                    Skip = "ApplicationLauncher is not in the build yet";
-            }
-        }
-
         const string HomePageLoaded = "[Player] scene 1 (HomePage) loaded";
 
         /// <summary>
@@ -82,7 +69,7 @@ namespace Vision.Tests
             Assert.True(loading > 0 && home > loading, log);
         }
 
-        [StartFact]
+        [Fact]
         public void WrongCommandLineQuits()
         {
             var (noMode, log) = RunPlayer("");

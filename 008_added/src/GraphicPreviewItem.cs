@@ -1,4 +1,3 @@
-// Held in pending/ until GraphicAssetsRequest.cs (Scripts/DownloadFile) is in the build: then it goes to 008_added/src/.
 using UnityEngine;
 using UnityEngine.UI;
 using VisionManager.Assets.Image;

@@ -1,5 +1,3 @@
-// Held out of the build (outside 008_added/src): it needs Vision.Module.MonoVisionItem, which is out until VisionApp and the
-// 2D editor (VisionEditor.cs) are built. Move back to 008_added/src/ together with MonoVisionItem.cs.
 using System.Collections.Generic;
 using Vision.Module;
 

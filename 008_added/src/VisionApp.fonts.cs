@@ -1,6 +1,4 @@
-// A member of VisionApp (008_added/src/VisionApp.cs) held out of the build until VisionFontCollection is in it (it waits for
-// action_s in DownloadHelper.cs, Global in Scripts/Account/Account.cs, objectDao in Database/Database.cs and VisionHelper_basic.cs):
-// add it to VisionApp.cs then. FontManager, VisionFontCreateInfo, VisionFontSelection and ApplicationLauncher call it.
+// VisionApp's font collection: FontManager, VisionFontCreateInfo, VisionFontSelection and ApplicationLauncher use it.
 public static partial class VisionApp
 {
     #region 字体

@@ -4,7 +4,7 @@ using System;
 
 public static partial class VisionApp
 {
-    // (FontCollection: 008_added/pending/VisionApp.fonts.cs)
+    // (FontCollection: VisionApp.fonts.cs)
 
     /// <summary>
     /// 与资源服务器同步资源列表（update.json）到本地数据库

@@ -1,5 +1,3 @@
-// Held out of the build (outside 008_added/src): needs MonoVisionText, MonoVisionVideo, MonoVisionSVG and MonoVisionCanvas,
-// which are out until the data model is built. Move to 008_added/src/ together with observerve.cs (PlayerBuilder).
 using UnityEngine;
 
 /// <summary>

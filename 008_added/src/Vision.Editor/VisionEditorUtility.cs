@@ -1,6 +1,3 @@
-// Held out of the build (outside 008_added/src): it needs Vision.Editor.VisionEditor (com.dallaro.labeditor/Runtime/Editor/
-// VisionEditor.cs), VisionSelecter, VisionRaycaster and CameraView, which are out until their own needs are built.
-// Move back to 008_added/src/Vision.Editor/ together with VisionEditor.cs.
 using Vision.Manager;
 
 namespace Vision.Editor
