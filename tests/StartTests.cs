@@ -58,13 +58,14 @@ namespace Vision.Tests
             }
         }
 
-        [Fact(Skip = "the start stops before the home page: VisionFontSelection.Init finds no font picker, and update.json needs the vendor API replacement (issue 3 is open)")]
+        [Fact]
         public void StartRunsToTheHomePage()
         {
             var (_, log) = RunPlayer("mode=high", done: all => all.Contains(HomePageLoaded) && all.Contains("欢迎使用魅演3D"));
 
             Assert.Contains("[WizZard] Ready to startup..", log);
             Assert.Contains("欢迎使用魅演3D", log);
+            Assert.Matches(@"(?m)^[1-9]\d*#[0-9]+$", log); // the font picker's Chinese and other fonts, from the fonts registered
             int loading = log.IndexOf("[Player] scene 4 (Loading) loaded"), home = log.IndexOf(HomePageLoaded);
             Assert.True(loading > 0 && home > loading, log);
         }
@@ -83,7 +84,7 @@ namespace Vision.Tests
             Assert.Contains("not an rule-compliant parameters:fast", log2);
         }
 
-        [Fact(Skip = "the start stops before the home page: VisionFontSelection.Init finds no font picker, and update.json needs the vendor API replacement (issue 3 is open)")]
+        [Fact]
         public void QuitFromTheHomePageAsks()
         {
             var (code, log) = RunPlayer("mode=high", line => line.Contains(HomePageLoaded) ? "close" : null);

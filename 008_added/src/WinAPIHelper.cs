@@ -26,10 +26,12 @@ public static class WinAPIHelper
     static extern bool GetFileInformationByHandle(SafeFileHandle hFile, out BY_HANDLE_FILE_INFORMATION lpFileInformation);
 
     /// <summary>
-    /// 文件在其卷上的唯一编号（文件索引），同一文件的不同路径得到同一编号
+    /// 文件在其卷上的唯一编号（文件索引），同一文件的不同路径得到同一编号；文件（尚）不存在时（如待下载的资源）为0
     /// </summary>
     public static ulong GetUnipueFileID(string path)
     {
+        if (!File.Exists(path))
+            return 0;
         using (var fs = new FileStream(path, FileMode.Open, FileAccess.Read, FileShare.ReadWrite | FileShare.Delete))
         {
             if (!GetFileInformationByHandle(fs.SafeFileHandle, out var info))
