@@ -18,7 +18,7 @@ namespace Vision.Tests
         /// Runs the Player; onLine sees each output line and may answer on the Player's standard input (the window's
         /// events). The Player is ended (exit code null) once `done` holds for the output so far, or after `seconds`.
         /// </summary>
-        static (int? exitCode, string output) RunPlayer(string args, Func<string, string> onLine = null, Func<string, bool> done = null, int seconds = 90)
+        internal static (int? exitCode, string output) RunPlayer(string args, Func<string, string> onLine = null, Func<string, bool> done = null, int seconds = 90)
         {
             var psi = new ProcessStartInfo("mono", "Player.exe " + args)
             {

@@ -36,7 +36,7 @@ public class CustomLogoGuiPanel : MonoBehaviour
     public void Regen()
     {
         ClearAlreadyGen();
-        @DirectoryInfo @dir = new @DirectoryInfo(@".fsv~\");
+        @DirectoryInfo @dir = new @DirectoryInfo(@".fsv~/");
         @FileInfo[] fileInfos = @dir.GetFiles("*.vlf", @SearchOption.AllDirectories);
         Regen(fileInfos);
     }

@@ -336,7 +336,7 @@ public class UserCustomLogoPanel : SettingPanel<UserCustomLogoPanel>
 
     public FileInfo[] GetCurrentLogoFiles()
     {
-        var logoDir = new DirectoryInfo(@".fsv~\");
+        var logoDir = new DirectoryInfo(@".fsv~/");
         return logoDir.GetFiles("*.vlf", SearchOption.TopDirectoryOnly);
     }
 
@@ -424,7 +424,7 @@ public class UserCustomLogoPanel : SettingPanel<UserCustomLogoPanel>
             Task.Run(() => {
                 Stream stream = item.ToStream();
                 string id = UidGenerator.GetShortId();
-                id = $@".fsv~\{id}.vlf";
+                id = $@".fsv~/{id}.vlf";
                 if (!string.IsNullOrEmpty(host.FileName))
                     id = host.FileName;
                 byte[] buffer = new byte[stream.Length];

@@ -21,6 +21,11 @@ public static partial class VisionApp
     public static VisionEditorVersion Version { get; } = new VisionEditorVersion(2, 1, 3, 0, VersionMark.Release);
 
     /// <summary>
+    /// 是否作为导出的演示播放程序运行（没有编辑器与账号面板）；编辑器中为 false
+    /// </summary>
+    public static bool Player { get; internal set; }
+
+    /// <summary>
     /// 用户账号：登录状态与登录的用户
     /// </summary>
     public static EvravelAccount Account { get; } = new EvravelAccount();
@@ -37,6 +42,11 @@ public static partial class VisionApp
         string plan = ((int)Account.GetAccountType()).ToString();
         return Array.Exists(rights.Split(','), r => r.Trim() == plan);
     }
+
+    /// <summary>
+    /// 用户收藏的模板（模板项目的 uid）
+    /// </summary>
+    public static ICollection<string> MyFavoriteTemplateList { get; } = new HashSet<string>();
     #endregion
 
     #region 初始化

@@ -1,11 +1,14 @@
 // Stands in for Unity's player, the host program of Vision (魅演3D): as Unity's player does with the build settings'
 // scenes, it registers scenes 0-5, with the objects that the code looks up in them (scene 0: the ApplicationLauncher
-// object and the font picker that the start fills; scene 1, the home page: the upgrade window and the web pages), whose serialized fields
+// object and the persistent canvas with the font picker that the start fills; scene 1, the home page: the upgrade window and the web pages), whose serialized fields
 // point to blank placeholders, set by reflection as the scene file would; it passes its command line on to the program
 // (Environment.GetCommandLineArgs, e.g. `mode=high`), loads scene 0 and runs the frame loop in real time, paced to
 // Application.targetFrameRate, until the program quits; then it ends with the program's exit code (Application.Quit).
-// Host-only parts: `frames=N` (or the environment variable VISION_PLAYER_FRAMES) ends the run after N frames; a line
-// "close" on standard input is the user closing the window (Unity then asks the program, as Application.Quit does).
+// Host-only parts: `frames=N` (or the environment variable VISION_PLAYER_FRAMES) ends the run after N frames. Lines on
+// standard input are the user's actions on the window, done at the start of the next frame: "close" closes the window
+// (Unity then asks the program, as Application.Quit does); "click NAME" clicks the active button whose object is named
+// NAME (or whose path ends with /NAME); "keys K1+K2..." holds these KeyCodes for one frame (e.g. "keys LeftControl+S");
+// "file PATH" is what the user picks in the file dialogs that follow (none: cancel; see stubs/FileBrowser).
 // It runs in the program's working folder (the one holding Managed/); when started elsewhere it moves to its own folder.
 // As this machine's setting for the vendor's servers, it starts their stand-in (VendorApi/VendorApi.exe beside it) and
 // points the proxy at it, so that the code's URLs reach it as written.
@@ -29,16 +32,45 @@ namespace Player
         static readonly string[] Scenes = { "Launcher", "HomePage", "Editor", "Previewer", "Loading", "MovieDirector" };
 
         /// <summary>The scenes' objects that the code looks up, each by its script.</summary>
-        static readonly string[][] SceneObjects = { new[] { "ApplicationLauncher", "UnityEngine.VisionFontSelection" }, new[] { "VisionUpgradeWindow", "EwbManager" } };
+        static readonly string[][] SceneObjects = { new[] { "ApplicationLauncher", "GlobalCanvas", "UnityEngine.VisionFontSelection>GlobalCanvas" }, new[] { "VisionUpgradeWindow", "EwbManager", "HomePageEventHandler", "MenuGroup", "HomePageCreateProjectOptions", "HomePageOpenTemplate", "LastOpenTemplateListManager" },
+            new[] { "Camera@Main Camera#MainCamera", "RectTransform@2D#2d", "Transform@3D#3d", "TextPropertiesPanel", "VisionEditorPanel", "VisionAnimationSystem" } };
+
+        /// <summary>The prefabs that the program loads from Resources (path: script), blank but for their script and what it points to.</summary>
+        static readonly Dictionary<string, string> Prefabs = new Dictionary<string, string>
+        {
+            ["Prefabs/Canvas"] = "MonoVisionCanvas", ["Prefabs/Text"] = "MonoVisionText", ["Prefabs/Image"] = "MonoVisionImage",
+            ["Prefabs/Video"] = "MonoVisionVideo", ["Prefabs/SVG"] = "MonoVisionSVG",
+        };
+
+        /// <summary>What a field of an abstract engine type points to in the scenes.</summary>
+        static readonly Dictionary<Type, Type> Concrete = new Dictionary<Type, Type>
+        {
+            [typeof(UnityEngine.UI.Graphic)] = typeof(UnityEngine.UI.Image), [typeof(UnityEngine.UI.MaskableGraphic)] = typeof(UnityEngine.UI.Image),
+            [typeof(TMPro.TMP_Text)] = typeof(TMPro.TextMeshProUGUI),
+        };
+
+        /// <summary>Fields (Script.field) that point to another object of the scene (by its script's name), not to a placeholder.</summary>
+        static readonly Dictionary<string, string> Links = new Dictionary<string, string>
+        {
+            ["HomePageEventHandler.HomePageCreateProjectOptionsWindow"] = "HomePageCreateProjectOptions",
+        };
 
         /// <summary>The components that an object or placeholder of a script carries beside it, as the scene's objects do.</summary>
         static readonly Dictionary<string, Type[]> Beside = new Dictionary<string, Type[]>
         {
             ["PanelFontItem"] = new[] { typeof(UnityEngine.UI.Toggle) },
             ["VisionUpgradeWindow"] = new[] { Type.GetType("VisionWindow, Assembly-CSharp", true) },
+            ["HomePageCreateProjectOptions"] = new[] { Type.GetType("VisionWindow, Assembly-CSharp", true) },
+            ["MenuChild"] = new[] { typeof(UnityEngine.UI.Button) },
+            ["ClickableItem"] = new[] { typeof(UnityEngine.UI.Image) },
+            ["UserSwitch"] = new[] { typeof(UnityEngine.UI.Image) },
+            ["MonoVisionImage"] = new[] { typeof(UnityEngine.UI.RawImage) },
+            ["MonoVisionSVG"] = new[] { typeof(UnityEngine.UI.RawImage) },
+            ["MonoVisionText"] = new[] { typeof(TMPro.TMP_InputFieldCustom) },
         };
 
-        static volatile bool closeRequested;
+        static readonly System.Collections.Concurrent.ConcurrentQueue<string> userActions = new System.Collections.Concurrent.ConcurrentQueue<string>();
+        static KeyCode[] heldKeys = new KeyCode[0];
 
         static int Main(string[] args)
         {
@@ -49,14 +81,34 @@ namespace Player
             int.TryParse(limitArg.Substring(7), out frameLimit);
 
             StartVendorApi();
+            Environment.SetEnvironmentVariable("FILEBROWSER_ANSWER", "cancel"); // the file dialogs' answer until a "file" line
             // The program ends the process in its own quitting handler; the host, first in line, ends it with the exit code.
             Application.quitting += () => Exit(EngineHost.ExitCode, "the program quit");
             SceneManager.sceneLoaded += (scene, mode) => Console.WriteLine($"[Player] scene {scene.buildIndex} ({scene.name}) loaded");
 
+            using (EngineHost.CreatingAssets())
+                foreach (var prefab in Prefabs)
+                {
+                    var script = Type.GetType(prefab.Value + ", Assembly-CSharp", true);
+                    var go = Placeholder(script, script.Name, null);
+                    var component = go.AddComponent(script);
+                    if (go.GetComponent<TMPro.TMP_InputField>() is TMPro.TMP_InputField input)
+                    {
+                        // the text prefab's input field: a text area (its viewport) holding the text it edits
+                        input.textViewport = new GameObject("Text Area", typeof(RectTransform)).GetComponent<RectTransform>();
+                        input.textViewport.SetParent(go.transform, false);
+                        input.textComponent = new GameObject("Text", typeof(RectTransform)).AddComponent<TMPro.TextMeshProUGUI>();
+                        input.textComponent.transform.SetParent(input.textViewport, false);
+                        script.GetField("_txtComponent", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(component, input.textComponent);
+                    }
+                    Fill(component, go.transform, 0, new List<Component>());
+                    go.SetActive(true);
+                    EngineHost.RegisterResource(prefab.Key, component);
+                }
             for (int i = 0; i < Scenes.Length; i++)
             {
                 var objects = i < SceneObjects.Length ? SceneObjects[i] : new string[0];
-                EngineHost.RegisterScene(i, Scenes[i], scene => { foreach (var script in objects) CreateSceneObject(Type.GetType(script + ", Assembly-CSharp", true)); });
+                EngineHost.RegisterScene(i, Scenes[i], scene => CreateSceneObjects(objects));
             }
 
             new Thread(ReadWindowEvents) { IsBackground = true }.Start();
@@ -66,12 +118,11 @@ namespace Player
             double last = 0;
             for (int frame = 0; frameLimit <= 0 || frame < frameLimit; frame++)
             {
-                if (closeRequested)
-                {
-                    closeRequested = false;
-                    Console.WriteLine("[Player] window closed");
-                    Application.Quit();
-                }
+                foreach (var key in heldKeys)
+                    Input.SetKey(key, false);
+                heldKeys = new KeyCode[0];
+                while (userActions.TryDequeue(out var action))
+                    DoUserAction(action);
                 double start = clock.Elapsed.TotalSeconds;
                 EngineHost.FrameDeltaTime = (float)Math.Max(start - last, 0.0001);
                 last = start;
@@ -85,39 +136,86 @@ namespace Player
         }
 
         /// <summary>
-        /// An object of scene 0 with its script, whose serialized fields point to blank objects of the field's type (UI
-        /// objects with a RectTransform, placed under it) or, for a [Serializable] class, to an instance filled the same way.
+        /// An object of a scene with its script, whose serialized fields point to blank objects of the field's type (UI
+        /// objects with a RectTransform, placed under it; the program's own scripts filled the same way) or, for a
+        /// [Serializable] class, to an instance filled the same way. As a scene file does, all is filled before Awake.
         /// </summary>
-        static void CreateSceneObject(Type script)
+        /// <summary>Creates a scene's objects from their entries, "Script[@Name][#tag][&gt;Parent]" (a program's or an engine's type;
+        /// Parent: the name of an object listed before it).</summary>
+        static void CreateSceneObjects(string[] entries)
         {
-            var go = Placeholder(script, script.Name);
-            Fill(go.AddComponent(script), go.transform, 0);
+            var objects = new List<Component>();
+            foreach (var entry in entries)
+            {
+                var m = Regex.Match(entry, @"^([^@#>]+)(?:@([^#>]+))?(?:#([^>]+))?(?:>(.+))?$");
+                var script = Type.GetType(m.Groups[1].Value + ", Assembly-CSharp") ?? typeof(GameObject).Assembly.GetType("UnityEngine." + m.Groups[1].Value, true);
+                var go = Placeholder(script, m.Groups[2].Success ? m.Groups[2].Value : script.Name, null);
+                if (m.Groups[3].Success) go.tag = m.Groups[3].Value;
+                if (m.Groups[4].Success) go.transform.SetParent(objects.First(o => o.name == m.Groups[4].Value).transform, false);
+                objects.Add(go.GetComponent(script) ?? go.AddComponent(script));
+            }
+            int count = objects.Count;
+            for (int i = 0; i < count; i++)
+                Fill(objects[i], objects[i].transform, 0, objects);
+            for (int i = 0; i < count; i++)
+                objects[i].gameObject.SetActive(true);
         }
 
-        static GameObject Placeholder(Type script, string name) =>
-            new GameObject(name, Beside.TryGetValue(script.Name, out var beside) ? beside.Prepend(typeof(RectTransform)).ToArray() : new[] { typeof(RectTransform) });
+        /// <summary>A script that keeps a static reference to its one instance (a panel, a window): one object in a scene.</summary>
+        static bool IsSingleton(Type type)
+        {
+            for (var t = type; t != null && t != typeof(MonoBehaviour); t = t.BaseType)
+                if (t.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly).Any(f => f.FieldType == type))
+                    return true;
+            return false;
+        }
 
-        static void Fill(object target, Transform parent, int depth)
+        static GameObject Placeholder(Type script, string name, Transform parent)
+        {
+            var go = new GameObject(name, typeof(RectTransform));
+            if (parent) go.transform.SetParent(parent, false);
+            else go.SetActive(false);
+            if (Beside.TryGetValue(script.Name, out var beside))
+                foreach (var type in beside) go.AddComponent(type);
+            return go;
+        }
+
+        static void Fill(object target, Transform parent, int depth, List<Component> scene)
         {
             for (var t = target.GetType(); t != null && t != typeof(MonoBehaviour) && t != typeof(object); t = t.BaseType)
                 foreach (var f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
                 {
                     if (!(f.IsPublic || f.IsDefined(typeof(SerializeField), false)) || f.IsDefined(typeof(NonSerializedAttribute), false))
                         continue;
-                    var type = f.FieldType;
+                    var type = Concrete.TryGetValue(f.FieldType, out var concrete) ? concrete : f.FieldType;
                     var value = f.GetValue(target);
-                    if (value == null && (type == typeof(GameObject) || typeof(Component).IsAssignableFrom(type) && !type.IsAbstract))
+                    string link = Links.TryGetValue(t.Name + "." + f.Name, out var l) ? l : null;
+                    if (value == null && link != null)
+                        f.SetValue(target, scene.First(c => c.name == link).GetComponent(type));
+                    else if (value == null && IsSingleton(type) && scene.FirstOrDefault(c => type.IsInstanceOfType(c)) is Component one)
+                        f.SetValue(target, one);
+                    else if (value == null && (type == typeof(GameObject) || typeof(Component).IsAssignableFrom(type) && !type.IsAbstract))
                     {
-                        var go = Placeholder(type, f.Name);
-                        go.transform.SetParent(parent, false);
-                        f.SetValue(target, type == typeof(GameObject) ? go : (object)(go.GetComponent(type) ?? go.AddComponent(type)));
-                    }
-                    else if (depth < 2 && type.IsClass && type.IsSerializable && !type.IsAbstract && typeof(UnityEngine.Object).IsAssignableFrom(type) == false && type != typeof(string) && !type.IsArray && !type.IsGenericType)
-                    {
-                        if (value == null && type.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) == null)
+                        var go = Placeholder(type, f.Name, parent);
+                        if (type == typeof(GameObject))
+                        {
+                            f.SetValue(target, go);
                             continue;
-                        value = value ?? Activator.CreateInstance(type, true);
-                        Fill(value, parent, depth + 1);
+                        }
+                        var component = go.GetComponent(type) ?? go.AddComponent(type);
+                        if (IsSingleton(type))
+                            scene.Add(component);
+                        if (depth < 3 && type.Assembly != typeof(GameObject).Assembly)
+                            Fill(component, go.transform, depth + 1, scene);
+                        f.SetValue(target, component);
+                    }
+                    else if (value == null && type.IsGenericType && type.GetGenericTypeDefinition() == typeof(List<>))
+                        f.SetValue(target, Activator.CreateInstance(type));
+                    else if (depth < 3 && type.IsClass && type.IsSerializable && !type.IsAbstract && typeof(UnityEngine.Object).IsAssignableFrom(type) == false && type != typeof(string) && !type.IsArray && !type.IsGenericType)
+                    {
+                        value = value ?? (type.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) != null
+                            ? Activator.CreateInstance(type, true) : System.Runtime.Serialization.FormatterServices.GetUninitializedObject(type));
+                        Fill(value, parent, depth + 1, scene);
                         f.SetValue(target, value);
                     }
                 }
@@ -148,9 +246,36 @@ namespace Player
         {
             string line;
             while ((line = Console.In.ReadLine()) != null)
-                if (line.Trim() == "close")
-                    closeRequested = true;
+                userActions.Enqueue(line.Trim());
         }
+
+        static void DoUserAction(string action)
+        {
+            int space = action.IndexOf(' ');
+            string verb = space < 0 ? action : action.Substring(0, space), arg = space < 0 ? "" : action.Substring(space + 1).Trim();
+            Console.WriteLine("[Player] " + action);
+            switch (verb)
+            {
+                case "close":
+                    Application.Quit();
+                    break;
+                case "click":
+                    var button = UnityEngine.Object.FindObjectsOfType<UnityEngine.UI.Button>().FirstOrDefault(b => b.name == arg || PathOf(b.transform).EndsWith("/" + arg));
+                    if (button) button.onClick.Invoke();
+                    else Console.WriteLine("[Player] no active button " + arg);
+                    break;
+                case "keys":
+                    heldKeys = arg.Split('+').Select(k => (KeyCode)Enum.Parse(typeof(KeyCode), k)).ToArray();
+                    foreach (var key in heldKeys)
+                        Input.SetKey(key, true);
+                    break;
+                case "file":
+                    Environment.SetEnvironmentVariable("FILEBROWSER_ANSWER", arg.Length > 0 ? arg : "cancel");
+                    break;
+            }
+        }
+
+        static string PathOf(Transform t) => t.parent ? PathOf(t.parent) + "/" + t.name : t.name;
 
         static int Exit(int code, string why)
         {

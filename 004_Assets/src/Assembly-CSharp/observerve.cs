@@ -229,9 +229,9 @@ public class SaveProjectHandlerModule : ISaveProjectHandler
 	
 	public IEnumerator Handle(VisionProject project)
 	{
-		if(File.Exists(".fsv~\\____ground"))
+		if(File.Exists(".fsv~/____ground"))
 		{
-			zip.AddFile(".fsv~\\____ground").FileName = "____ground";
+			zip.AddFile(".fsv~/____ground").FileName = "____ground";
 		}
 		yield return new WaitForEndOfFrame();
 	}
@@ -295,9 +295,9 @@ public class SaveProjectHandlerSkybox : ISaveProjectHandler
 	}
 	public IEnumerator Handle(VisionProject project)
 	{
-		if(File.Exists(".fsv~\\____skybox"))
+		if(File.Exists(".fsv~/____skybox"))
 		{
-			zip.AddFile(".fsv~\\____skybox").FileName = "____skybox";
+			zip.AddFile(".fsv~/____skybox").FileName = "____skybox";
 		}
 		yield return new WaitForEndOfFrame();
 	}
@@ -837,9 +837,9 @@ public class PlayerBuilder : IVisionBuilder
 	}
 	private IEnumerator RestoreGroundAsync()
 	{
-		if (File.Exists(".fsv~\\____ground"))
+		if (File.Exists(".fsv~/____ground"))
 		{
-			AssetBundleCreateRequest bundlereq = AssetBundle.LoadFromFileAsync(".fsv~\\____ground");
+			AssetBundleCreateRequest bundlereq = AssetBundle.LoadFromFileAsync(".fsv~/____ground");
 			yield return bundlereq;
 			VisionGroundHandler.SetGroundWithBundle(bundlereq.assetBundle);
 		}

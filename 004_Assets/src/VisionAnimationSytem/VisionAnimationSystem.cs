@@ -310,7 +310,7 @@ public class VisionAnimationSystem : MonoUISingleton<VisionAnimationSystem>
     internal void RestoreAnimates()
     {
         SceneAnims = new Dictionary<MonoVisionCanvas, List<AnimateInfo>>();
-        string animConfig = ".fsv~\\animate.ainf";
+        string animConfig = ".fsv~/animate.ainf";
         if (File.Exists(animConfig))
         {
             var animConfigString = File.ReadAllText(animConfig);
@@ -352,7 +352,7 @@ public class VisionAnimationSystem : MonoUISingleton<VisionAnimationSystem>
 
     internal void Flush()
     {
-        var animFile = ".fsv~\\animate.ainf";
+        var animFile = ".fsv~/animate.ainf";
         Dictionary<string, List<string>> animObjectList = new Dictionary<string, List<string>>();
         foreach (var con in SceneAnims)
         {

@@ -25,7 +25,7 @@ namespace Vision.Editor
         }
 
         /// <summary>
-        /// 编辑状态下每帧：更新输入与射线，运行快捷键与工具，最后处理点选/框选（工具在松开鼠标时已标记本帧的选择）
+        /// 编辑状态下每帧：更新输入与射线，运行快捷键与工具，处理点选/框选（工具在松开鼠标时已标记本帧的选择），最后是保存的快捷键与自动保存
         /// </summary>
         public static void Run()
         {
@@ -39,6 +39,7 @@ namespace Vision.Editor
                 Caster.Run(plane);
             Editor.Run();
             Selecter.Run();
+            Editor.Saver.Run();
         }
 
         /// <summary>

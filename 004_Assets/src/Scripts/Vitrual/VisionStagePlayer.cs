@@ -93,9 +93,9 @@ public class VisionStagePlayer : IVisionStagePlayer
 		if (muteAudio)
 			yield break;
 		VisionBackgroundMusic vb = null;
-		if (File.Exists(".fsv~\\____bgm"))
+		if (File.Exists(".fsv~/____bgm"))
 		{
-			vb = JsonMapper.ToObject<VisionBackgroundMusic>(File.ReadAllText(".fsv~\\____bgm"));
+			vb = JsonMapper.ToObject<VisionBackgroundMusic>(File.ReadAllText(".fsv~/____bgm"));
 		}
 		if (vb == null || !File.Exists(vb.fileName))
 			yield break;
@@ -115,7 +115,7 @@ public class VisionStagePlayer : IVisionStagePlayer
 	}
 	IEnumerator PrepareVisionAnimation()
 	{
-		string uri = ".fsv~\\animate.ainf";
+		string uri = ".fsv~/animate.ainf";
 		this.animates = new Dictionary<int, YieldableAnimatePlayer>();
 		if (!File.Exists(uri))
 			yield break;

@@ -76,11 +76,11 @@ public class SkyboxInfoItem : UserHoveredObject
 
     private void TryDeleteSkyboxFile()
     {
-        if (File.Exists(".fsv~\\____skybox"))
+        if (File.Exists(".fsv~/____skybox"))
         {
             try
             {
-                File.Delete(".fsv~\\____skybox");
+                File.Delete(".fsv~/____skybox");
             }
             catch
             {
@@ -124,7 +124,7 @@ public class SkyboxInfoItem : UserHoveredObject
     {
         _ = System.Threading.Tasks.Task.Run(() =>
          {
-             File.Copy(downloader.downloadedFile.FullName, ".fsv~\\____skybox", true);
+             File.Copy(downloader.downloadedFile.FullName, ".fsv~/____skybox", true);
              CoroutineHelper.DoInLater(VisionApp.Editor.TryLoadSkyboxFromTemp);
          });
     }

@@ -54,7 +54,7 @@ public class GroundPreviewItem : UserDetectable
 
                     Task.Run(() =>
                             {
-                                File.WriteAllBytes(".fsv~\\____ground", bundleData);
+                                File.WriteAllBytes(".fsv~/____ground", bundleData);
                             });
 
                     VisionApp.Editor.SetGround(_data);//网络更新 

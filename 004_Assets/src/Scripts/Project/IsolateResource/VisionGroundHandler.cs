@@ -33,7 +33,7 @@ public class VisionGroundHandler : IProjModuleHandle<VisionGround> {
                 }
 
                 var dats = GetData.Result;
-                File.WriteAllBytes(".fsv~\\____ground", dats);
+                File.WriteAllBytes(".fsv~/____ground", dats);
                 AssetBundleCreateRequest bdao = AssetBundle.LoadFromMemoryAsync(dats);
                 yield return bdao;
                 b = bdao.assetBundle;

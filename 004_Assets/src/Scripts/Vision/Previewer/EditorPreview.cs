@@ -247,7 +247,7 @@ public class EditorPreview : EditorPanel<EditorPreview>
             instance?.TinyFlushProject();
             Task.Run(() => {
                 var json = JsonMapper.ToJson(ProjectManagerUtility.Current);
-                File.WriteAllText(".fsv~\\____config.bak", json);
+                File.WriteAllText(".fsv~/____config.bak", json);
             });
         }
         catch (Exception e)

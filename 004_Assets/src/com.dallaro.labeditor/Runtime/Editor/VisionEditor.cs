@@ -98,9 +98,9 @@ namespace Vision.Editor
             SetSkyboxMaterial(null);
             Task.Run(() =>
             {
-                if (File.Exists(".fsv~\\____skybox"))
+                if (File.Exists(".fsv~/____skybox"))
                 {
-                    File.Delete(".fsv~\\____skybox");
+                    File.Delete(".fsv~/____skybox");
                 }
             });
         }
@@ -113,15 +113,15 @@ namespace Vision.Editor
                 GameObject.Destroy(go);
                 Data.GroundMeshRenderer = null;
             }
-            if (File.Exists(".fsv~\\____ground"))
+            if (File.Exists(".fsv~/____ground"))
             {
-                File.Delete(".fsv~\\____ground");
+                File.Delete(".fsv~/____ground");
             }
         }
 
         internal void SetGround(VisionGround ground)
         {
-            File.WriteAllBytes(".fsv~\\____ground", Convert.FromBase64String(ground.GroundMaterialData));
+            File.WriteAllBytes(".fsv~/____ground", Convert.FromBase64String(ground.GroundMaterialData));
         }
 
         private void ActionForProtable()
@@ -349,7 +349,7 @@ namespace Vision.Editor
                             MessageBox.ShowTopMost($"无法加载图像{filename}，请检查后再试，当前版本无法加载GIF格式文件，如果您使用的是Gif文件，请尝试先转换格式后再导入");
                             return;
                         }
-                        string imgSaveName = $"{".fsv~\\"}{ia.CRC}.img";
+                        string imgSaveName = $"{".fsv~/"}{ia.CRC}.img";
                         Task.Run(() =>
                         {
                             File.Copy(filename, imgSaveName, true);
@@ -404,7 +404,7 @@ namespace Vision.Editor
 
                     VisionImage vi = monoimg.Image;
                     vi.ImageCRC = ia.CRC;
-                    string imgSaveName = $"{".fsv~\\"}{ia.CRC}.img";
+                    string imgSaveName = $"{".fsv~/"}{ia.CRC}.img";
                     Task.Run(() =>
                     {
                         File.Copy(filename, imgSaveName, true);
@@ -642,7 +642,7 @@ namespace Vision.Editor
 
         internal void TryLoadSkyboxFromTemp()
         {
-            if (File.Exists(".fsv~\\____skybox"))
+            if (File.Exists(".fsv~/____skybox"))
             {
                 CoroutineHelper.PushCoroutine(AsyncLoadSkybox());
             }
@@ -652,7 +652,7 @@ namespace Vision.Editor
         {
             LoadingBlock.SetOn("开始设置天空盒子");
             yield return new WaitForEndOfFrame();
-            AssetBundleCreateRequest abcq = AssetBundle.LoadFromFileAsync(new FileInfo(".fsv~\\____skybox").FullName);
+            AssetBundleCreateRequest abcq = AssetBundle.LoadFromFileAsync(new FileInfo(".fsv~/____skybox").FullName);
             yield return abcq;
             AssetBundle ab = abcq.assetBundle;
 

@@ -224,7 +224,7 @@ public class VideoOutputBase : MonoBehaviour
 
     IEnumerator TestWaterMark(Action<string, bool> res)
     {
-        var WLPF = Directory.GetFiles(".fsv~\\", "*.vlf");
+        var WLPF = Directory.GetFiles(".fsv~/", "*.vlf");
         if (WLPF.Length == 0)
         {
             res?.Invoke(string.Empty, false);
@@ -269,9 +269,9 @@ public class VideoOutputBase : MonoBehaviour
     private bool BackgroundMusicLoadable(out VisionBackgroundMusic bgm)
     {
         bgm = null;
-        if (!File.Exists(".fsv~\\____bgm"))
+        if (!File.Exists(".fsv~/____bgm"))
             return false;
-        string f = File.ReadAllText(".fsv~\\____bgm");
+        string f = File.ReadAllText(".fsv~/____bgm");
 
         try
         {

@@ -16,8 +16,8 @@ public class SaveProjectHandlerAnimateInfo : ISaveProjectHandler {
     }
 
     public IEnumerator Handle(VisionProject project) {
-        if (File.Exists(".fsv~\\animate.ainf"))
-            zip.AddFile(".fsv~\\animate.ainf").FileName = "animate.ainf";
+        if (File.Exists(".fsv~/animate.ainf"))
+            zip.AddFile(".fsv~/animate.ainf").FileName = "animate.ainf";
 
         yield return new WaitForEndOfFrame();
         yield return null;

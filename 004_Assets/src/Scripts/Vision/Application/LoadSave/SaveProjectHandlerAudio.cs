@@ -17,9 +17,9 @@ public class SaveProjectHandlerAudio : ISaveProjectHandler
 
     public IEnumerator Handle(VisionProject project)
     {
-        if (File.Exists(".fsv~\\____bgm"))
+        if (File.Exists(".fsv~/____bgm"))
         {
-            var dat = File.ReadAllText(".fsv~\\____bgm");
+            var dat = File.ReadAllText(".fsv~/____bgm");
             VisionBackgroundMusic music = null;
             try 
             {
@@ -35,7 +35,7 @@ public class SaveProjectHandlerAudio : ISaveProjectHandler
             if (File.Exists(name))
             {
                 zip.AddFile(name).FileName = Path.GetFileName(name);
-                zip.AddFile(".fsv~\\____bgm").FileName = $"____bgm";
+                zip.AddFile(".fsv~/____bgm").FileName = $"____bgm";
             }
             else 
             {

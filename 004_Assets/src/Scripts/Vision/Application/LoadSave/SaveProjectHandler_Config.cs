@@ -39,7 +39,7 @@ public class SaveProjectHandlerConfig : ISaveProjectHandler {
                 string jsondata = LitJson.JsonMapper.ToJson(project);
                 byte[] bytes = Encoding.UTF8.GetBytes(jsondata);
                 zip.AddEntry("____config", bytes);
-                System.IO.File.WriteAllText(".fsv~\\____config", jsondata);
+                System.IO.File.WriteAllText(".fsv~/____config", jsondata);
             } catch (System.Exception e) 
             { 
                 error = $"{e}";

@@ -5,7 +5,6 @@ using UnityEngine.UI;
 using CalraRio;
 using CalraRio.Unity;
 using CalraRio.Win32;
-using ZFBrowserNS;
 using Vision;
 using Vision.Manager;
 
@@ -52,17 +51,17 @@ public class HomePageEventHandler : MonoBehaviour
     /// </summary>
     private void TryRebuildVisionTemplate()
     {
-        if (File.Exists(@".fsv~\____config.bak"))
+        if (File.Exists(@".fsv~/____config.bak"))
         {
-            if (File.Exists(@".fsv~\____config"))
+            if (File.Exists(@".fsv~/____config"))
             {
-                File.Copy(@".fsv~\____config", @".fsv~\____config.old", true);
+                File.Copy(@".fsv~/____config", @".fsv~/____config.old", true);
             }
-            File.Copy(@".fsv~\____config.bak", @".fsv~\____config", true);
+            File.Copy(@".fsv~/____config.bak", @".fsv~/____config", true);
         }
 
 
-        if (File.Exists(@".fsv~\____config"))
+        if (File.Exists(@".fsv~/____config"))
         {
             ContinueEditLastProject.interactable = true;
         }
@@ -130,7 +129,7 @@ public class HomePageEventHandler : MonoBehaviour
 
     private static void OnloadLatestProgramInfo(VersionInfo.VersionDetail obj)
     {
-        string version = obj.version;
+        string version = obj.version.ToString();
         VisionUpgradeWindow.SetOn(obj);
     }
 

@@ -1,5 +1,4 @@
 using System;
-using Vision.Timing;
 using UnityEngine.UI;
 using UnityEngine.Events;
 using UnityEngine;

@@ -4,12 +4,9 @@ using UnityEngine;
 using UnityEngine.UI;
 using Vision.Module;
 using CalraRio.Unity;
-using Vision.Module.Motions;
 using System.Linq;
 using LitJson;
-using Vision.Module.Interfaces;
 using UnityEngine.Events;
-using Vision.Module.Assets;
 using System;
 
 /// <summary>

@@ -4,7 +4,6 @@ using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.UI;
 using CalraRio.Unity;
-using Vision.Module.Interfaces;
 using Vision.Module;
 using LitJson;
 /// <summary>
