@@ -60,17 +60,44 @@ namespace Vision.Tests
                 return JsonMapper.ToObject<VisionProject>(reader.ReadToEnd());
         }
 
+        // 1 and 2. New project: the home page's "new" and the options window's "empty" load the editor with an empty project;
+        // Ctrl+S asks where to save it: a folder that does not exist is refused, then the chosen file holds the project.
+        [Fact]
+        public void NewProjectIsSavedWhereTheUserChooses()
+        {
+            string saved = Path.Combine(Folder, "new.fsv"), nowhere = Path.Combine(Folder, "no such folder", "new.fsv");
+            Directory.CreateDirectory(Folder);
+            File.Delete(saved);
+            var (_, log) = StartTests.RunPlayer("mode=high", line =>
+                line.Contains("[Player] scene 1 (HomePage) loaded") ? "click CreateNewVisionProject\nclick CreateEmpty" :
+                line.Contains("[Player] scene 2 (Editor) loaded") ? $"file {nowhere}\nkeys LeftControl+S" :
+                line.Contains("取消保存内容") ? $"file {saved}\nkeys LeftControl+S" : null,
+                done: _ => File.Exists(saved) && ZipFile.IsZipFile(saved, true));
+
+            Assert.Contains("[MessageBox] : 取消保存内容", log);
+            Assert.False(Directory.Exists(Path.GetDirectoryName(nowhere)));
+            var project = ReadProject(saved);
+            Assert.Empty(project.Data);
+            Assert.Equal("魅演3D项目", project.ProjectInfo.ProjectName);
+        }
+
         // 3 and 2. Open a project file from the home page: the editor restores its canvas, text, image and shape; saved as
-        // another file (Ctrl+Shift+S), it holds the same items with the same values, and the image beside.
+        // another file (Ctrl+Shift+S), it holds the same items with the same values, and the image beside; the editor's
+        // menu goes back to the home page.
         [Fact]
         public void OpenedProjectIsRestoredAndSavedAsTheSame()
         {
             string opened = WriteProject("opened.fsv"), saved = Path.Combine(Folder, "saved.fsv");
             File.Delete(saved);
+            int homePages = 0;
             var (_, log) = StartTests.RunPlayer("mode=high", line =>
-                line.Contains("[Player] scene 1 (HomePage) loaded") ? $"file {opened}\nclick OpenExistProject" :
-                line == "0" ? $"file {saved}\nkeys LeftControl+LeftShift+S" : null, // "0": InitializeScene's log once restored
-                done: _ => File.Exists(saved) && ZipFile.IsZipFile(saved, true));
+            {
+                if (line.Contains("[Player] scene 1 (HomePage) loaded") && ++homePages == 1) return $"file {opened}\nclick OpenExistProject";
+                if (line == "0") return $"file {saved}\nkeys LeftControl+LeftShift+S"; // "0": InitializeScene's log once restored
+                if (!line.Contains("[FileBrowser] -> " + saved)) return null;
+                for (int i = 0; i < 100 && !(File.Exists(saved) && ZipFile.IsZipFile(saved, true)); i++) System.Threading.Thread.Sleep(100);
+                return "click HomePage"; // the editor's menu: back to the home page
+            }, done: _ => homePages == 2);
 
             Assert.True(File.Exists(saved), log);
             var before = ReadProject(opened).Data.Single();
@@ -85,6 +112,67 @@ namespace Vision.Tests
             Assert.Equal(240f, after.Shapes[0].svgModule.Width);
             using (var zip = ZipFile.Read(saved))
                 Assert.NotNull(zip[before.Images[0].ImageCRC + ".img"]);
+        }
+
+        // 4. Autosave and continue: a minute into editing, the autosave writes the project beside the working folder's copy
+        // (.fsv~/____config.bak); the next start offers "continue", which reopens it from there.
+        [Fact]
+        public void AutosavedProjectIsContinued()
+        {
+            string opened = WriteProject("autosaved.fsv"), saved = Path.Combine(Folder, "continued.fsv");
+            string backup = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, ".fsv~", "____config.bak");
+            File.Delete(backup);
+            File.Delete(saved);
+            StartTests.RunPlayer("mode=high", line => line.Contains("[Player] scene 1 (HomePage) loaded") ? $"file {opened}\nclick OpenExistProject" : null,
+                done: _ => File.Exists(backup), seconds: 120);
+            File.Delete(opened);
+            Assert.True(File.Exists(backup));
+
+            var (_, log) = StartTests.RunPlayer("mode=high", line =>
+                line.Contains("[Player] scene 1 (HomePage) loaded") ? "click ContinueEditLastProject" :
+                line == "0" ? $"file {saved}\nkeys LeftControl+LeftShift+S" : null,
+                done: _ => File.Exists(saved) && ZipFile.IsZipFile(saved, true));
+            Assert.True(File.Exists(saved), log);
+            var group = ReadProject(saved).Data.Single();
+            Assert.Equal("第一幕", group.Canvas.DisplayName);
+            Assert.Equal("欢迎", group.Texts.Single().PlainText);
+            Assert.Single(group.Images);
+            Assert.Single(group.Shapes);
+        }
+
+        // 3. A file that is not a project shows its error and the program stays on the home page.
+        [Fact]
+        public void CorruptFileIsRefused()
+        {
+            Directory.CreateDirectory(Folder);
+            string bad = Path.Combine(Folder, "bad.fsv");
+            File.WriteAllText(bad, "not a project");
+            var (_, log) = StartTests.RunPlayer("mode=high", line =>
+                line.Contains("[Player] scene 1 (HomePage) loaded") ? $"file {bad}\nclick OpenExistProject" : null,
+                done: all => all.Contains("Error-无法完成"));
+
+            Assert.Contains("[MessageBox] Error-无法完成", log);
+            Assert.DoesNotContain("scene 2 (Editor)", log);
+        }
+
+        // 5. Recent files: a project opened is listed on the home page the next time; a listed file that is gone by the time
+        // its row is clicked is refused with its message.
+        [Fact]
+        public void RecentFileThatIsGoneIsRefused()
+        {
+            string recent = WriteProject("recent.fsv");
+            StartTests.RunPlayer("mode=high", line =>
+                line.Contains("[Player] scene 1 (HomePage) loaded") ? $"file {recent}\nclick OpenExistProject" : line == "0" ? "close" : null);
+            var (_, log) = StartTests.RunPlayer("mode=high", line =>
+            {
+                if (line.Contains("[Player] scene 1 (HomePage) loaded")) return "click RecentOpenedProject";
+                if (!line.Contains("[Player] click RecentOpenedProject")) return null;
+                System.Threading.Thread.Sleep(1000); // the list is shown; then the file goes
+                File.Delete(recent);
+                return "click 0/button";
+            }, done: all => all.Contains("文件已经丢失"));
+
+            Assert.Contains("[MessageBox] : 文件已经丢失，无法打开", log);
         }
     }
 }

@@ -5,8 +5,8 @@
 // (Environment.GetCommandLineArgs, e.g. `mode=high`), loads scene 0 and runs the frame loop in real time, paced to
 // Application.targetFrameRate, until the program quits; then it ends with the program's exit code (Application.Quit).
 // Host-only parts: `frames=N` (or the environment variable VISION_PLAYER_FRAMES) ends the run after N frames. Lines on
-// standard input are the user's actions on the window, done at the start of the next frame: "close" closes the window
-// (Unity then asks the program, as Application.Quit does); "click NAME" clicks the active button whose object is named
+// standard input are the user's actions on the window, one at the start of each frame: "close" closes the window
+// (Unity then asks the program, as Application.Quit does); "click NAME" clicks the active, interactable button whose object is named
 // NAME (or whose path ends with /NAME); "keys K1+K2..." holds these KeyCodes for one frame (e.g. "keys LeftControl+S");
 // "file PATH" is what the user picks in the file dialogs that follow (none: cancel; see stubs/FileBrowser).
 // It runs in the program's working folder (the one holding Managed/); when started elsewhere it moves to its own folder.
@@ -19,6 +19,7 @@ using System.IO;
 using System.Linq;
 using System.Net;
 using System.Reflection;
+using System.Runtime.InteropServices;
 using System.Text.RegularExpressions;
 using System.Threading;
 using UnityEngine;
@@ -33,7 +34,7 @@ namespace Player
 
         /// <summary>The scenes' objects that the code looks up, each by its script.</summary>
         static readonly string[][] SceneObjects = { new[] { "ApplicationLauncher", "GlobalCanvas", "UnityEngine.VisionFontSelection>GlobalCanvas" }, new[] { "VisionUpgradeWindow", "EwbManager", "HomePageEventHandler", "MenuGroup", "HomePageCreateProjectOptions", "HomePageOpenTemplate", "LastOpenTemplateListManager" },
-            new[] { "Camera@Main Camera#MainCamera", "RectTransform@2D#2d", "Transform@3D#3d", "TextPropertiesPanel", "VisionEditorPanel", "VisionAnimationSystem" } };
+            new[] { "Camera@Main Camera#MainCamera", "RectTransform@2D#2d", "Transform@3D#3d", "TextPropertiesPanel", "VisionEditorPanel", "VisionAnimationSystem", "EditorMenuTools" } };
 
         /// <summary>The prefabs that the program loads from Resources (path: script), blank but for their script and what it points to.</summary>
         static readonly Dictionary<string, string> Prefabs = new Dictionary<string, string>
@@ -53,6 +54,7 @@ namespace Player
         static readonly Dictionary<string, string> Links = new Dictionary<string, string>
         {
             ["HomePageEventHandler.HomePageCreateProjectOptionsWindow"] = "HomePageCreateProjectOptions",
+            ["HomePageEventHandler.recentFils"] = "LastOpenTemplateListManager",
         };
 
         /// <summary>The components that an object or placeholder of a script carries beside it, as the scene's objects do.</summary>
@@ -121,12 +123,13 @@ namespace Player
                 foreach (var key in heldKeys)
                     Input.SetKey(key, false);
                 heldKeys = new KeyCode[0];
-                while (userActions.TryDequeue(out var action))
+                if (userActions.TryDequeue(out var action))
                     DoUserAction(action);
                 double start = clock.Elapsed.TotalSeconds;
                 EngineHost.FrameDeltaTime = (float)Math.Max(start - last, 0.0001);
                 last = start;
                 EngineHost.Step();
+                FollowWindow();
                 int fps = Application.targetFrameRate > 0 ? Application.targetFrameRate : 60;
                 double rest = 1.0 / fps - (clock.Elapsed.TotalSeconds - start);
                 if (rest > 0)
@@ -191,7 +194,10 @@ namespace Player
                     var value = f.GetValue(target);
                     string link = Links.TryGetValue(t.Name + "." + f.Name, out var l) ? l : null;
                     if (value == null && link != null)
-                        f.SetValue(target, scene.First(c => c.name == link).GetComponent(type));
+                    {
+                        var linked = scene.First(c => c.name == link);
+                        f.SetValue(target, type == typeof(GameObject) ? linked.gameObject : (object)linked.GetComponent(type));
+                    }
                     else if (value == null && IsSingleton(type) && scene.FirstOrDefault(c => type.IsInstanceOfType(c)) is Component one)
                         f.SetValue(target, one);
                     else if (value == null && (type == typeof(GameObject) || typeof(Component).IsAssignableFrom(type) && !type.IsAbstract))
@@ -242,6 +248,21 @@ namespace Player
             }
         }
 
+        [DllImport("libuser32.so")] static extern IntPtr GetForegroundWindow();
+        [DllImport("libuser32.so")] static extern bool GetWindowRect(IntPtr hwnd, int[] rect);
+        static readonly int[] windowRect = new int[4];
+        static int windowWidth, windowHeight;
+
+        /// <summary>The engine's screen follows the player's window, which the program moves and sizes through user32.</summary>
+        static void FollowWindow()
+        {
+            if (!GetWindowRect(GetForegroundWindow(), windowRect))
+                return;
+            int width = windowRect[2] - windowRect[0], height = windowRect[3] - windowRect[1];
+            if (width != windowWidth || height != windowHeight)
+                Screen.SetResolution(windowWidth = width, windowHeight = height, Screen.fullScreenMode);
+        }
+
         static void ReadWindowEvents()
         {
             string line;
@@ -260,9 +281,9 @@ namespace Player
                     Application.Quit();
                     break;
                 case "click":
-                    var button = UnityEngine.Object.FindObjectsOfType<UnityEngine.UI.Button>().FirstOrDefault(b => b.name == arg || PathOf(b.transform).EndsWith("/" + arg));
+                    var button = UnityEngine.Object.FindObjectsOfType<UnityEngine.UI.Button>().FirstOrDefault(b => b.IsInteractable() && (b.name == arg || PathOf(b.transform).EndsWith("/" + arg)));
                     if (button) button.onClick.Invoke();
-                    else Console.WriteLine("[Player] no active button " + arg);
+                    else Console.WriteLine("[Player] no button to click: " + arg);
                     break;
                 case "keys":
                     heldKeys = arg.Split('+').Select(k => (KeyCode)Enum.Parse(typeof(KeyCode), k)).ToArray();

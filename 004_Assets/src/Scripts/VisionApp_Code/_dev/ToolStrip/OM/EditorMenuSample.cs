@@ -2,10 +2,7 @@ using CalraRio.Unity;
 using UnityEngine;
 using UnityEngine.UI;
 using Vision;
-using Vision.CanvasOP;
-using Vision.CMS;
 using Vision.Manager;
-using Vision.Network.Pkc;
 
 public class EditorMenuSample : MonoBehaviour
 {

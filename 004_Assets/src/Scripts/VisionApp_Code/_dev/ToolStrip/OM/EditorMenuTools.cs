@@ -2,11 +2,8 @@ using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.UI;
 using Vision;
-using Vision.CanvasOP;
-using Vision.EditorScene;
 using Vision.Module;
 using CalraRio.Unity;
-using Vision.Network.Pkc;
 
 public class EditorMenuTools : MonoBehaviour
 {
@@ -92,7 +89,7 @@ public class EditorMenuTools : MonoBehaviour
 
     void _ShowOutputPanel()
     {
-        FindObjectOfType<EditorPanelManager>().ShowOutoutSetting();
+        FindObjectOfType<EditorPanelManager>().ShowOutoutSetting(null);
 
 
     }
