@@ -124,7 +124,8 @@ namespace Player
                     Input.SetKey(key, false);
                 heldKeys = new KeyCode[0];
                 if (userActions.TryDequeue(out var action))
-                    DoUserAction(action);
+                    try { DoUserAction(action); }
+                    catch (Exception e) { UnityEngine.Debug.LogException(e); } // as Unity logs what a UI event throws
                 double start = clock.Elapsed.TotalSeconds;
                 EngineHost.FrameDeltaTime = (float)Math.Max(start - last, 0.0001);
                 last = start;
