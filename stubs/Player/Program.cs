@@ -33,7 +33,7 @@ namespace Player
         static readonly string[] Scenes = { "Launcher", "HomePage", "Editor", "Previewer", "Loading", "MovieDirector" };
 
         /// <summary>The scenes' objects that the code looks up, each by its script.</summary>
-        static readonly string[][] SceneObjects = { new[] { "ApplicationLauncher", "GlobalCanvas", "UnityEngine.VisionFontSelection>GlobalCanvas" }, new[] { "VisionUpgradeWindow", "EwbManager", "HomePageEventHandler", "MenuGroup", "HomePageCreateProjectOptions", "HomePageOpenTemplate", "LastOpenTemplateListManager" },
+        static readonly string[][] SceneObjects = { new[] { "ApplicationLauncher", "GlobalCanvas", "UnityEngine.VisionFontSelection>GlobalCanvas" }, new[] { "VisionUpgradeWindow", "EwbManager", "HomePageEventHandler", "MenuGroup", "HomePageCreateProjectOptions", "HomePageOpenTemplate", "LastOpenTemplateListManager", "HomePageDownloadTemplate" },
             new[] { "Camera@Main Camera#MainCamera", "RectTransform@2D#2d", "Transform@3D#3d", "TextPropertiesPanel", "VisionEditorPanel", "VisionAnimationSystem", "EditorMenuTools" } };
 
         /// <summary>The prefabs that the program loads from Resources (path: script), blank but for their script and what it points to.</summary>

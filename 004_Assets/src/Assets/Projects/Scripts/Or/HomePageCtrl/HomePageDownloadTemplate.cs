@@ -115,7 +115,7 @@ public class HomePageDownloadTemplate : MonoBehaviour
     private string GetSaveName(string url)
     {
         string name = new FileInfo(url).Name;
-        FileInfo record = new FileInfo(@"Download\_template\" + name);
+        FileInfo record = new FileInfo(@"Download/_template/" + name);
         if (!record.Directory.Exists)
         {
             record.Directory.Create();

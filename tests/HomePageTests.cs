@@ -1,0 +1,60 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Text.RegularExpressions;
+using Xunit;
+
+namespace Vision.Tests
+{
+    /// <summary>The home page online (issue 5), from the start, against the vendor's servers' stand-in.</summary>
+    public class HomePageTests
+    {
+        /// <summary>An action a second later, once the program has handled what was just logged.</summary>
+        static string Later(string action)
+        {
+            System.Threading.Thread.Sleep(1000);
+            return action;
+        }
+
+        // 1 and 2. The home page lists the templates of the first category (taxonomy, then a page with thumbnails); "use"
+        // downloads the template into Download/_template and opens it in the editor; back home, using it again opens the
+        // downloaded file without fetching it again.
+        [Fact]
+        public void TemplateIsDownloadedOnceAndOpened()
+        {
+            const string template = "http://files.example/vision3d/templates/welcome.fsv";
+            string downloaded = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Download", "_template", "welcome.fsv");
+            File.Delete(downloaded);
+            int opened = 0;
+            var (_, log) = StartTests.RunPlayer("mode=high", line =>
+            {
+                if (line.Contains("GET http://www.vendor.example/client/resource/fsvs-template2?"))
+                    return Later("click DownAndUse"); // once the page's cards are shown
+                return line == "0" && ++opened == 1 ? "click HomePage" : null; // "0": the editor restored the project
+            }, done: _ => opened == 2);
+
+            Assert.Equal(2, opened);
+            Assert.Contains("GET http://www.templates.example/client/resource/fsvs-template2/taxonomy -> 200", log);
+            Assert.Matches(@"GET http://www\.vendor\.example/client/resource/fsvs-template2\?catid=1&version=1&page=1&pagesize=\d+ -> 200", log);
+            Assert.Single(Regex.Matches(log, Regex.Escape($"GET {template} -> 200")).Cast<Match>());
+            Assert.True(File.Exists(downloaded));
+            Assert.Equal(2, Regex.Matches(log, Regex.Escape("[Player] scene 2 (Editor) loaded")).Count);
+        }
+
+        // 3. Help menu: "online help" opens the help page in the browser; "check for updates" asks the vendor and opens the
+        // upgrade window (its buttons become clickable) with the newer version it serves.
+        [Fact]
+        public void HelpMenuOpensHelpAndChecksForUpdates()
+        {
+            int checks = 0;
+            var (_, log) = StartTests.RunPlayer("mode=high", line =>
+                line.Contains("GET http://www.vendor.example/client/resource/fsvs-template2?") ? "click Cancel\nclick helpButton\nclick 在线帮助/btn\nclick helpButton\nclick 检查更新/btn" :
+                line.Contains("GET http://files.vendor.example/vision3d/upgrade/latest-editor") && ++checks == 2 ? Later("click Ignore\nclose") : null);
+
+            Assert.Contains("打开 http://www.help-center.example/help-517.html", log);
+            Assert.Equal(2, checks);
+            Assert.Contains("[Player] click Ignore", log);
+            Assert.DoesNotContain("no button to click: Ignore", log);
+        }
+    }
+}
