@@ -56,5 +56,21 @@ namespace Vision.Tests
             Assert.Contains("[Player] click Ignore", log);
             Assert.DoesNotContain("no button to click: Ignore", log);
         }
+
+        // 4. The window's control box on the home page: "maximise" toggles between the full work area and the normal
+        // window (the host's window follows), "close" asks and ends the program.
+        [Fact]
+        public void ControlBoxResizesAndClosesTheWindow()
+        {
+            var (code, log) = StartTests.RunPlayer("mode=high", line =>
+                line.Contains("[Player] scene 1 (HomePage) loaded") ? Later("click maxx\nclick maxx\nclick Cloex") : null);
+
+            Assert.Equal(0, code);
+            var sizes = Regex.Matches(log.Substring(log.IndexOf("[Player] click maxx")), @"\[Player\] window (\d+)x(\d+)").Cast<Match>()
+                .Select(m => int.Parse(m.Groups[1].Value) * int.Parse(m.Groups[2].Value)).ToList();
+            Assert.Equal(2, sizes.Count);
+            Assert.True(sizes[0] < sizes[1], log); // normal, then the full work area again
+            Assert.Contains("[MessageBox] 退出程序: 是否退出程序", log);
+        }
     }
 }

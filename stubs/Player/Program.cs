@@ -1,6 +1,6 @@
 // Stands in for Unity's player, the host program of Vision (魅演3D): as Unity's player does with the build settings'
 // scenes, it registers scenes 0-5, with the objects that the code looks up in them (scene 0: the ApplicationLauncher
-// object and the persistent canvas with the font picker that the start fills; scene 1, the home page: the upgrade window and the web pages), whose serialized fields
+// object and the persistent canvas with the font picker that the start fills and the window's control box; scene 1, the home page: the upgrade window and the web pages), whose serialized fields
 // point to blank placeholders, set by reflection as the scene file would; it passes its command line on to the program
 // (Environment.GetCommandLineArgs, e.g. `mode=high`), loads scene 0 and runs the frame loop in real time, paced to
 // Application.targetFrameRate, until the program quits; then it ends with the program's exit code (Application.Quit).
@@ -33,7 +33,7 @@ namespace Player
         static readonly string[] Scenes = { "Launcher", "HomePage", "Editor", "Previewer", "Loading", "MovieDirector" };
 
         /// <summary>The scenes' objects that the code looks up, each by its script.</summary>
-        static readonly string[][] SceneObjects = { new[] { "ApplicationLauncher", "GlobalCanvas", "UnityEngine.VisionFontSelection>GlobalCanvas" }, new[] { "VisionUpgradeWindow", "EwbManager", "HomePageEventHandler", "MenuGroup", "HomePageCreateProjectOptions", "HomePageOpenTemplate", "LastOpenTemplateListManager", "HomePageDownloadTemplate" },
+        static readonly string[][] SceneObjects = { new[] { "ApplicationLauncher", "GlobalCanvas", "UnityEngine.VisionFontSelection>GlobalCanvas", "VisionControlBoxGlobal>GlobalCanvas", "VisionControlBox>GlobalCanvas" }, new[] { "VisionUpgradeWindow", "EwbManager", "HomePageEventHandler", "MenuGroup", "HomePageCreateProjectOptions", "HomePageOpenTemplate", "LastOpenTemplateListManager", "HomePageDownloadTemplate" },
             new[] { "Camera@Main Camera#MainCamera", "RectTransform@2D#2d", "Transform@3D#3d", "TextPropertiesPanel", "VisionEditorPanel", "VisionAnimationSystem", "EditorMenuTools" } };
 
         /// <summary>The prefabs that the program loads from Resources (path: script), blank but for their script and what it points to.</summary>
@@ -55,6 +55,7 @@ namespace Player
         {
             ["HomePageEventHandler.HomePageCreateProjectOptionsWindow"] = "HomePageCreateProjectOptions",
             ["HomePageEventHandler.recentFils"] = "LastOpenTemplateListManager",
+            ["VisionControlBoxGlobal.root"] = "VisionControlBox",
         };
 
         /// <summary>The components that an object or placeholder of a script carries beside it, as the scene's objects do.</summary>
@@ -261,7 +262,10 @@ namespace Player
                 return;
             int width = windowRect[2] - windowRect[0], height = windowRect[3] - windowRect[1];
             if (width != windowWidth || height != windowHeight)
+            {
                 Screen.SetResolution(windowWidth = width, windowHeight = height, Screen.fullScreenMode);
+                Console.WriteLine($"[Player] window {width}x{height}");
+            }
         }
 
         static void ReadWindowEvents()
