@@ -65,5 +65,28 @@ namespace Vision.Tests
                 Assert.Equal(File.ReadAllBytes("VendorApi/data/files.example/vision3d/bundles/placeholder_bundle"), File.ReadAllBytes(path));
             }
         }
+
+        // 5. Downloads: a file is downloaded once and then read from the download cache (the server may be gone); a
+        // failed request reports to its caller once, with nothing.
+        [Fact]
+        public void DownloadIsCachedAndAFailureIsReportedOnce()
+        {
+            const string file = "http://files.example/vision3d/bundles/placeholder_bundle";
+            EngineHost.Reset();
+            DownloadHelper.CheckSUM();
+            byte[] first = null, again = null;
+            int failures = 0;
+            using (new VendorApiHost())
+            {
+                DownloadHelper.DownloadOrReload(file, data => first = data);
+                DownloadHelper.DownloadDataAsync("http://files.example/vision3d/no-such-file", data => failures += data == null ? 1 : 100);
+                Assert.True(EngineHost.RunUntil(() => first != null && failures > 0, 3000));
+                EngineHost.Step(30);
+            }
+            Assert.Equal(File.ReadAllBytes("VendorApi/data/files.example/vision3d/bundles/placeholder_bundle"), first);
+            Assert.Equal(1, failures);
+            DownloadHelper.DownloadOrReload(file, data => again = data);
+            Assert.Equal(first, again);
+        }
     }
 }

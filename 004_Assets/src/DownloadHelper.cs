@@ -205,7 +205,7 @@ public class DownloadHelper : MonoBehaviour
                         if (webrequest.isHttpError || webrequest.isNetworkError)
                         {
                             OnErrorDownloadBundle(que);
-                            continue;
+                            break;
                         }
                         que.OnFinished(webrequest.downloadHandler.data);
                     }
