@@ -79,6 +79,12 @@ namespace Vision.Tests
             var project = ReadProject(saved);
             Assert.Empty(project.Data);
             Assert.Equal("魅演3D项目", project.ProjectInfo.ProjectName);
+
+            // the options window's "default" opens the blank project that ships in Managed/
+            var (_, log2) = StartTests.RunPlayer("mode=high", line =>
+                line.Contains("[Player] scene 1 (HomePage) loaded") ? "click CreateNewVisionProject\nclick CreateDefault" : null,
+                done: all => all.Contains("[Player] scene 2 (Editor) loaded"));
+            Assert.Contains("[Player] scene 2 (Editor) loaded", log2);
         }
 
         // 3 and 2. Open a project file from the home page: the editor restores its canvas, text, image and shape; saved as
