@@ -72,5 +72,19 @@ namespace Vision.Tests
             Assert.True(sizes[0] < sizes[1], log); // normal, then the full work area again
             Assert.Contains("[MessageBox] 退出程序: 是否退出程序", log);
         }
+
+        // 4. The help menu closes on any mouse click: its items are gone until it is opened again.
+        [Fact]
+        public void MenuClosesOnAnyClick()
+        {
+            var (code, log) = StartTests.RunPlayer("mode=high", line =>
+                line.Contains("[Player] scene 1 (HomePage) loaded") ? Later("click helpButton\nmouse 10 10") :
+                line.Contains("[Player] mouse 10 10") ? Later("click 在线帮助/btn\nclick helpButton\nclick 关于/btn\nclose") : null);
+
+            Assert.Equal(0, code);
+            Assert.Contains("[Player] no button to click: 在线帮助/btn", log);
+            Assert.Contains("[Player] click 关于/btn", log);
+            Assert.DoesNotContain("no button to click: 关于/btn", log);
+        }
     }
 }

@@ -8,6 +8,7 @@
 // standard input are the user's actions on the window, one at the start of each frame: "close" closes the window
 // (Unity then asks the program, as Application.Quit does); "click NAME" clicks the active, interactable button whose object is named
 // NAME (or whose path ends with /NAME); "keys K1+K2..." holds these KeyCodes for one frame (e.g. "keys LeftControl+S");
+// "mouse X Y" clicks the left mouse button at that screen position (pressed for one frame);
 // "file PATH" is what the user picks in the file dialogs that follow (none: cancel; see stubs/FileBrowser).
 // It runs in the program's working folder (the one holding Managed/); when started elsewhere it moves to its own folder.
 // As this machine's setting for the vendor's servers, it starts their stand-in (VendorApi/VendorApi.exe beside it) and
@@ -294,6 +295,12 @@ namespace Player
                     heldKeys = arg.Split('+').Select(k => (KeyCode)Enum.Parse(typeof(KeyCode), k)).ToArray();
                     foreach (var key in heldKeys)
                         Input.SetKey(key, true);
+                    break;
+                case "mouse":
+                    var xy = arg.Split(' ').Select(float.Parse).ToArray();
+                    Input.SetMousePosition(new Vector3(xy[0], xy[1], 0));
+                    heldKeys = new[] { KeyCode.Mouse0 };
+                    Input.SetKey(KeyCode.Mouse0, true);
                     break;
                 case "file":
                     Environment.SetEnvironmentVariable("FILEBROWSER_ANSWER", arg.Length > 0 ? arg : "cancel");
