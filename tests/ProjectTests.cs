@@ -53,6 +53,9 @@ namespace Vision.Tests
             return path;
         }
 
+        /// <summary>Whether the program has written the project file (a whole zip).</summary>
+        static bool IsWritten(string path) => File.Exists(path) && ZipFile.IsZipFile(path, true);
+
         static VisionProject ReadProject(string path)
         {
             using (var zip = ZipFile.Read(path))
@@ -72,7 +75,7 @@ namespace Vision.Tests
                 line.Contains("[Player] scene 1 (HomePage) loaded") ? "click CreateNewVisionProject\nclick CreateEmpty" :
                 line.Contains("[Player] scene 2 (Editor) loaded") ? $"file {nowhere}\nkeys LeftControl+S" :
                 line.Contains("取消保存内容") ? $"file {saved}\nkeys LeftControl+S" : null,
-                done: _ => File.Exists(saved) && ZipFile.IsZipFile(saved, true));
+                done: _ => IsWritten(saved));
 
             Assert.Contains("[MessageBox] : 取消保存内容", log);
             Assert.False(Directory.Exists(Path.GetDirectoryName(nowhere)));
@@ -101,7 +104,7 @@ namespace Vision.Tests
                 if (line.Contains("[Player] scene 1 (HomePage) loaded") && ++homePages == 1) return $"file {opened}\nclick OpenExistProject";
                 if (line == "0") return $"file {saved}\nkeys LeftControl+LeftShift+S"; // "0": InitializeScene's log once restored
                 if (!line.Contains("[FileBrowser] -> " + saved)) return null;
-                for (int i = 0; i < 100 && !(File.Exists(saved) && ZipFile.IsZipFile(saved, true)); i++) System.Threading.Thread.Sleep(100);
+                for (int i = 0; i < 100 && !IsWritten(saved); i++) System.Threading.Thread.Sleep(100);
                 return "click HomePage"; // the editor's menu: back to the home page
             }, done: _ => homePages == 2);
 
@@ -137,7 +140,7 @@ namespace Vision.Tests
             var (_, log) = StartTests.RunPlayer("mode=high", line =>
                 line.Contains("[Player] scene 1 (HomePage) loaded") ? "click ContinueEditLastProject" :
                 line == "0" ? $"file {saved}\nkeys LeftControl+LeftShift+S" : null,
-                done: _ => File.Exists(saved) && ZipFile.IsZipFile(saved, true));
+                done: _ => IsWritten(saved));
             Assert.True(File.Exists(saved), log);
             var group = ReadProject(saved).Data.Single();
             Assert.Equal("第一幕", group.Canvas.DisplayName);

@@ -1,14 +1,14 @@
 // Stands in for Unity's player, the host program of Vision (魅演3D): as Unity's player does with the build settings'
-// scenes, it registers scenes 0-5, with the objects that the code looks up in them (scene 0: the ApplicationLauncher
-// object and the persistent canvas with the font picker that the start fills and the window's control box; scene 1, the home page: the upgrade window and the web pages), whose serialized fields
-// point to blank placeholders, set by reflection as the scene file would; it passes its command line on to the program
-// (Environment.GetCommandLineArgs, e.g. `mode=high`), loads scene 0 and runs the frame loop in real time, paced to
-// Application.targetFrameRate, until the program quits; then it ends with the program's exit code (Application.Quit).
+// scenes, it registers scenes 0-5, with the objects that the code looks up in them (SceneObjects below), whose serialized
+// fields point to blank placeholders, set by reflection as the scene file would, and the prefabs that Resources gives; it
+// passes its command line on to the program (Environment.GetCommandLineArgs, e.g. `mode=high`), loads scene 0 and runs
+// the frame loop in real time, paced to Application.targetFrameRate, until the program quits; then it ends with the
+// program's exit code (Application.Quit). The engine's screen follows the window that the program sizes through user32.
 // Host-only parts: `frames=N` (or the environment variable VISION_PLAYER_FRAMES) ends the run after N frames. Lines on
 // standard input are the user's actions on the window, one at the start of each frame: "close" closes the window
-// (Unity then asks the program, as Application.Quit does); "click NAME" clicks the active, interactable button whose object is named
-// NAME (or whose path ends with /NAME); "keys K1+K2..." holds these KeyCodes for one frame (e.g. "keys LeftControl+S");
-// "mouse X Y" clicks the left mouse button at that screen position (pressed for one frame);
+// (Unity then asks the program, as Application.Quit does); "click NAME" clicks the active, interactable button whose
+// object is named NAME (or whose path ends with /NAME); "keys K1+K2..." holds these KeyCodes for one frame (e.g.
+// "keys LeftControl+S"); "mouse X Y" clicks the left mouse button at that screen position (pressed for one frame);
 // "file PATH" is what the user picks in the file dialogs that follow (none: cancel; see stubs/FileBrowser).
 // It runs in the program's working folder (the one holding Managed/); when started elsewhere it moves to its own folder.
 // As this machine's setting for the vendor's servers, it starts their stand-in (VendorApi/VendorApi.exe beside it) and
@@ -142,12 +142,10 @@ namespace Player
         }
 
         /// <summary>
-        /// An object of a scene with its script, whose serialized fields point to blank objects of the field's type (UI
-        /// objects with a RectTransform, placed under it; the program's own scripts filled the same way) or, for a
-        /// [Serializable] class, to an instance filled the same way. As a scene file does, all is filled before Awake.
+        /// Creates a scene's objects from their entries, "Script[@Name][#tag][&gt;Parent]" (a program's or an engine's
+        /// type; Parent: the name of an object listed before it), and fills them (Fill); as a scene file does, all is
+        /// filled before Awake.
         /// </summary>
-        /// <summary>Creates a scene's objects from their entries, "Script[@Name][#tag][&gt;Parent]" (a program's or an engine's type;
-        /// Parent: the name of an object listed before it).</summary>
         static void CreateSceneObjects(string[] entries)
         {
             var objects = new List<Component>();
@@ -186,6 +184,11 @@ namespace Player
             return go;
         }
 
+        /// <summary>
+        /// Points the serialized fields of a script to blank objects of the field's type (UI objects with a RectTransform,
+        /// placed under it; the program's own scripts filled the same way), to the scene's one object of a singleton
+        /// script, to a linked object (Links), or, for a [Serializable] class, to an instance filled the same way.
+        /// </summary>
         static void Fill(object target, Transform parent, int depth, List<Component> scene)
         {
             for (var t = target.GetType(); t != null && t != typeof(MonoBehaviour) && t != typeof(object); t = t.BaseType)
@@ -196,12 +199,13 @@ namespace Player
                     var type = Concrete.TryGetValue(f.FieldType, out var concrete) ? concrete : f.FieldType;
                     var value = f.GetValue(target);
                     string link = Links.TryGetValue(t.Name + "." + f.Name, out var l) ? l : null;
+                    bool singleton = value == null && link == null && IsSingleton(type);
                     if (value == null && link != null)
                     {
                         var linked = scene.First(c => c.name == link);
                         f.SetValue(target, type == typeof(GameObject) ? linked.gameObject : (object)linked.GetComponent(type));
                     }
-                    else if (value == null && IsSingleton(type) && scene.FirstOrDefault(c => type.IsInstanceOfType(c)) is Component one)
+                    else if (value == null && singleton && scene.FirstOrDefault(c => type.IsInstanceOfType(c)) is Component one)
                         f.SetValue(target, one);
                     else if (value == null && (type == typeof(GameObject) || typeof(Component).IsAssignableFrom(type) && !type.IsAbstract))
                     {
@@ -212,7 +216,7 @@ namespace Player
                             continue;
                         }
                         var component = go.GetComponent(type) ?? go.AddComponent(type);
-                        if (IsSingleton(type))
+                        if (singleton)
                             scene.Add(component);
                         if (depth < 3 && type.Assembly != typeof(GameObject).Assembly)
                             Fill(component, go.transform, depth + 1, scene);
