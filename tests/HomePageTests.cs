@@ -10,7 +10,7 @@ namespace Vision.Tests
     public class HomePageTests
     {
         /// <summary>An action a second later, once the program has handled what was just logged.</summary>
-        static string Later(string action)
+        internal static string Later(string action)
         {
             System.Threading.Thread.Sleep(1000);
             return action;
@@ -39,6 +39,24 @@ namespace Vision.Tests
             Assert.Single(Regex.Matches(log, Regex.Escape($"GET {template} -> 200")).Cast<Match>());
             Assert.True(File.Exists(downloaded));
             Assert.Equal(2, Regex.Matches(log, Regex.Escape("[Player] scene 2 (Editor) loaded")).Count);
+        }
+
+        // 2. A template whose file is gone from the server: its download shows in the download list, fails, is reported,
+        // and nothing is opened or kept.
+        [Fact]
+        public void FailedDownloadIsReportedAndOpensNothing()
+        {
+            const string template = "http://files.example/vision3d/templates/gone.fsv";
+            var (code, log) = StartTests.RunPlayer("mode=high", line =>
+                line.Contains("GET http://www.vendor.example/client/resource/fsvs-template2?") ? Later("click DownAndUse[1]") : // the second card
+                line.Contains($"GET {template} -> 404") ? Later("click cancelDownload\nclose") : null); // the list's entry
+
+            Assert.Equal(0, code);
+            Assert.Contains($"(-01)Error download {template}", log);
+            Assert.Contains("[Player] click cancelDownload", log);
+            Assert.DoesNotContain("no button to click", log);
+            Assert.DoesNotContain("scene 2 (Editor) loaded", log);
+            Assert.False(File.Exists(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Download", "_template", "gone.fsv")));
         }
 
         // 3. Help menu: "online help" opens the help page in the browser; "check for updates" asks the vendor and opens the
@@ -71,6 +89,26 @@ namespace Vision.Tests
             Assert.Equal(2, sizes.Count);
             Assert.True(sizes[0] < sizes[1], log); // normal, then the full work area again
             Assert.Contains("[MessageBox] 退出程序: 是否退出程序", log);
+        }
+
+        // 4. The title bar drags the window: pressed on it (its placeholder lies in the middle of its canvas), the pointer
+        // moved and released, the window follows the pointer.
+        [Fact]
+        public void TitleBarDragsTheWindow()
+        {
+            string drag = null;
+            var (code, log) = StartTests.RunPlayer("mode=high", line =>
+            {
+                var m = Regex.Match(line, @"\[Player\] window (\d+)x(\d+)");
+                int x = m.Success ? int.Parse(m.Groups[1].Value) / 2 : 0, y = m.Success ? int.Parse(m.Groups[2].Value) / 2 : 0;
+                drag = m.Success ? $"drag {x} {y} {x + 40} {y - 30}" : drag;
+                return line.Contains("[Player] scene 1 (HomePage) loaded") ? Later(drag + "\nclose") : null;
+            });
+
+            Assert.Equal(0, code);
+            Func<string, Match> lastPosition = part => Regex.Matches(part, @"\[Player\] window \d+x\d+ at (-?\d+,-?\d+)").Cast<Match>().Last();
+            var before = lastPosition(log.Substring(0, log.IndexOf("[Player] drag"))).Groups[1].Value.Split(',').Select(int.Parse).ToArray();
+            Assert.Equal($"{before[0] + 40},{before[1] + 30}", lastPosition(log).Groups[1].Value); // down the screen: up in Unity's y
         }
 
         // 4. The help menu closes on any mouse click: its items are gone until it is opened again.

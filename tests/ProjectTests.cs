@@ -23,7 +23,7 @@ namespace Vision.Tests
         static readonly string Folder = Path.Combine(Path.GetTempPath(), "vision-project-tests");
 
         /// <summary>A project file as the program writes it: a canvas holding a text, an image (its PNG beside) and a shape.</summary>
-        static string WriteProject(string name)
+        internal static string WriteProject(string name)
         {
             byte[] png;
             using (var bitmap = new Bitmap(8, 4))
@@ -56,7 +56,13 @@ namespace Vision.Tests
         /// <summary>Whether the program has written the project file (a whole zip).</summary>
         static bool IsWritten(string path) => File.Exists(path) && ZipFile.IsZipFile(path, true);
 
-        static VisionProject ReadProject(string path)
+        static bool HoldsACanvas(string backup)
+        {
+            try { return JsonMapper.ToObject<VisionProject>(File.ReadAllText(backup)).Data.Length > 0; }
+            catch (Exception) { return false; } // not there yet, or being written
+        }
+
+        internal static VisionProject ReadProject(string path)
         {
             using (var zip = ZipFile.Read(path))
             using (var reader = new StreamReader(zip["____config"].OpenReader()))
@@ -133,9 +139,9 @@ namespace Vision.Tests
             File.Delete(backup);
             File.Delete(saved);
             StartTests.RunPlayer("mode=high", line => line.Contains("[Player] scene 1 (HomePage) loaded") ? $"file {opened}\nclick OpenExistProject" : null,
-                done: _ => File.Exists(backup), seconds: 120);
+                done: _ => HoldsACanvas(backup), seconds: 120); // the first autosave, before the restore, holds none
             File.Delete(opened);
-            Assert.True(File.Exists(backup));
+            Assert.True(HoldsACanvas(backup));
 
             var (_, log) = StartTests.RunPlayer("mode=high", line =>
                 line.Contains("[Player] scene 1 (HomePage) loaded") ? "click ContinueEditLastProject" :
@@ -182,6 +188,23 @@ namespace Vision.Tests
             }, done: all => all.Contains("文件已经丢失"));
 
             Assert.Contains("[MessageBox] : 文件已经丢失，无法打开", log);
+        }
+
+        // 6. Quit with unsaved changes: a canvas added (GroupPlayControl's "new") makes the project changed, so closing
+        // asks; Cancel keeps the program running, Yes saves the project where it was opened from and quits.
+        [Fact]
+        public void QuitWithUnsavedChangesAsksAndSaves()
+        {
+            string path = WriteProject("quit.fsv");
+            int asked = 0;
+            var (exitCode, log) = StartTests.RunPlayer("mode=high", line =>
+                line.Contains("[Player] scene 1 (HomePage) loaded") ? $"file {path}\nclick OpenExistProject" :
+                line == "0" ? "click CreateNew\nanswer Cancel\nclose" :
+                line.Contains("[MessageBox] 退出程序: 项目有更改且尚未保存") && ++asked == 1 ? "click CreateNew\nclose" : null);
+
+            Assert.Equal(0, exitCode);
+            Assert.Equal(2, asked);
+            Assert.Equal(3, ReadProject(path).Data.Length);
         }
     }
 }

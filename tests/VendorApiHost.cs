@@ -9,7 +9,8 @@ namespace Vision.Tests
 {
     // The machine's part for tests that go online: starts the vendor API replacement (VendorApi/VendorApi.exe beside
     // the tests, serving its data folder) on a free loopback port and points the proxy at it, so that the code's URLs,
-    // as written, reach it. Dispose restores the proxy and stops the server.
+    // as written, reach it (https too: the machine trusts the stand-in's certificate). Dispose restores the proxy and
+    // stops the server.
     sealed class VendorApiHost : IDisposable
     {
         readonly Process server;
@@ -46,6 +47,7 @@ namespace Vision.Tests
             Port = port;
             previousProxy = WebRequest.DefaultWebProxy;
             WebRequest.DefaultWebProxy = new WebProxy("http://127.0.0.1:" + port);
+            ServicePointManager.ServerCertificateValidationCallback = (o, cert, chain, errors) => errors == System.Net.Security.SslPolicyErrors.None || cert.Subject == "CN=VendorApi stand-in";
         }
 
         public void Dispose()

@@ -11,7 +11,7 @@ using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.UI;
 using UnityEngine.Networking;
-using VisionFontUtil;
+using static VisionFontUtil;
 using System.Threading.Tasks;
 using CalraRio.Unity;
 using System.Linq;

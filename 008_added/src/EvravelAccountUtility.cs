@@ -5,7 +5,7 @@ using System.Xml;
 using RestSharp;
 
 /// <summary>
-/// 账号服务：在后台线程向登录服务提交邮箱与密码（umail/upass），回调在后台线程上执行
+/// 账号服务：在后台线程向登录服务提交邮箱与密码（umail/upass），登录的回调在后台线程上执行（Account.Login 自己转回主线程）
 /// 服务返回的是 &lt;string&gt; 包着的结果文档：Status（1 为成功）、Message，登录时还有 User
 /// </summary>
 public static class EvravelAccountUtility
@@ -32,11 +32,11 @@ public static class EvravelAccountUtility
     }
 
     /// <summary>
-    /// 注册，回调 (状态, 消息)
+    /// 注册，回调 (状态, 消息) 在主线程上执行（Account.Regsiter 在回调里直接启动协程）
     /// </summary>
     public static void AsyncRegister(string email, string passwd, Action<int, string> onResponse)
     {
-        Post(RegisterServer, email, passwd, (status, message, result) => onResponse?.Invoke(status, message));
+        Post(RegisterServer, email, passwd, (status, message, result) => CalraRio.Unity.CoroutineHelper.PushJob(() => onResponse?.Invoke(status, message)));
     }
 
     /// <summary>

@@ -6,13 +6,17 @@
 // program's exit code (Application.Quit). The engine's screen follows the window that the program sizes through user32.
 // Host-only parts: `frames=N` (or the environment variable VISION_PLAYER_FRAMES) ends the run after N frames. Lines on
 // standard input are the user's actions on the window, one at the start of each frame: "close" closes the window
-// (Unity then asks the program, as Application.Quit does); "click NAME" clicks the active, interactable button whose
-// object is named NAME (or whose path ends with /NAME); "keys K1+K2..." holds these KeyCodes for one frame (e.g.
-// "keys LeftControl+S"); "mouse X Y" clicks the left mouse button at that screen position (pressed for one frame);
-// "file PATH" is what the user picks in the file dialogs that follow (none: cancel; see stubs/FileBrowser).
+// (Unity then asks the program, as Application.Quit does); "click NAME" clicks the active, interactable button (or toggle) whose
+// object is named NAME (or whose path ends with /NAME; NAME[N]: the N-th of several, from 0), else presses the object of
+// that name that takes a press (a palette item) with the left button, released the next frame; "keys K1+K2..." holds
+// these KeyCodes for one frame (e.g. "keys LeftControl+S"); "mouse X Y" clicks the left mouse button at that screen
+// position (pressed for one frame); "drag X1 Y1 X2 Y2" presses it at X1 Y1, moves the pointer to X2 Y2 (as the window
+// was at the press) in two steps and releases it, a step a frame (user32 gets the cursor and the button, and a window
+// drag that it runs follows them); "file PATH" is what the user picks in the file dialogs that follow (none: cancel;
+// see stubs/FileBrowser).
 // It runs in the program's working folder (the one holding Managed/); when started elsewhere it moves to its own folder.
 // As this machine's setting for the vendor's servers, it starts their stand-in (VendorApi/VendorApi.exe beside it) and
-// points the proxy at it, so that the code's URLs reach it as written.
+// points the proxy at it, so that the code's URLs reach it as written (https too: it trusts the stand-in's certificate).
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
@@ -34,29 +38,54 @@ namespace Player
         static readonly string[] Scenes = { "Launcher", "HomePage", "Editor", "Previewer", "Loading", "MovieDirector" };
 
         /// <summary>The scenes' objects that the code looks up, each by its script.</summary>
-        static readonly string[][] SceneObjects = { new[] { "ApplicationLauncher", "GlobalCanvas", "UnityEngine.VisionFontSelection>GlobalCanvas", "VisionControlBoxGlobal>GlobalCanvas", "VisionControlBox>GlobalCanvas" }, new[] { "VisionUpgradeWindow", "EwbManager", "HomePageEventHandler", "MenuGroup", "HomePageCreateProjectOptions", "HomePageOpenTemplate", "LastOpenTemplateListManager", "HomePageDownloadTemplate" },
-            new[] { "Camera@Main Camera#MainCamera", "RectTransform@2D#2d", "Transform@3D#3d", "TextPropertiesPanel", "VisionEditorPanel", "VisionAnimationSystem", "EditorMenuTools" } };
+        static readonly string[][] SceneObjects = { new[] { "ApplicationLauncher", "GlobalCanvas", "UnityEngine.VisionFontSelection>GlobalCanvas", "VisionControlBoxGlobal>GlobalCanvas", "VisionControlBox>GlobalCanvas", "ControlBoxUserConduct>VisionControlBox", "ButtonColor@LoginLabel>ControlBoxUserConduct" }, new[] { "VisionUpgradeWindow", "EwbManager", "HomePageEventHandler", "MenuGroup", "HomePageCreateProjectOptions", "HomePageOpenTemplate", "LastOpenTemplateListManager", "HomePageDownloadTemplate", "HomePageTemplateDownloadHandler", "EventSystems.EventSystem", "Canvas", "HomePageTitleBar>Canvas" },
+            new[] { "CameraView@Main Camera#MainCamera", "Vision2DEditorRaycaster@2D#2d", "Transform@3D#3d", "TextPropertiesPanel", "VisionEditorPanel", "VisionAnimationSystem", "EditorMenuTools", "UnityEngine.GroupPlayControl", "Evravel.ColorPicker",
+                "PrefabAndPropertiesPanelController", "LocalImageCollectionsPanel", "TextPrefabsPanel", "EnviournmentSetting", "SkyboxPreviewPanel", "ImagePropertiesPanel", "MultipleTextPropertiesPanel", "MixedPropertiesPanel", "EditorPanelManager", "MainSettingPanel", "EditorPreview", "CanvasSettingPanel", "UserCustomLogoPanel", "SVGShapePanel", "SVGShapePropertiesPanel", "DragDropDisplay", "SelectionRectangle" } };
 
-        /// <summary>The prefabs that the program loads from Resources (path: script), blank but for their script and what it points to.</summary>
+        /// <summary>The prefabs that the program loads from Resources (path: script), blank but for their script and what it points to (also those that a scene's field points to, Links).</summary>
         static readonly Dictionary<string, string> Prefabs = new Dictionary<string, string>
         {
             ["Prefabs/Canvas"] = "MonoVisionCanvas", ["Prefabs/Text"] = "MonoVisionText", ["Prefabs/Image"] = "MonoVisionImage",
             ["Prefabs/Video"] = "MonoVisionVideo", ["Prefabs/SVG"] = "MonoVisionSVG",
+            ["Prefabs/LoginPanel"] = "AccountLoginPanel", ["Prefabs/RegisterPanel"] = "AccountRegisterPanel", ["Prefabs/AccountStatus"] = "AccountStatePanel",
         };
 
         /// <summary>What a field of an abstract engine type points to in the scenes.</summary>
         static readonly Dictionary<Type, Type> Concrete = new Dictionary<Type, Type>
         {
             [typeof(UnityEngine.UI.Graphic)] = typeof(UnityEngine.UI.Image), [typeof(UnityEngine.UI.MaskableGraphic)] = typeof(UnityEngine.UI.Image),
-            [typeof(TMPro.TMP_Text)] = typeof(TMPro.TextMeshProUGUI),
+            [typeof(TMPro.TMP_Text)] = typeof(TMPro.TextMeshProUGUI), [Type.GetType("IN_NumberBox, Assembly-CSharp", true)] = Type.GetType("NumberBox, Assembly-CSharp", true),
         };
 
-        /// <summary>Fields (Script.field) that point to another object of the scene (by its script's name), not to a placeholder.</summary>
+        /// <summary>Fields (Script.field) that point to another object of the scene (by its script's name) or to a prefab (by its path), not to a placeholder.</summary>
         static readonly Dictionary<string, string> Links = new Dictionary<string, string>
         {
             ["HomePageEventHandler.HomePageCreateProjectOptionsWindow"] = "HomePageCreateProjectOptions",
             ["HomePageEventHandler.recentFils"] = "LastOpenTemplateListManager",
-            ["VisionControlBoxGlobal.root"] = "VisionControlBox",
+            ["VisionControlBoxGlobal.root"] = "VisionControlBox", ["Vision2DEditorRaycaster.rayCaster"] = "2D",
+            ["GlobalCanvas._LoginPanel"] = "Prefabs/LoginPanel", ["GlobalCanvas._RegisterPanel"] = "Prefabs/RegisterPanel", ["GlobalCanvas._AccountStatus"] = "Prefabs/AccountStatus",
+            ["ControlBoxUserConduct.LoginLabel"] = "LoginLabel",
+        };
+
+        /// <summary>Serialized values (Script.field) that the scenes set.</summary>
+        static readonly Dictionary<string, object> Values = new Dictionary<string, object>
+        {
+            ["LimitedPanel.size"] = new Vector2(120, 90), // a page of thumbnails: their size
+        };
+
+        /// <summary>Serialized arrays (Script.field) and their elements' fields, "field=value ..." (see SetElements); the rest is filled as usual.</summary>
+        static readonly Dictionary<string, string[]> Elements = new Dictionary<string, string[]>
+        {
+            ["PrefabAndPropertiesPanelController.Panels"] = new[] { "itemName=ImagePrefabPanel panel=LocalImageCollectionsPanel toggle>group", "itemName=TextPrefabsPanel panel=TextPrefabsPanel toggle>group",
+                "itemName=LightPropertiesPanel panel=EnviournmentSetting toggle>group", "itemName=SkyboxPresetPanel panel=SkyboxPreviewPanel toggle>group", "itemName=ImagePropertiesPanel panel=ImagePropertiesPanel toggle>group",
+                "itemName=TextPropertiesPanel panel=TextPropertiesPanel toggle>group", "itemName=TextsPropertiesPanel panel=MultipleTextPropertiesPanel toggle>group", "itemName=MixedPropertiesPanel panel=MixedPropertiesPanel toggle>group",
+                "itemName=ShapeOn panel=SVGShapePanel toggle>group", "itemName=SVGShapePropertiesPanel panel=SVGShapePropertiesPanel toggle>group" },
+        };
+
+        /// <summary>Buttons of a scene whose onClick the scene wires to a method of one of its objects (persistent listeners, which no code adds): name: "Script.Method".</summary>
+        static readonly Dictionary<string, string> OnClick = new Dictionary<string, string>
+        {
+            ["CustomLogo"] = "UserCustomLogoPanel.SetOn", // the editor's custom logo button opens the logo panel
         };
 
         /// <summary>The components that an object or placeholder of a script carries beside it, as the scene's objects do.</summary>
@@ -71,10 +100,25 @@ namespace Player
             ["MonoVisionImage"] = new[] { typeof(UnityEngine.UI.RawImage) },
             ["MonoVisionSVG"] = new[] { typeof(UnityEngine.UI.RawImage) },
             ["MonoVisionText"] = new[] { typeof(TMPro.TMP_InputFieldCustom) },
+            ["CameraView"] = new[] { typeof(Camera) }, ["CameraDisplayerBridge"] = new[] { typeof(UnityEngine.UI.RawImage) },
+            ["SkyboxInfoItem"] = new[] { typeof(UnityEngine.UI.Image) }, ["UIButton"] = new[] { typeof(UnityEngine.UI.Image) }, ["Vision2DEditorRaycaster"] = new[] { typeof(Canvas), typeof(UnityEngine.UI.GraphicRaycaster) },
+            ["ButtonColor"] = new[] { typeof(UnityEngine.UI.Text) },
+            ["EventSystem"] = new[] { typeof(UnityEngine.EventSystems.StandaloneInputModule) },
+            ["Canvas"] = new[] { typeof(UnityEngine.UI.GraphicRaycaster) },
+            ["HomePageTitleBar"] = new[] { typeof(UnityEngine.UI.Image) },
+            ["CustomLogoEdit"] = new[] { typeof(UnityEngine.UI.RawImage) },
+        };
+
+        /// <summary>The child objects (by their component) that an object or placeholder of a script holds, as the scene's objects do; a field of the script of that type points to it.</summary>
+        static readonly Dictionary<string, Type[]> Children = new Dictionary<string, Type[]>
+        {
+            ["UserSwitch"] = new[] { typeof(UnityEngine.UI.Text) }, ["Dropdown"] = new[] { typeof(UnityEngine.UI.Text) },
+            ["DragDropDisplay"] = new[] { typeof(TMPro.TextMeshProUGUI) }, // the dragged item's ghost: its picture (RawImage) or text
         };
 
         static readonly System.Collections.Concurrent.ConcurrentQueue<string> userActions = new System.Collections.Concurrent.ConcurrentQueue<string>();
         static KeyCode[] heldKeys = new KeyCode[0];
+        static readonly Queue<Action> pointerSteps = new Queue<Action>();
 
         static int Main(string[] args)
         {
@@ -125,7 +169,9 @@ namespace Player
                 foreach (var key in heldKeys)
                     Input.SetKey(key, false);
                 heldKeys = new KeyCode[0];
-                if (userActions.TryDequeue(out var action))
+                if (pointerSteps.Count > 0)
+                    pointerSteps.Dequeue()();
+                else if (userActions.TryDequeue(out var action))
                     try { DoUserAction(action); }
                     catch (Exception e) { UnityEngine.Debug.LogException(e); } // as Unity logs what a UI event throws
                 double start = clock.Elapsed.TotalSeconds;
@@ -161,8 +207,48 @@ namespace Player
             int count = objects.Count;
             for (int i = 0; i < count; i++)
                 Fill(objects[i], objects[i].transform, 0, objects);
+            foreach (var target in objects.Take(count))
+                foreach (var array in Elements.Where(e => e.Key.StartsWith(target.GetType().Name + ".")))
+                    SetElements(target, target.GetType().GetField(array.Key.Substring(array.Key.IndexOf('.') + 1), Everything), array.Value, objects);
             for (int i = 0; i < count; i++)
                 objects[i].gameObject.SetActive(true);
+            foreach (var call in OnClick)
+                if (objects.Take(count).FirstOrDefault(o => o.GetType().Name == call.Value.Split('.')[0]) is Component target)
+                    new GameObject(call.Key, typeof(RectTransform)).AddComponent<UnityEngine.UI.Button>().onClick
+                        .AddListener(() => target.GetType().GetMethod(call.Value.Split('.')[1], Type.EmptyTypes).Invoke(target, null));
+        }
+
+        const BindingFlags Everything = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic;
+
+        /// <summary>
+        /// Fills a serialized array with elements filled as usual, then set as its specs say ("a.b=value": a field, or a
+        /// field of a field, set to a string or to the object of that name in the scene or under the target; "a>name": the
+        /// field's object placed under that object).
+        /// </summary>
+        static void SetElements(Component target, FieldInfo f, string[] specs, List<Component> scene)
+        {
+            var array = Array.CreateInstance(f.FieldType.GetElementType(), specs.Length);
+            for (int i = 0; i < specs.Length; i++)
+            {
+                var element = Activator.CreateInstance(f.FieldType.GetElementType(), true);
+                Fill(element, target.transform, 1, scene);
+                foreach (var spec in specs[i].Split(' '))
+                {
+                    var pair = spec.Split('=', '>');
+                    var path = pair[0].Split('.');
+                    object owner = element;
+                    foreach (var name in path.Take(path.Length - 1))
+                        owner = owner.GetType().GetField(name, Everything).GetValue(owner);
+                    var field = owner.GetType().GetField(path.Last(), Everything);
+                    var named = scene.FirstOrDefault(c => c.name == pair[1])?.transform ?? target.transform.Find(pair[1]);
+                    if (spec.Contains('>'))
+                        ((Component)field.GetValue(owner)).transform.SetParent(named, false);
+                    else
+                        field.SetValue(owner, field.FieldType == typeof(string) ? pair[1] : (object)named.GetComponent(field.FieldType));
+                }
+                array.SetValue(element, i);
+            }
+            f.SetValue(target, array);
         }
 
         /// <summary>A script that keeps a static reference to its one instance (a panel, a window): one object in a scene.</summary>
@@ -181,6 +267,8 @@ namespace Player
             else go.SetActive(false);
             if (Beside.TryGetValue(script.Name, out var beside))
                 foreach (var type in beside) go.AddComponent(type);
+            if (Children.TryGetValue(script.Name, out var children))
+                foreach (var type in children) new GameObject(type.Name, typeof(RectTransform), type).transform.SetParent(go.transform, false);
             return go;
         }
 
@@ -196,13 +284,18 @@ namespace Player
                 {
                     if (!(f.IsPublic || f.IsDefined(typeof(SerializeField), false)) || f.IsDefined(typeof(NonSerializedAttribute), false))
                         continue;
+                    if (Values.TryGetValue(t.Name + "." + f.Name, out var set))
+                    {
+                        f.SetValue(target, set);
+                        continue;
+                    }
                     var type = Concrete.TryGetValue(f.FieldType, out var concrete) ? concrete : f.FieldType;
                     var value = f.GetValue(target);
                     string link = Links.TryGetValue(t.Name + "." + f.Name, out var l) ? l : null;
                     bool singleton = value == null && link == null && IsSingleton(type);
                     if (value == null && link != null)
                     {
-                        var linked = scene.First(c => c.name == link);
+                        var linked = scene.FirstOrDefault(c => c.name == link) ?? Resources.Load<Component>(link);
                         f.SetValue(target, type == typeof(GameObject) ? linked.gameObject : (object)linked.GetComponent(type));
                     }
                     else if (value == null && singleton && scene.FirstOrDefault(c => type.IsInstanceOfType(c)) is Component one)
@@ -216,6 +309,8 @@ namespace Player
                             continue;
                         }
                         var component = go.GetComponent(type) ?? go.AddComponent(type);
+                        foreach (var child in go.GetComponentsInChildren<UnityEngine.UI.Graphic>(true).Where(c => c.transform.parent == go.transform)) // Children
+                            type.GetFields(Everything).FirstOrDefault(c => c.FieldType == child.GetType() && c.GetValue(component) == null)?.SetValue(component, child);
                         if (singleton)
                             scene.Add(component);
                         if (depth < 3 && type.Assembly != typeof(GameObject).Assembly)
@@ -248,6 +343,7 @@ namespace Player
                 if (m.Success)
                 {
                     WebRequest.DefaultWebProxy = new WebProxy(m.Groups[1].Value);
+                    ServicePointManager.ServerCertificateValidationCallback = (o, cert, chain, errors) => errors == System.Net.Security.SslPolicyErrors.None || cert.Subject == "CN=VendorApi stand-in";
                     Console.WriteLine("[Player] vendor servers at " + m.Groups[1].Value);
                     new Thread(() => { while ((line = server.StandardOutput.ReadLine()) != null) Console.WriteLine("[VendorApi] " + line); }) { IsBackground = true }.Start();
                     return;
@@ -257,8 +353,10 @@ namespace Player
 
         [DllImport("libuser32.so")] static extern IntPtr GetForegroundWindow();
         [DllImport("libuser32.so")] static extern bool GetWindowRect(IntPtr hwnd, int[] rect);
+        [DllImport("libuser32.so")] static extern bool SetCursorPos(int x, int y);
+        [DllImport("libuser32.so")] static extern void mouse_event(uint flags, uint dx, uint dy, uint data, UIntPtr extra);
         static readonly int[] windowRect = new int[4];
-        static int windowWidth, windowHeight;
+        static int windowWidth, windowHeight, windowX, windowY;
 
         /// <summary>The engine's screen follows the player's window, which the program moves and sizes through user32.</summary>
         static void FollowWindow()
@@ -267,10 +365,28 @@ namespace Player
                 return;
             int width = windowRect[2] - windowRect[0], height = windowRect[3] - windowRect[1];
             if (width != windowWidth || height != windowHeight)
-            {
                 Screen.SetResolution(windowWidth = width, windowHeight = height, Screen.fullScreenMode);
-                Console.WriteLine($"[Player] window {width}x{height}");
+            else if (windowRect[0] == windowX && windowRect[1] == windowY)
+                return;
+            windowX = windowRect[0];
+            windowY = windowRect[1];
+            Console.WriteLine($"[Player] window {width}x{height} at {windowX},{windowY}");
+        }
+
+        /// <summary>
+        /// The pointer to a screen position (x, y) and the left button down or up (null: as it is), for user32 and for the
+        /// engine's Input (on the window, from its bottom left).
+        /// </summary>
+        static void Pointer(int x, int y, bool? down)
+        {
+            SetCursorPos(x, y);
+            if (down != null)
+            {
+                mouse_event(down.Value ? 0x2u : 0x4u, 0, 0, 0, UIntPtr.Zero); // MOUSEEVENTF_LEFTDOWN, MOUSEEVENTF_LEFTUP
+                Input.SetKey(KeyCode.Mouse0, down.Value);
             }
+            GetWindowRect(GetForegroundWindow(), windowRect);
+            Input.SetMousePosition(new Vector3(x - windowRect[0], windowRect[3] - y, 0));
         }
 
         static void ReadWindowEvents()
@@ -291,8 +407,18 @@ namespace Player
                     Application.Quit();
                     break;
                 case "click":
-                    var button = UnityEngine.Object.FindObjectsOfType<UnityEngine.UI.Button>().FirstOrDefault(b => b.IsInteractable() && (b.name == arg || PathOf(b.transform).EndsWith("/" + arg)));
-                    if (button) button.onClick.Invoke();
+                    var nth = Regex.Match(arg, @"^(.+?)(?:\[(\d+)\])?$"); // NAME[N]: the N-th (from 0) of several such buttons
+                    string clicked = nth.Groups[1].Value;
+                    var button = UnityEngine.Object.FindObjectsOfType<UnityEngine.UI.Selectable>().Where(b => b is UnityEngine.EventSystems.IPointerClickHandler && b.IsInteractable() && (b.name == clicked || PathOf(b.transform).EndsWith("/" + clicked)))
+                        .Skip(nth.Groups[2].Success ? int.Parse(nth.Groups[2].Value) : 0).FirstOrDefault();
+                    if (button) ((UnityEngine.EventSystems.IPointerClickHandler)button).OnPointerClick(new UnityEngine.EventSystems.PointerEventData(UnityEngine.EventSystems.EventSystem.current));
+                    else if (UnityEngine.Object.FindObjectsOfType<MonoBehaviour>().FirstOrDefault(b => b is UnityEngine.EventSystems.IPointerDownHandler && !(b is UnityEngine.UI.Selectable) && (b.name == clicked || PathOf(b.transform).EndsWith("/" + clicked))) is UnityEngine.EventSystems.IPointerDownHandler pressed)
+                    {
+                        // an object that takes a press (a palette item): pressed, with the left button, released the next frame where the pointer is
+                        pressed.OnPointerDown(new UnityEngine.EventSystems.PointerEventData(UnityEngine.EventSystems.EventSystem.current));
+                        heldKeys = new[] { KeyCode.Mouse0 };
+                        Input.SetKey(KeyCode.Mouse0, true);
+                    }
                     else Console.WriteLine("[Player] no button to click: " + arg);
                     break;
                 case "keys":
@@ -305,6 +431,18 @@ namespace Player
                     Input.SetMousePosition(new Vector3(xy[0], xy[1], 0));
                     heldKeys = new[] { KeyCode.Mouse0 };
                     Input.SetKey(KeyCode.Mouse0, true);
+                    break;
+                case "drag":
+                    var d = arg.Split(' ').Select(int.Parse).ToArray();
+                    GetWindowRect(GetForegroundWindow(), windowRect);
+                    int left = windowRect[0], bottom = windowRect[3];
+                    Pointer(left + d[0], bottom - d[1], true);
+                    pointerSteps.Enqueue(() => Pointer(left + (d[0] + d[2]) / 2, bottom - (d[1] + d[3]) / 2, null));
+                    pointerSteps.Enqueue(() => Pointer(left + d[2], bottom - d[3], null));
+                    pointerSteps.Enqueue(() => Pointer(left + d[2], bottom - d[3], false));
+                    break;
+                case "answer":
+                    Environment.SetEnvironmentVariable("MESSAGEBOX_ANSWER", arg);
                     break;
                 case "file":
                     Environment.SetEnvironmentVariable("FILEBROWSER_ANSWER", arg.Length > 0 ? arg : "cancel");

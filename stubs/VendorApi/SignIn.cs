@@ -76,7 +76,7 @@ namespace VendorApi
                 return Result("RegisterResult", 0, "该邮箱已被注册", null);
             long id = 10001;
             foreach (var a in accounts) id = Math.Max(id, a.ID + 1);
-            accounts.Add(new Account { ID = id, Email = mail, Password = pass, userName = mail.Substring(0, mail.IndexOf('@')), uName = "u" + id, uimage = "" });
+            accounts.Add(new Account { ID = id, Email = mail, Password = pass, userName = mail.Substring(0, mail.IndexOf('@')), uName = "u" + id, uimage = "http://files.vendor.example/avatar/default.png" });
             return Result("RegisterResult", 1, "注册成功，请查收激活邮件", null);
         }
 

@@ -3,10 +3,13 @@
    Win32Native.csproj and reached through Mono's dllmap (Assembly-CSharp.dll.config).
    The process has one top-level window, the player's, whose state (position, size, style, shown/minimized/
    maximized) is kept here and changed by the calls as Windows would. A message box prints its caption, text and
-   buttons to stdout and answers at once with its default button. */
+   buttons to stdout and answers at once with its default button. The mouse (the cursor's screen position and the left
+   button) is moved and pressed by the host, as the user's hand does (SetCursorPos, mouse_event). */
 #include <pthread.h>
 #include <stdint.h>
 #include <stdio.h>
+#include <stdlib.h>
+#include <string.h>
 #include <sys/syscall.h>
 #include <unistd.h>
 
@@ -160,11 +163,39 @@ int ReleaseCapture(void)
     return 1; /* nothing holds the mouse */
 }
 
-/* WM_SYSCOMMAND SC_MOVE|HTCAPTION starts Windows' drag loop, which follows the mouse until the button is up:
-   there is no pointer here, so the window stays where it is. */
+/* ---- the mouse ---- */
+
+static int32_t cursor_x, cursor_y;
+static int left_down, dragging;
+
+/* While a drag (below) runs, the window follows the cursor. */
+int SetCursorPos(int x, int y)
+{
+    WINDOW *w = window(GetForegroundWindow());
+    if (dragging)
+    {
+        w->x += x - cursor_x;
+        w->y += y - cursor_y;
+    }
+    cursor_x = x;
+    cursor_y = y;
+    return 1;
+}
+
+void mouse_event(uint32_t flags, uint32_t dx, uint32_t dy, uint32_t data, uintptr_t extra)
+{
+    if (flags & 0x0002) /* MOUSEEVENTF_LEFTDOWN */
+        left_down = 1;
+    if (flags & 0x0004) /* MOUSEEVENTF_LEFTUP: ends a drag */
+        left_down = dragging = 0;
+}
+
+/* WM_SYSCOMMAND SC_MOVE (|HTCAPTION) starts Windows' drag loop, which moves the window with the cursor until the left
+   button is up; here the loop runs on as the host moves the cursor, and the call returns at once. */
 intptr_t SendMessage(intptr_t hwnd, uint32_t msg, int32_t wparam, intptr_t lparam)
 {
-    window(hwnd);
+    if (window(hwnd) && msg == 0x0112 && (wparam & 0xFFF0) == 0xF010)
+        dragging = left_down;
     return 0;
 }
 
@@ -203,6 +234,11 @@ int MessageBoxW(intptr_t owner, const uint16_t *text, const uint16_t *caption, u
         count++;
     int def = (type >> 8) & 0xF; /* MB_DEFBUTTON1..4; one past the buttons falls back to the first */
     int answer = buttons[def < count ? def : 0];
+    const char *chosen = getenv("MESSAGEBOX_ANSWER");
+    for (int i = 0; chosen && i < count; i++)
+        if (strcmp(button_names[buttons[i]], chosen) == 0)
+            answer = buttons[i];
+    unsetenv("MESSAGEBOX_ANSWER");
     static pthread_mutex_t out = PTHREAD_MUTEX_INITIALIZER;
     pthread_mutex_lock(&out);
     printf("[MessageBox] ");

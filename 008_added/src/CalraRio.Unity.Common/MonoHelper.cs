@@ -87,5 +87,14 @@ namespace CalraRio.Unity.Common
         {
             return new Vector2(Vector3.Dot(point, xAxis), Vector3.Dot(point, yAxis));
         }
+
+        /// <summary>
+        /// 由 Vector2.ToString() 的文本（"(x, y)"）读回向量
+        /// </summary>
+        public static Vector2 ParseToVector2(string text)
+        {
+            var parts = text.Trim('(', ')', ' ').Split(',');
+            return new Vector2(float.Parse(parts[0], System.Globalization.CultureInfo.InvariantCulture), float.Parse(parts[1], System.Globalization.CultureInfo.InvariantCulture));
+        }
     }
 }

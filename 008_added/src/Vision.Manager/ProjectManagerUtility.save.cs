@@ -1,7 +1,5 @@
 using System;
 using System.Collections;
-using System.Threading.Tasks;
-using CalraRio.Unity;
 using Ionic.Zip;
 using UnityEngine;
 using Vision.Module;
@@ -27,9 +25,19 @@ namespace Vision.Manager
             ProjectManagerUtility.SetProject(new VisionProject() { Data = new VisionGroup[0] }, string.Empty);
         }
 
+        /// <summary>
+        /// 保存当前项目，结果经 log 回报；返回前即已写完（退出时 QuitSaveProject 保存之后程序随即结束）
+        /// </summary>
         public void SaveProjectAsync(string path, VisionAsyncLogHandler log)
         {
-            CoroutineHelper.PushCoroutine(SaveProject(ProjectManagerUtility.Current, path, log));
+            RunToEnd(SaveProject(ProjectManagerUtility.Current, path, log));
+        }
+
+        static void RunToEnd(IEnumerator routine)
+        {
+            while (routine.MoveNext())
+                if (routine.Current is IEnumerator inner)
+                    RunToEnd(inner);
         }
 
         IEnumerator SaveProject(VisionProject project, string path, VisionAsyncLogHandler log)
@@ -47,7 +55,7 @@ namespace Vision.Manager
                 new SaveProjectHandlerSkybox(zip),
                 new SaveProjectHandlerAudio(zip),
                 new SaveProjectHandlerAnimateInfo(zip),
-                // SaveProjectHandlerCustomLogo(zip) 待 UserCustomLogoPanel 进入构建后加入
+                new SaveProjectHandlerCustomLogo(zip),
             };
 
             for (int i = 0; i < handlers.Length; i++)
@@ -59,23 +67,18 @@ namespace Vision.Manager
 
             log.Log?.Invoke("写入项目文件");
             string error = null;
-            Task task = Task.Run(() =>
+            try
             {
-                try
-                {
-                    zip.Save(path);
-                }
-                catch (Exception e)
-                {
-                    error = $"{e}";
-                }
-                finally
-                {
-                    zip.Dispose();
-                }
-            });
-            while (!task.IsCompleted)
-                yield return new WaitForEndOfFrame();
+                zip.Save(path);
+            }
+            catch (Exception e)
+            {
+                error = $"{e}";
+            }
+            finally
+            {
+                zip.Dispose();
+            }
 
             log.Progress?.Invoke(1f);
             if (error != null)

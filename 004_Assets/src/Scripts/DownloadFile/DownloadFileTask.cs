@@ -53,7 +53,7 @@ public class DownloadFileTask:IDisposable
 	{
 		if (File.Exists(FileName))
 			File.Delete(FileName);
-		if (File.Exists(FileName + ".temp"))
+		if (File.Exists(FileName + ".temp") && request != null && string.IsNullOrEmpty(request.error))
 			File.Move(FileName + ".temp", FileName);
 		else
 		{

@@ -95,7 +95,7 @@ public static class Account
     public static EvravelAccount account { get { return VisionApp.Account; } }
     public static void SetEmail(string _email)
     {
-        email = _email;
+        email = account.Email = _email;
     }
     public static void SetPasswd(string _passwd)
     {

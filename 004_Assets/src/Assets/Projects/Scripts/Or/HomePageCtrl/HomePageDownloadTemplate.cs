@@ -108,7 +108,7 @@ public class HomePageDownloadTemplate : MonoBehaviour
             slider.value = 1;
             this.OpenTemplate();
         };
-        task = new DownloadFileTask(url, _onComplete, saveName);
+        HomePageTemplateDownloadHandler.downloads[downloadName] = task = new DownloadFileTask(url, _onComplete, saveName);
         task.Start();
     }
 

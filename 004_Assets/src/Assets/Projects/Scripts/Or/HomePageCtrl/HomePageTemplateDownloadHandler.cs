@@ -29,7 +29,7 @@ public class HomePageTemplateDownloadHandler : MonoBehaviour
     
     private void InstanceNew(KeyValuePair<string, DownloadFileTask> kvp)
     {
-        HomePageTemplateDownloadTask task = GetPrefab();
+        HomePageTemplateDownloadTask task = taskDisplay[kvp.Key] = GetPrefab();
         task.SetDownloadTask( kvp.Key, kvp.Value);
     }
 

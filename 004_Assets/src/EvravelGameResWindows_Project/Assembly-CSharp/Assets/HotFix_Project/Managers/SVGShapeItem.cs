@@ -1,4 +1,3 @@
-using Vision.Entity;
 using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.EventSystems;
@@ -42,7 +41,7 @@ public class SVGShapeItem : MonoBehaviour, IPointerDownHandler
         };
         module.Type = shapeType;
         Shape = module;
-        Texture2D texture = SvgUtil.DrawSVG(SvgUtil.ToSVGXML(Shape), (uint)p.x, (uint)p.y);
+        Texture2D texture = SvgUtil.DrawSVG(SvgUtil.ToSVGXML(Shape), (uint)p.x, (uint)p.y, default(Color), true);
         image.texture = texture;
         image.SetNativeSize();
     }

@@ -1,6 +1,4 @@
 using System.Collections.Generic;
-using Vision.Entity;
-using Vision.PreferenceSetting;
 using UnityEngine;
 using UnityEngine.UI;
 

@@ -1,5 +1,3 @@
-using Vision.Entity;
-using Vision.PreferenceSetting;
 using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.Events;
