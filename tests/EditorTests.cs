@@ -18,10 +18,11 @@ namespace Vision.Tests
             string path = ProjectTests.WriteProject("editor.fsv"), png = Path.Combine(Path.GetDirectoryName(path), "picture.png");
             using (var bitmap = new Bitmap(16, 8))
                 bitmap.Save(png, ImageFormat.Png);
+            int restored = 0; // "0": InitializeScene's log once the project is restored
             StartTests.RunPlayer("mode=high", line =>
                 line.Contains("[Player] scene 1 (HomePage) loaded") ? $"file {path}\nclick OpenExistProject" :
-                line == "0" ? $"click CreateNew\nclick toggle[0]\nfile {png}\nclick Upload" :
-                line.Contains("[FileBrowser] -> " + png) ? HomePageTests.Later("click First\nclick toggle[1]\nclick CreateTextButton\nclick Last\nclick CreateTextButton\n" +
+                line == "0" && ++restored == 1 ? $"click CreateNew\nclick toggle[0]\nfile {png}\nclick Upload" :
+                line.Contains("[FileBrowser] -> " + png) ? HomePageTests.Later("click GroupPlayControl/First\nclick toggle[1]\nclick CreateTextButton\nclick GroupPlayControl/Last\nclick CreateTextButton\n" +
                     "keys LeftControl+Z\nkeys LeftControl+S\nclose") : null);
 
             var groups = ProjectTests.ReadProject(path).Data;

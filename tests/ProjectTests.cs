@@ -196,10 +196,10 @@ namespace Vision.Tests
         public void QuitWithUnsavedChangesAsksAndSaves()
         {
             string path = WriteProject("quit.fsv");
-            int asked = 0;
+            int asked = 0, restored = 0;
             var (exitCode, log) = StartTests.RunPlayer("mode=high", line =>
                 line.Contains("[Player] scene 1 (HomePage) loaded") ? $"file {path}\nclick OpenExistProject" :
-                line == "0" ? "click CreateNew\nanswer Cancel\nclose" :
+                line == "0" && ++restored == 1 ? "click CreateNew\nanswer Cancel\nclose" :
                 line.Contains("[MessageBox] 退出程序: 项目有更改且尚未保存") && ++asked == 1 ? "click CreateNew\nclose" : null);
 
             Assert.Equal(0, exitCode);

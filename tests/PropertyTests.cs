@@ -8,7 +8,7 @@ namespace Vision.Tests
 {
     public class PropertyTests
     {
-        static void SetSerialized(object target, string name, object value)
+        internal static void SetSerialized(object target, string name, object value)
         {
             for (var t = target.GetType(); t != null; t = t.BaseType)
             {
@@ -18,7 +18,7 @@ namespace Vision.Tests
             throw new MissingFieldException(target.GetType().Name, name);
         }
 
-        static T Child<T>(GameObject parent, string name) where T : Component
+        internal static T Child<T>(GameObject parent, string name) where T : Component
         {
             var go = new GameObject(name, typeof(RectTransform));
             go.transform.SetParent(parent.transform, false);

@@ -1,14 +1,16 @@
 using System;
 using UnityEngine;
 using UnityEngine.Events;
+using UnityEngine.EventSystems;
 using UnityEngine.UI;
 
 /// <summary>
 /// 颜色项：属性面板上的一个颜色格，显示当前颜色；用户选色时发出 OnValueChanged，
 /// 打开/关闭取色器时发出 OnSetonColorPicker / OnSetOffColorPicker（调用方借此开始/结束一次撤销记录）。
-/// 代码给 Color 赋值只刷新显示，不发事件。
+/// 代码给 Color 赋值只刷新显示，不发事件。单击打开取色器（Evravel.ColorPicker），取色器开着时所选颜色随时发出，
+/// 确定/取消关闭时发出最终颜色（取消为打开时的颜色）；透明度不变。
 /// </summary>
-public class ColorItem : MonoBehaviour
+public class ColorItem : MonoBehaviour, IPointerClickHandler
 {
     [Serializable] public class ColorEvent : UnityEvent<Color> { }
 
@@ -27,5 +29,32 @@ public class ColorItem : MonoBehaviour
             m_Color = value;
             if (m_Display) m_Display.color = value;
         }
+    }
+
+    static ColorItem s_Picking; // 取色器当前为之取色的颜色项
+
+    public void OnPointerClick(PointerEventData eventData)
+    {
+        s_Picking = this;
+        OnSetonColorPicker.Invoke();
+        Evravel.ColorPicker.Show(m_Color, c =>
+        {
+            if (s_Picking == this) s_Picking = null;
+            Pick(c);
+            OnSetOffColorPicker.Invoke();
+        });
+    }
+
+    void Update()
+    {
+        if (s_Picking == this && Evravel.ColorPicker.IsOn) Pick(Evravel.ColorPicker.Color);
+    }
+
+    void Pick(Color c)
+    {
+        c.a = m_Color.a; // 取色器不改透明度
+        if (c == m_Color) return;
+        Color = c;
+        OnValueChanged.Invoke(c);
     }
 }

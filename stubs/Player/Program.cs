@@ -13,7 +13,8 @@
 // position (pressed for one frame); "drag X1 Y1 X2 Y2" presses it at X1 Y1, moves the pointer to X2 Y2 (as the window
 // was at the press) in two steps and releases it, a step a frame (user32 gets the cursor and the button, and a window
 // drag that it runs follows them); "file PATH" is what the user picks in the file dialogs that follow (none: cancel;
-// see stubs/FileBrowser).
+// see stubs/FileBrowser); "answer BUTTON" is the button (Yes, No, Cancel, OK...) that the user presses in the next
+// message box (else its default).
 // It runs in the program's working folder (the one holding Managed/); when started elsewhere it moves to its own folder.
 // As this machine's setting for the vendor's servers, it starts their stand-in (VendorApi/VendorApi.exe beside it) and
 // points the proxy at it, so that the code's URLs reach it as written (https too: it trusts the stand-in's certificate).
@@ -40,7 +41,7 @@ namespace Player
         /// <summary>The scenes' objects that the code looks up, each by its script.</summary>
         static readonly string[][] SceneObjects = { new[] { "ApplicationLauncher", "GlobalCanvas", "UnityEngine.VisionFontSelection>GlobalCanvas", "VisionControlBoxGlobal>GlobalCanvas", "VisionControlBox>GlobalCanvas", "ControlBoxUserConduct>VisionControlBox", "ButtonColor@LoginLabel>ControlBoxUserConduct" }, new[] { "VisionUpgradeWindow", "EwbManager", "HomePageEventHandler", "MenuGroup", "HomePageCreateProjectOptions", "HomePageOpenTemplate", "LastOpenTemplateListManager", "HomePageDownloadTemplate", "HomePageTemplateDownloadHandler", "EventSystems.EventSystem", "Canvas", "HomePageTitleBar>Canvas" },
             new[] { "CameraView@Main Camera#MainCamera", "Vision2DEditorRaycaster@2D#2d", "Transform@3D#3d", "TextPropertiesPanel", "VisionEditorPanel", "VisionAnimationSystem", "EditorMenuTools", "UnityEngine.GroupPlayControl", "Evravel.ColorPicker",
-                "PrefabAndPropertiesPanelController", "LocalImageCollectionsPanel", "TextPrefabsPanel", "EnviournmentSetting", "SkyboxPreviewPanel", "ImagePropertiesPanel", "MultipleTextPropertiesPanel", "MixedPropertiesPanel", "EditorPanelManager", "MainSettingPanel", "EditorPreview", "CanvasSettingPanel", "UserCustomLogoPanel", "SVGShapePanel", "SVGShapePropertiesPanel", "DragDropDisplay", "SelectionRectangle" } };
+                "PrefabAndPropertiesPanelController", "LocalImageCollectionsPanel", "TextPrefabsPanel", "EnviournmentSetting", "SkyboxPreviewPanel", "ImagePropertiesPanel", "MultipleTextPropertiesPanel", "MixedPropertiesPanel", "EditorPanelManager", "MainSettingPanel", "EditorPreview", "CanvasSettingPanel", "UserCustomLogoPanel", "SVGShapePanel", "SVGShapePropertiesPanel", "MutiMediaInsertPannel", "VideoPropertiesPanel", "DragDropDisplay", "SelectionRectangle" } };
 
         /// <summary>The prefabs that the program loads from Resources (path: script), blank but for their script and what it points to (also those that a scene's field points to, Links).</summary>
         static readonly Dictionary<string, string> Prefabs = new Dictionary<string, string>
@@ -79,7 +80,8 @@ namespace Player
             ["PrefabAndPropertiesPanelController.Panels"] = new[] { "itemName=ImagePrefabPanel panel=LocalImageCollectionsPanel toggle>group", "itemName=TextPrefabsPanel panel=TextPrefabsPanel toggle>group",
                 "itemName=LightPropertiesPanel panel=EnviournmentSetting toggle>group", "itemName=SkyboxPresetPanel panel=SkyboxPreviewPanel toggle>group", "itemName=ImagePropertiesPanel panel=ImagePropertiesPanel toggle>group",
                 "itemName=TextPropertiesPanel panel=TextPropertiesPanel toggle>group", "itemName=TextsPropertiesPanel panel=MultipleTextPropertiesPanel toggle>group", "itemName=MixedPropertiesPanel panel=MixedPropertiesPanel toggle>group",
-                "itemName=ShapeOn panel=SVGShapePanel toggle>group", "itemName=SVGShapePropertiesPanel panel=SVGShapePropertiesPanel toggle>group" },
+                "itemName=ShapeOn panel=SVGShapePanel toggle>group", "itemName=SVGShapePropertiesPanel panel=SVGShapePropertiesPanel toggle>group",
+                "itemName=MutiMediaInsertPannel panel=MutiMediaInsertPannel toggle>group", "itemName=VideoPropertiesPanel panel=VideoPropertiesPanel toggle>group" },
         };
 
         /// <summary>Buttons of a scene whose onClick the scene wires to a method of one of its objects (persistent listeners, which no code adds): name: "Script.Method".</summary>
@@ -99,6 +101,7 @@ namespace Player
             ["UserSwitch"] = new[] { typeof(UnityEngine.UI.Image) },
             ["MonoVisionImage"] = new[] { typeof(UnityEngine.UI.RawImage) },
             ["MonoVisionSVG"] = new[] { typeof(UnityEngine.UI.RawImage) },
+            ["MonoVisionVideo"] = new[] { typeof(UnityEngine.UI.RawImage) },
             ["MonoVisionText"] = new[] { typeof(TMPro.TMP_InputFieldCustom) },
             ["CameraView"] = new[] { typeof(Camera) }, ["CameraDisplayerBridge"] = new[] { typeof(UnityEngine.UI.RawImage) },
             ["SkyboxInfoItem"] = new[] { typeof(UnityEngine.UI.Image) }, ["UIButton"] = new[] { typeof(UnityEngine.UI.Image) }, ["Vision2DEditorRaycaster"] = new[] { typeof(Canvas), typeof(UnityEngine.UI.GraphicRaycaster) },
@@ -409,10 +412,10 @@ namespace Player
                 case "click":
                     var nth = Regex.Match(arg, @"^(.+?)(?:\[(\d+)\])?$"); // NAME[N]: the N-th (from 0) of several such buttons
                     string clicked = nth.Groups[1].Value;
-                    var button = UnityEngine.Object.FindObjectsOfType<UnityEngine.UI.Selectable>().Where(b => b is UnityEngine.EventSystems.IPointerClickHandler && b.IsInteractable() && (b.name == clicked || PathOf(b.transform).EndsWith("/" + clicked)))
+                    var button = UnityEngine.Object.FindObjectsOfType<UnityEngine.UI.Selectable>().Where(b => b is UnityEngine.EventSystems.IPointerClickHandler && b.IsInteractable() && (b.name == clicked || ("/" + PathOf(b.transform)).EndsWith("/" + clicked)))
                         .Skip(nth.Groups[2].Success ? int.Parse(nth.Groups[2].Value) : 0).FirstOrDefault();
                     if (button) ((UnityEngine.EventSystems.IPointerClickHandler)button).OnPointerClick(new UnityEngine.EventSystems.PointerEventData(UnityEngine.EventSystems.EventSystem.current));
-                    else if (UnityEngine.Object.FindObjectsOfType<MonoBehaviour>().FirstOrDefault(b => b is UnityEngine.EventSystems.IPointerDownHandler && !(b is UnityEngine.UI.Selectable) && (b.name == clicked || PathOf(b.transform).EndsWith("/" + clicked))) is UnityEngine.EventSystems.IPointerDownHandler pressed)
+                    else if (UnityEngine.Object.FindObjectsOfType<MonoBehaviour>().FirstOrDefault(b => b is UnityEngine.EventSystems.IPointerDownHandler && !(b is UnityEngine.UI.Selectable) && (b.name == clicked || ("/" + PathOf(b.transform)).EndsWith("/" + clicked))) is UnityEngine.EventSystems.IPointerDownHandler pressed)
                     {
                         // an object that takes a press (a palette item): pressed, with the left button, released the next frame where the pointer is
                         pressed.OnPointerDown(new UnityEngine.EventSystems.PointerEventData(UnityEngine.EventSystems.EventSystem.current));

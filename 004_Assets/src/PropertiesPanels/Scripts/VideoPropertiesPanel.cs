@@ -2,7 +2,6 @@ using System;
 using System.IO;
 using UnityEngine;
 using UnityEngine.UI;
-using VisionManager.StageElement;
 
 public class VideoPropertiesPanel : EditorPanel<VideoPropertiesPanel> {
     #region Inspector

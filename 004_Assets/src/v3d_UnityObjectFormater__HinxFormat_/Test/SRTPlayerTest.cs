@@ -57,7 +57,7 @@ public class SRTPlayerTest : MonoBehaviour
         int v= srt.SubTitles.Length/2;
         if ( i < srt.SubTitles[v].EndTime)
         {
-            for (int index = 0; index < v; index++)
+            for (int index = 0; index <= v; index++)
             {
                 if (srt.SubTitles[index].StartTime > i)
                     return null;

@@ -1,13 +1,8 @@
-using CalraRio.Asset;
 using CalraRio.Unity;
 using System;
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.EventSystems;
-using Vision.Attribute.BassicFunc;
-using Vision.Behaviours;
-using Vision.CodeParser.Interpreter.impactable.scene;
-using Vision.Scene;
 
 public class TimelineGUI_Character_Chanel : TimelineHierarchy_Chanel
 {

@@ -186,7 +186,7 @@ namespace ffmpeg
                 int s = strs[0].IndexOf("#");
                 var cs = strs[0].Substring(s + 1, strs[0].Length - s - 1);
                 channel = int.Parse(cs.Trim());
-                s = strs[1].IndexOf("(");
+                s = strs[1].IndexOfAny(new[] { '[', '(' });
                 index = int.Parse(strs[1].Substring(0, s));
                 if (!Enum.TryParse<lineStreamType>(strs[2].Trim(), out Type))
                 {

@@ -2,6 +2,7 @@ using System;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
+using static UserInputUtility;
 
 public abstract class TimelineHierarchy_Chanel : MonoBehaviour
 {

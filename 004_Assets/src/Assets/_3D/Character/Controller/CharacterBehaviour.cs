@@ -1,5 +1,3 @@
-using CalraRio.Drawing;
-using CalraRio.Json;
 using CalraRio.Win32;
 using System;
 using System.Collections.Generic;

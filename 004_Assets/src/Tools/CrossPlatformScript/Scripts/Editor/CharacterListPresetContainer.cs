@@ -12,7 +12,7 @@ public class CharacterListPresetContainer : MonoBehaviour,IPointerEnterHandler,I
     [SerializeField] Scrollbar scrollbar;
     float scrollable;
     [Serializable]
-    private class Ds : CalraRio.Unity.UI.UIPanelDataStruct<CharacterListPresetLi>
+    private class Ds : UIPanelDataStruct<CharacterListPresetLi>
     {
         protected override Func<CharacterListPresetLi, bool> checkInVisibleMethod
         {
