@@ -4,7 +4,7 @@ using System.Text.RegularExpressions;
 using LitJson;
 using TMPro;
 using UnityEngine;
-using VisionApp;
+using static VisionApp;
 [System.Obsolete]
 public class Demo_CreatePreloadFileBundleRealDisplay : MonoBehaviour
 {
@@ -24,14 +24,14 @@ public class Demo_CreatePreloadFileBundleRealDisplay : MonoBehaviour
                 {
                     string path = parent + item;
                     if (File.Exists(path)) 
-                        LocalBundleManager.LoadFromFile(path);
+                        VisionApp.LocalBundleManager.LoadFromFile(path);
                     else
                             Debug.LogError("missing dependence " + item);
                     loaded.Add(item);
                 }
             }
             string fileName = files[i].Remove(files[i].Length - 9);
-            AssetBundle assetBundle = LocalBundleManager.LoadFromFile(fileName);
+            AssetBundle assetBundle = VisionApp.LocalBundleManager.LoadFromFile(fileName);
 
             foreach (var item in mf.Assets)
             {

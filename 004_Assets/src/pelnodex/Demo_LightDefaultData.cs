@@ -11,6 +11,6 @@ public class Demo_LightDefaultData : MonoBehaviour
         var bytes = System.Convert.FromBase64String(defaultLight);
         var content = System.Text.Encoding.UTF8.GetString(bytes);
         var lightData = JsonMapper.ToObject<LightData>(content);
-        VisionHelper.FromData(comp, lightData);
+        com.unity.localize.VisionHelper.FromData(comp, lightData);
     }   
 }

@@ -89,6 +89,15 @@ namespace CalraRio.Unity.Common
         }
 
         /// <summary>
+        /// 取物体上的组件，没有则添加
+        /// </summary>
+        public static T RawComponent<T>(GameObject go) where T : Component
+        {
+            var c = go.GetComponent<T>();
+            return c ? c : go.AddComponent<T>();
+        }
+
+        /// <summary>
         /// 由 Vector2.ToString() 的文本（"(x, y)"）读回向量
         /// </summary>
         public static Vector2 ParseToVector2(string text)

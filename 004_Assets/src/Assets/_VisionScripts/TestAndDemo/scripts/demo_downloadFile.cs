@@ -1,5 +1,5 @@
 using UnityEngine;
-using VisionApp;
+using static VisionApp;
 using CalraRio.Unity;
 public class demo_downloadFile : MonoBehaviour
 {
