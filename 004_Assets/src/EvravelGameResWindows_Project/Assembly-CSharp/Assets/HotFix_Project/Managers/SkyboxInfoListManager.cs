@@ -1,8 +1,6 @@
 using System;
 using System.Collections.Generic;
 using Vision.Assets;
-using Vision.Entity;
-using Vision.PreferenceSetting;
 using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.EventSystems;

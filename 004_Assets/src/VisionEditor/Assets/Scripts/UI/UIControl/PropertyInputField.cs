@@ -1,5 +1,4 @@
 using System;
-using CalraRio.Extensions;
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -36,7 +35,7 @@ public class PropertyInputField : MonoBehaviour
         ResetButton = GetComponentInChildren<Button>();
         if (numerInputField)
         {
-            numerInputField.contentType = InputField.ContentType.Integer;
+            numerInputField.contentType = InputField.ContentType.IntegerNumber;
         }
     }
 
