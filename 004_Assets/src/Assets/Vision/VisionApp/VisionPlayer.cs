@@ -7,7 +7,6 @@ using UnityEngine.UI;
 using Vision.Manager;
 using CalraRio.Unity;
 using Vision.Animation;
-using CalraRio.Unity.Function;
 using Newtonsoft.Json.Linq;
 using CalraRio.Win32;
 using Vision.Module;
@@ -523,7 +522,7 @@ public class VisionPlayer : MonoBehaviour
         }
         {
             //Setting sunlight
-            if (ProjectManagerUtility.Current.Sunlight is SunlightInfo info)
+            if (ProjectManagerUtility.Current.Sunlight is VisionLight info)
             {
                 VisionApp.Editor.SetSunlight(info);
             }
