@@ -3,8 +3,7 @@ using System.IO;
 using UnityEngine;
 using LitJson;
 using System.Diagnostics;
-using CalraRio.Drawing;
-using VisionApp;
+using static VisionApp;
 using Debug = UnityEngine.Debug;
 using System;
 using System.Text.RegularExpressions;
@@ -78,13 +77,13 @@ public class Demo_CreatePreloadFileBundle : MonoBehaviour
                 string bundleParent = new FileInfo(fileName).Directory.FullName + "/" ;
                 var path =bundleParent+  dependencyName;
                 var dependency = new usage() {
-                    bundle = LocalBundleManager.LoadFromFile(path),
+                    bundle = VisionApp.LocalBundleManager.LoadFromFile(path),
                     Users = new List<GameObject>()};
                 Depends.Add(dependencyName, dependency);
             }
         }
 
-        AssetBundle visionAssetBundle = LocalBundleManager.LoadFromFile(fileName);
+        AssetBundle visionAssetBundle = VisionApp.LocalBundleManager.LoadFromFile(fileName);
         List<GameObject> Assets = new List<GameObject>(visionAssetBundle.LoadAllAssets<GameObject>());
         float thumbStep = 0;
         for (int i = 0; i < mf.Assets.Length; i++)

@@ -1,12 +1,9 @@
-using Core;
 using System;
 using System.Threading.Tasks;
 using UnityEngine;
 using UnityEngine.UI;
-using Core.VisionThumbnail;
 using System.Diagnostics.Contracts;
 using System.IO;
-using Ground;
 
 public class GroundPreviewItem : UserDetectable
 {
