@@ -144,6 +144,119 @@ namespace Vision.Tests
             Near(Color.red, Assert.Single(new ColorCollection().GetColors()));
         }
 
+        // Cursor: CustomCursor shows the style of the driver on top of its stack; the editor's VisionCursor turns the
+        // operate type (which EditorTools sets from the handle under the mouse) into a style; a control's driver takes
+        // over while the pointer is on it and is dropped once it leaves; while the view zooms the pointer waits, busy.
+        [Fact]
+        public void CursorDriversAndOperateTypeChangeTheCursorShown()
+        {
+            EngineHost.Reset();
+            new GameObject("2D").tag = "2d"; // the editor scene's 2D root, then the editor, as ApplicationLauncher makes it
+            Vision.Editor.VisionEditorUtility.Initialize();
+            var go = new GameObject("CustomCursor", typeof(RectTransform));
+            go.SetActive(false);
+            var custom = go.AddComponent<CustomCursor>();
+            var animator = PropertyTests.Child<Animator>(go, "Pointer");
+            animator.runtimeAnimatorController = new RuntimeAnimatorController(new AnimationClip[0], new AnimatorControllerParameter { name = "SerializeIndex", type = AnimatorControllerParameterType.Float });
+            var styles = Enum.GetValues(typeof(CursorType)).Cast<CursorType>().OrderBy(t => t).Select(t => new CursorItem { type = t, cursor = new Texture2D(1, 1) }).ToArray();
+            PropertyTests.SetSerialized(custom, "Styles", styles); PropertyTests.SetSerialized(custom, "cursorAnimator", animator);
+            go.AddComponent<VisionCursor>();
+            var button = PropertyTests.Child<Button>(go, "Button");
+            var buttonCursor = button.gameObject.AddComponent<SpecialCursorForUIControls>();
+            CursorType Shown() { EngineHost.Step(2); return Cursor.visible ? styles.Single(s => s.cursor == EngineHost.CursorTexture).type : CursorType.None; }
+            Input.SetMousePosition(new Vector3(400, 300));
+            go.SetActive(true);
+            Assert.Equal(CursorType.Normal, Shown());
+            Assert.Equal(new Vector2(400 - 951, 300 - 548), ((RectTransform)animator.transform).anchoredPosition);
+
+            VisionCursor.Operate = Vision.Editor.OperateType.Resize; VisionCursor.Axis = Vision.Editor.OperateAxis.topLeft;
+            Assert.Equal(CursorType.Zoom_TopLeft, Shown());
+            buttonCursor.OnPointerEnter(null);
+            Assert.Equal(CursorType.Hand_Point, Shown());
+            button.interactable = false;
+            Assert.Equal(CursorType.Hand_Stop, Shown());
+            buttonCursor.OnPointerExit(null);
+            Assert.Equal(CursorType.Zoom_TopLeft, Shown());
+            CameraView.TCamType = CameraView.CameraTransformType.Zoom;
+            Assert.Equal(CursorType.None, Shown());
+            Assert.Equal(2f, animator.GetFloat("SerializeIndex"));
+            CameraView.TCamType = CameraView.CameraTransformType.None; VisionCursor.Operate = Vision.Editor.OperateType.Null;
+            Assert.Equal(CursorType.Normal, Shown());
+            Assert.Equal(0f, animator.GetFloat("SerializeIndex"));
+        }
+
+        // Tips and loading: queued tips show one after another, each at its corner for its life time, then fade; the
+        // loading block turns while on and blocks the 2D editor; the editor's loading mask shows its text and progress and
+        // hides itself a second after it is shown.
+        [Fact]
+        public void TipsShowInTurnAndLoadingBlockAndMaskShowProgressAndHide()
+        {
+            EngineHost.Reset();
+            var go = new GameObject("Tips", typeof(RectTransform), typeof(CanvasGroup));
+            var tips = go.AddComponent<VisionTipsText>();
+            var text = PropertyTests.Child<Text>(go, "Text");
+            PropertyTests.SetSerialized(tips, "displayText", text); PropertyTests.SetSerialized(tips, "sizeFilterText", PropertyTests.Child<Text>(go, "Size"));
+            var rect = (RectTransform)go.transform;
+            rect.sizeDelta = new Vector2(200, 40);
+            var alpha = go.GetComponent<CanvasGroup>();
+            VisionTipsText.PushShowTipsTask("已保存", 1, 0.25f, new Vector2(10, 10), VisionTipsText.Pointer.topright);
+            VisionTipsText.PushShowTipsTask("已复制");
+            EngineHost.Step();
+            float shown = Time.time;
+            EngineHost.Step(2);
+            Assert.Equal("已保存", text.text);
+            Assert.Equal(1f, alpha.alpha);
+            Assert.Equal(Vector2.one, rect.anchorMin);
+            Assert.Equal(new Vector2(-110, -30), rect.anchoredPosition);
+            Assert.True(EngineHost.RunUntil(() => alpha.alpha < 1));
+            Assert.InRange(Time.time - shown, 1f, 1.05f);
+            Assert.True(EngineHost.RunUntil(() => text.text == "已复制"));
+            Assert.InRange(Time.time - shown, 1.25f, 1.3f);
+            EngineHost.Step(2);
+            Assert.Equal(new Vector2(0.5f, 0.5f), rect.anchorMin);
+            Assert.Equal(1f, alpha.alpha);
+            Assert.True(EngineHost.RunUntil(() => alpha.alpha == 0));
+            Assert.InRange(Time.time - shown, 2.5f, 2.6f);
+
+            var operateMask = new GameObject("EditorOperateMask", typeof(RectTransform), typeof(CanvasGroup)).AddComponent<EditorOperateMask>();
+            PropertyTests.SetSerialized(operateMask, "CanvasGroup", operateMask.GetComponent<CanvasGroup>());
+            var block = new GameObject("LoadingBlock", typeof(RectTransform), typeof(CanvasGroup)).AddComponent<LoadingBlock>();
+            var spinner = PropertyTests.Child<Image>(block.gameObject, "Rotater");
+            var label = PropertyTests.Child<TMPro.TextMeshProUGUI>(block.gameObject, "Text");
+            PropertyTests.SetSerialized(block, "alpha", block.GetComponent<CanvasGroup>()); PropertyTests.SetSerialized(block, "Rotater", spinner); PropertyTests.SetSerialized(block, "text", label);
+            var maskGo = new GameObject("EditorLoadingMask", typeof(RectTransform));
+            var progress = PropertyTests.Child<Slider>(maskGo, "Progress");
+            var status = PropertyTests.Child<Text>(maskGo, "Text");
+            var mask = maskGo.AddComponent<EditorLoadingMask>();
+            PropertyTests.SetSerialized(mask, "progressSlider", progress); PropertyTests.SetSerialized(mask, "textField", status);
+            PropertyTests.SetSerialized(new GameObject("EditorSystem").AddComponent<EditorSystem>(), "mask", mask);
+            EngineHost.Step();
+            Assert.False(LoadingBlock.IsOn);
+            Assert.False(VisionApp.Block2DEditor);
+            Assert.False(maskGo.activeSelf);
+
+            LoadingBlock.SetOn("保存中...");
+            EngineHost.Step(15);
+            Assert.True(LoadingBlock.IsOn);
+            Assert.True(VisionApp.Block2DEditor);
+            Assert.Equal("保存中...", label.text);
+            Assert.Equal(1f, block.GetComponent<CanvasGroup>().alpha);
+            Assert.InRange(spinner.transform.localEulerAngles.z, 89f, 91f);
+            LoadingBlock.SetOff();
+            Assert.False(LoadingBlock.IsOn);
+            Assert.False(VisionApp.Block2DEditor);
+            Assert.Equal(0f, block.GetComponent<CanvasGroup>().alpha);
+
+            EditorLoadingMask.Show(true);
+            EditorLoadingMask.Set("正在准备预览,请稍后", 0.5f);
+            Assert.True(maskGo.activeSelf);
+            Assert.Equal("正在准备预览,请稍后", status.text);
+            Assert.Equal(0.5f, progress.value);
+            float start = Time.time;
+            Assert.True(EngineHost.RunUntil(() => !maskGo.activeSelf));
+            Assert.InRange(Time.time - start, 1f, 1.05f);
+        }
+
         // Logs: the reporter (started by ApplicationLauncher.Awake) writes log lines and errors with their stack to its
         // files under "Runtime Log"; the in-app console shows the last line coloured by its kind.
         [Fact]

@@ -8,7 +8,8 @@
 // standard input are the user's actions on the window, one at the start of each frame: "close" closes the window
 // (Unity then asks the program, as Application.Quit does); "click NAME" clicks the active, interactable button (or toggle) whose
 // object is named NAME (or whose path ends with /NAME; NAME[N]: the N-th of several, from 0), else presses the object of
-// that name that takes a press (a palette item) with the left button, released the next frame; "keys K1+K2..." holds
+// that name that takes a press (a palette item) with the left button, released the next frame, else clicks the one that takes a click (a switch), else
+// moves the pointer onto the one that watches it (a list item) and presses the left button there; "keys K1+K2..." holds
 // these KeyCodes for one frame (e.g. "keys LeftControl+S"); "mouse X Y" clicks the left mouse button at that screen
 // position (pressed for one frame); "drag X1 Y1 X2 Y2" presses it at X1 Y1, moves the pointer to X2 Y2 (as the window
 // was at the press) in two steps and releases it, a step a frame (user32 gets the cursor and the button, and a window
@@ -41,7 +42,7 @@ namespace Player
         /// <summary>The scenes' objects that the code looks up, each by its script.</summary>
         static readonly string[][] SceneObjects = { new[] { "ApplicationLauncher", "GlobalCanvas", "UnityEngine.VisionFontSelection>GlobalCanvas", "VisionControlBoxGlobal>GlobalCanvas", "VisionControlBox>GlobalCanvas", "ControlBoxUserConduct>VisionControlBox", "ButtonColor@LoginLabel>ControlBoxUserConduct" }, new[] { "VisionUpgradeWindow", "EwbManager", "HomePageEventHandler", "MenuGroup", "HomePageCreateProjectOptions", "HomePageOpenTemplate", "LastOpenTemplateListManager", "HomePageDownloadTemplate", "HomePageTemplateDownloadHandler", "EventSystems.EventSystem", "Canvas", "HomePageTitleBar>Canvas" },
             new[] { "CameraView@Main Camera#MainCamera", "Vision2DEditorRaycaster@2D#2d", "Transform@3D#3d", "TextPropertiesPanel", "VisionEditorPanel", "VisionAnimationSystem", "EditorMenuTools", "UnityEngine.GroupPlayControl", "Evravel.ColorPicker",
-                "PrefabAndPropertiesPanelController", "LocalImageCollectionsPanel", "TextPrefabsPanel", "EnviournmentSetting", "SkyboxPreviewPanel", "ImagePropertiesPanel", "MultipleTextPropertiesPanel", "MixedPropertiesPanel", "EditorPanelManager", "MainSettingPanel", "EditorPreview", "CanvasSettingPanel", "UserCustomLogoPanel", "SVGShapePanel", "SVGShapePropertiesPanel", "MutiMediaInsertPannel", "VideoPropertiesPanel", "DragDropDisplay", "SelectionRectangle" } };
+                "PrefabAndPropertiesPanelController", "LocalImageCollectionsPanel", "TextPrefabsPanel", "EnviournmentSetting", "SkyboxPreviewPanel", "ImagePropertiesPanel", "MultipleTextPropertiesPanel", "MixedPropertiesPanel", "EditorPanelManager", "MainSettingPanel", "EditorPreview", "CanvasSettingPanel", "UserCustomLogoPanel", "SVGShapePanel", "SVGShapePropertiesPanel", "MutiMediaInsertPannel", "VideoPropertiesPanel", "DragDropDisplay", "SelectionRectangle", "AnimationSettingPanel", "AnimateEnumPanel", "AnimatePropertiesPanel" } };
 
         /// <summary>The prefabs that the program loads from Resources (path: script), blank but for their script and what it points to (also those that a scene's field points to, Links).</summary>
         static readonly Dictionary<string, string> Prefabs = new Dictionary<string, string>
@@ -88,9 +89,10 @@ namespace Player
         static readonly Dictionary<string, string> OnClick = new Dictionary<string, string>
         {
             ["CustomLogo"] = "UserCustomLogoPanel.SetOn", // the editor's custom logo button opens the logo panel
+            ["AnimationPanel"] = "AnimationSettingPanel.SetOn", // the editor's animation tab opens the animation list
         };
 
-        /// <summary>The components that an object or placeholder of a script carries beside it, as the scene's objects do.</summary>
+        /// <summary>The components that an object or placeholder of a script (or of a field, Script.field) carries beside it, as the scene's objects do.</summary>
         static readonly Dictionary<string, Type[]> Beside = new Dictionary<string, Type[]>
         {
             ["PanelFontItem"] = new[] { typeof(UnityEngine.UI.Toggle) },
@@ -110,6 +112,8 @@ namespace Player
             ["Canvas"] = new[] { typeof(UnityEngine.UI.GraphicRaycaster) },
             ["HomePageTitleBar"] = new[] { typeof(UnityEngine.UI.Image) },
             ["CustomLogoEdit"] = new[] { typeof(UnityEngine.UI.RawImage) },
+            ["AnimateEnumPanel"] = new[] { typeof(UnityEngine.UI.ToggleGroup) }, ["AnimateEnumPanel.fan"] = new[] { typeof(UnityEngine.UI.Toggle) }, // the catalogue's tabs
+            ["VisionAnimateInfoPreview"] = new[] { typeof(UnityEngine.UI.Image) },
         };
 
         /// <summary>The child objects (by their component) that an object or placeholder of a script holds, as the scene's objects do; a field of the script of that type points to it.</summary>
@@ -306,6 +310,8 @@ namespace Player
                     else if (value == null && (type == typeof(GameObject) || typeof(Component).IsAssignableFrom(type) && !type.IsAbstract))
                     {
                         var go = Placeholder(type, f.Name, parent);
+                        if (Beside.TryGetValue(t.Name + "." + f.Name, out var beside))
+                            foreach (var b in beside) go.AddComponent(b);
                         if (type == typeof(GameObject))
                         {
                             f.SetValue(target, go);
@@ -419,6 +425,16 @@ namespace Player
                     {
                         // an object that takes a press (a palette item): pressed, with the left button, released the next frame where the pointer is
                         pressed.OnPointerDown(new UnityEngine.EventSystems.PointerEventData(UnityEngine.EventSystems.EventSystem.current));
+                        heldKeys = new[] { KeyCode.Mouse0 };
+                        Input.SetKey(KeyCode.Mouse0, true);
+                    }
+                    else if (UnityEngine.Object.FindObjectsOfType<MonoBehaviour>().FirstOrDefault(b => b is UnityEngine.EventSystems.IPointerClickHandler && !(b is UnityEngine.UI.Selectable) && (b.name == clicked || ("/" + PathOf(b.transform)).EndsWith("/" + clicked))) is UnityEngine.EventSystems.IPointerClickHandler taken)
+                        taken.OnPointerClick(new UnityEngine.EventSystems.PointerEventData(UnityEngine.EventSystems.EventSystem.current)); // an object that takes a click (a switch)
+                    else if (UnityEngine.Object.FindObjectsOfType<MonoBehaviour>().Where(b => b is UnityEngine.EventSystems.IPointerEnterHandler && !(b is UnityEngine.UI.Selectable) && (b.name == clicked || ("/" + PathOf(b.transform)).EndsWith("/" + clicked)))
+                        .Skip(nth.Groups[2].Success ? int.Parse(nth.Groups[2].Value) : 0).FirstOrDefault() is UnityEngine.EventSystems.IPointerEnterHandler hovered)
+                    {
+                        // an object that watches the pointer (an item of a list): the pointer enters it and the left button is pressed on it, released the next frame
+                        hovered.OnPointerEnter(new UnityEngine.EventSystems.PointerEventData(UnityEngine.EventSystems.EventSystem.current));
                         heldKeys = new[] { KeyCode.Mouse0 };
                         Input.SetKey(KeyCode.Mouse0, true);
                     }

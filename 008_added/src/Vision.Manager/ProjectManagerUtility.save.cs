@@ -42,6 +42,8 @@ namespace Vision.Manager
 
         IEnumerator SaveProject(VisionProject project, string path, VisionAsyncLogHandler log)
         {
+            if (VisionApp.AnimationEditor)
+                VisionApp.AnimationEditor.Flush(); // 动画写入 .fsv~/animate.ainf，由 SaveProjectHandlerAnimateInfo 打包
             var zip = new ZipFile(System.Text.Encoding.UTF8);
             ISaveProjectHandler[] handlers = new ISaveProjectHandler[]
             {

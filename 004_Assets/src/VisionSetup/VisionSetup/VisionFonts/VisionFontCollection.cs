@@ -363,7 +363,7 @@ public class VisionFontCollection
 
         if (copy)
         {
-            string destFileName = string.Format("{0}/{1}", "Managed/Fonts/", name);
+            string destFileName = string.Format("{0}/{1}{2}", "Managed/Fonts/", name, fi.Extension);
             FileInfo fileN = new FileInfo(destFileName);
             if (!fileN.Directory.Exists)
                 fileN.Directory.Create();
