@@ -6,18 +6,12 @@ namespace Vision.Tests
 {
     public class FontStartTests
     {
-        // The start's font steps (ApplicationLauncher.workStart): each font file found in Managed/Fonts gets its row in Managed/font.db
-        // with a preview drawn by Managed/FontFilePreviewImageGenerator.exe and is listed by FontManager, and the default font
-        // (Managed/SourceHanSansCN.ttf) is registered as the Chinese fallback of every unknown font name.
-        [Fact]
-        public void StartRegistersTheFontsFound()
+        /// <summary>Two DejaVu fonts in Managed/Fonts, then workStart's font steps.</summary>
+        internal static void RunStartFontSteps()
         {
-            EngineHost.Reset();
             Directory.CreateDirectory("Managed/Fonts");
             foreach (var name in new[] { "DejaVuSerif.ttf", "DejaVuSans-Bold.ttf" })
                 File.Copy("/usr/share/fonts/truetype/dejavu/" + name, "Managed/Fonts/" + name, true);
-            File.Delete("Managed/font.db");
-
             FontManager.Initialize();
             FontUtil_MovieDirector.UpdateFontDetailDatabase();
             FontUtil_MovieDirector.UpdateFontLangsDetail();
@@ -25,6 +19,17 @@ namespace Vision.Tests
             FontManager.RegisterFonts(FontUtil_MovieDirector.ListFont());
             FontManager.RegisterDefaultFont();
             FontManager.SortFonts();
+        }
+
+        // The start's font steps (ApplicationLauncher.workStart): each font file found in Managed/Fonts gets its row in Managed/font.db
+        // with a preview drawn by Managed/FontFilePreviewImageGenerator.exe and is listed by FontManager, and the default font
+        // (Managed/SourceHanSansCN.ttf) is registered as the Chinese fallback of every unknown font name.
+        [Fact]
+        public void StartRegistersTheFontsFound()
+        {
+            EngineHost.Reset();
+            File.Delete("Managed/font.db");
+            RunStartFontSteps();
 
             foreach (var (name, family) in new[] { ("DejaVuSerif.ttf", "DejaVu Serif"), ("DejaVuSans-Bold.ttf", "DejaVu Sans") })
             {

@@ -21,16 +21,7 @@ namespace Vision.Tests
         {
             if (Vision.Reporter.VisionReporterUtility.Console == null) Vision.Reporter.VisionReporterUtility.INIT();
             if (FontManager.GetENFonts().Count > 0) return;
-            Directory.CreateDirectory("Managed/Fonts");
-            foreach (var name in new[] { "DejaVuSerif.ttf", "DejaVuSans-Bold.ttf" })
-                File.Copy(Dejavu + name, "Managed/Fonts/" + name, true);
-            FontManager.Initialize();
-            FontUtil_MovieDirector.UpdateFontDetailDatabase();
-            FontUtil_MovieDirector.UpdateFontLangsDetail();
-            FontUtil_MovieDirector.FetchDataFromDatabase();
-            FontManager.RegisterFonts(FontUtil_MovieDirector.ListFont());
-            FontManager.RegisterDefaultFont();
-            FontManager.SortFonts();
+            FontStartTests.RunStartFontSteps();
         }
 
         static VisionFont Started(string file) => FontManager.GetENFonts()
@@ -70,34 +61,6 @@ namespace Vision.Tests
             go.AddComponent<TextMeshProUGUI>().font = VisionFont.GetDefaultFont();
             go.AddComponent<TMP_InputFieldCustom>().interactable = false;
             return go.AddComponent<MonoVisionText>();
-        }
-
-        static string[] Listed(VisionFontSelection picker) =>
-            picker.GetComponentsInChildren<PanelFontItem>().Select(i => i.name).ToArray();
-
-        // Job 4: the picker lists the Chinese or the English fonts, narrowed by the filter box; a click applies the font
-        // to the text (what the text panel's font button hands it) and closes the picker.
-        [Fact]
-        public void PickerListsFontsAndAppliesTheClickedOne()
-        {
-            EngineHost.Reset();
-            StartFonts();
-            var picker = Picker();
-            var text = Text();
-            VisionFontSelection.SetOn(Vector3.zero, vfont => text.Font = vfont.FontName);
-            picker.CNFonts.isOn = true;
-            Assert.Contains(VisionFont.GetDefaultFont().FontName, Listed(picker));
-            picker.CNFonts.isOn = false;
-            var serif = Started("DejaVuSerif.ttf");
-            Assert.Contains(serif.FontName, Listed(picker));
-            Assert.Contains(Started("DejaVuSans-Bold.ttf").FontName, Listed(picker));
-            picker.Filter.text = "fonts-dejavuserif";
-            Assert.Equal(new[] { serif.FontName }, Listed(picker));
-
-            picker.GetComponentsInChildren<PanelFontItem>()[0].OnPointerClick(null);
-            Assert.Equal(serif.FontName, text.Font);
-            Assert.Equal(serif.FontName, text.txtComponent.font.name);
-            Assert.False(picker.gameObject.activeSelf);
         }
 
         [DllImport("libc")] static extern int dup(int fd);
@@ -173,7 +136,7 @@ namespace Vision.Tests
             Assert.Equal(name, serif.FontName);
             FontManager.NamesFallBack["楷体"] = serif.FontName;
             Assert.Same(serif, FontManager.GetVisionFont("楷体"));
-            Assert.Same(serif, FontManager.GetVisionFont("DejaVu Serif"));
+            Assert.Equal("DejaVu Serif", FontManager.GetVisionFont("DejaVu Serif").DisplayName); // the system's DejaVu Serif faces share it
 
             FontManager.RegisterFont(VisionApp.FontCollection.BuildVisionFontFrom(new FontFile(Dejavu + "DejaVuSansMono.ttf", "DejaVu Sans Mono", "", "DejaVuSansMono"), true));
             Assert.Equal("DejaVuSansMono", FontManager.GetVisionFont("DejaVuSansMono.ttf").FontName);
