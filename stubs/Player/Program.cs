@@ -418,25 +418,26 @@ namespace Player
                 case "click":
                     var nth = Regex.Match(arg, @"^(.+?)(?:\[(\d+)\])?$"); // NAME[N]: the N-th (from 0) of several such buttons
                     string clicked = nth.Groups[1].Value;
-                    var button = UnityEngine.Object.FindObjectsOfType<UnityEngine.UI.Selectable>().Where(b => b is UnityEngine.EventSystems.IPointerClickHandler && b.IsInteractable() && (b.name == clicked || ("/" + PathOf(b.transform)).EndsWith("/" + clicked)))
-                        .Skip(nth.Groups[2].Success ? int.Parse(nth.Groups[2].Value) : 0).FirstOrDefault();
-                    if (button) ((UnityEngine.EventSystems.IPointerClickHandler)button).OnPointerClick(new UnityEngine.EventSystems.PointerEventData(UnityEngine.EventSystems.EventSystem.current));
-                    else if (UnityEngine.Object.FindObjectsOfType<MonoBehaviour>().FirstOrDefault(b => b is UnityEngine.EventSystems.IPointerDownHandler && !(b is UnityEngine.UI.Selectable) && (b.name == clicked || ("/" + PathOf(b.transform)).EndsWith("/" + clicked))) is UnityEngine.EventSystems.IPointerDownHandler pressed)
+                    int skip = nth.Groups[2].Success ? int.Parse(nth.Groups[2].Value) : 0;
+                    Func<Component, bool> named = b => ("/" + PathOf(b.transform)).EndsWith("/" + clicked);
+                    var pointer = new UnityEngine.EventSystems.PointerEventData(UnityEngine.EventSystems.EventSystem.current);
+                    var scripts = UnityEngine.Object.FindObjectsOfType<MonoBehaviour>().Where(b => !(b is UnityEngine.UI.Selectable) && named(b));
+                    var button = UnityEngine.Object.FindObjectsOfType<UnityEngine.UI.Selectable>().Where(b => b is UnityEngine.EventSystems.IPointerClickHandler && b.IsInteractable() && named(b))
+                        .Skip(skip).FirstOrDefault();
+                    if (button) ((UnityEngine.EventSystems.IPointerClickHandler)button).OnPointerClick(pointer);
+                    else if (scripts.OfType<UnityEngine.EventSystems.IPointerDownHandler>().FirstOrDefault() is UnityEngine.EventSystems.IPointerDownHandler pressed)
                     {
                         // an object that takes a press (a palette item): pressed, with the left button, released the next frame where the pointer is
-                        pressed.OnPointerDown(new UnityEngine.EventSystems.PointerEventData(UnityEngine.EventSystems.EventSystem.current));
-                        heldKeys = new[] { KeyCode.Mouse0 };
-                        Input.SetKey(KeyCode.Mouse0, true);
+                        pressed.OnPointerDown(pointer);
+                        PressLeftButton();
                     }
-                    else if (UnityEngine.Object.FindObjectsOfType<MonoBehaviour>().FirstOrDefault(b => b is UnityEngine.EventSystems.IPointerClickHandler && !(b is UnityEngine.UI.Selectable) && (b.name == clicked || ("/" + PathOf(b.transform)).EndsWith("/" + clicked))) is UnityEngine.EventSystems.IPointerClickHandler taken)
-                        taken.OnPointerClick(new UnityEngine.EventSystems.PointerEventData(UnityEngine.EventSystems.EventSystem.current)); // an object that takes a click (a switch)
-                    else if (UnityEngine.Object.FindObjectsOfType<MonoBehaviour>().Where(b => b is UnityEngine.EventSystems.IPointerEnterHandler && !(b is UnityEngine.UI.Selectable) && (b.name == clicked || ("/" + PathOf(b.transform)).EndsWith("/" + clicked)))
-                        .Skip(nth.Groups[2].Success ? int.Parse(nth.Groups[2].Value) : 0).FirstOrDefault() is UnityEngine.EventSystems.IPointerEnterHandler hovered)
+                    else if (scripts.OfType<UnityEngine.EventSystems.IPointerClickHandler>().FirstOrDefault() is UnityEngine.EventSystems.IPointerClickHandler taken)
+                        taken.OnPointerClick(pointer); // an object that takes a click (a switch)
+                    else if (scripts.OfType<UnityEngine.EventSystems.IPointerEnterHandler>().Skip(skip).FirstOrDefault() is UnityEngine.EventSystems.IPointerEnterHandler hovered)
                     {
                         // an object that watches the pointer (an item of a list): the pointer enters it and the left button is pressed on it, released the next frame
-                        hovered.OnPointerEnter(new UnityEngine.EventSystems.PointerEventData(UnityEngine.EventSystems.EventSystem.current));
-                        heldKeys = new[] { KeyCode.Mouse0 };
-                        Input.SetKey(KeyCode.Mouse0, true);
+                        hovered.OnPointerEnter(pointer);
+                        PressLeftButton();
                     }
                     else Console.WriteLine("[Player] no button to click: " + arg);
                     break;
@@ -448,8 +449,7 @@ namespace Player
                 case "mouse":
                     var xy = arg.Split(' ').Select(float.Parse).ToArray();
                     Input.SetMousePosition(new Vector3(xy[0], xy[1], 0));
-                    heldKeys = new[] { KeyCode.Mouse0 };
-                    Input.SetKey(KeyCode.Mouse0, true);
+                    PressLeftButton();
                     break;
                 case "drag":
                     var d = arg.Split(' ').Select(int.Parse).ToArray();
@@ -467,6 +467,13 @@ namespace Player
                     Environment.SetEnvironmentVariable("FILEBROWSER_ANSWER", arg.Length > 0 ? arg : "cancel");
                     break;
             }
+        }
+
+        /// <summary>The left mouse button held for this frame (released at the start of the next).</summary>
+        static void PressLeftButton()
+        {
+            heldKeys = new[] { KeyCode.Mouse0 };
+            Input.SetKey(KeyCode.Mouse0, true);
         }
 
         static string PathOf(Transform t) => t.parent ? PathOf(t.parent) + "/" + t.name : t.name;

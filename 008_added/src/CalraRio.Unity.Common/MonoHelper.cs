@@ -91,11 +91,7 @@ namespace CalraRio.Unity.Common
         /// <summary>
         /// 取物体上的组件，没有则添加
         /// </summary>
-        public static T RawComponent<T>(GameObject go) where T : Component
-        {
-            var c = go.GetComponent<T>();
-            return c ? c : go.AddComponent<T>();
-        }
+        public static T RawComponent<T>(GameObject go) where T : Component => go.transform.RawComponent<T>();
 
         /// <summary>
         /// 由 Vector2.ToString() 的文本（"(x, y)"）读回向量
