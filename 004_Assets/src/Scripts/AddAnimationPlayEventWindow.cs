@@ -83,7 +83,7 @@ public class AddAnimationPlayEventWindow : MonoBehaviour {
 
     private void submitAnimateAddRequest() {
         if (!string.IsNullOrEmpty(lastActive.ParmName)) {
-            if (lastActive.Type != AnimateOptionType.None) {
+            if (lastActive.Type != AnimateOptionType.Legacy) {
                 CreateAnimatorEventClip();
             }
             else {
@@ -189,7 +189,7 @@ public class AddAnimationPlayEventWindow : MonoBehaviour {
     }
     #endregion
     private void Select(AnimateOption animateOption) {
-        bool state = animateOption.Type != AnimateOptionType.None;
+        bool state = animateOption.Type != AnimateOptionType.Legacy;
         SetPanelState(state);
 
         if (state) {

@@ -99,7 +99,7 @@ public class ObjectPropertiesPanel : EditorPanel<ObjectPropertiesPanel>
         m_Property.Value = activeGameobject.transform;
         transformComponent.SetProperty(m_Property);
 
-        com.unity.anim.expose.AnimateController com = activeGameobject.GetComponent<MonoVisionPlayable>()?.TestAnimationStates();
+        AnimateController com = activeGameobject.GetComponent<MonoVisionPlayable>()?.TestAnimationStates();
         if (com)
         {
             animationsOption.SetOn(com);
