@@ -100,21 +100,24 @@ namespace Vision.Tests
             Assert.True(model.GetComponent<Animation>().IsPlaying("wave"));
         }
 
-        // 9.5. The model's "create animation" window adds a clip that plays one of its animations on a canvas and falls
-        // back to its idle one; a new-state clip sets its states.
+        // 9.5. The model's "create animation" window (refused while there is no canvas) adds a clip that plays one of its
+        // animations on a canvas and falls back to its idle one; a new-state clip sets its states.
         [Fact]
         public void ModelAnimationEventIsAddedAndDrivesItsStates()
         {
             var model = PlaceModel();
             var animation = model.GetComponent<Animation>();
-            var canvas = VisionApp.Builder.RestoreCanvas(new Vision.Module.VisionCanvas());
             Scene<VisionAnimationSystem>();
             var window = Scene<AddAnimationPlayEventWindow>();
+            var submit = window.transform.Find("submit").GetComponent<Button>();
             EngineHost.Step();
+            AddAnimationPlayEventWindow.SetOn(model.Controller);
+            Assert.False(submit.interactable); // no canvas (shot) to play it in yet
+            var canvas = VisionApp.Builder.RestoreCanvas(new Vision.Module.VisionCanvas());
             AddAnimationPlayEventWindow.SetOn(model.Controller);
             EngineHost.Step();
             window.GetComponentsInChildren<AnimationPlayOptionItem>().Single(i => i.Option.ParmName == "wave").toggle.isOn = true;
-            window.transform.Find("submit").GetComponent<Button>().onClick.Invoke();
+            submit.onClick.Invoke();
 
             var sent = (A_YA_Mvp_SendAnimationOption)VisionAnimationSystem.GetAnimationClips(canvas).Single().animate;
             Assert.Equal(model.GetUID(), sent.ItemUid);
