@@ -6,6 +6,7 @@ using Battlehub.RTEditor;
 using UnityEngine;
 using UnityEngine.UI;
 using v3dCharacter.Character;
+using Vision.Config;
 using Xunit;
 
 namespace Vision.Tests
@@ -13,17 +14,9 @@ namespace Vision.Tests
     /// <summary>The 3D side's timeline and subtitles (issue 11).</summary>
     public class TimelineTests
     {
-        static void Set(object target, string name, object value) =>
+        internal static void Set(object target, string name, object value) =>
             target.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).SetValue(target, value);
 
-        static T Add<T>(Component owner, string field) where T : Component
-        {
-            var go = new GameObject(field, typeof(RectTransform));
-            go.transform.SetParent(owner.transform, false);
-            var c = go.AddComponent<T>();
-            Set(owner, field, c);
-            return c;
-        }
 
         // An .srt file is read into a subtitle made by SubtitleManager; SeekTime shows the line for that time and none between.
         [Fact]
@@ -61,28 +54,8 @@ namespace Vision.Tests
         [Fact]
         public void TimelinePlaysPausesSeeksAndStopsAndTheGuiShowsTheTime()
         {
-            EngineHost.Reset();
-            EngineHost.RegisterAssetBundle("abc", new Dictionary<string, Object> { ["character"] = new GameObject("character"), ["data"] = ScriptableObject.CreateInstance<CharacterDataObject>() });
-            new GameObject("3d").tag = "3d";
-            new GameObject("2d").tag = "2d";
-            var root = new GameObject("Editor", typeof(RectTransform));
-            root.SetActive(false);
-            root.AddComponent<RuntimeEditor>();
-            var editor = root.AddComponent<VAEditor>();
-            Set(Add<CharacterAnimationsWindow>(editor, "m_CharAnimationsWindow"), "prefab", new GameObject("item").AddComponent<Button>());
-            var offset = Add<TimelineGUIOffset>(editor, "GUIOffset");
-            Set(editor, "StaticTimelines", new TimelineHierarchy[0]);
-            var gui = Add<TimelineManagerGUI>(editor, "GUI");
-            Add<Scrollbar>(Add<TimelineHeadContainer>(gui, "TimelineDrawer"), "Scroll");
-            foreach (var f in new[] { "ProviderRoot", "ProviderBody" }) Add<TimelineRulerProvider>(gui, f);
-            foreach (var f in new[] { "Play", "Pause", "Stop" }) Add<Button>(gui, f);
-            var text = Add<Text>(gui, "timeDetailText");
-            Add<Scrollbar>(gui, "TimePosition");
-            Add<TimelineFrameGUI>(gui, "FrameGUI");
-            Add<TimelineTextDrawer>(gui, "timeTxt");
-            Set(gui, "GUIOffset", offset);
-            root.SetActive(true);
-            EngineHost.Step();
+            var gui = Get<TimelineManagerGUI>(StartEditor(), "GUI");
+            var text = Get<Text>(gui, "timeDetailText");
             var frames = new List<float>();
             VAEditor.Time.FrameChanged.AddListener(frames.Add);
             Assert.Equal("时间 00:00:00:00 / 00:01:45:00", text.text);
@@ -108,6 +81,202 @@ namespace Vision.Tests
             Assert.Equal("时间 00:00:00:00 / 00:01:45:00", text.text);
         }
 
-        static void Click(Component owner, string field) => ((Button)owner.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(owner)).onClick.Invoke();
+        // A character's channel: entry and exit times and a move path from its menu (the path's points clicked on the ground,
+        // a long right press ends it), an animation from the animations window, lengthened in the clip's properties window;
+        // a seek poses the character on its path in its animation, playing takes it out after its exit time.
+        [Fact]
+        public void CharacterChannelTakesEntryExitAnimationAndPathAndTheTimelinePlaysThem()
+        {
+            var editor = StartEditor();
+            var ground = new GameObject("Ground").AddComponent<BoxCollider>();
+            ground.size = new Vector3(100, 1, 100);
+            ground.transform.position = new Vector3(0, -0.5f, 0);
+            Camera.main.transform.position = new Vector3(0, 20, 0);
+            Camera.main.transform.rotation = Quaternion.Euler(90, 0, 0); // looking down on the ground
+            var source = VADatabase.EnumCharacters()[0];
+            var character = Object.Instantiate(source.Character).AddComponent<CharacterBehaviour>();
+            character.init();
+            character.SetData(source.m_data_obj);
+            VAEditor.CreateCharacter(character);
+            EngineHost.Step(2);
+            var channel = ((TimelineGUI_Character)VAEditor.ActiveTimelines[0]).ChanelMain;
+
+            Menu(352, () => channel.ChanelClickIndex(1), "再当前时间出现"); // 1 s
+            Menu(852, () => channel.ChanelClickIndex(1), "当前时间退场"); // 6 s
+            Menu(452, () => channel.ChanelClickIndex(2), "插入动画"); // 2 s
+            Press(VAEditor.CharAnimationsWindow, "挥手");
+            var motion = channel.GetComponentInChildren<TimelineGUI_Character_ChannelKey_CharMotion>();
+            Menu(452, motion.Ev_RightClick, "调整时间长度");
+            var edit = Get<CharacterAnimationClipPropertiesEditWindow>(editor, "characterAnimationClipPropertiesEditWindow");
+            Get<InputField>(edit, "lengthField").text = "3";
+            Click(edit, "ok");
+            Assert.Equal(new Vector2(350, 300), new Vector2(motion.Rect.anchoredPosition.x, motion.Rect.sizeDelta.x)); // 2 s to 5 s
+
+            Menu(552, () => channel.ChanelClickIndex(1), "插入移动线路"); // 3 s
+            EngineHost.Step(20);
+            Input.SetMousePosition(Camera.main.WorldToScreenPoint(new Vector3(4, 0, 0)));
+            foreach (bool down in new[] { true, false }) { Input.SetMouseButton(0, down); EngineHost.Step(); }
+            Input.SetMouseButton(1, true);
+            EngineHost.Step(70);
+            Input.SetMouseButton(1, false);
+            Assert.Equal(2f, channel.GetComponentInChildren<TimelineGUI_Character_ChannelKey_CharMotivation>().Reference.Length, 3); // 4 m at 2 m/s
+
+            VAEditor.Time.SeekTime(0.5f);
+            Assert.False(character.gameObject.activeSelf);
+            VAEditor.Time.SeekTime(4f);
+            Assert.True(character.gameObject.activeSelf);
+            Assert.Equal(2f, character.transform.position.x, 2); // half way along the path
+            Assert.Equal(90f, character.transform.eulerAngles.y, 1);
+            Assert.True(character.GetComponent<Animator>().GetCurrentAnimatorStateInfo(0).IsName("wave"));
+            Click(Get<TimelineManagerGUI>(editor, "GUI"), "Play");
+            EngineHost.Step(132);
+            Assert.False(character.gameObject.activeSelf);
+        }
+
+        // Camera keys: the camera channel's menu keys the camera where it is at the start and, later, a move to where it is
+        // then; playing moves the camera between the two.
+        [Fact]
+        public void CameraKeysMoveTheCameraBetweenThemWhilePlaying()
+        {
+            var editor = StartEditor();
+            var channel = (TimelineGUI_Camera_Chanel)Get<TimelineHierarchy[]>(editor, "StaticTimelines")[0].Chanel;
+            var camera = Camera.main.transform;
+            camera.position = new Vector3(0, 1, -10);
+            Menu(252, channel.Ev__ShowMenu, "设置当前位置为初始位置");
+            camera.position = new Vector3(4, 1, -6);
+            Menu(652, channel.Ev__ShowMenu, "从上一节点运镜到此处"); // 4 s
+            Click(Get<TimelineManagerGUI>(editor, "GUI"), "Play");
+            EngineHost.Step(120);
+            Assert.True(Vector3.Distance(new Vector3(2, 1, -8), camera.position) < 0.01f, camera.position.ToString());
+        }
+
+        /// <summary>
+        /// The 3D editor as its scene holds it (VAEditor with its timeline GUI, its character and camera rows, the animations
+        /// and clip windows, the popup menu, the path editor, the properties panel, the main camera), started afresh: the
+        /// character list's bundle "abc" holds a character with parts Hat and Bag (hidden) and animations idle and wave.
+        /// </summary>
+        internal static VAEditor StartEditor()
+        {
+            EngineHost.Reset();
+            typeof(CharacterObjectDB).GetField("runinit", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, false); // a new start
+            Global.EditorConf = ScriptableObject.CreateInstance<EditorConfig>();
+            Set(Global.EditorConf, "Chinese", new List<WordsTranslate> { new WordsTranslate { Key = "wave", Words = "挥手" } });
+            var model = new GameObject("character");
+            new GameObject("Hat").transform.SetParent(model.transform);
+            var bag = new GameObject("Bag");
+            bag.transform.SetParent(model.transform);
+            bag.SetActive(false);
+            var clips = new[] { "idle", "wave" }.Select(n => new AnimationClip { name = n }).ToArray();
+            for (int i = 0; i < 2; i++) clips[i].SetCurve("", typeof(Transform), "localScale.x", AnimationCurve.Linear(0, 1, 2 - i / 2f, 1));
+            model.AddComponent<Animator>().runtimeAnimatorController = new RuntimeAnimatorController(clips,
+                clips.Select(c => new AnimatorControllerParameter { name = c.name, type = AnimatorControllerParameterType.Trigger }).ToArray());
+            var data = ScriptableObject.CreateInstance<CharacterDataObject>();
+            data.baseMotions = "idle";
+            data.CharacterSelections = new[] { new CharacterOptions { Hiden = new[] { "character/Hat" }, Shown = new[] { "character/Bag" } } };
+            data.CharacterDesciptions = new[] { "背包" };
+            EngineHost.RegisterAssetBundle("abc", new Dictionary<string, Object> { ["character"] = model, ["data"] = data });
+            new GameObject("3d").tag = "3d";
+            new GameObject("2d").tag = "2d";
+            new GameObject("Main Camera", typeof(Camera)).tag = "MainCamera";
+
+            var root = new GameObject("Editor", typeof(RectTransform));
+            root.SetActive(false);
+            root.AddComponent<RuntimeEditor>();
+            var editor = root.AddComponent<VAEditor>();
+            var animations = Add<CharacterAnimationsWindow>(editor, "m_CharAnimationsWindow");
+            Child<Text>(Add<Button>(animations, "prefab"), "Text");
+            var edit = Add<CharacterAnimationClipPropertiesEditWindow>(editor, "characterAnimationClipPropertiesEditWindow");
+            foreach (var f in new[] { "ok", "cancel" }) Add<Button>(edit, f);
+            Add<InputField>(edit, "lengthField");
+            var offset = Add<TimelineGUIOffset>(editor, "GUIOffset");
+            var gui = Add<TimelineManagerGUI>(editor, "GUI");
+            var drawer = Add<TimelineHeadContainer>(gui, "TimelineDrawer");
+            Add<Scrollbar>(drawer, "Scroll");
+            foreach (var f in new[] { "ProviderRoot", "ProviderBody" }) Add<TimelineRulerProvider>(gui, f);
+            foreach (var f in new[] { "Play", "Pause", "Stop" }) Add<Button>(gui, f);
+            Add<Text>(gui, "timeDetailText");
+            Add<Scrollbar>(gui, "TimePosition");
+            Add<TimelineFrameGUI>(gui, "FrameGUI");
+            Add<TimelineTextDrawer>(gui, "timeTxt");
+            Set(gui, "GUIOffset", offset);
+
+            // the character row and channel, as the timeline prefabs hold them
+            var pair = new TimelineChanelPair { type = "timeline_chars" };
+            using (EngineHost.CreatingAssets())
+            {
+                pair.Prefab = new GameObject("CharacterRow", typeof(RectTransform)).AddComponent<TimelineGUI_Character>();
+                var row = new GameObject("CharacterChannel", typeof(RectTransform)).AddComponent<TimelineGUI_Character_Chanel>();
+                foreach (var f in new[] { "startFlag", "endFlag", "keyRoot" }) Add<RectTransform>(row, f);
+                Add<Text>(Item<TimelineGUI_Character_ChannelKey_CharMotion>(row, "ds"), "txt");
+                var path = Item<TimelineGUI_Character_ChannelKey_CharMotivation>(row, "ds2");
+                Add<Text>(path, "txt");
+                foreach (var f in new[] { "bg", "left", "right" }) Add<Image>(path, f);
+                pair.PrefabChanel = row;
+            }
+            var prefabs = ScriptableObject.CreateInstance<TimelinePrefabs>();
+            Set(prefabs, "list", new List<TimelineChanelPair> { pair });
+            Set(drawer, "prefabProvider", prefabs);
+            Add<TimelineChanelContainer>(drawer, "ChanelContainer");
+            var cameraRow = Child<TimelineGUI_Camera>(editor, "CameraRow");
+            var cameraChannel = Add<TimelineGUI_Camera_Chanel>(cameraRow, "m_Chanel");
+            Add<RectTransform>(cameraChannel, "keyRoot");
+            Add<Text>(Item<TimelineGUI_Camera_ChanelKey_Flag>(cameraChannel, "ds"), "txt");
+            Set(cameraChannel, "offsetProvider", offset);
+            Set(editor, "StaticTimelines", new TimelineHierarchy[] { cameraRow });
+
+            var menuItem = Item<VisionPopupMenuItem>(Child<VisionPopupMenu>(editor, "PopupMenu"), "ds");
+            menuItem.gameObject.AddComponent<Button>();
+            Add<Image>(menuItem, "logoImg");
+            Add<Text>(menuItem, "txtField");
+            var paths = Child<PathEditor>(editor, "PathEditor");
+            Add<LineRenderer>(paths, "wayConnects");
+            Set(paths, "wayPrefab", new GameObject("Flag"));
+            var properties = Child<DynamicPropertiesDrawer>(editor, "Properties");
+            Set(properties, "nonObjectTips", new GameObject("Tips"));
+            root.SetActive(true);
+            EngineHost.Step(2); // the character list's bundle loads in the second frame
+            return editor;
+        }
+
+        /// <summary>The user opens a popup menu with the pointer at X (its time on the timeline) and presses its item.</summary>
+        static void Menu(float x, System.Action open, string item)
+        {
+            Input.SetMousePosition(new Vector3(x, 100));
+            open();
+            EngineHost.Step();
+            Press(Object.FindObjectOfType<VisionPopupMenu>(), item);
+        }
+
+        internal static void Press(Component panel, string text) =>
+            panel.GetComponentsInChildren<Text>().First(t => t.text == text).GetComponentInParent<Button>().onClick.Invoke();
+
+        internal static T Child<T>(Component parent, string name) where T : Component
+        {
+            var go = new GameObject(name, typeof(RectTransform));
+            go.transform.SetParent(parent.transform, false);
+            return go.GetComponent<T>() ?? go.AddComponent<T>();
+        }
+
+        internal static T Add<T>(Component owner, string field) where T : Component
+        {
+            var c = Child<T>(owner, field);
+            Set(owner, field, c);
+            return c;
+        }
+
+        /// <summary>A list's item prefab (its data struct's prefab, inactive, beside the items it is copied into).</summary>
+        internal static T Item<T>(Component owner, string field) where T : Component
+        {
+            var item = Child<T>(owner, typeof(T).Name);
+            var ds = Get<object>(owner, field);
+            ds.GetType().GetField("prefab").SetValue(ds, item);
+            item.gameObject.SetActive(false);
+            return item;
+        }
+
+        internal static T Get<T>(object target, string name) =>
+            (T)target.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).GetValue(target);
+
+        internal static void Click(Component owner, string field) => ((Button)owner.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(owner)).onClick.Invoke();
     }
 }

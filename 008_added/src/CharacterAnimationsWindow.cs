@@ -27,7 +27,7 @@ public class CharacterAnimationsWindow : MonoBehaviour
         {
             Button item = Instantiate(prefab, prefab.transform.parent);
             item.name = motion;
-            item.GetComponentInChildren<Text>().text = Global.EditorConf.GetTranslateCH(motion);
+            item.GetComponentInChildren<Text>(true).text = Global.EditorConf.GetTranslateCH(motion);
             item.onClick.AddListener(() => Pick(motion));
             item.gameObject.SetActive(true);
             items.Add(item);

@@ -12,7 +12,7 @@ public static class CharacterObjectDB
     static CharacterObject sample;
     static CharacterObjectDB()
     {
-        Conn = new SQLiteConnection("Data_RT\\characters.db", false);
+        Conn = new SQLiteConnection("Data_RT/characters.db", false);
         Initial();
     }
 
