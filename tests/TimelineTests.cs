@@ -17,7 +17,6 @@ namespace Vision.Tests
         internal static void Set(object target, string name, object value) =>
             target.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).SetValue(target, value);
 
-
         // An .srt file is read into a subtitle made by SubtitleManager; SeekTime shows the line for that time and none between.
         [Fact]
         public void SubtitleShowsTheSrtLineForTheTimeAndNoneBetween()
@@ -82,8 +81,8 @@ namespace Vision.Tests
         }
 
         // A character's channel: entry and exit times and a move path from its menu (the path's points clicked on the ground,
-        // a long right press ends it), an animation from the animations window, lengthened in the clip's properties window;
-        // a seek poses the character on its path in its animation, playing takes it out after its exit time.
+        // a long right press ends it), an animation from the animations window, lengthened in the clip's properties window
+        // and dragged on the channel; a seek poses the character on its path in its animation, playing takes it out after its exit time.
         [Fact]
         public void CharacterChannelTakesEntryExitAnimationAndPathAndTheTimelinePlaysThem()
         {
@@ -93,13 +92,8 @@ namespace Vision.Tests
             ground.transform.position = new Vector3(0, -0.5f, 0);
             Camera.main.transform.position = new Vector3(0, 20, 0);
             Camera.main.transform.rotation = Quaternion.Euler(90, 0, 0); // looking down on the ground
-            var source = VADatabase.EnumCharacters()[0];
-            var character = Object.Instantiate(source.Character).AddComponent<CharacterBehaviour>();
-            character.init();
-            character.SetData(source.m_data_obj);
-            VAEditor.CreateCharacter(character);
-            EngineHost.Step(2);
-            var channel = ((TimelineGUI_Character)VAEditor.ActiveTimelines[0]).ChanelMain;
+            var channel = PlaceCharacter();
+            var character = channel.TimelineGUI.Ctrl;
 
             Menu(352, () => channel.ChanelClickIndex(1), "再当前时间出现"); // 1 s
             Menu(852, () => channel.ChanelClickIndex(1), "当前时间退场"); // 6 s
@@ -111,6 +105,12 @@ namespace Vision.Tests
             Get<InputField>(edit, "lengthField").text = "3";
             Click(edit, "ok");
             Assert.Equal(new Vector2(350, 300), new Vector2(motion.Rect.anchoredPosition.x, motion.Rect.sizeDelta.x)); // 2 s to 5 s
+            var drag = new UnityEngine.EventSystems.PointerEventData(null) { pressPosition = new Vector2(602, 100), position = new Vector2(602, 100) };
+            motion.OnPointerDown(drag); // the key's middle, dragged 50 px on
+            drag.position = new Vector2(652, 100);
+            motion.OnDrag(drag);
+            motion.OnPointerUp(drag);
+            Assert.Equal(2.5f, motion.Reference.Start, 3);
 
             Menu(552, () => channel.ChanelClickIndex(1), "插入移动线路"); // 3 s
             EngineHost.Step(20);
@@ -131,6 +131,31 @@ namespace Vision.Tests
             Click(Get<TimelineManagerGUI>(editor, "GUI"), "Play");
             EngineHost.Step(132);
             Assert.False(character.gameObject.activeSelf);
+        }
+
+        // An animation inserted where it does not fit before the next one is refused (a message says so): the channel keeps one key.
+        [Fact]
+        public void AnimationThatDoesNotFitBeforeTheNextIsRefused()
+        {
+            StartEditor();
+            var channel = PlaceCharacter();
+            Menu(352, () => channel.ChanelClickIndex(2), "插入动画");
+            Press(VAEditor.CharAnimationsWindow, "挥手"); // 1 s to 2.5 s
+            Menu(302, () => channel.ChanelClickIndex(2), "插入动画");
+            Press(VAEditor.CharAnimationsWindow, "idle"); // 2 s long at 0.5 s, with 0.5 s free
+            Assert.Single(channel.GetComponentsInChildren<TimelineGUI_Character_ChannelKey_CharMotion>());
+        }
+
+        /// <summary>The character of the list placed as the import window places it; its timeline channel.</summary>
+        static TimelineGUI_Character_Chanel PlaceCharacter()
+        {
+            var source = VADatabase.EnumCharacters()[0];
+            var character = Object.Instantiate(source.Character).AddComponent<CharacterBehaviour>();
+            character.init();
+            character.SetData(source.m_data_obj);
+            VAEditor.CreateCharacter(character);
+            EngineHost.Step(2);
+            return ((TimelineGUI_Character)VAEditor.ActiveTimelines[0]).ChanelMain;
         }
 
         // Camera keys: the camera channel's menu keys the camera where it is at the start and, later, a move to where it is
