@@ -133,17 +133,20 @@ namespace Vision.Tests
             Assert.False(character.gameObject.activeSelf);
         }
 
-        // An animation inserted where it does not fit before the next one is refused (a message says so): the channel keeps one key.
+        // An animation inserted between two goes where it is inserted and leaves the next one where it is; one that does not fit
+        // before the next is refused (a message says so).
         [Fact]
-        public void AnimationThatDoesNotFitBeforeTheNextIsRefused()
+        public void AnimationInsertedBetweenTwoKeepsItsTimeAndTheNextOnesAndOneThatDoesNotFitIsRefused()
         {
             StartEditor();
             var channel = PlaceCharacter();
-            Menu(352, () => channel.ChanelClickIndex(2), "插入动画");
-            Press(VAEditor.CharAnimationsWindow, "挥手"); // 1 s to 2.5 s
-            Menu(302, () => channel.ChanelClickIndex(2), "插入动画");
-            Press(VAEditor.CharAnimationsWindow, "idle"); // 2 s long at 0.5 s, with 0.5 s free
-            Assert.Single(channel.GetComponentsInChildren<TimelineGUI_Character_ChannelKey_CharMotion>());
+            foreach (var (x, name) in new[] { (352, "挥手"), (852, "挥手"), (552, "idle"), (302, "idle") }) // at 1 s, 6 s, 3 s, 0.5 s
+            {
+                Menu(x, () => channel.ChanelClickIndex(2), "插入动画");
+                Press(VAEditor.CharAnimationsWindow, name);
+            }
+            var starts = channel.GetComponentsInChildren<TimelineGUI_Character_ChannelKey_CharMotion>().Select(k => k.Reference.Start);
+            Assert.Equal(new[] { 1f, 6f, 3f }, starts);
         }
 
         /// <summary>The character of the list placed as the import window places it; its timeline channel.</summary>

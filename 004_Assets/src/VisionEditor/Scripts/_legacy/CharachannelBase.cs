@@ -122,6 +122,7 @@ public class TimeChannel
         else//插入的动作不需要移位处理，只检查插入是否对后动作产生偏差
         {
             Next = Prior.Next;
+            clip.Offset = time - Prior.End;
             if (Next == null)//如果do-lock.prior时最末位动画时，无需担心撞到后续动画，改动作必为无人后置
             {
                 clip.Offset = time - Prior.End;
@@ -145,7 +146,7 @@ public class TimeChannel
 
                 clip.Next = Next;
                 Next.Prior = clip;
-                Next.Offset -= clip.End;
+                Next.Offset -= clip.End - Prior.End;
                 return true;
             }
             else if (Next.Offset >= clip.Length)//如果插入当前动画会撞到后一动画，但这个动画有足够的空间
@@ -158,7 +159,7 @@ public class TimeChannel
 
                 clip.Next = Next;
                 Next.Prior = clip;
-                Next.Offset -= clip.End;
+                Next.Offset -= clip.End - Prior.End;
                 return true;
             }
             else
