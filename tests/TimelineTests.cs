@@ -95,8 +95,8 @@ namespace Vision.Tests
             var channel = PlaceCharacter();
             var character = channel.TimelineGUI.Ctrl;
 
-            Menu(352, () => channel.ChanelClickIndex(1), "再当前时间出现"); // 1 s
             Menu(852, () => channel.ChanelClickIndex(1), "当前时间退场"); // 6 s
+            Menu(352, () => channel.ChanelClickIndex(1), "再当前时间出现"); // 1 s
             Menu(452, () => channel.ChanelClickIndex(2), "插入动画"); // 2 s
             Press(VAEditor.CharAnimationsWindow, "挥手");
             var motion = channel.GetComponentInChildren<TimelineGUI_Character_ChannelKey_CharMotion>();

@@ -5,11 +5,11 @@ public class Timeline_character : ITimeline
 {
     public int Index { get; set; }
 
-    public float Length { get; private set; }
+    public float Length => EndTime - StartTime;
 
     public float StartTime { get; set; }
 
-    public float EndTime { get => StartTime + Length; set => Length = value - StartTime; }
+    public float EndTime { get; set; }
 
     public ITimelineField[] Fields { get; set; }
 
@@ -22,7 +22,7 @@ public class Timeline_character : ITimeline
     public Timeline_character(float length)
     {
         StartTime = 0;
-        Length = length;
+        EndTime = length;
     }
 
     internal void SetChanel(TimelineGUI_Character_Chanel timelineGUI_Character_Chanel)
