@@ -136,7 +136,7 @@ namespace Vision.Tests
         // An animation inserted between two goes where it is inserted and leaves the next one where it is; one that does not fit
         // before the next is refused (a message says so).
         [Fact]
-        public void AnimationInsertedBetweenTwoKeepsItsTimeAndTheNextOnesAndOneThatDoesNotFitIsRefused()
+        public void AnimationInsertedBetweenTwoGoesWhereInsertedAndOneThatDoesNotFitIsRefused()
         {
             StartEditor();
             var channel = PlaceCharacter();
