@@ -17,18 +17,18 @@ namespace Vision.Tests
         const string Dejavu = "/usr/share/fonts/truetype/dejavu/";
 
         // The start's font steps (ApplicationLauncher.workStart) over Managed/Fonts, once per test process.
-        static void StartFonts()
+        internal static void StartFonts()
         {
             if (Vision.Reporter.VisionReporterUtility.Console == null) Vision.Reporter.VisionReporterUtility.INIT();
             if (FontManager.GetENFonts().Count > 0) return;
             FontStartTests.RunStartFontSteps();
         }
 
-        static VisionFont Started(string file) => FontManager.GetENFonts()
+        internal static VisionFont Started(string file) => FontManager.GetENFonts()
             .Find(f => VisionApp.FontCollection.GetFilePathByFontName(f.FontName) == Path.GetFullPath("Managed/Fonts/" + file)).GetVisionFont();
 
         // The persistent canvas' font picker as the scene holds it (its list's item prefab under a toggle group), then Init as the start does.
-        static VisionFontSelection Picker()
+        internal static VisionFontSelection Picker()
         {
             var go = new GameObject("UnityEngine.VisionFontSelection", typeof(RectTransform));
             var picker = go.AddComponent<VisionFontSelection>();
@@ -55,7 +55,7 @@ namespace Vision.Tests
         }
 
         // A text of the editor, in the default font.
-        static MonoVisionText Text()
+        internal static MonoVisionText Text()
         {
             var go = new GameObject("text", typeof(RectTransform));
             go.AddComponent<TextMeshProUGUI>().font = VisionFont.GetDefaultFont();
@@ -122,6 +122,40 @@ namespace Vision.Tests
             Assert.Contains("[MessageBox] : 该文件不是正常的字体文件，请检查是否损坏", said);
             Assert.False(File.Exists("Managed/Fonts/notes.ttf"));
             Assert.False(FontManager.HasVisionFont("notes"));
+        }
+
+        // Job 4: the picker lists the English fonts or, toggled, the Chinese ones, narrowed by the filter box; a font file the
+        // test adds (English only) is found by the filter in the English list alone, and a click on it gives the text that font.
+        [Fact]
+        public void PickerFiltersEachLanguageAndAClickAppliesTheFont()
+        {
+            EngineHost.Reset();
+            StartFonts();
+            File.Copy(Dejavu + "DejaVuSansMono-Oblique.ttf", "Managed/Fonts/PickerTestMono.ttf", true);
+            FontUtil_MovieDirector.UpdateFontDetailDatabase();
+            FontUtil_MovieDirector.FetchDataFromDatabase();
+            var found = FontUtil_MovieDirector.ListFont().Single(f => f.Source == Path.GetFullPath("Managed/Fonts/PickerTestMono.ttf"));
+            string name = found.GetFontName();
+            if (!FontManager.GetENFonts().Exists(f => f.FontName == name)) FontManager.RegisterFont(found); // as the start registers the fonts found
+            var picker = Picker();
+            var text = Text();
+            VisionFontSelection.SetOn(Vector3.zero, vfont => text.Font = vfont.FontName); // as the text panel's font button does
+            Func<string[]> listed = () => picker.GetComponentsInChildren<PanelFontItem>().Where(i => i.Reference != null).Select(i => i.name).ToArray();
+
+            picker.CNFonts.isOn = false;
+            picker.Filter.text = "pickertestmono";
+            Assert.Equal(new[] { name }, listed());
+            picker.CNFonts.isOn = true;
+            Assert.Empty(listed());
+            picker.Filter.text = VisionFont.GetDefaultFont().FontName;
+            Assert.Contains(VisionFont.GetDefaultFont().FontName, listed());
+
+            picker.CNFonts.isOn = false;
+            picker.Filter.text = "PickerTestMono";
+            picker.GetComponentsInChildren<PanelFontItem>().Single(i => i.name == name).OnPointerClick(null);
+            Assert.Equal(name, text.Font);
+            Assert.Equal("DejaVu Sans Mono", FontManager.GetDisplayName(text.Font));
+            Assert.False(picker.gameObject.activeSelf);
         }
 
         // Job 6: a text's font name is looked up by name, by the fallback table (FontRequestFallBack.cfg), without the file

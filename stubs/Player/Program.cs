@@ -8,14 +8,15 @@
 // standard input are the user's actions on the window, one at the start of each frame: "close" closes the window
 // (Unity then asks the program, as Application.Quit does); "click NAME" clicks the active, interactable button (or toggle) whose
 // object is named NAME (or whose path ends with /NAME; NAME[N]: the N-th of several, from 0), else presses the object of
-// that name that takes a press (a palette item) with the left button, released the next frame, else clicks the one that takes a click (a switch), else
+// that name that takes a press (a palette item) with the left button, released the next frame, else clicks the one that
+// takes a click (a switch), else drags out the one that is dragged (a preset, dropped where the pointer is), else
 // moves the pointer onto the one that watches it (a list item) and presses the left button there; "keys K1+K2..." holds
 // these KeyCodes for one frame (e.g. "keys LeftControl+S"); "mouse X Y" clicks the left mouse button at that screen
 // position (pressed for one frame); "drag X1 Y1 X2 Y2" presses it at X1 Y1, moves the pointer to X2 Y2 (as the window
 // was at the press) in two steps and releases it, a step a frame (user32 gets the cursor and the button, and a window
 // drag that it runs follows them); "file PATH" is what the user picks in the file dialogs that follow (none: cancel;
 // see stubs/FileBrowser); "answer BUTTON" is the button (Yes, No, Cancel, OK...) that the user presses in the next
-// message box (else its default).
+// message box (else its default); "type TEXT" types TEXT into the field that has the focus ("\n" in it: Return).
 // It runs in the program's working folder (the one holding Managed/); when started elsewhere it moves to its own folder.
 // As this machine's setting for the vendor's servers, it starts their stand-in (VendorApi/VendorApi.exe beside it) and
 // points the proxy at it, so that the code's URLs reach it as written (https too: it trusts the stand-in's certificate).
@@ -41,7 +42,7 @@ namespace Player
 
         /// <summary>The scenes' objects that the code looks up, each by its script.</summary>
         static readonly string[][] SceneObjects = { new[] { "ApplicationLauncher", "GlobalCanvas", "UnityEngine.VisionFontSelection>GlobalCanvas", "VisionControlBoxGlobal>GlobalCanvas", "VisionControlBox>GlobalCanvas", "ControlBoxUserConduct>VisionControlBox", "ButtonColor@LoginLabel>ControlBoxUserConduct" }, new[] { "VisionUpgradeWindow", "EwbManager", "HomePageEventHandler", "MenuGroup", "HomePageCreateProjectOptions", "HomePageOpenTemplate", "LastOpenTemplateListManager", "HomePageDownloadTemplate", "HomePageTemplateDownloadHandler", "EventSystems.EventSystem", "Canvas", "HomePageTitleBar>Canvas" },
-            new[] { "CameraView@Main Camera#MainCamera", "Vision2DEditorRaycaster@2D#2d", "Transform@3D#3d", "TextPropertiesPanel", "VisionEditorPanel", "VisionAnimationSystem", "EditorMenuTools", "UnityEngine.GroupPlayControl", "Evravel.ColorPicker",
+            new[] { "EventSystems.EventSystem", "CameraView@Main Camera#MainCamera", "Vision2DEditorRaycaster@2D#2d", "Transform@3D#3d", "TextPropertiesPanel", "VisionEditorPanel", "VisionAnimationSystem", "EditorMenuTools", "UnityEngine.GroupPlayControl", "Evravel.ColorPicker",
                 "PrefabAndPropertiesPanelController", "LocalImageCollectionsPanel", "TextPrefabsPanel", "EnviournmentSetting", "SkyboxPreviewPanel", "ImagePropertiesPanel", "MultipleTextPropertiesPanel", "MixedPropertiesPanel", "EditorPanelManager", "MainSettingPanel", "EditorPreview", "CanvasSettingPanel", "UserCustomLogoPanel", "SVGShapePanel", "SVGShapePropertiesPanel", "MutiMediaInsertPannel", "VideoPropertiesPanel", "DragDropDisplay", "SelectionRectangle", "AnimationSettingPanel", "AnimateEnumPanel", "AnimatePropertiesPanel" } };
 
         /// <summary>The prefabs that the program loads from Resources (path: script), blank but for their script and what it points to (also those that a scene's field points to, Links).</summary>
@@ -119,9 +120,14 @@ namespace Player
         /// <summary>The child objects (by their component) that an object or placeholder of a script holds, as the scene's objects do; a field of the script of that type points to it.</summary>
         static readonly Dictionary<string, Type[]> Children = new Dictionary<string, Type[]>
         {
-            ["UserSwitch"] = new[] { typeof(UnityEngine.UI.Text) }, ["Dropdown"] = new[] { typeof(UnityEngine.UI.Text) },
+            ["UserSwitch"] = new[] { typeof(UnityEngine.UI.Text) }, ["Dropdown"] = new[] { typeof(UnityEngine.UI.Text) }, ["InputField"] = new[] { typeof(UnityEngine.UI.Text) }, // the text it edits
             ["DragDropDisplay"] = new[] { typeof(TMPro.TextMeshProUGUI) }, // the dragged item's ghost: its picture (RawImage) or text
         };
+
+        /// <summary>Fields (Script.field) whose object lies under the object of another field of the script, with its name in the scene: "name>field".</summary>
+        static readonly Dictionary<string, string> Under = new[] { "TextPropertiesPanel", "MultipleTextPropertiesPanel" }.SelectMany(panel => new[] { "bold", "italic", "underline", "alignLeft", "alignCenter", "alignRight" }
+            .Select(toggle => ($"{panel}.{toggle}", (toggle == "italic" ? "italics" : toggle) + (toggle.StartsWith("align") ? ">m_AlignStyle" : ">m_FontStyle")))) // the style and alignment groups' toggles
+            .ToDictionary(e => e.Item1, e => e.Item2);
 
         static readonly System.Collections.Concurrent.ConcurrentQueue<string> userActions = new System.Collections.Concurrent.ConcurrentQueue<string>();
         static KeyCode[] heldKeys = new KeyCode[0];
@@ -312,6 +318,11 @@ namespace Player
                         var go = Placeholder(type, f.Name, parent);
                         if (Beside.TryGetValue(t.Name + "." + f.Name, out var beside))
                             foreach (var b in beside) go.AddComponent(b);
+                        if (Under.TryGetValue(t.Name + "." + f.Name, out var under))
+                        {
+                            go.name = under.Split('>')[0];
+                            go.transform.SetParent(((Component)t.GetField(under.Split('>')[1], Everything).GetValue(target)).transform, false);
+                        }
                         if (type == typeof(GameObject))
                         {
                             f.SetValue(target, go);
@@ -433,6 +444,12 @@ namespace Player
                     }
                     else if (scripts.OfType<UnityEngine.EventSystems.IPointerClickHandler>().FirstOrDefault() is UnityEngine.EventSystems.IPointerClickHandler taken)
                         taken.OnPointerClick(pointer); // an object that takes a click (a switch)
+                    else if (scripts.OfType<UnityEngine.EventSystems.IBeginDragHandler>().FirstOrDefault() is UnityEngine.EventSystems.IBeginDragHandler dragged)
+                    {
+                        // an object that is dragged out (a preset): its drag begins with the left button, released the next frame where the pointer is
+                        dragged.OnBeginDrag(pointer);
+                        PressLeftButton();
+                    }
                     else if (scripts.OfType<UnityEngine.EventSystems.IPointerEnterHandler>().Skip(skip).FirstOrDefault() is UnityEngine.EventSystems.IPointerEnterHandler hovered)
                     {
                         // an object that watches the pointer (an item of a list): the pointer enters it and the left button is pressed on it, released the next frame
@@ -459,6 +476,9 @@ namespace Player
                     pointerSteps.Enqueue(() => Pointer(left + (d[0] + d[2]) / 2, bottom - (d[1] + d[3]) / 2, null));
                     pointerSteps.Enqueue(() => Pointer(left + d[2], bottom - d[3], null));
                     pointerSteps.Enqueue(() => Pointer(left + d[2], bottom - d[3], false));
+                    break;
+                case "type":
+                    UnityEngine.Input.SetInputString(arg.Replace("\\n", "\n")); // what the user types this frame into the focused field ("\n": Return)
                     break;
                 case "answer":
                     Environment.SetEnvironmentVariable("MESSAGEBOX_ANSWER", arg);
