@@ -1,4 +1,4 @@
-using CalraRio.Graphics;
+using TMPro;
 using System.Collections.Generic;
 using UnityEngine;
 

@@ -1,4 +1,3 @@
-using CalraRio.Graphics;
 using System.Collections.Generic;
 
 public class TMPro_ShaderSDF : TMPro_ShaderPropertiesBase

@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using CalraRio.Graphics;
 
 public class TMPro_ShaderSDFMobile : TMPro_ShaderPropertiesBase
 {
