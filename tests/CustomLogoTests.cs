@@ -1,9 +1,15 @@
+using System;
+using System.Collections.Generic;
 using System.Drawing;
 using System.Drawing.Imaging;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Threading;
 using Ionic.Zip;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.UI;
 using Xunit;
 
 namespace Vision.Tests
@@ -57,6 +63,87 @@ namespace Vision.Tests
                     entry.Extract(file);
                 Assert.Equal(File.ReadAllBytes(png), CustomLogo.FromFile(vlf).logoData);
             }
+        }
+
+        static readonly Type player = Type.GetType("Player.Program, Player", true);
+
+        /// <summary>An object of the editor scene as the start makes and fills it (its placeholders, Beside, Children).</summary>
+        static T Scene<T>(Vector2 size) where T : Component
+        {
+            var go = (GameObject)player.GetMethod("Placeholder", BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, new object[] { typeof(T), typeof(T).Name, null });
+            ((RectTransform)go.transform).sizeDelta = size;
+            var component = go.AddComponent<T>();
+            player.GetMethod("Fill", BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, new object[] { component, go.transform, 0, new List<Component>() });
+            go.SetActive(true);
+            return component;
+        }
+
+        /// <summary>A project's logo (.fsv~/logo.vlf), selected in the logo panel's list, dragged from the panel's upper left corner towards its lower right.</summary>
+        static CustomLogoEdit DragLogo(out UserCustomLogoPanel panel, out string vlf)
+        {
+            EngineHost.Reset();
+            Directory.CreateDirectory(".fsv~");
+            foreach (var old in Directory.GetFiles(".fsv~", "*.vlf")) File.Delete(old);
+            string png = Path.GetFullPath("logo.png");
+            vlf = Path.GetFullPath(".fsv~/logo.vlf");
+            using (var bitmap = new Bitmap(40, 20)) bitmap.Save(png, ImageFormat.Png);
+            using (var stream = new CustomLogo(png).ToStream()) File.WriteAllBytes(vlf, ((MemoryStream)stream).ToArray());
+
+            panel = Scene<UserCustomLogoPanel>(new Vector2(600, 300));
+            EngineHost.Step();
+            panel.SetOn();
+            EngineHost.Step();
+            panel.GetComponentInChildren<CustomLogoHierarchy>().OnPointerClick(null);
+            Assert.True(EngineHost.RunUntil(() => CustomLogoEdit.selected, 30));
+            var edit = CustomLogoEdit.selected;
+            var drag = new PointerEventData(null) { pressPosition = Vector2.zero, position = new Vector2(550, -250) };
+            edit.OnPointerDown(drag);
+            edit.OnDrag(drag);
+            EngineHost.Step(2);
+            edit.OnPointerUp(drag);
+            return edit;
+        }
+
+        // A project's logo gets a url in the logo panel and is dragged to the lower right: that anchor cell and the offset
+        // from it are applied to its .vlf file; the preview's logo panel shows it there, and a click on it opens the url;
+        // selected again in the logo panel, the Delete key deletes the file.
+        [Fact]
+        public void LogoDraggedToACornerIsShownThereAndOpensItsUrl()
+        {
+            var edit = DragLogo(out var panel, out var vlf);
+            panel.transform.Find("urlInputField").GetComponent<InputField>().text = "example.com/logo";
+            Assert.Equal(TextAnchor.LowerRight, UserCustomLogoPanel.Logo.Anchor);
+            panel.Apply.onClick.Invoke();
+            CustomLogo saved = null;
+            for (int i = 0; i < 100 && saved?.url != "example.com/logo"; i++, Thread.Sleep(50))
+                try { saved = CustomLogo.FromFile(vlf); } catch (IOException) { }
+            Assert.Equal((TextAnchor.LowerRight, -50, 50), (saved.Anchor, saved.x, saved.y));
+
+            var preview = Scene<CustomLogoGuiPanel>(new Vector2(600, 300));
+            EngineHost.Step();
+            preview.Regen();
+            var shown = preview.GetComponentsInChildren<CustomLogoGui>().Single();
+            Assert.Equal(edit.transform.position, shown.transform.position);
+            shown.OnPointerClick(null);
+            Assert.Equal("http://example.com/logo", CalraRio.Windows.Opened.Last());
+
+            panel.SetOn();
+            EngineHost.Step();
+            panel.GetComponentInChildren<CustomLogoHierarchy>().OnPointerClick(null);
+            Assert.True(EngineHost.RunUntil(() => CustomLogoEdit.selected, 30));
+            Input.SetKey(KeyCode.Delete, true);
+            EngineHost.Step();
+            Input.SetKey(KeyCode.Delete, false);
+            Assert.False(File.Exists(vlf));
+        }
+
+        // An offset typed in the logo panel after a drag moves the logo on that axis only (the drag's offsets reach the logo).
+        [Fact]
+        public void OffsetTypedAfterADragMovesOnlyThatAxis()
+        {
+            var edit = DragLogo(out var panel, out _);
+            panel.transform.Find("offsetY").GetComponent<NumberBox>().SetValue(40);
+            Assert.Equal(new Vector2(-50, 40), edit.Rect.anchoredPosition);
         }
     }
 }

@@ -136,8 +136,8 @@ public class UserCustomLogoPanel : SettingPanel<UserCustomLogoPanel>
         if (rect == null)
             return;
         var anchor = rect.anchoredPosition;
-        offsetX.SetValue(anchor.x, false);
-        offsetY.SetValue(anchor.y, false);
+        offsetX.SetValue(anchor.x, true);
+        offsetY.SetValue(anchor.y, true);
 
         if (updateAnhor)
             TryUpdateAnchor(rect);

@@ -69,10 +69,11 @@ namespace Player
             ["ControlBoxUserConduct.LoginLabel"] = "LoginLabel",
         };
 
-        /// <summary>Serialized values (Script.field) that the scenes set.</summary>
+        /// <summary>Serialized values (Script.field, or Script.field.property: of the object the field points to) that the scenes set.</summary>
         static readonly Dictionary<string, object> Values = new Dictionary<string, object>
         {
             ["LimitedPanel.size"] = new Vector2(120, 90), // a page of thumbnails: their size
+            ["UserCustomLogoPanel.AnchorDropDownSet.options"] = Enumerable.Range(0, 9).Select(i => new UnityEngine.UI.Dropdown.OptionData(((TextAnchor)i).ToString())).ToList(), // the nine anchor cells
         };
 
         /// <summary>Serialized arrays (Script.field) and their elements' fields, "field=value ..." (see SetElements); the rest is filled as usual.</summary>
@@ -122,6 +123,7 @@ namespace Player
         {
             ["UserSwitch"] = new[] { typeof(UnityEngine.UI.Text) }, ["Dropdown"] = new[] { typeof(UnityEngine.UI.Text) },
             ["DragDropDisplay"] = new[] { typeof(TMPro.TextMeshProUGUI) }, // the dragged item's ghost: its picture (RawImage) or text
+            ["UserCustomLogoPanel"] = new[] { Type.GetType("AutoSizePanel, Assembly-CSharp", true) }, // the logo list
         };
 
         static readonly System.Collections.Concurrent.ConcurrentQueue<string> userActions = new System.Collections.Concurrent.ConcurrentQueue<string>();
@@ -319,6 +321,8 @@ namespace Player
                             continue;
                         }
                         var component = go.GetComponent(type) ?? go.AddComponent(type);
+                        foreach (var member in Values.Where(v => v.Key.StartsWith(t.Name + "." + f.Name + ".")))
+                            type.GetProperty(member.Key.Split('.')[2]).SetValue(component, member.Value);
                         foreach (var child in go.GetComponentsInChildren<UnityEngine.UI.Graphic>(true).Where(c => c.transform.parent == go.transform)) // Children
                             type.GetFields(Everything).FirstOrDefault(c => c.FieldType == child.GetType() && c.GetValue(component) == null)?.SetValue(component, child);
                         if (singleton)
