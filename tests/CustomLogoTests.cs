@@ -65,6 +65,25 @@ namespace Vision.Tests
             }
         }
 
+        // A project with a canvas and a logo linked to a site: the editor's preview shows the logo, and a click on it opens the site.
+        [Fact]
+        public void PreviewShowsTheProjectsLogoAndItsClickOpensTheUrl()
+        {
+            string path = ProjectTests.WriteProject("logo-preview.fsv"), png = Path.GetFullPath("logo.png");
+            using (var bitmap = new Bitmap(6, 3)) bitmap.Save(png, ImageFormat.Png);
+            var logo = new CustomLogo(png) { url = "example.com/logo" };
+            using (var zip = ZipFile.Read(path))
+            {
+                zip.AddEntry("logo.vlf", ((MemoryStream)logo.ToStream()).ToArray());
+                zip.Save();
+            }
+            var (_, log) = StartTests.RunPlayer("mode=high", line =>
+                line.Contains("[Player] scene 1 (HomePage) loaded") ? $"file {path}\nclick OpenExistProject" :
+                line.Contains("[Player] scene 2 (Editor) loaded") ? HomePageTests.Later("click PreviewAll\nfile\nclick logo.vlf") : null,
+                done: all => all.Contains("打开 http://example.com/logo"));
+            Assert.Contains("打开 http://example.com/logo", log);
+        }
+
         static readonly Type player = Type.GetType("Player.Program, Player", true);
 
         /// <summary>An object of the editor scene as the start makes and fills it (its placeholders, Beside, Children).</summary>
@@ -104,11 +123,11 @@ namespace Vision.Tests
             return edit;
         }
 
-        // A project's logo gets a url in the logo panel and is dragged to the lower right: that anchor cell and the offset
-        // from it are applied to its .vlf file; the preview's logo panel shows it there, and a click on it opens the url;
-        // selected again in the logo panel, the Delete key deletes the file.
+        // A project's logo gets a url in the logo panel and is dragged to the lower right: the url, that anchor cell and the
+        // offset from it are applied to its .vlf file; the preview's logo panel shows it there; selected again in the logo
+        // panel, the Delete key deletes the file.
         [Fact]
-        public void LogoDraggedToACornerIsShownThereAndOpensItsUrl()
+        public void LogoDraggedToACornerIsShownThereAndDeleted()
         {
             var edit = DragLogo(out var panel, out var vlf);
             panel.transform.Find("urlInputField").GetComponent<InputField>().text = "example.com/logo";
@@ -117,15 +136,13 @@ namespace Vision.Tests
             CustomLogo saved = null;
             for (int i = 0; i < 100 && saved?.url != "example.com/logo"; i++, Thread.Sleep(50))
                 try { saved = CustomLogo.FromFile(vlf); } catch (IOException) { }
-            Assert.Equal((TextAnchor.LowerRight, -50, 50), (saved.Anchor, saved.x, saved.y));
+            Assert.Equal(("example.com/logo", TextAnchor.LowerRight, -50, 50), (saved.url, saved.Anchor, saved.x, saved.y));
 
             var preview = Scene<CustomLogoGuiPanel>(new Vector2(600, 300));
             EngineHost.Step();
             preview.Regen();
             var shown = preview.GetComponentsInChildren<CustomLogoGui>().Single();
             Assert.Equal(edit.transform.position, shown.transform.position);
-            shown.OnPointerClick(null);
-            Assert.Equal("http://example.com/logo", CalraRio.Windows.Opened.Last());
 
             panel.SetOn();
             EngineHost.Step();
