@@ -43,7 +43,7 @@ namespace Player
         /// <summary>The scenes' objects that the code looks up, each by its script.</summary>
         static readonly string[][] SceneObjects = { new[] { "ApplicationLauncher", "GlobalCanvas", "UnityEngine.VisionFontSelection>GlobalCanvas", "VisionControlBoxGlobal>GlobalCanvas", "VisionControlBox>GlobalCanvas", "ControlBoxUserConduct>VisionControlBox", "ButtonColor@LoginLabel>ControlBoxUserConduct" }, new[] { "VisionUpgradeWindow", "EwbManager", "HomePageEventHandler", "MenuGroup", "HomePageCreateProjectOptions", "HomePageOpenTemplate", "LastOpenTemplateListManager", "HomePageDownloadTemplate", "HomePageTemplateDownloadHandler", "EventSystems.EventSystem", "Canvas", "HomePageTitleBar>Canvas" },
             new[] { "EventSystems.EventSystem", "CameraView@Main Camera#MainCamera", "Vision2DEditorRaycaster@2D#2d", "Transform@3D#3d", "TextPropertiesPanel", "VisionEditorPanel", "VisionAnimationSystem", "EditorMenuTools", "UnityEngine.GroupPlayControl", "Evravel.ColorPicker",
-                "PrefabAndPropertiesPanelController", "LocalImageCollectionsPanel", "TextPrefabsPanel", "EnviournmentSetting", "SkyboxPreviewPanel", "ImagePropertiesPanel", "MultipleTextPropertiesPanel", "MixedPropertiesPanel", "EditorPanelManager", "MainSettingPanel", "EditorPreview", "CanvasSettingPanel", "UserCustomLogoPanel", "SVGShapePanel", "SVGShapePropertiesPanel", "MutiMediaInsertPannel", "VideoPropertiesPanel", "DragDropDisplay", "SelectionRectangle", "AnimationSettingPanel", "AnimateEnumPanel", "AnimatePropertiesPanel" } };
+                "PrefabAndPropertiesPanelController", "LocalImageCollectionsPanel", "TextPrefabsPanel", "EnviournmentSetting", "SkyboxPreviewPanel", "ImagePropertiesPanel", "MultipleTextPropertiesPanel", "MixedPropertiesPanel", "EditorPanelManager", "MainSettingPanel", "EditorPreview", "CanvasSettingPanel", "UserCustomLogoPanel", "SVGShapePanel", "SVGShapePropertiesPanel", "MutiMediaInsertPannel", "VideoPropertiesPanel", "DragDropDisplay", "SelectionRectangle", "AnimationSettingPanel", "AnimateEnumPanel", "AnimatePropertiesPanel", "EditorSystem" } };
 
         /// <summary>The prefabs that the program loads from Resources (path: script), blank but for their script and what it points to (also those that a scene's field points to, Links).</summary>
         static readonly Dictionary<string, string> Prefabs = new Dictionary<string, string>
@@ -70,10 +70,11 @@ namespace Player
             ["ControlBoxUserConduct.LoginLabel"] = "LoginLabel",
         };
 
-        /// <summary>Serialized values (Script.field) that the scenes set.</summary>
+        /// <summary>Serialized values (Script.field, or Script.field.property: of the object the field points to) that the scenes set.</summary>
         static readonly Dictionary<string, object> Values = new Dictionary<string, object>
         {
             ["LimitedPanel.size"] = new Vector2(120, 90), // a page of thumbnails: their size
+            ["UserCustomLogoPanel.AnchorDropDownSet.options"] = Enumerable.Range(0, 9).Select(i => new UnityEngine.UI.Dropdown.OptionData(((TextAnchor)i).ToString())).ToList(), // the nine anchor cells
         };
 
         /// <summary>Serialized arrays (Script.field) and their elements' fields, "field=value ..." (see SetElements); the rest is filled as usual.</summary>
@@ -106,7 +107,7 @@ namespace Player
             ["MonoVisionSVG"] = new[] { typeof(UnityEngine.UI.RawImage) },
             ["MonoVisionVideo"] = new[] { typeof(UnityEngine.UI.RawImage) },
             ["MonoVisionText"] = new[] { typeof(TMPro.TMP_InputFieldCustom) },
-            ["CameraView"] = new[] { typeof(Camera) }, ["CameraDisplayerBridge"] = new[] { typeof(UnityEngine.UI.RawImage) },
+            ["CameraView"] = new[] { typeof(Camera) }, ["VisionCameraDirector"] = new[] { typeof(Camera) }, ["CameraDisplayerBridge"] = new[] { typeof(UnityEngine.UI.RawImage) },
             ["SkyboxInfoItem"] = new[] { typeof(UnityEngine.UI.Image) }, ["UIButton"] = new[] { typeof(UnityEngine.UI.Image) }, ["Vision2DEditorRaycaster"] = new[] { typeof(Canvas), typeof(UnityEngine.UI.GraphicRaycaster) },
             ["ButtonColor"] = new[] { typeof(UnityEngine.UI.Text) },
             ["EventSystem"] = new[] { typeof(UnityEngine.EventSystems.StandaloneInputModule) },
@@ -123,6 +124,7 @@ namespace Player
         {
             ["UserSwitch"] = new[] { typeof(UnityEngine.UI.Text) }, ["Dropdown"] = new[] { typeof(UnityEngine.UI.Text) }, ["InputField"] = new[] { typeof(UnityEngine.UI.Text) }, // the text it edits
             ["DragDropDisplay"] = new[] { typeof(TMPro.TextMeshProUGUI) }, // the dragged item's ghost: its picture (RawImage) or text
+            ["UserCustomLogoPanel"] = new[] { Type.GetType("AutoSizePanel, Assembly-CSharp", true) }, // the logo list
         };
 
         /// <summary>Fields (Script.field) whose object lies under the object of another field of the script, with its name in the scene: "name>field".</summary>
@@ -330,6 +332,8 @@ namespace Player
                             continue;
                         }
                         var component = go.GetComponent(type) ?? go.AddComponent(type);
+                        foreach (var member in Values.Where(v => v.Key.StartsWith(t.Name + "." + f.Name + ".")))
+                            type.GetProperty(member.Key.Split('.')[2]).SetValue(component, member.Value);
                         foreach (var child in go.GetComponentsInChildren<UnityEngine.UI.Graphic>(true).Where(c => c.transform.parent == go.transform)) // Children
                             type.GetFields(Everything).FirstOrDefault(c => c.FieldType == child.GetType() && c.GetValue(component) == null)?.SetValue(component, child);
                         if (singleton)
