@@ -34,5 +34,24 @@ namespace Vision.Tests
             Assert.Equal(240f, shape.Width);
             Assert.Equal(160f, shape.Height);
         }
+
+        // The shape just added is selected: its properties panel sets the stroke's width, the fill's colour (picker's hex box)
+        // and alpha; the project saved holds the new style.
+        [Fact]
+        public void ShapePanelEditsTheStyle()
+        {
+            string saved = Path.Combine(Path.GetTempPath(), "vision-shape-tests", "styled.fsv"), panel = "SVGShapePropertiesPanel/";
+            Directory.CreateDirectory(Path.GetDirectoryName(saved));
+            File.Delete(saved);
+            var (_, log) = StartTests.RunPlayer("mode=high", line =>
+                line.Contains("[Player] scene 1 (HomePage) loaded") ? "click CreateNewVisionProject\nclick CreateEmpty" :
+                line.Contains("[Player] scene 2 (Editor) loaded") ? "click CreateNew\nclick group/toggle[8]\nclick SvgShape_DoubleArrowHorizontal" :
+                line == "[Player] click SvgShape_DoubleArrowHorizontal" ? HomePageTests.Later($"type {panel}StrokeSize/InputField 6\nclick {panel}FillColor\ntype HexColorTxt 3366CC\nclick ColorPicker/submit\ntype {panel}FillAlpha/InputField 0.5\nfile {saved}\nkeys LeftControl+S") : null,
+                done: _ => File.Exists(saved) && ZipFile.IsZipFile(saved, true));
+
+            var style = ProjectTests.ReadProject(saved).Data.Single().Shapes.Single().svgModule.Style;
+            Assert.Equal(6f, style.Width);
+            Assert.True(style.fill == new UnityEngine.Color(0.2f, 0.4f, 0.8f, 0.5f), style.fill.ToString());
+        }
     }
 }

@@ -2,16 +2,19 @@ using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Security.Cryptography;
+using System.Text.RegularExpressions;
 using Ionic.Zip;
+using NAudio.Wave;
 using Xunit;
 
 namespace Vision.Tests
 {
-    /// <summary>Videos (issue 8, job 4), run from the start (the Player) with the editor's buttons and keys.</summary>
+    /// <summary>Videos and music (issue 8, jobs 4 and 5), run from the start (the Player) with the editor's buttons and keys.</summary>
     public class VideoTests
     {
         // 4. The multimedia panel's button inserts the .mp4 picked in the file dialog into the selected canvas: ffmpeg gives its
-        // size, its file goes to Media/ by its MD5 and the saved project holds both; a file that ffmpeg cannot read adds nothing.
+        // size, its file goes to Media/ by its MD5 and the saved project holds both; a file that ffmpeg cannot read is refused with
+        // ffmpeg's message, before it is copied: nothing is added.
         [Fact]
         public void VideoIsInsertedAndSavedWithItsFile()
         {
@@ -21,9 +24,8 @@ namespace Vision.Tests
             using (var ffmpeg = Process.Start(new ProcessStartInfo("ffmpeg", $"-loglevel error -f lavfi -i testsrc=size=64x48:rate=10 -f lavfi -i sine -t 1 -shortest \"{mp4}\"") { UseShellExecute = false }))
                 ffmpeg.WaitForExit();
             File.WriteAllText(bad, "not a video");
-            string md5;
-            using (var stream = File.OpenRead(mp4))
-                md5 = string.Concat(MD5.Create().ComputeHash(stream).Select(b => b.ToString("X2"))) + ".mp4";
+            string md5 = Md5(mp4), badMd5 = Md5(bad);
+            File.Delete(Path.Combine("Media", badMd5));
 
             int restored = 0; // "0": InitializeScene's log once the project is restored
             var (_, log) = StartTests.RunPlayer("mode=high", line =>
@@ -38,8 +40,42 @@ namespace Vision.Tests
             Assert.True(File.Exists(Path.Combine("Media", md5)));
             using (var zip = ZipFile.Read(path))
                 Assert.Equal(new FileInfo(mp4).Length, zip[md5].UncompressedSize);
-            Assert.Contains("[FileBrowser] -> " + bad, log); // handed to the program, which added nothing for it
+            Assert.Contains("Invalid data found when processing input", log); // ffmpeg's message, after the file was handed to the program
+            Assert.True(log.IndexOf("[FileBrowser] -> " + bad) < log.IndexOf("Invalid data found when processing input"), log);
+            Assert.False(File.Exists(Path.Combine("Media", badMd5)));
             Assert.DoesNotContain("Unable fetch video component.", log);
+        }
+
+        static string Md5(string file)
+        {
+            using (var stream = File.OpenRead(file))
+                return string.Concat(MD5.Create().ComputeHash(stream).Select(b => b.ToString("X2"))) + ".mp4";
+        }
+
+        // 5. A project's background music (____bgm: its file, looped) plays in the preview through NAudio on the sound device,
+        // round and round (LoopStream) until the preview is left: the device plays far more than the file holds.
+        [Fact]
+        public void BackgroundMusicLoopsInThePreview()
+        {
+            string path = ProjectTests.WriteProject("music.fsv"), wav = Path.Combine(Path.GetDirectoryName(path), "music.wav");
+            using (var writer = new WaveFileWriter(wav, new WaveFormat(8000, 16, 1)))
+                writer.Write(new byte[4000], 0, 4000); // a quarter of a second
+            using (var zip = ZipFile.Read(path))
+            {
+                zip.AddEntry("music.wav", File.ReadAllBytes(wav));
+                zip.AddEntry("____bgm", "{\"fileName\":\".fsv~/music.wav\",\"LoopPlay\":true,\"Volume\":0.5}");
+                zip.Save();
+            }
+            int restored = 0;
+            var (_, log) = StartTests.RunPlayer("mode=high", line =>
+                line.Contains("[Player] scene 1 (HomePage) loaded") ? $"file {path}\nclick OpenExistProject" :
+                line == "0" && ++restored == 1 ? "click PreviewAll" :
+                line == "Play" ? HomePageTests.Later(HomePageTests.Later("keys Escape")) : null, done: all => all.Contains("[winmm] device closed"));
+
+            Assert.Contains("[winmm] device opened: 8000 Hz, 1 channels, 16 bits", log);
+            var played = Regex.Match(log, @"\[winmm\] device closed: (\d+) bytes played");
+            Assert.True(played.Success && long.Parse(played.Groups[1].Value) > 4 * 4000, log);
+            Assert.True(played.Index > log.IndexOf("[Player] keys Escape"), log);
         }
     }
 }

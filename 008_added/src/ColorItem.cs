@@ -31,7 +31,7 @@ public class ColorItem : MonoBehaviour, IPointerClickHandler
         }
     }
 
-    static ColorItem s_Picking; // 取色器当前为之取色的颜色项
+    static Component s_Picking; // 取色器当前为之取色的颜色项（类型取 Component：本类型的静态字段是单例脚本的标志）
 
     public void OnPointerClick(PointerEventData eventData)
     {

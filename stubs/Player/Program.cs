@@ -13,9 +13,9 @@
 // these KeyCodes for one frame (e.g. "keys LeftControl+S"); "mouse X Y" clicks the left mouse button at that screen
 // position (pressed for one frame); "drag X1 Y1 X2 Y2" presses it at X1 Y1, moves the pointer to X2 Y2 (as the window
 // was at the press) in two steps and releases it, a step a frame (user32 gets the cursor and the button, and a window
-// drag that it runs follows them); "file PATH" is what the user picks in the file dialogs that follow (none: cancel;
-// see stubs/FileBrowser); "answer BUTTON" is the button (Yes, No, Cancel, OK...) that the user presses in the next
-// message box (else its default).
+// drag that it runs follows them); "type NAME TEXT" types TEXT into the active input field NAME (named as above) and
+// leaves it; "file PATH" is what the user picks in the file dialogs that follow (none: cancel; see stubs/FileBrowser);
+// "answer BUTTON" is the button (Yes, No, Cancel, OK...) that the user presses in the next message box (else its default).
 // It runs in the program's working folder (the one holding Managed/); when started elsewhere it moves to its own folder.
 // As this machine's setting for the vendor's servers, it starts their stand-in (VendorApi/VendorApi.exe beside it) and
 // points the proxy at it, so that the code's URLs reach it as written (https too: it trusts the stand-in's certificate).
@@ -42,7 +42,7 @@ namespace Player
         /// <summary>The scenes' objects that the code looks up, each by its script.</summary>
         static readonly string[][] SceneObjects = { new[] { "ApplicationLauncher", "GlobalCanvas", "UnityEngine.VisionFontSelection>GlobalCanvas", "VisionControlBoxGlobal>GlobalCanvas", "VisionControlBox>GlobalCanvas", "ControlBoxUserConduct>VisionControlBox", "ButtonColor@LoginLabel>ControlBoxUserConduct" }, new[] { "VisionUpgradeWindow", "EwbManager", "HomePageEventHandler", "MenuGroup", "HomePageCreateProjectOptions", "HomePageOpenTemplate", "LastOpenTemplateListManager", "HomePageDownloadTemplate", "HomePageTemplateDownloadHandler", "EventSystems.EventSystem", "Canvas", "HomePageTitleBar>Canvas" },
             new[] { "CameraView@Main Camera#MainCamera", "Vision2DEditorRaycaster@2D#2d", "Transform@3D#3d", "TextPropertiesPanel", "VisionEditorPanel", "VisionAnimationSystem", "EditorMenuTools", "UnityEngine.GroupPlayControl", "Evravel.ColorPicker",
-                "PrefabAndPropertiesPanelController", "LocalImageCollectionsPanel", "TextPrefabsPanel", "EnviournmentSetting", "SkyboxPreviewPanel", "ImagePropertiesPanel", "MultipleTextPropertiesPanel", "MixedPropertiesPanel", "EditorPanelManager", "MainSettingPanel", "EditorPreview", "CanvasSettingPanel", "UserCustomLogoPanel", "SVGShapePanel", "SVGShapePropertiesPanel", "MutiMediaInsertPannel", "VideoPropertiesPanel", "DragDropDisplay", "SelectionRectangle", "AnimationSettingPanel", "AnimateEnumPanel", "AnimatePropertiesPanel" } };
+                "PrefabAndPropertiesPanelController", "LocalImageCollectionsPanel", "TextPrefabsPanel", "EnviournmentSetting", "SkyboxPreviewPanel", "ImagePropertiesPanel", "MultipleTextPropertiesPanel", "MixedPropertiesPanel", "EditorPanelManager", "MainSettingPanel", "EditorPreview", "EditorSystem", "CanvasSettingPanel", "UserCustomLogoPanel", "SVGShapePanel", "SVGShapePropertiesPanel", "MutiMediaInsertPannel", "VideoPropertiesPanel", "DragDropDisplay", "SelectionRectangle", "AnimationSettingPanel", "AnimateEnumPanel", "AnimatePropertiesPanel" } };
 
         /// <summary>The prefabs that the program loads from Resources (path: script), blank but for their script and what it points to (also those that a scene's field points to, Links).</summary>
         static readonly Dictionary<string, string> Prefabs = new Dictionary<string, string>
@@ -105,7 +105,8 @@ namespace Player
             ["MonoVisionSVG"] = new[] { typeof(UnityEngine.UI.RawImage) },
             ["MonoVisionVideo"] = new[] { typeof(UnityEngine.UI.RawImage) },
             ["MonoVisionText"] = new[] { typeof(TMPro.TMP_InputFieldCustom) },
-            ["CameraView"] = new[] { typeof(Camera) }, ["CameraDisplayerBridge"] = new[] { typeof(UnityEngine.UI.RawImage) },
+            ["CameraView"] = new[] { typeof(Camera) }, ["EditorPreview.director"] = new[] { typeof(Camera) }, // the preview's camera
+            ["CameraDisplayerBridge"] = new[] { typeof(UnityEngine.UI.RawImage) },
             ["SkyboxInfoItem"] = new[] { typeof(UnityEngine.UI.Image) }, ["UIButton"] = new[] { typeof(UnityEngine.UI.Image) }, ["Vision2DEditorRaycaster"] = new[] { typeof(Canvas), typeof(UnityEngine.UI.GraphicRaycaster) },
             ["ButtonColor"] = new[] { typeof(UnityEngine.UI.Text) },
             ["EventSystem"] = new[] { typeof(UnityEngine.EventSystems.StandaloneInputModule) },
@@ -113,7 +114,7 @@ namespace Player
             ["HomePageTitleBar"] = new[] { typeof(UnityEngine.UI.Image) },
             ["CustomLogoEdit"] = new[] { typeof(UnityEngine.UI.RawImage) },
             ["AnimateEnumPanel"] = new[] { typeof(UnityEngine.UI.ToggleGroup) }, ["AnimateEnumPanel.fan"] = new[] { typeof(UnityEngine.UI.Toggle) }, // the catalogue's tabs
-            ["VisionAnimateInfoPreview"] = new[] { typeof(UnityEngine.UI.Image) },
+            ["VisionAnimateInfoPreview"] = new[] { typeof(UnityEngine.UI.Image) }, ["ColorBlockItem.btn"] = new[] { typeof(UnityEngine.UI.Image) }, // a used colour's swatch
         };
 
         /// <summary>The child objects (by their component) that an object or placeholder of a script holds, as the scene's objects do; a field of the script of that type points to it.</summary>
@@ -459,6 +460,13 @@ namespace Player
                     pointerSteps.Enqueue(() => Pointer(left + (d[0] + d[2]) / 2, bottom - (d[1] + d[3]) / 2, null));
                     pointerSteps.Enqueue(() => Pointer(left + d[2], bottom - d[3], null));
                     pointerSteps.Enqueue(() => Pointer(left + d[2], bottom - d[3], false));
+                    break;
+                case "type":
+                    // "type NAME TEXT": the user types TEXT into the active input field named NAME (or whose path ends with /NAME) and leaves it
+                    var typed = arg.Split(new[] { ' ' }, 2);
+                    var input = UnityEngine.Object.FindObjectsOfType<UnityEngine.UI.InputField>().FirstOrDefault(f => f.IsInteractable() && ("/" + PathOf(f.transform)).EndsWith("/" + typed[0]));
+                    if (input) { input.text = typed[1]; input.onEndEdit.Invoke(input.text); }
+                    else Console.WriteLine("[Player] no input field: " + typed[0]);
                     break;
                 case "answer":
                     Environment.SetEnvironmentVariable("MESSAGEBOX_ANSWER", arg);

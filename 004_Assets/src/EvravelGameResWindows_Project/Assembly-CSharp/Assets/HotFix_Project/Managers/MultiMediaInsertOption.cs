@@ -24,6 +24,7 @@ public class MultiMediaInsertOption
     private static VisionVideo CreateVideoDataByVideoFile(string videofile)
     {
         videoInfoSimple info = AudioMixTools.GetSimpleVideoInfo(videofile);
+        if (info == null) throw new System.IO.InvalidDataException(AudioMixTools.GetMediaInfo(videofile));
         MultiMedia md5info = MediaManager.GetMediaInfo(videofile);
         return new VisionVideo()
         {

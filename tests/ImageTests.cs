@@ -1,0 +1,105 @@
+using System.Drawing;
+using System.Drawing.Imaging;
+using System.IO;
+using System.Linq;
+using Ionic.Zip;
+using UnityEngine;
+using UnityEngine.UI;
+using VisionManager.Assets.Image;
+using Vision.Tools.Security;
+using Xunit;
+
+namespace Vision.Tests
+{
+    /// <summary>Images (issue 8, jobs 1 and 2), run from the start (the Player) with the editor's buttons and boxes.</summary>
+    public class ImageTests
+    {
+        static string Png(string folder, string name, int width, int height)
+        {
+            string png = Path.Combine(folder, name);
+            using (var bitmap = new Bitmap(width, height))
+                bitmap.Save(png, ImageFormat.Png);
+            return png;
+        }
+
+        // 1. An image uploaded into a new canvas is selected, replaced by another file (30x10) and edited in the image
+        // panel: native size, a height, keep aspect, position, colour (picker's hex box), alpha, rotation, flip; all saved.
+        // ("Image0 BY 2": the image's object, named by MonoVisionImage after its place and its canvas's group index.)
+        [Fact]
+        public void ImageIsInsertedReplacedAndEdited()
+        {
+            string path = ProjectTests.WriteProject("image.fsv"), folder = Path.GetDirectoryName(path);
+            string first = Png(folder, "first.png", 16, 8), second = Png(folder, "second.png", 30, 10);
+            string crc = sha_1.Get_SHA1(File.ReadAllBytes(second)), panel = "ImagePropertiesPanel/";
+            int restored = 0; // "0": InitializeScene's log once the project is restored
+            var (_, log) = StartTests.RunPlayer("mode=high", line =>
+                line.Contains("[Player] scene 1 (HomePage) loaded") ? $"file {path}\nclick OpenExistProject" :
+                line == "0" && ++restored == 1 ? $"click CreateNew\nclick toggle[0]\nfile {first}\nclick Upload" :
+                line.Contains("[FileBrowser] -> " + first) ? HomePageTests.Later($"click Image0 BY 2\nfile {second}\nclick ChoseFileInstead") :
+                line.Contains("[FileBrowser] -> " + second) ? HomePageTests.Later($"click setNativeSize\ntype {panel}SizeY/InputField 40\nclick setScaleSize\n" +
+                    $"type {panel}PositionX/InputField 0.25\ntype {panel}PositionY/InputField -0.125\nclick {panel}Color\ntype HexColorTxt 3366CC\nclick ColorPicker/submit\n" +
+                    $"type {panel}Alpha/InputField 0.5\ntype {panel}EulerAngleZ/InputField 30\nclick HorizonFlip\nkeys LeftControl+S\nclose") : null);
+
+            var canvas = ProjectTests.ReadProject(path).Data[1];
+            var image = canvas.Images.Single();
+            Assert.Equal(crc, image.ImageCRC);
+            using (var zip = ZipFile.Read(path))
+                Assert.True(zip.ContainsEntry(crc + ".img"), log);
+            Assert.Equal(47.434f, image.SizeDelta.x, 2); // 30x10 at the size of 30x40
+            Assert.Equal(15.811f, image.SizeDelta.y, 2);
+            var position = image.location.Position - canvas.Canvas.location.Position; // the canvas turned nowhere
+            Assert.Equal(new[] { 0.25f, -0.125f, 30f }, new[] { position.x, position.y, (float)System.Math.Round(image.location.EulerAngles.z, 4) });
+            Assert.True(image.ImageColor == new UnityEngine.Color(0.2f, 0.4f, 0.8f, 0.5f), image.ImageColor.ToString()); // Color's ==: to within 1e-5
+            Assert.True(image.HorizonFlip && !image.VerticalFlip);
+        }
+
+        // 2. The picture list is fetched from the vendor (taxonomy, then a page), and the address of one of its pictures,
+        // downloaded in the image panel, adds that picture to the selected canvas; it is saved with the project.
+        [Fact]
+        public void PictureDownloadedIsAddedToTheCanvas()
+        {
+            string path = ProjectTests.WriteProject("picture.fsv"), url = "http://files.example/vision3d/pictures/sky.png";
+            string crc = sha_1.Get_SHA1(File.ReadAllBytes(Path.Combine("VendorApi", "data", "files.example", "vision3d", "pictures", "sky.png")));
+            int restored = 0;
+            var (_, log) = StartTests.RunPlayer("mode=high", line =>
+                line.Contains("[Player] scene 1 (HomePage) loaded") ? $"file {path}\nclick OpenExistProject" :
+                line == "0" && ++restored == 1 ? $"click CreateNew\nclick toggle[0]\ntype AddressInputField {url}\nclick Download" :
+                line.Contains($"GET {url} -> 200") ? HomePageTests.Later("keys LeftControl+S\nclose") : null);
+
+            Assert.Contains("GET http://images.example/client/resource/fsvs-picture/taxonomy -> 200", log);
+            Assert.Contains("GET http://images.example/client/resource/fsvs-picture?catid=", log);
+            Assert.Equal(crc, ProjectTests.ReadProject(path).Data[1].Images.Single().ImageCRC);
+            using (var zip = ZipFile.Read(path))
+                Assert.True(zip.ContainsEntry(crc + ".img"));
+        }
+
+        // 2. The image library's local page: each image of the program's assets (one loaded from a file) gets an item of
+        // the container (a copy of its hidden prefab), showing its thumbnail and its file's name.
+        [Fact]
+        public void LocalImagesAreListed()
+        {
+            EngineHost.Reset();
+            Assert.True(ImageAsset.CreateFromFile(Png(Path.GetTempPath(), "local.png", 12, 6), out var asset));
+            VisionApp.assets.AddImage(asset);
+            var go = new GameObject("ImagesContainer", typeof(RectTransform));
+            go.SetActive(false);
+            var container = go.AddComponent<ImageItemsContainer>();
+            var panel = PropertyTests.Child<LimitedPanel>(go, "Container");
+            PropertyTests.SetSerialized(panel, "size", new Vector2(120, 90));
+            var prefab = PropertyTests.Child<GraphicPreviewItem>(panel.gameObject, "prefab");
+            PropertyTests.SetSerialized(prefab, "preview", PropertyTests.Child<RawImage>(prefab.gameObject, "preview"));
+            PropertyTests.SetSerialized(prefab, "title", PropertyTests.Child<Text>(prefab.gameObject, "title"));
+            PropertyTests.SetSerialized(container, "Container", panel);
+            PropertyTests.SetSerialized(container, "prefab", prefab);
+            PropertyTests.SetSerialized(container, "ControlBox", PropertyTests.Child<LimitedPanelControlBox>(go, "ControlBox"));
+            container.Keyword = PropertyTests.Child<InputField>(go, "Keyword");
+            container.search = PropertyTests.Child<Button>(go, "search");
+            go.SetActive(true);
+            EngineHost.Step();
+
+            var item = panel.GetComponentsInChildren<GraphicPreviewItem>().Single(i => i != prefab);
+            Assert.Equal("local", item.GetComponentInChildren<Text>().text);
+            Assert.Equal(12, item.GetComponentInChildren<RawImage>().texture.width);
+        }
+    }
+}
