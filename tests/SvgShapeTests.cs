@@ -2,6 +2,7 @@ using System;
 using System.Linq;
 using System.Xml.Linq;
 using UnityEngine;
+using Vision.Module;
 using Xunit;
 
 namespace Vision.Tests
@@ -26,6 +27,24 @@ namespace Vision.Tests
                 Assert.Contains("stroke:#000000", (string)shape.Attribute("style"));
                 Assert.NotEqual(string.Concat(small.Nodes()), string.Concat(big.Nodes()));
             }
+        }
+
+        // A shape's handle dragged to the right (ForceSizeScale, as the resize tool does) while the button is held: MonoVisionSVG
+        // takes the new size into its module and draws its SVG again at that size.
+        [Fact]
+        public void ShapeResizedIsDrawnAgainAtItsSize()
+        {
+            EngineHost.Reset();
+            var go = new GameObject("svg", typeof(RectTransform), typeof(UnityEngine.UI.RawImage));
+            var svg = go.AddComponent<MonoVisionSVG>();
+            svg.SetShape(new VisionShape(new SVGModule { Width = 240, Height = 160, Style = new StrokeStyle { color = Color.black, fill = Color.white, Width = 1.5f }, Type = "SvgShape_Rectangle" }), false);
+            Assert.Equal(240, svg.RawImage.texture.width);
+
+            svg.ForceSizeScale(Vector3.zero, new Vector3(0.24f, 0, 0), Vision.Editor.OperateAxis.right);
+            Input.SetKey(KeyCode.Mouse0, true);
+            for (int i = 0; i < 3; i++) EngineHost.Step();
+            Assert.Equal(480f, svg.module.Width);
+            Assert.Equal(new[] { 480, 160 }, new[] { svg.RawImage.texture.width, svg.RawImage.texture.height });
         }
 
         static string Svg(Type type, float width, float height, StrokeStyle style)
