@@ -53,7 +53,7 @@ namespace Vision.Tests
         }
 
         // 5. A project's background music (____bgm: its file, looped) plays in the preview through NAudio on the sound device,
-        // round and round (LoopStream) until the preview is left: the device plays far more than the file holds.
+        // round and round (LoopStream) at its volume until the preview is left: the device plays far more than the file holds.
         [Fact]
         public void BackgroundMusicLoopsInThePreview()
         {
@@ -73,7 +73,7 @@ namespace Vision.Tests
                 line == "Play" ? HomePageTests.Later(HomePageTests.Later("keys Escape")) : null, done: all => all.Contains("[winmm] device closed"));
 
             Assert.Contains("[winmm] device opened: 8000 Hz, 1 channels, 16 bits", log);
-            var played = Regex.Match(log, @"\[winmm\] device closed: (\d+) bytes played");
+            var played = Regex.Match(log, @"\[winmm\] device closed: (\d+) bytes played at volume 0\.50");
             Assert.True(played.Success && long.Parse(played.Groups[1].Value) > 4 * 4000, log);
             Assert.True(played.Index > log.IndexOf("[Player] keys Escape"), log);
         }

@@ -1,7 +1,7 @@
 /* Stand-in for Windows' winmm.dll, the sound device: the waveOut entry points that NAudio's WaveOutEvent calls
    (NAudio.dll's [DllImport("winmm.dll")]). Built with gcc into libwinmm.so by Win32Native.csproj and reached through
    Mono's dllmap (NAudio.dll.config). A plain device: a written buffer is played at once (marked done, not queued) and
-   its bytes are counted; closing the device prints what it played. */
+   its bytes are counted; closing the device prints what it played and at what volume (left channel). */
 #include <stdint.h>
 #include <stdio.h>
 #include <stdlib.h>
@@ -44,7 +44,7 @@ uint32_t waveOutGetVolume(DEVICE *device, uint32_t *volume) { *volume = device ?
 uint32_t waveOutClose(DEVICE *device)
 {
     if (!device) return MMSYSERR_INVALHANDLE;
-    printf("[winmm] device closed: %llu bytes played\n", (unsigned long long)device->played);
+    printf("[winmm] device closed: %llu bytes played at volume %.2f\n", (unsigned long long)device->played, (device->volume & 0xFFFF) / 65535.0);
     fflush(stdout);
     free(device);
     return 0;
