@@ -54,5 +54,35 @@ namespace Vision.Tests
             Assert.Contains("restore animate finished.", log2);
             Assert.Equal(animates[group.Canvas.uid], ReadAnimates(again)?[group.Canvas.uid]);
         }
+
+        // 2. Two new texts get a fade-in and a rotate-in; the rotate-in's row is selected and moved up (AnimationSettingExtent),
+        // the canvas enter time is stepped down in CanvasSwitchAnimationSettingPanel, and the save holds both in the new order;
+        // then the rotate-in is deleted through its settings (AnimatePropertiesPanel) and the next save holds the fade-in only.
+        [Fact]
+        public void AnimationsAreReorderedAndDeleted()
+        {
+            string opened = ProjectTests.WriteProject("reordered.fsv"), dir = Path.GetDirectoryName(opened);
+            string moved = Path.Combine(dir, "reordered-moved.fsv"), deleted = Path.Combine(dir, "reordered-deleted.fsv");
+            File.Delete(moved);
+            File.Delete(deleted);
+            int made = 0;
+            const string rotateIn = "文本-旋转进入<color=grey>(进入)</color>";
+            var (_, log) = StartTests.RunPlayer("mode=high", line =>
+                line.Contains("[Player] scene 1 (HomePage) loaded") ? $"file {opened}\nclick OpenExistProject" :
+                line == "0" && made == 0 ? HomePageTests.Later("click GroupPlayControl/First\nclick toggle[1]\nclick AnimationPanel\nclick CreateTextButton") :
+                line == "[Player] click CreateTextButton" ? HomePageTests.Later($"click AddAnimate\nclick AnimateEnumPanel/prefab(Clone)[{++made}]" + (made == 1 ? "\nclick CreateTextButton" : "")) :
+                line == "[Player] click AnimateEnumPanel/prefab(Clone)[2]" ? HomePageTests.Later($"click {rotateIn}\nclick Duration/__reduce") :
+                line == "[Player] click Duration/__reduce" ? HomePageTests.Later($"click MoveUp\nfile {moved}\nkeys LeftControl+LeftShift+S") :
+                line.Contains("[FileBrowser] -> " + moved) ? HomePageTests.Later($"click settingButton[1]\nclick DeleteAnimate\nfile {deleted}\nkeys LeftControl+LeftShift+S") : null,
+                done: _ => ReadAnimates(deleted) != null);
+
+            var animates = ReadAnimates(moved);
+            Assert.True(animates != null && ReadAnimates(deleted) != null, log);
+            var group = ProjectTests.ReadProject(moved).Data.Single();
+            Assert.Equal(0.9f, group.Canvas.EnterTime, 3);
+            var types = animates[group.Canvas.uid].Select(a => new AnimateClipConstructInfo(a).TypeName);
+            Assert.Equal(new[] { typeof(A_YA_MviRotateIn).FullName, typeof(A_YA_MviFadeIn).FullName }, types);
+            Assert.Equal(typeof(A_YA_MviFadeIn).FullName, new AnimateClipConstructInfo(ReadAnimates(deleted)[group.Canvas.uid].Single()).TypeName);
+        }
     }
 }
