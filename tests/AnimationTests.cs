@@ -57,32 +57,66 @@ namespace Vision.Tests
 
         // 2. Two new texts get a fade-in and a rotate-in; the rotate-in's row is selected and moved up (AnimationSettingExtent),
         // the canvas enter time is stepped down in CanvasSwitchAnimationSettingPanel, and the save holds both in the new order;
-        // then the rotate-in is deleted through its settings (AnimatePropertiesPanel) and the next save holds the fade-in only.
+        // then the rotate-in is deleted through its settings (AnimatePropertiesPanel), the fade-in's type is changed there to a
+        // rotate-in (the catalogue), and the next save holds that one only.
         [Fact]
-        public void AnimationsAreReorderedAndDeleted()
+        public void AnimationsAreReorderedRetypedAndDeleted()
         {
             string opened = ProjectTests.WriteProject("reordered.fsv"), dir = Path.GetDirectoryName(opened);
             string moved = Path.Combine(dir, "reordered-moved.fsv"), deleted = Path.Combine(dir, "reordered-deleted.fsv");
             File.Delete(moved);
             File.Delete(deleted);
-            int made = 0;
+            int made = 0, picked = 0;
             const string rotateIn = "文本-旋转进入<color=grey>(进入)</color>";
             var (_, log) = StartTests.RunPlayer("mode=high", line =>
                 line.Contains("[Player] scene 1 (HomePage) loaded") ? $"file {opened}\nclick OpenExistProject" :
                 line == "0" && made == 0 ? HomePageTests.Later("click GroupPlayControl/First\nclick toggle[1]\nclick AnimationPanel\nclick CreateTextButton") :
                 line == "[Player] click CreateTextButton" ? HomePageTests.Later($"click AddAnimate\nclick AnimateEnumPanel/prefab(Clone)[{++made}]" + (made == 1 ? "\nclick CreateTextButton" : "")) :
-                line == "[Player] click AnimateEnumPanel/prefab(Clone)[2]" ? HomePageTests.Later($"click {rotateIn}\nclick Duration/__reduce") :
+                line == "[Player] click AnimateEnumPanel/prefab(Clone)[2]" && ++picked == 1 ? HomePageTests.Later($"click {rotateIn}\nclick Duration/__reduce") :
                 line == "[Player] click Duration/__reduce" ? HomePageTests.Later($"click MoveUp\nfile {moved}\nkeys LeftControl+LeftShift+S") :
-                line.Contains("[FileBrowser] -> " + moved) ? HomePageTests.Later($"click settingButton[1]\nclick DeleteAnimate\nfile {deleted}\nkeys LeftControl+LeftShift+S") : null,
+                line.Contains("[FileBrowser] -> " + moved) ? HomePageTests.Later($"click settingButton[1]\nclick DeleteAnimate\nclick settingButton[0]\nclick ChangeAnimate\nclick AnimateEnumPanel/prefab(Clone)[2]\nfile {deleted}\nkeys LeftControl+LeftShift+S") : null,
                 done: _ => ReadAnimates(deleted) != null);
 
             var animates = ReadAnimates(moved);
             Assert.True(animates != null && ReadAnimates(deleted) != null, log);
             var group = ProjectTests.ReadProject(moved).Data.Single();
             Assert.Equal(0.9f, group.Canvas.EnterTime, 3);
-            var types = animates[group.Canvas.uid].Select(a => new AnimateClipConstructInfo(a).TypeName);
-            Assert.Equal(new[] { typeof(A_YA_MviRotateIn).FullName, typeof(A_YA_MviFadeIn).FullName }, types);
-            Assert.Equal(typeof(A_YA_MviFadeIn).FullName, new AnimateClipConstructInfo(ReadAnimates(deleted)[group.Canvas.uid].Single()).TypeName);
+            var clips = animates[group.Canvas.uid].Select(a => new AnimateClipConstructInfo(a)).ToArray();
+            Assert.Equal(new[] { typeof(A_YA_MviRotateIn).FullName, typeof(A_YA_MviFadeIn).FullName }, clips.Select(c => c.TypeName));
+            var left = new AnimateClipConstructInfo(ReadAnimates(deleted)[group.Canvas.uid].Single());
+            Assert.Equal(typeof(A_YA_MviRotateIn).FullName, left.TypeName); // the fade-in's type changed
+            Assert.Equal(clips[1].config.Split('|')[2], left.config.Split('|')[2]); // on the fade-in's text
+        }
+
+        // 2. A clip's settings (AnimatePropertiesPanel): the duration and delay typed are the clip's (a delay that is no
+        // number is shown and taken as 0); "apply to all" gives every clip of every canvas the duration typed.
+        [Fact]
+        public void ClipDurationAndDelayAreEditedAndAppliedToAll()
+        {
+            UnityEngine.EngineHost.Reset();
+            new UnityEngine.GameObject("VisionAnimationSystem").AddComponent<VisionAnimationSystem>();
+            var go = new UnityEngine.GameObject("AnimatePropertiesPanel", typeof(UnityEngine.RectTransform));
+            var panel = go.AddComponent<AnimatePropertiesPanel>();
+            var fields = new[] { "duration", "delay" }.Select(f => PropertyTests.Child<UnityEngine.UI.InputField>(go, f)).ToArray();
+            foreach (var f in fields) PropertyTests.SetSerialized(panel, f.name, f);
+            foreach (var b in new[] { "ApplyDutationToAll", "ApplyDelayToAll", "ChangeAnimate", "DeleteAnimate" })
+                PropertyTests.SetSerialized(panel, b, PropertyTests.Child<UnityEngine.UI.Button>(go, b));
+            UnityEngine.EngineHost.Step();
+            var clips = new[] { new AnimateInfo(null, new A_YA_MviFadeIn()), new AnimateInfo(null, new A_YA_MviFadeOut()) };
+            foreach (var clip in clips)
+                VisionAnimationSystem.AddAnimateInfo(clip, new UnityEngine.GameObject("canvas").AddComponent<MonoVisionCanvas>());
+
+            AnimatePropertiesPanel.SetOn(clips[0], (UnityEngine.RectTransform)go.transform);
+            fields[0].text = "2.5";
+            fields[0].onEndEdit.Invoke(fields[0].text);
+            fields[1].text = "soon";
+            fields[1].onEndEdit.Invoke(fields[1].text);
+            Assert.Equal(2.5f, clips[0].animate.Duration);
+            Assert.Equal(0f, clips[0].animate.Delay);
+            Assert.Equal("0", fields[1].text);
+            Assert.NotEqual(2.5f, clips[1].animate.Duration);
+            go.transform.Find("ApplyDutationToAll").GetComponent<UnityEngine.UI.Button>().onClick.Invoke();
+            Assert.Equal(2.5f, clips[1].animate.Duration);
         }
     }
 }

@@ -1,7 +1,8 @@
 // Stands in for Unity UI's graphics (UnityEngine.UI: Graphic, MaskableGraphic, Image, RawImage, Text, Mask, RectMask2D,
 // mesh effects, VertexHelper). No rendering: a graphic keeps its color, material and texture, builds its vertices through
 // OnPopulateMesh (and IMeshModifier effects) when dirty at the canvas update, and is hit tested by GraphicRaycaster.
-// CrossFadeColor/CrossFadeAlpha apply the final value to the CanvasRenderer at once.
+// CrossFadeColor/CrossFadeAlpha fade the CanvasRenderer's color over the duration, as Unity's tween runner does (a coroutine
+// of the graphic, a step a frame; at once when the duration is 0 or the graphic is inactive).
 using System;
 using System.Collections.Generic;
 using UnityEngine.EventSystems;
@@ -398,7 +399,23 @@ namespace UnityEngine.UI
             var current = canvasRenderer.GetColor();
             if (!useRGB) { targetColor.r = current.r; targetColor.g = current.g; targetColor.b = current.b; }
             if (!useAlpha) targetColor.a = current.a;
-            canvasRenderer.SetColor(targetColor);
+            if (m_Fade != null) StopCoroutine(m_Fade);
+            m_Fade = null;
+            if (duration <= 0 || !gameObject.activeInHierarchy) canvasRenderer.SetColor(targetColor);
+            else m_Fade = StartCoroutine(Fade(current, targetColor, duration, ignoreTimeScale));
+        }
+
+        Coroutine m_Fade;
+
+        System.Collections.IEnumerator Fade(Color from, Color to, float duration, bool ignoreTimeScale)
+        {
+            for (float elapsed = 0; elapsed < duration; )
+            {
+                elapsed += ignoreTimeScale ? Time.unscaledDeltaTime : Time.deltaTime;
+                canvasRenderer.SetColor(Color.Lerp(from, to, elapsed / duration));
+                yield return null;
+            }
+            m_Fade = null;
         }
 
         public virtual void CrossFadeAlpha(float alpha, float duration, bool ignoreTimeScale) => CrossFadeColor(new Color(1f, 1f, 1f, alpha), duration, ignoreTimeScale, true, false);
