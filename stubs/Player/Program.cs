@@ -9,7 +9,7 @@
 // (Unity then asks the program, as Application.Quit does); "click NAME" clicks the active, interactable button (or toggle) whose
 // object is named NAME (or whose path ends with /NAME; NAME[N]: the N-th of several, from 0), else presses the object of
 // that name that takes a press (a palette item) with the left button, released the next frame, else clicks the one that takes a click (a switch), else
-// moves the pointer onto the one that watches it (a list item) and presses the left button there; "keys K1+K2..." holds
+// moves the pointer onto the one that watches it (a list item; off the one it was on) and presses the left button there; "keys K1+K2..." holds
 // these KeyCodes for one frame (e.g. "keys LeftControl+S"); "mouse X Y" clicks the left mouse button at that screen
 // position (pressed for one frame); "drag X1 Y1 X2 Y2" presses it at X1 Y1, moves the pointer to X2 Y2 (as the window
 // was at the press) in two steps and releases it, a step a frame (user32 gets the cursor and the button, and a window
