@@ -10,7 +10,7 @@
 // object is named NAME (or whose path ends with /NAME; NAME[N]: the N-th of several, from 0), else presses the object of
 // that name that takes a press (a palette item) with the left button, released the next frame, else clicks the one that
 // takes a click (a switch), else drags out the one that is dragged (a preset, dropped where the pointer is), else
-// moves the pointer onto the one that watches it (a list item) and presses the left button there; "keys K1+K2..." holds
+// moves the pointer onto the one that watches it (a list item; off the one it was on) and presses the left button there; "keys K1+K2..." holds
 // these KeyCodes for one frame (e.g. "keys LeftControl+S"); "mouse X Y" clicks the left mouse button at that screen
 // position (pressed for one frame); "drag X1 Y1 X2 Y2" presses it at X1 Y1, moves the pointer to X2 Y2 (as the window
 // was at the press) in two steps and releases it, a step a frame (user32 gets the cursor and the button, and a window
@@ -43,7 +43,8 @@ namespace Player
         /// <summary>The scenes' objects that the code looks up, each by its script.</summary>
         static readonly string[][] SceneObjects = { new[] { "ApplicationLauncher", "GlobalCanvas", "UnityEngine.VisionFontSelection>GlobalCanvas", "VisionControlBoxGlobal>GlobalCanvas", "VisionControlBox>GlobalCanvas", "ControlBoxUserConduct>VisionControlBox", "ButtonColor@LoginLabel>ControlBoxUserConduct" }, new[] { "VisionUpgradeWindow", "EwbManager", "HomePageEventHandler", "MenuGroup", "HomePageCreateProjectOptions", "HomePageOpenTemplate", "LastOpenTemplateListManager", "HomePageDownloadTemplate", "HomePageTemplateDownloadHandler", "EventSystems.EventSystem", "Canvas", "HomePageTitleBar>Canvas" },
             new[] { "EventSystems.EventSystem", "CameraView@Main Camera#MainCamera", "Vision2DEditorRaycaster@2D#2d", "Transform@3D#3d", "TextPropertiesPanel", "VisionEditorPanel", "VisionAnimationSystem", "EditorMenuTools", "UnityEngine.GroupPlayControl", "Evravel.ColorPicker",
-                "PrefabAndPropertiesPanelController", "LocalImageCollectionsPanel", "TextPrefabsPanel", "EnviournmentSetting", "SkyboxPreviewPanel", "ImagePropertiesPanel", "MultipleTextPropertiesPanel", "MixedPropertiesPanel", "EditorPanelManager", "MainSettingPanel", "EditorPreview", "CanvasSettingPanel", "UserCustomLogoPanel", "SVGShapePanel", "SVGShapePropertiesPanel", "MutiMediaInsertPannel", "VideoPropertiesPanel", "DragDropDisplay", "SelectionRectangle", "AnimationSettingPanel", "AnimateEnumPanel", "AnimatePropertiesPanel", "EditorSystem" } };
+                "PrefabAndPropertiesPanelController", "LocalImageCollectionsPanel", "TextPrefabsPanel", "EnviournmentSetting", "SkyboxPreviewPanel", "ImagePropertiesPanel", "MultipleTextPropertiesPanel", "MixedPropertiesPanel", "EditorPanelManager", "MainSettingPanel", "EditorPreview", "CanvasSettingPanel", "UserCustomLogoPanel", "SVGShapePanel", "SVGShapePropertiesPanel", "MutiMediaInsertPannel", "VideoPropertiesPanel", "DragDropDisplay", "SelectionRectangle", "AnimationSettingPanel", "AnimateEnumPanel", "AnimatePropertiesPanel",
+                "AnimationSettingExtent>AnimationSettingPanel", "CanvasSwitchAnimationSettingPanel>AnimationSettingPanel", "EditorSystem" } };
 
         /// <summary>The prefabs that the program loads from Resources (path: script), blank but for their script and what it points to (also those that a scene's field points to, Links).</summary>
         static readonly Dictionary<string, string> Prefabs = new Dictionary<string, string>
@@ -137,6 +138,7 @@ namespace Player
         static readonly System.Collections.Concurrent.ConcurrentQueue<string> userActions = new System.Collections.Concurrent.ConcurrentQueue<string>();
         static KeyCode[] heldKeys = new KeyCode[0];
         static readonly Queue<Action> pointerSteps = new Queue<Action>();
+        static UnityEngine.EventSystems.IPointerEnterHandler hoveredLast;
 
         static int Main(string[] args)
         {
@@ -459,8 +461,9 @@ namespace Player
                     }
                     else if (scripts.OfType<UnityEngine.EventSystems.IPointerEnterHandler>().Skip(skip).FirstOrDefault() is UnityEngine.EventSystems.IPointerEnterHandler hovered)
                     {
-                        // an object that watches the pointer (an item of a list): the pointer enters it and the left button is pressed on it, released the next frame
-                        hovered.OnPointerEnter(pointer);
+                        // an object that watches the pointer (an item of a list): the pointer leaves the one it was on, enters this one and the left button is pressed on it, released the next frame
+                        if (hoveredLast is UnityEngine.EventSystems.IPointerExitHandler was && (Component)was && (object)was != hovered) was.OnPointerExit(pointer);
+                        (hoveredLast = hovered).OnPointerEnter(pointer);
                         PressLeftButton();
                     }
                     else Console.WriteLine("[Player] no button to click: " + arg);
