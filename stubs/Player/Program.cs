@@ -15,7 +15,7 @@
 // was at the press) in two steps and releases it, a step a frame (user32 gets the cursor and the button, and a window
 // drag that it runs follows them); "file PATH" is what the user picks in the file dialogs that follow (none: cancel;
 // see stubs/FileBrowser); "answer BUTTON" is the button (Yes, No, Cancel, OK...) that the user presses in the next
-// message box (else its default).
+// message box (else its default); "text NAME" prints what the text named NAME shows (or showed last, if hidden since).
 // It runs in the program's working folder (the one holding Managed/); when started elsewhere it moves to its own folder.
 // As this machine's setting for the vendor's servers, it starts their stand-in (VendorApi/VendorApi.exe beside it) and
 // points the proxy at it, so that the code's URLs reach it as written (https too: it trusts the stand-in's certificate).
@@ -42,7 +42,8 @@ namespace Player
         /// <summary>The scenes' objects that the code looks up, each by its script.</summary>
         static readonly string[][] SceneObjects = { new[] { "ApplicationLauncher", "GlobalCanvas", "UnityEngine.VisionFontSelection>GlobalCanvas", "VisionControlBoxGlobal>GlobalCanvas", "VisionControlBox>GlobalCanvas", "ControlBoxUserConduct>VisionControlBox", "ButtonColor@LoginLabel>ControlBoxUserConduct" }, new[] { "VisionUpgradeWindow", "EwbManager", "HomePageEventHandler", "MenuGroup", "HomePageCreateProjectOptions", "HomePageOpenTemplate", "LastOpenTemplateListManager", "HomePageDownloadTemplate", "HomePageTemplateDownloadHandler", "EventSystems.EventSystem", "Canvas", "HomePageTitleBar>Canvas" },
             new[] { "CameraView@Main Camera#MainCamera", "Vision2DEditorRaycaster@2D#2d", "Transform@3D#3d", "TextPropertiesPanel", "VisionEditorPanel", "VisionAnimationSystem", "EditorMenuTools", "UnityEngine.GroupPlayControl", "Evravel.ColorPicker",
-                "PrefabAndPropertiesPanelController", "LocalImageCollectionsPanel", "TextPrefabsPanel", "EnviournmentSetting", "SkyboxPreviewPanel", "ImagePropertiesPanel", "MultipleTextPropertiesPanel", "MixedPropertiesPanel", "EditorPanelManager", "MainSettingPanel", "EditorPreview", "CanvasSettingPanel", "UserCustomLogoPanel", "SVGShapePanel", "SVGShapePropertiesPanel", "MutiMediaInsertPannel", "VideoPropertiesPanel", "DragDropDisplay", "SelectionRectangle", "AnimationSettingPanel", "AnimateEnumPanel", "AnimatePropertiesPanel" } };
+                "PrefabAndPropertiesPanelController", "LocalImageCollectionsPanel", "TextPrefabsPanel", "EnviournmentSetting", "SkyboxPreviewPanel", "ImagePropertiesPanel", "MultipleTextPropertiesPanel", "MixedPropertiesPanel", "EditorPanelManager", "MainSettingPanel", "EditorPreview", "CanvasSettingPanel", "UserCustomLogoPanel", "SVGShapePanel", "SVGShapePropertiesPanel", "MutiMediaInsertPannel", "VideoPropertiesPanel", "DragDropDisplay", "SelectionRectangle", "AnimationSettingPanel", "AnimateEnumPanel", "AnimatePropertiesPanel",
+                "EditorOutputPanel", "VideoOutputConfig>EditorOutputPanel", "VideoOutputFramerateConfig>VideoOutputConfig", "VideoOutputResolutionConfig>VideoOutputConfig", "ExeOutputConfig>EditorOutputPanel", "VisionVideoOutputProgressBar", "VisionProgressBar" } };
 
         /// <summary>The prefabs that the program loads from Resources (path: script), blank but for their script and what it points to (also those that a scene's field points to, Links).</summary>
         static readonly Dictionary<string, string> Prefabs = new Dictionary<string, string>
@@ -67,6 +68,7 @@ namespace Player
             ["VisionControlBoxGlobal.root"] = "VisionControlBox", ["Vision2DEditorRaycaster.rayCaster"] = "2D",
             ["GlobalCanvas._LoginPanel"] = "Prefabs/LoginPanel", ["GlobalCanvas._RegisterPanel"] = "Prefabs/RegisterPanel", ["GlobalCanvas._AccountStatus"] = "Prefabs/AccountStatus",
             ["ControlBoxUserConduct.LoginLabel"] = "LoginLabel",
+            ["EditorPanelManager.OutputSetting"] = "EditorOutputPanel", ["VideoOutputConfig.FrameRate"] = "VideoOutputFramerateConfig", ["VideoOutputConfig.Resolution"] = "VideoOutputResolutionConfig",
         };
 
         /// <summary>Serialized values (Script.field) that the scenes set.</summary>
@@ -83,6 +85,7 @@ namespace Player
                 "itemName=TextPropertiesPanel panel=TextPropertiesPanel toggle>group", "itemName=TextsPropertiesPanel panel=MultipleTextPropertiesPanel toggle>group", "itemName=MixedPropertiesPanel panel=MixedPropertiesPanel toggle>group",
                 "itemName=ShapeOn panel=SVGShapePanel toggle>group", "itemName=SVGShapePropertiesPanel panel=SVGShapePropertiesPanel toggle>group",
                 "itemName=MutiMediaInsertPannel panel=MutiMediaInsertPannel toggle>group", "itemName=VideoPropertiesPanel panel=VideoPropertiesPanel toggle>group" },
+            ["VideoOutputFramerateConfig.connecters"] = new string[0], ["VideoOutputResolutionConfig.connecters"] = new string[0], ["ExeOutputConfig.Connecters"] = new string[0], // the output windows' choices: their defaults (24 fps, 480p)
         };
 
         /// <summary>Buttons of a scene whose onClick the scene wires to a method of one of its objects (persistent listeners, which no code adds): name: "Script.Method".</summary>
@@ -90,6 +93,7 @@ namespace Player
         {
             ["CustomLogo"] = "UserCustomLogoPanel.SetOn", // the editor's custom logo button opens the logo panel
             ["AnimationPanel"] = "AnimationSettingPanel.SetOn", // the editor's animation tab opens the animation list
+            ["OutputVideo"] = "VideoOutputConfig.Output", ["OutputExe"] = "ExeOutputConfig.Output", // the output panel's buttons
         };
 
         /// <summary>The components that an object or placeholder of a script (or of a field, Script.field) carries beside it, as the scene's objects do.</summary>
@@ -465,6 +469,10 @@ namespace Player
                     break;
                 case "file":
                     Environment.SetEnvironmentVariable("FILEBROWSER_ANSWER", arg.Length > 0 ? arg : "cancel");
+                    break;
+                case "text": // what the text named NAME (path ending) shows, or showed last if hidden since
+                    foreach (var text in Resources.FindObjectsOfTypeAll<UnityEngine.UI.Text>().Where(t => ("/" + PathOf(t.transform)).EndsWith("/" + arg)))
+                        Console.WriteLine($"[Player] text {arg}: {text.text}");
                     break;
             }
         }

@@ -294,7 +294,7 @@ public class VideoOutputBase : MonoBehaviour
             string randomName = $"{UidGenerator.GetRamString(16)}.tmp";
             mixer.Add(AudioMixer.GetPureMixOption(bgm,  randomName, length));
 
-            string fileName = "Temp\\" + randomName;
+            string fileName = Path.Combine("Temp", randomName);
 
             File.Copy(bgm.fileName, fileName, true);
         }
