@@ -1,5 +1,6 @@
 using System.Diagnostics;
 using System.IO;
+using System.Linq;
 using Ionic.Zip;
 using Xunit;
 
@@ -50,6 +51,55 @@ namespace Vision.Tests
             Assert.Matches(@"Stream #0:\d.*: Video: h264.* 854x480", info);
             Assert.Matches(@"Stream #0:\d.*: Audio:", info);
             Assert.Contains("[Player] text processTxt: 视频合成:100.00%", log);
+        }
+
+        // 2. The output panel's .exe window: the project is saved and packed into the chosen file (".exe" added), an archive
+        // holding it under the player's password; output to a path that a folder holds fails, and the failure is reported.
+        [Fact]
+        public void ExeIsOutputWithTheProjectAndAFailureIsReported()
+        {
+            string path = ProjectTests.WriteProject("export-exe.fsv"), exe = Path.Combine(Folder, "game.exe"), taken = Path.Combine(Folder, "taken.exe");
+            File.Delete(exe);
+            Directory.CreateDirectory(taken);
+            int restored = 0, done = 0;
+            var (_, log) = StartTests.RunPlayer("mode=high", line =>
+                line.Contains("[Player] scene 1 (HomePage) loaded") ? $"file {path}\nclick OpenExistProject" :
+                line == "0" && ++restored == 1 ? HomePageTests.Later($"click Output\nfile {Folder}/game\nclick ExeOutputConfig/Browser") :
+                line.Contains("[FileBrowser] -> " + Folder) ? HomePageTests.Later("click OutputExe") :
+                line == "输出完毕" && ++done == 1 ? $"file {taken}\nclick ExeOutputConfig/Browser" : null,
+                done: _ => done == 2, seconds: 120);
+
+            Assert.Contains($"Error: System.UnauthorizedAccessException: Access to the path '{taken}' is denied.", log);
+            using (var player = ZipFile.Read(exe))
+            using (var saved = new MemoryStream())
+            {
+                player["project.fsv"].ExtractWithPassword(saved, "CalraRio.EncrytoPass");
+                saved.Position = 0;
+                using (var project = ZipFile.Read(saved))
+                using (var reader = new StreamReader(project["____config"].OpenReader()))
+                    Assert.Equal("第一幕", LitJson.JsonMapper.ToObject<Vision.Module.VisionProject>(reader.ReadToEnd()).Data.Single().Canvas.DisplayName);
+            }
+        }
+
+        // 3. F12 in the editor: the screenshot camera (CameraScreenShoter) captures the main camera's view at 1920x1080 and
+        // gives the texture to EditorMainCameraScreenShot, which saves it as a PNG where the file dialog says.
+        [Fact]
+        public void F12SavesAScreenshot()
+        {
+            string path = ProjectTests.WriteProject("export-shot.fsv"), png = Path.Combine(Folder, "shot.png");
+            Directory.CreateDirectory(Folder);
+            File.Delete(png);
+            int restored = 0;
+            StartTests.RunPlayer("mode=high", line =>
+                line.Contains("[Player] scene 1 (HomePage) loaded") ? $"file {path}\nclick OpenExistProject" :
+                line == "0" && ++restored == 1 ? HomePageTests.Later($"file {png}\nkeys F12") : null,
+                done: all => all.Contains("打开 " + png)); // written, then shown in the file manager
+
+            using (var shot = new System.Drawing.Bitmap(png))
+            {
+                Assert.Equal(new System.Drawing.Size(1920, 1080), shot.Size);
+                Assert.Equal(System.Drawing.Color.FromArgb(49, 77, 121), shot.GetPixel(5, 5)); // the camera's background
+            }
         }
     }
 }

@@ -43,7 +43,7 @@ namespace Player
         static readonly string[][] SceneObjects = { new[] { "ApplicationLauncher", "GlobalCanvas", "UnityEngine.VisionFontSelection>GlobalCanvas", "VisionControlBoxGlobal>GlobalCanvas", "VisionControlBox>GlobalCanvas", "ControlBoxUserConduct>VisionControlBox", "ButtonColor@LoginLabel>ControlBoxUserConduct" }, new[] { "VisionUpgradeWindow", "EwbManager", "HomePageEventHandler", "MenuGroup", "HomePageCreateProjectOptions", "HomePageOpenTemplate", "LastOpenTemplateListManager", "HomePageDownloadTemplate", "HomePageTemplateDownloadHandler", "EventSystems.EventSystem", "Canvas", "HomePageTitleBar>Canvas" },
             new[] { "CameraView@Main Camera#MainCamera", "Vision2DEditorRaycaster@2D#2d", "Transform@3D#3d", "TextPropertiesPanel", "VisionEditorPanel", "VisionAnimationSystem", "EditorMenuTools", "UnityEngine.GroupPlayControl", "Evravel.ColorPicker",
                 "PrefabAndPropertiesPanelController", "LocalImageCollectionsPanel", "TextPrefabsPanel", "EnviournmentSetting", "SkyboxPreviewPanel", "ImagePropertiesPanel", "MultipleTextPropertiesPanel", "MixedPropertiesPanel", "EditorPanelManager", "MainSettingPanel", "EditorPreview", "CanvasSettingPanel", "UserCustomLogoPanel", "SVGShapePanel", "SVGShapePropertiesPanel", "MutiMediaInsertPannel", "VideoPropertiesPanel", "DragDropDisplay", "SelectionRectangle", "AnimationSettingPanel", "AnimateEnumPanel", "AnimatePropertiesPanel",
-                "EditorOutputPanel", "VideoOutputConfig>EditorOutputPanel", "VideoOutputFramerateConfig>VideoOutputConfig", "VideoOutputResolutionConfig>VideoOutputConfig", "ExeOutputConfig>EditorOutputPanel", "VisionVideoOutputProgressBar", "VisionProgressBar" } };
+                "EditorOutputPanel", "VideoOutputConfig>EditorOutputPanel", "VideoOutputFramerateConfig>VideoOutputConfig", "VideoOutputResolutionConfig>VideoOutputConfig", "ExeOutputConfig>EditorOutputPanel", "VisionVideoOutputProgressBar", "VisionProgressBar", "UnityEngine.CameraScreenShoter" } };
 
         /// <summary>The prefabs that the program loads from Resources (path: script), blank but for their script and what it points to (also those that a scene's field points to, Links).</summary>
         static readonly Dictionary<string, string> Prefabs = new Dictionary<string, string>
@@ -109,7 +109,7 @@ namespace Player
             ["MonoVisionSVG"] = new[] { typeof(UnityEngine.UI.RawImage) },
             ["MonoVisionVideo"] = new[] { typeof(UnityEngine.UI.RawImage) },
             ["MonoVisionText"] = new[] { typeof(TMPro.TMP_InputFieldCustom) },
-            ["CameraView"] = new[] { typeof(Camera) }, ["CameraDisplayerBridge"] = new[] { typeof(UnityEngine.UI.RawImage) },
+            ["CameraView"] = new[] { typeof(Camera), Type.GetType("EditorMainCameraScreenShot, Assembly-CSharp", true) }, ["CameraDisplayerBridge"] = new[] { typeof(UnityEngine.UI.RawImage) },
             ["SkyboxInfoItem"] = new[] { typeof(UnityEngine.UI.Image) }, ["UIButton"] = new[] { typeof(UnityEngine.UI.Image) }, ["Vision2DEditorRaycaster"] = new[] { typeof(Canvas), typeof(UnityEngine.UI.GraphicRaycaster) },
             ["ButtonColor"] = new[] { typeof(UnityEngine.UI.Text) },
             ["EventSystem"] = new[] { typeof(UnityEngine.EventSystems.StandaloneInputModule) },
