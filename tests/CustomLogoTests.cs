@@ -58,5 +58,42 @@ namespace Vision.Tests
                 Assert.Equal(File.ReadAllBytes(png), CustomLogo.FromFile(vlf).logoData);
             }
         }
+
+        // 4. The project's logos over the preview and the video output (CustomLogoGuiPanel): each .vlf in the project shows
+        // its picture at its anchor and offset; a click opens its link; cleared, none is left.
+        [Fact]
+        public void ProjectLogosAreShownAndOpenTheirLink()
+        {
+            UnityEngine.EngineHost.Reset();
+            string png = Path.Combine(Path.GetTempPath(), "vision-logo-tests", "gui.png"), vlf = Path.Combine(".fsv~", "gui-test.vlf");
+            Directory.CreateDirectory(Path.GetDirectoryName(png));
+            Directory.CreateDirectory(".fsv~");
+            using (var bitmap = new Bitmap(6, 3))
+                bitmap.Save(png, ImageFormat.Png);
+            var logo = new CustomLogo(png) { url = "www.vision.example", Anchor = UnityEngine.TextAnchor.LowerRight, x = -10, y = 12 };
+            using (var stream = logo.ToStream())
+                File.WriteAllBytes(vlf, ((MemoryStream)stream).ToArray());
+            try
+            {
+                var panel = new UnityEngine.GameObject("LogoDrawer", typeof(UnityEngine.RectTransform)).AddComponent<CustomLogoGuiPanel>();
+                var prefab = new UnityEngine.GameObject("logo", typeof(UnityEngine.RectTransform), typeof(UnityEngine.UI.RawImage)).AddComponent<CustomLogoGui>();
+                prefab.transform.SetParent(panel.transform, false);
+                typeof(CustomLogoGuiPanel).GetField("prefab", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).SetValue(panel, prefab);
+                UnityEngine.EngineHost.Step();
+
+                panel.Regen();
+                var shown = panel.GetComponentsInChildren<CustomLogoGui>().Single();
+                var rect = (UnityEngine.RectTransform)shown.transform;
+                Assert.Equal(new UnityEngine.Vector2(1, 0), rect.anchorMin);
+                Assert.Equal(new UnityEngine.Vector2(-10, 12), rect.anchoredPosition);
+                Assert.Equal(6, shown.GetComponent<UnityEngine.UI.RawImage>().texture.width);
+                shown.OnPointerClick(null);
+                Assert.Equal("http://www.vision.example", CalraRio.Windows.Opened.Last());
+                panel.Clear();
+                UnityEngine.EngineHost.Step();
+                Assert.Empty(panel.GetComponentsInChildren<CustomLogoGui>());
+            }
+            finally { File.Delete(vlf); }
+        }
     }
 }

@@ -1,7 +1,11 @@
+using System;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using Ionic.Zip;
+using UnityEngine;
+using UnityEngine.UI;
 using Xunit;
 
 namespace Vision.Tests
@@ -51,6 +55,30 @@ namespace Vision.Tests
             Assert.Matches(@"Stream #0:\d.*: Video: h264.* 854x480", info);
             Assert.Matches(@"Stream #0:\d.*: Audio:", info);
             Assert.Contains("[Player] text processTxt: 视频合成:100.00%", log);
+        }
+
+        // 1. The video path typed in the field: a missing folder is offered; refused (the box's default, No), the path stays;
+        // accepted, the folder is made and the path, without its illegal characters, ends in ".mp4".
+        [Fact]
+        public void TypedVideoPathOffersItsMissingFolder()
+        {
+            EngineHost.Reset();
+            var config = new GameObject("VideoOutputConfig", typeof(RectTransform)).AddComponent<VideoOutputConfig>();
+            var url = new GameObject("url", typeof(RectTransform)).AddComponent<InputField>();
+            foreach (var (name, value) in new (string, object)[] { ("UrlInputField", url), ("Browser", new GameObject("b").AddComponent<Button>()), ("Open", new GameObject("o").AddComponent<Button>()) })
+                typeof(VideoOutputConfig).GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).SetValue(config, value);
+            EngineHost.Step();
+            string missing = Path.Combine(Folder, "new folder"), before = config.OutputPath;
+            if (Directory.Exists(missing)) Directory.Delete(missing, true);
+
+            url.onEndEdit.Invoke(missing + "/fi<lm?");
+            Assert.False(Directory.Exists(missing));
+            Assert.Equal(before, config.OutputPath);
+            Environment.SetEnvironmentVariable("MESSAGEBOX_ANSWER", "Yes");
+            url.onEndEdit.Invoke(missing + "/fi<lm?");
+            Assert.Equal(Path.Combine(missing, "film.mp4"), config.OutputPath);
+            Assert.Equal(config.OutputPath, url.text);
+            Assert.True(Directory.Exists(missing));
         }
 
         // 2. The output panel's .exe window: the project is saved and packed into the chosen file (".exe" added), an archive
