@@ -14,6 +14,35 @@ namespace Vision.Tests
     /// </summary>
     public class CustomLogoTests
     {
+        static T Part<T>(UnityEngine.Component parent, string name) where T : UnityEngine.Component
+        {
+            var go = new UnityEngine.GameObject(name, typeof(UnityEngine.RectTransform));
+            go.transform.SetParent(parent.transform, false);
+            return go.GetComponent<T>() ?? go.AddComponent<T>();
+        }
+
+        static void Set(object target, string field, object value) => target.GetType().GetField(field, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic).SetValue(target, value);
+
+        /// <summary>A logo file (.vlf) of the open project, alone there (others that a started program left are removed).</summary>
+        static string ProjectLogo(CustomLogo logo)
+        {
+            Directory.CreateDirectory(".fsv~");
+            foreach (var old in Directory.GetFiles(".fsv~", "*.vlf")) File.Delete(old);
+            string vlf = Path.GetFullPath(Path.Combine(".fsv~", "test.vlf"));
+            using (var stream = logo.ToStream())
+                File.WriteAllBytes(vlf, ((MemoryStream)stream).ToArray());
+            return vlf;
+        }
+
+        static string Png(int width, int height)
+        {
+            string png = Path.Combine(Path.GetTempPath(), "vision-logo-tests", $"logo{width}x{height}.png");
+            Directory.CreateDirectory(Path.GetDirectoryName(png));
+            using (var bitmap = new Bitmap(width, height))
+                bitmap.Save(png, ImageFormat.Png);
+            return png;
+        }
+
         // In a new project the user adds a .png as a logo in the logo panel and applies it; the saved project holds it as a
         // .vlf file; opened again from the home page, the logo panel finds it back in the project.
         [Fact]
@@ -65,20 +94,11 @@ namespace Vision.Tests
         public void ProjectLogosAreShownAndOpenTheirLink()
         {
             UnityEngine.EngineHost.Reset();
-            string png = Path.Combine(Path.GetTempPath(), "vision-logo-tests", "gui.png"), vlf = Path.Combine(".fsv~", "gui-test.vlf");
-            Directory.CreateDirectory(Path.GetDirectoryName(png));
-            Directory.CreateDirectory(".fsv~");
-            using (var bitmap = new Bitmap(6, 3))
-                bitmap.Save(png, ImageFormat.Png);
-            var logo = new CustomLogo(png) { url = "www.vision.example", Anchor = UnityEngine.TextAnchor.LowerRight, x = -10, y = 12 };
-            using (var stream = logo.ToStream())
-                File.WriteAllBytes(vlf, ((MemoryStream)stream).ToArray());
+            string vlf = ProjectLogo(new CustomLogo(Png(6, 3)) { url = "www.vision.example", Anchor = UnityEngine.TextAnchor.LowerRight, x = -10, y = 12 });
             try
             {
                 var panel = new UnityEngine.GameObject("LogoDrawer", typeof(UnityEngine.RectTransform)).AddComponent<CustomLogoGuiPanel>();
-                var prefab = new UnityEngine.GameObject("logo", typeof(UnityEngine.RectTransform), typeof(UnityEngine.UI.RawImage)).AddComponent<CustomLogoGui>();
-                prefab.transform.SetParent(panel.transform, false);
-                typeof(CustomLogoGuiPanel).GetField("prefab", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).SetValue(panel, prefab);
+                Set(panel, "prefab", Part<UnityEngine.UI.RawImage>(panel, "logo").gameObject.AddComponent<CustomLogoGui>());
                 UnityEngine.EngineHost.Step();
 
                 panel.Regen();
@@ -94,6 +114,75 @@ namespace Vision.Tests
                 Assert.Empty(panel.GetComponentsInChildren<CustomLogoGui>());
             }
             finally { File.Delete(vlf); }
+        }
+
+        // 4. The logo panel: the project's logo, picked in the list, gets the typed link and, dragged to the lower right of
+        // the preview area, that anchor cell and its offset; "apply" writes them into its .vlf file; picked again, "delete"
+        // removes the file.
+        [Fact]
+        public void LogoPanelSetsLinkAnchorAndOffsetAndDeletes()
+        {
+            UnityEngine.EngineHost.Reset();
+            string vlf = ProjectLogo(new CustomLogo(Png(8, 4)));
+            // the panel as the editor scene holds it: its controls, the preview area with the logo's editable copy, the list
+            var panel = new UnityEngine.GameObject("UserCustomLogoPanel", typeof(UnityEngine.RectTransform), typeof(UnityEngine.CanvasGroup)).AddComponent<UserCustomLogoPanel>();
+            var buttons = new[] { "Close", "Cancel", "Apply", "Delete", "Add" }.ToDictionary(b => b, b => Part<UnityEngine.UI.Button>(panel, b));
+            foreach (var button in buttons)
+                Set(panel, button.Key, button.Value);
+            Set(panel, "titleText", Part<UnityEngine.UI.Text>(panel, "title"));
+            var url = Part<UnityEngine.UI.InputField>(panel, "url");
+            Set(panel, "urlInputField", url);
+            var anchors = Part<UnityEngine.UI.Dropdown>(panel, "anchor");
+            for (int i = 0; i < 9; i++) anchors.options.Add(new UnityEngine.UI.Dropdown.OptionData(((UnityEngine.TextAnchor)i).ToString()));
+            Set(panel, "AnchorDropDownSet", anchors);
+            foreach (var axis in new[] { "X", "Y" })
+            {
+                var box = Part<NumberBox>(panel, axis);
+                Set(box, "InputField", Part<UnityEngine.UI.InputField>(box, "input"));
+                Set(panel, "offset" + axis, box);
+            }
+            var area = Part<UnityEngine.RectTransform>(panel, "area");
+            area.sizeDelta = new UnityEngine.Vector2(600, 300);
+            var edit = Part<UnityEngine.UI.RawImage>(area, "edit").gameObject.AddComponent<CustomLogoEdit>();
+            Set(edit, "image", edit.GetComponent<UnityEngine.UI.RawImage>());
+            Set(edit, "selectionRect", Part<UnityEngine.RectTransform>(edit, "selection"));
+            Set(panel, "prefab", edit);
+            var item = Part<CustomLogoHierarchy>(Part<AutoSizePanel>(panel, "list"), "item");
+            Set(item, "CurrentSelected", Part<UnityEngine.UI.Image>(item, "selected"));
+            Set(item, "image", Part<UnityEngine.UI.RawImage>(item, "thumb"));
+            var ds = System.Activator.CreateInstance(typeof(UserCustomLogoPanel).GetNestedType("DsInfo", System.Reflection.BindingFlags.NonPublic), true);
+            Set(ds, "prefab", item);
+            Set(panel, "Ds", ds);
+            UnityEngine.EngineHost.Step();
+
+            panel.SetOn();
+            UnityEngine.EngineHost.Step();
+            var listed = panel.GetComponentsInChildren<CustomLogoHierarchy>().Single();
+            listed.OnPointerClick(null);
+            Assert.True(UnityEngine.EngineHost.RunUntil(() => UserCustomLogoPanel.Logo != null, 100));
+            url.text = "www.vision.example";
+            var dragged = area.GetComponentsInChildren<CustomLogoEdit>().Single();
+            var press = new UnityEngine.EventSystems.PointerEventData(null) { pressPosition = new UnityEngine.Vector2(10, 10) };
+            dragged.OnPointerDown(press);
+            press.position = new UnityEngine.Vector2(560, -270); // from the upper left corner (its anchor) to the lower right
+            dragged.OnDrag(press);
+            UnityEngine.EngineHost.Step();
+            dragged.OnPointerUp(press);
+            Assert.Equal((int)UnityEngine.TextAnchor.LowerRight, anchors.value);
+            var offset = ((UnityEngine.RectTransform)dragged.transform).anchoredPosition;
+            buttons["Apply"].onClick.Invoke();
+            CustomLogo saved = null;
+            for (int i = 0; i < 100 && saved?.url != "www.vision.example"; i++, Thread.Sleep(50)) // written in the background
+                try { saved = CustomLogo.FromFile(vlf); } catch (IOException) { }
+            Assert.Equal(("www.vision.example", UnityEngine.TextAnchor.LowerRight, (int)offset.x, (int)offset.y), (saved.url, saved.Anchor, saved.x, saved.y));
+
+            panel.SetOn();
+            UnityEngine.EngineHost.Step();
+            panel.GetComponentsInChildren<CustomLogoHierarchy>().Single().OnPointerClick(null);
+            Assert.True(UnityEngine.EngineHost.RunUntil(() => UserCustomLogoPanel.Logo != null, 100));
+            Assert.Equal("www.vision.example", url.text);
+            buttons["Delete"].onClick.Invoke();
+            Assert.False(File.Exists(vlf));
         }
     }
 }
