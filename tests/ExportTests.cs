@@ -26,17 +26,19 @@ namespace Vision.Tests
 
         static readonly string Folder = Path.Combine(Path.GetTempPath(), "vision-export-tests");
 
-        // 1. The output panel's video window: the path picked in the file dialog loses its illegal characters and gets ".mp4";
-        // the output of the saved project plays it while capturing at 480p (the unpaid size), mixes its background music in
-        // and leaves an .mp4 with video and audio; the progress bar ends at 100%.
+        // 1. A video inserted into the project's canvas (with its "play video" animation), the project saved; the output panel's
+        // video window: the path picked in the file dialog loses its illegal characters and gets ".mp4"; the output plays
+        // the project while capturing at 480p (the unpaid size), mixes the video's audio, from where it played, with the
+        // background music, and leaves an .mp4 with video and audio; the progress bar ends at 100%.
         [Fact]
         public void VideoIsOutputWithTheMixedAudio()
         {
-            string path = ProjectTests.WriteProject("export.fsv"), music = Path.Combine(Folder, "music.wav"), film = Path.Combine(Folder, "film.mp4");
+            string path = ProjectTests.WriteProject("export.fsv"), music = Path.Combine(Folder, "music.wav"), clip = Path.Combine(Folder, "clip.mp4"), film = Path.Combine(Folder, "film.mp4");
             Directory.CreateDirectory(Folder);
             File.Delete(film);
-            using (var ffmpeg = Process.Start(new ProcessStartInfo("ffmpeg", $"-y -loglevel error -f lavfi -i sine -t 1 \"{music}\"") { UseShellExecute = false }))
-                ffmpeg.WaitForExit();
+            foreach (var (source, file) in new[] { ("-f lavfi -i sine", music), ("-f lavfi -i testsrc=size=64x48:rate=10 -f lavfi -i sine=f=880 -shortest", clip) })
+                using (var ffmpeg = Process.Start(new ProcessStartInfo("ffmpeg", $"-y -loglevel error {source} -t 1 \"{file}\"") { UseShellExecute = false }))
+                    ffmpeg.WaitForExit();
             using (var zip = ZipFile.Read(path))
             {
                 zip.AddEntry("____bgm", $"{{\"fileName\":\"{music}\",\"LoopPlay\":true,\"Volume\":0.5}}");
@@ -46,11 +48,14 @@ namespace Vision.Tests
             int restored = 0; // "0": InitializeScene's log once the project is restored
             var (_, log) = StartTests.RunPlayer("mode=high", line =>
                 line.Contains("[Player] scene 1 (HomePage) loaded") ? $"file {path}\nclick OpenExistProject" :
-                line == "0" && ++restored == 1 ? HomePageTests.Later($"keys LeftControl+S\nclick Output\nfile {Folder}/fi<lm?\nclick VideoOutputConfig/Browser") :
-                line.Contains("[FileBrowser] -> " + Folder) ? HomePageTests.Later("click OutputVideo") :
+                line == "0" && ++restored == 1 ? $"click toggle[10]\nclick GroupPlayControl/First\nfile {clip}\nclick insertVideoButton" :
+                line.Contains("[FileBrowser] -> " + clip) ? HomePageTests.Later($"keys LeftControl+S\nclick Output\nfile {Folder}/fi<lm?\nclick VideoOutputConfig/Browser") :
+                line.Contains("[FileBrowser] -> " + Folder + "/fi") ? HomePageTests.Later("click OutputVideo") :
                 line == "Video output finished." ? "text processTxt" : null,
                 done: all => all.Contains("[Player] text processTxt:"), seconds: 180);
 
+            Assert.Matches(@"\[MixingAudio\] Temp/\w+\.tmp from 0s, 1(\.\d+)?s, at [1-9]", log); // the video's sound, from where it played
+            Assert.Matches(@"\[MixingAudio\] Temp/\w+\.tmp from 0s, \d+(\.\d+)?s, at 0\.0000s", log); // the music, looped over the whole film
             string info = Probe(film);
             Assert.Matches(@"Stream #0:\d.*: Video: h264.* 854x480", info);
             Assert.Matches(@"Stream #0:\d.*: Audio:", info);
