@@ -16,7 +16,8 @@
 // was at the press) in two steps and releases it, a step a frame (user32 gets the cursor and the button, and a window
 // drag that it runs follows them); "file PATH" is what the user picks in the file dialogs that follow (none: cancel;
 // see stubs/FileBrowser); "answer BUTTON" is the button (Yes, No, Cancel, OK...) that the user presses in the next
-// message box (else its default); "type TEXT" types TEXT into the field that has the focus ("\n" in it: Return).
+// message box (else its default); "type TEXT" types TEXT into the field that has the focus ("\n" in it: Return);
+// "text NAME" prints what the text named NAME shows (or showed last, if hidden since).
 // It runs in the program's working folder (the one holding Managed/); when started elsewhere it moves to its own folder.
 // As this machine's setting for the vendor's servers, it starts their stand-in (VendorApi/VendorApi.exe beside it) and
 // points the proxy at it, so that the code's URLs reach it as written (https too: it trusts the stand-in's certificate).
@@ -44,7 +45,8 @@ namespace Player
         static readonly string[][] SceneObjects = { new[] { "ApplicationLauncher", "GlobalCanvas", "UnityEngine.VisionFontSelection>GlobalCanvas", "VisionControlBoxGlobal>GlobalCanvas", "VisionControlBox>GlobalCanvas", "ControlBoxUserConduct>VisionControlBox", "ButtonColor@LoginLabel>ControlBoxUserConduct" }, new[] { "VisionUpgradeWindow", "EwbManager", "HomePageEventHandler", "MenuGroup", "HomePageCreateProjectOptions", "HomePageOpenTemplate", "LastOpenTemplateListManager", "HomePageDownloadTemplate", "HomePageTemplateDownloadHandler", "EventSystems.EventSystem", "Canvas", "HomePageTitleBar>Canvas" },
             new[] { "EventSystems.EventSystem", "CameraView@Main Camera#MainCamera", "Vision2DEditorRaycaster@2D#2d", "Transform@3D#3d", "TextPropertiesPanel", "VisionEditorPanel", "VisionAnimationSystem", "EditorMenuTools", "UnityEngine.GroupPlayControl", "Evravel.ColorPicker",
                 "PrefabAndPropertiesPanelController", "LocalImageCollectionsPanel", "TextPrefabsPanel", "EnviournmentSetting", "SkyboxPreviewPanel", "ImagePropertiesPanel", "MultipleTextPropertiesPanel", "MixedPropertiesPanel", "EditorPanelManager", "MainSettingPanel", "EditorPreview", "CanvasSettingPanel", "UserCustomLogoPanel", "SVGShapePanel", "SVGShapePropertiesPanel", "MutiMediaInsertPannel", "VideoPropertiesPanel", "DragDropDisplay", "SelectionRectangle", "AnimationSettingPanel", "AnimateEnumPanel", "AnimatePropertiesPanel",
-                "AnimationSettingExtent>AnimationSettingPanel", "CanvasSwitchAnimationSettingPanel>AnimationSettingPanel", "EditorSystem" } };
+                "AnimationSettingExtent>AnimationSettingPanel", "CanvasSwitchAnimationSettingPanel>AnimationSettingPanel", "EditorSystem",
+                "EditorOutputPanel", "VideoOutputConfig>EditorOutputPanel", "VideoOutputFramerateConfig>VideoOutputConfig", "VideoOutputResolutionConfig>VideoOutputConfig", "ExeOutputConfig>EditorOutputPanel", "VisionVideoOutputProgressBar", "VisionProgressBar", "UnityEngine.CameraScreenShoter" } };
 
         /// <summary>The prefabs that the program loads from Resources (path: script), blank but for their script and what it points to (also those that a scene's field points to, Links).</summary>
         static readonly Dictionary<string, string> Prefabs = new Dictionary<string, string>
@@ -69,6 +71,7 @@ namespace Player
             ["VisionControlBoxGlobal.root"] = "VisionControlBox", ["Vision2DEditorRaycaster.rayCaster"] = "2D",
             ["GlobalCanvas._LoginPanel"] = "Prefabs/LoginPanel", ["GlobalCanvas._RegisterPanel"] = "Prefabs/RegisterPanel", ["GlobalCanvas._AccountStatus"] = "Prefabs/AccountStatus",
             ["ControlBoxUserConduct.LoginLabel"] = "LoginLabel",
+            ["EditorPanelManager.OutputSetting"] = "EditorOutputPanel", ["VideoOutputConfig.FrameRate"] = "VideoOutputFramerateConfig", ["VideoOutputConfig.Resolution"] = "VideoOutputResolutionConfig",
         };
 
         /// <summary>Serialized values (Script.field, or Script.field.property: of the object the field points to) that the scenes set.</summary>
@@ -86,6 +89,7 @@ namespace Player
                 "itemName=TextPropertiesPanel panel=TextPropertiesPanel toggle>group", "itemName=TextsPropertiesPanel panel=MultipleTextPropertiesPanel toggle>group", "itemName=MixedPropertiesPanel panel=MixedPropertiesPanel toggle>group",
                 "itemName=ShapeOn panel=SVGShapePanel toggle>group", "itemName=SVGShapePropertiesPanel panel=SVGShapePropertiesPanel toggle>group",
                 "itemName=MutiMediaInsertPannel panel=MutiMediaInsertPannel toggle>group", "itemName=VideoPropertiesPanel panel=VideoPropertiesPanel toggle>group" },
+            ["VideoOutputFramerateConfig.connecters"] = new string[0], ["VideoOutputResolutionConfig.connecters"] = new string[0], ["ExeOutputConfig.Connecters"] = new string[0], // the output windows' choices: their defaults (24 fps, 480p)
         };
 
         /// <summary>Buttons of a scene whose onClick the scene wires to a method of one of its objects (persistent listeners, which no code adds): name: "Script.Method".</summary>
@@ -93,6 +97,7 @@ namespace Player
         {
             ["CustomLogo"] = "UserCustomLogoPanel.SetOn", // the editor's custom logo button opens the logo panel
             ["AnimationPanel"] = "AnimationSettingPanel.SetOn", // the editor's animation tab opens the animation list
+            ["OutputVideo"] = "VideoOutputConfig.Output", ["OutputExe"] = "ExeOutputConfig.Output", // the output panel's buttons
         };
 
         /// <summary>The components that an object or placeholder of a script (or of a field, Script.field) carries beside it, as the scene's objects do.</summary>
@@ -108,7 +113,7 @@ namespace Player
             ["MonoVisionSVG"] = new[] { typeof(UnityEngine.UI.RawImage) },
             ["MonoVisionVideo"] = new[] { typeof(UnityEngine.UI.RawImage) },
             ["MonoVisionText"] = new[] { typeof(TMPro.TMP_InputFieldCustom) },
-            ["CameraView"] = new[] { typeof(Camera) }, ["VisionCameraDirector"] = new[] { typeof(Camera) }, ["CameraDisplayerBridge"] = new[] { typeof(UnityEngine.UI.RawImage) },
+            ["CameraView"] = new[] { typeof(Camera), Type.GetType("EditorMainCameraScreenShot, Assembly-CSharp", true) }, ["VisionCameraDirector"] = new[] { typeof(Camera) }, ["CameraDisplayerBridge"] = new[] { typeof(UnityEngine.UI.RawImage) },
             ["EditorPreview.director"] = new[] { typeof(Camera) }, // the preview's camera
             ["SkyboxInfoItem"] = new[] { typeof(UnityEngine.UI.Image) }, ["UIButton"] = new[] { typeof(UnityEngine.UI.Image) }, ["Vision2DEditorRaycaster"] = new[] { typeof(Canvas), typeof(UnityEngine.UI.GraphicRaycaster) },
             ["ButtonColor"] = new[] { typeof(UnityEngine.UI.Text) },
@@ -495,6 +500,10 @@ namespace Player
                     break;
                 case "file":
                     Environment.SetEnvironmentVariable("FILEBROWSER_ANSWER", arg.Length > 0 ? arg : "cancel");
+                    break;
+                case "text": // what the text named NAME (path ending) shows, or showed last if hidden since
+                    foreach (var text in Resources.FindObjectsOfTypeAll<UnityEngine.UI.Text>().Where(t => ("/" + PathOf(t.transform)).EndsWith("/" + arg)))
+                        Console.WriteLine($"[Player] text {arg}: {text.text}");
                     break;
             }
         }
