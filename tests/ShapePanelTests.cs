@@ -1,8 +1,7 @@
 using System.IO;
 using System.Linq;
 using Ionic.Zip;
-using LitJson;
-using Vision.Module;
+using UnityEngine;
 using Xunit;
 
 namespace Vision.Tests
@@ -12,27 +11,28 @@ namespace Vision.Tests
     {
         // A new project with a canvas (GroupPlayControl's "new"): the shape panel (the "ShapeOn" toggle, the panel group's
         // ninth) lists the shapes of Managed/shapes.json, a click on one adds it to the current canvas (VisionEditor.CreateSVG,
-        // ten times the palette's size), and the project saved (Ctrl+S) holds it.
+        // ten times the palette's size) and selects it, which shows SVGShapePropertiesPanel; its fill colour cell opens the
+        // colour picker, a click in the picker's colour field gives the shape that fill (alpha kept: the palette's shapes
+        // are unfilled) and redraws it; the project saved (Ctrl+S) holds the shape and its fill.
         [Fact]
-        public void ClickedShapeIsAddedToTheCanvasAndSaved()
+        public void ClickedShapeIsAddedRecolouredAndSaved()
         {
             string saved = Path.Combine(Path.GetTempPath(), "vision-shape-tests", "shape.fsv");
             Directory.CreateDirectory(Path.GetDirectoryName(saved));
             File.Delete(saved);
             var (_, log) = StartTests.RunPlayer("mode=high", line =>
                 line.Contains("[Player] scene 1 (HomePage) loaded") ? "click CreateNewVisionProject\nclick CreateEmpty" :
-                line.Contains("[Player] scene 2 (Editor) loaded") ? $"click CreateNew\nclick group/toggle[8]\nclick SvgShape_DoubleArrowHorizontal\nfile {saved}\nkeys LeftControl+S" : null,
+                line.Contains("[Player] scene 2 (Editor) loaded") ? $"click CreateNew\nclick group/toggle[8]\nclick SvgShape_DoubleArrowHorizontal\nfile {saved}\n" +
+                    "click FillColor\nmouse 25 0\nclick ColorPicker/submit\nkeys LeftControl+S" : null,
                 done: _ => File.Exists(saved) && ZipFile.IsZipFile(saved, true));
 
             Assert.True(File.Exists(saved), log);
-            VisionProject project;
-            using (var zip = ZipFile.Read(saved))
-            using (var reader = new StreamReader(zip["____config"].OpenReader()))
-                project = JsonMapper.ToObject<VisionProject>(reader.ReadToEnd());
-            var shape = project.Data.Single().Shapes.Single().svgModule;
+            var shape = ProjectTests.ReadProject(saved).Data.Single().Shapes.Single().svgModule;
             Assert.Equal("SvgShape_DoubleArrowHorizontal", shape.Type);
             Assert.Equal(240f, shape.Width);
             Assert.Equal(160f, shape.Height);
+            var fill = shape.Style.fill; // the field's point (0.75, 0.5) at the start colour's hue (red)
+            Assert.Equal(new[] { 0.5, 0.125, 0.125, 0 }, new double[] { fill.r, fill.g, fill.b, fill.a }.Select(v => System.Math.Round(v, 3)));
         }
     }
 }

@@ -31,7 +31,7 @@ public class ColorItem : MonoBehaviour, IPointerClickHandler
         }
     }
 
-    static ColorItem s_Picking; // 取色器当前为之取色的颜色项
+    static MonoBehaviour s_Picking; // 取色器当前为之取色的颜色项（声明为 MonoBehaviour：颜色项不是单例）
 
     public void OnPointerClick(PointerEventData eventData)
     {

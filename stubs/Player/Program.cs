@@ -115,6 +115,7 @@ namespace Player
             ["AnimateEnumPanel"] = new[] { typeof(UnityEngine.UI.ToggleGroup) }, ["AnimateEnumPanel.fan"] = new[] { typeof(UnityEngine.UI.Toggle) }, // the catalogue's tabs
             ["VisionAnimateInfoPreview"] = new[] { typeof(UnityEngine.UI.Image) },
             ["HierarchyItem3D"] = new[] { typeof(UnityEngine.UI.Image) }, // a row of the 3D object list: its background marks the selection
+            ["ColorBlockItem.btn"] = new[] { typeof(UnityEngine.UI.Image) }, // a used colour of the colour picker: its button's picture shows it
         };
 
         /// <summary>The child objects (by their component) that an object or placeholder of a script holds, as the scene's objects do; a field of the script of that type points to it.</summary>
@@ -319,6 +320,8 @@ namespace Player
                             continue;
                         }
                         var component = go.GetComponent(type) ?? go.AddComponent(type);
+                        if (component is UnityEngine.UI.Selectable selectable && !selectable.targetGraphic)
+                            selectable.targetGraphic = go.GetComponent<UnityEngine.UI.Graphic>(); // as the editor sets a button's graphic beside it
                         foreach (var child in go.GetComponentsInChildren<UnityEngine.UI.Graphic>(true).Where(c => c.transform.parent == go.transform)) // Children
                             type.GetFields(Everything).FirstOrDefault(c => c.FieldType == child.GetType() && c.GetValue(component) == null)?.SetValue(component, child);
                         if (singleton)
