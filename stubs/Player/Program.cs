@@ -73,6 +73,7 @@ namespace Player
         static readonly Dictionary<string, object> Values = new Dictionary<string, object>
         {
             ["LimitedPanel.size"] = new Vector2(120, 90), // a page of thumbnails: their size
+            ["IN_NumberBox.step"] = 0.1f, // a number box's ± buttons: their step
         };
 
         /// <summary>Serialized arrays (Script.field) and their elements' fields, "field=value ..." (see SetElements); the rest is filled as usual.</summary>
@@ -320,8 +321,6 @@ namespace Player
                             continue;
                         }
                         var component = go.GetComponent(type) ?? go.AddComponent(type);
-                        if (component is UnityEngine.UI.Selectable selectable && !selectable.targetGraphic)
-                            selectable.targetGraphic = go.GetComponent<UnityEngine.UI.Graphic>(); // as the editor sets a button's graphic beside it
                         foreach (var child in go.GetComponentsInChildren<UnityEngine.UI.Graphic>(true).Where(c => c.transform.parent == go.transform)) // Children
                             type.GetFields(Everything).FirstOrDefault(c => c.FieldType == child.GetType() && c.GetValue(component) == null)?.SetValue(component, child);
                         if (singleton)
