@@ -11,10 +11,10 @@ namespace Vision.Tests
     {
         // A new project with a canvas (GroupPlayControl's "new"): the shape panel (the "ShapeOn" toggle, the panel group's
         // ninth) lists the shapes of Managed/shapes.json, a click on one adds it to the current canvas (VisionEditor.CreateSVG,
-        // ten times the palette's size) and selects it, which shows SVGShapePropertiesPanel; its fill colour cell opens the
-        // colour picker, a click in the picker's colour field gives the shape that fill (alpha kept: the palette's shapes
-        // are unfilled) and redraws it, the stroke width's + button widens its stroke; the project saved (Ctrl+S) holds the
-        // shape, its fill and its stroke.
+        // ten times the palette's size) and selects it, which shows SVGShapePropertiesPanel; the fill alpha's + button
+        // makes the unfilled shape's fill show, its fill colour cell opens the colour picker and a click in the picker's
+        // colour field gives the shape that fill at that alpha and redraws it; the stroke width's + button widens its stroke;
+        // the project saved (Ctrl+S) holds the shape, its fill and its stroke.
         [Fact]
         public void ClickedShapeIsAddedRecolouredAndSaved()
         {
@@ -24,7 +24,7 @@ namespace Vision.Tests
             var (_, log) = StartTests.RunPlayer("mode=high", line =>
                 line.Contains("[Player] scene 1 (HomePage) loaded") ? "click CreateNewVisionProject\nclick CreateEmpty" :
                 line.Contains("[Player] scene 2 (Editor) loaded") ? $"click CreateNew\nclick group/toggle[8]\nclick SvgShape_DoubleArrowHorizontal\nfile {saved}\n" +
-                    "click FillColor\nmouse 25 0" :
+                    "click FillAlpha/Button_add\nclick FillColor\nmouse 25 0" :
                 line.Contains("[Player] mouse 25 0") ? HomePageTests.Later("click ColorPicker/submit\nclick StrokeSize/Button_add\nkeys LeftControl+S") : null,
                 done: _ => File.Exists(saved) && ZipFile.IsZipFile(saved, true));
 
@@ -34,7 +34,7 @@ namespace Vision.Tests
             Assert.Equal(240f, shape.Width);
             Assert.Equal(160f, shape.Height);
             var fill = shape.Style.fill; // the field's point (0.75, 0.5) at the start colour's hue (red)
-            Assert.Equal(new[] { 0.5, 0.125, 0.125, 0 }, new double[] { fill.r, fill.g, fill.b, fill.a }.Select(v => System.Math.Round(v, 3)));
+            Assert.Equal(new[] { 0.5, 0.125, 0.125, 0.1 }, new double[] { fill.r, fill.g, fill.b, fill.a }.Select(v => System.Math.Round(v, 3)));
             Assert.Equal(1.6, shape.Style.Width, 3); // the palette's 1.5 and a step
         }
     }

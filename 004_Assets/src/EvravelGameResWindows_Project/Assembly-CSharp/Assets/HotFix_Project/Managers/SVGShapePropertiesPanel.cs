@@ -138,6 +138,7 @@ public class SVGShapePropertiesPanel : EditorPanel<SVGShapePropertiesPanel>
     private void FillColorChanged(Color arg0)
     {
         if (LockeventChange) return;
+        arg0.a = Mathf.Clamp01(FillAlpha.Value);
         SVG?.SetFillColor(arg0);
     }
 
