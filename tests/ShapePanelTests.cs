@@ -1,8 +1,7 @@
 using System.IO;
 using System.Linq;
 using Ionic.Zip;
-using LitJson;
-using Vision.Module;
+using UnityEngine;
 using Xunit;
 
 namespace Vision.Tests
@@ -12,46 +11,31 @@ namespace Vision.Tests
     {
         // A new project with a canvas (GroupPlayControl's "new"): the shape panel (the "ShapeOn" toggle, the panel group's
         // ninth) lists the shapes of Managed/shapes.json, a click on one adds it to the current canvas (VisionEditor.CreateSVG,
-        // ten times the palette's size), and the project saved (Ctrl+S) holds it.
+        // ten times the palette's size) and selects it, which shows SVGShapePropertiesPanel; the fill alpha's + button
+        // makes the unfilled shape's fill show, its fill colour cell opens the colour picker and a click in the picker's
+        // colour field gives the shape that fill at that alpha and redraws it; the stroke width's + button widens its stroke;
+        // the project saved (Ctrl+S) holds the shape, its fill and its stroke.
         [Fact]
-        public void ClickedShapeIsAddedToTheCanvasAndSaved()
+        public void ClickedShapeIsAddedRecolouredAndSaved()
         {
             string saved = Path.Combine(Path.GetTempPath(), "vision-shape-tests", "shape.fsv");
             Directory.CreateDirectory(Path.GetDirectoryName(saved));
             File.Delete(saved);
             var (_, log) = StartTests.RunPlayer("mode=high", line =>
                 line.Contains("[Player] scene 1 (HomePage) loaded") ? "click CreateNewVisionProject\nclick CreateEmpty" :
-                line.Contains("[Player] scene 2 (Editor) loaded") ? $"click CreateNew\nclick group/toggle[8]\nclick SvgShape_DoubleArrowHorizontal\nfile {saved}\nkeys LeftControl+S" : null,
+                line.Contains("[Player] scene 2 (Editor) loaded") ? $"click CreateNew\nclick group/toggle[8]\nclick SvgShape_DoubleArrowHorizontal\nfile {saved}\n" +
+                    "click FillAlpha/Button_add\nclick FillColor\nmouse 25 0" :
+                line.Contains("[Player] mouse 25 0") ? HomePageTests.Later("click ColorPicker/submit\nclick StrokeSize/Button_add\nkeys LeftControl+S") : null,
                 done: _ => File.Exists(saved) && ZipFile.IsZipFile(saved, true));
 
             Assert.True(File.Exists(saved), log);
-            VisionProject project;
-            using (var zip = ZipFile.Read(saved))
-            using (var reader = new StreamReader(zip["____config"].OpenReader()))
-                project = JsonMapper.ToObject<VisionProject>(reader.ReadToEnd());
-            var shape = project.Data.Single().Shapes.Single().svgModule;
+            var shape = ProjectTests.ReadProject(saved).Data.Single().Shapes.Single().svgModule;
             Assert.Equal("SvgShape_DoubleArrowHorizontal", shape.Type);
             Assert.Equal(240f, shape.Width);
             Assert.Equal(160f, shape.Height);
-        }
-
-        // The shape just added is selected: its properties panel sets the stroke's width, the fill's colour (picker's hex box)
-        // and alpha; the project saved holds the new style.
-        [Fact]
-        public void ShapePanelEditsTheStyle()
-        {
-            string saved = Path.Combine(Path.GetTempPath(), "vision-shape-tests", "styled.fsv"), panel = "SVGShapePropertiesPanel/";
-            Directory.CreateDirectory(Path.GetDirectoryName(saved));
-            File.Delete(saved);
-            var (_, log) = StartTests.RunPlayer("mode=high", line =>
-                line.Contains("[Player] scene 1 (HomePage) loaded") ? "click CreateNewVisionProject\nclick CreateEmpty" :
-                line.Contains("[Player] scene 2 (Editor) loaded") ? "click CreateNew\nclick group/toggle[8]\nclick SvgShape_DoubleArrowHorizontal" :
-                line == "[Player] click SvgShape_DoubleArrowHorizontal" ? HomePageTests.Later($"click {panel}StrokeSize/InputField\ntype 6\\n\nclick {panel}FillColor\nclick HexColorTxt\ntype 3366CC\\n\nclick ColorPicker/submit\nclick {panel}FillAlpha/InputField\ntype 0.5\\n\nfile {saved}\nkeys LeftControl+S") : null,
-                done: _ => File.Exists(saved) && ZipFile.IsZipFile(saved, true));
-
-            var style = ProjectTests.ReadProject(saved).Data.Single().Shapes.Single().svgModule.Style;
-            Assert.Equal(6f, style.Width);
-            Assert.True(style.fill == new UnityEngine.Color(0.2f, 0.4f, 0.8f, 0.5f), style.fill.ToString());
+            var fill = shape.Style.fill; // the field's point (0.75, 0.5) at the start colour's hue (red)
+            Assert.Equal(new[] { 0.5, 0.125, 0.125, 0.1 }, new double[] { fill.r, fill.g, fill.b, fill.a }.Select(v => System.Math.Round(v, 3)));
+            Assert.Equal(1.6, shape.Style.Width, 3); // the palette's 1.5 and a step
         }
     }
 }

@@ -79,6 +79,7 @@ namespace Player
         {
             ["LimitedPanel.size"] = new Vector2(120, 90), // a page of thumbnails: their size
             ["UserCustomLogoPanel.AnchorDropDownSet.options"] = Enumerable.Range(0, 9).Select(i => new UnityEngine.UI.Dropdown.OptionData(((TextAnchor)i).ToString())).ToList(), // the nine anchor cells
+            ["IN_NumberBox.step"] = 0.1f, // a number box's ± buttons: their step
         };
 
         /// <summary>Serialized arrays (Script.field) and their elements' fields, "field=value ..." (see SetElements); the rest is filled as usual.</summary>
