@@ -7,7 +7,10 @@ public class TransformData
 {
     public Vector3 Position { get; set; }
     public Vector3 EulerAngles { get; set; }
-    public Vector3 Scale { get; set; } = Vector3.one;
+    /// <summary>
+    /// 本地缩放，默认为画布中素材的 1000（2D 根节点是缩放 0.001 的世界空间界面；粘贴、克隆也如此设置）
+    /// </summary>
+    public Vector3 Scale { get; set; } = Vector3.one * 1000;
 
     /// <summary>
     /// 从变换读取位置数据

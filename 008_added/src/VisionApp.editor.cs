@@ -15,7 +15,7 @@ public static partial class VisionApp
 
     #region 编辑区
     /// <summary>
-    /// 鼠标在编辑区（场景视图）内：在窗口内，且不在任何界面之上
+    /// 鼠标在编辑区（场景视图）内：在窗口内，且不在 2D 编辑器（画布与其中的对象、操作手柄）以外的界面之上
     /// </summary>
     public static bool MouseInEditorArea
     {
@@ -24,7 +24,11 @@ public static partial class VisionApp
             var mouse = Input.mousePosition;
             if (mouse.x < 0 || mouse.y < 0 || mouse.x > Screen.width || mouse.y > Screen.height)
                 return false;
-            return !(EventSystem.current && EventSystem.current.IsPointerOverGameObject());
+            if (!(EventSystem.current && EventSystem.current.IsPointerOverGameObject()))
+                return true;
+            var hits = new List<RaycastResult>();
+            EventSystem.current.RaycastAll(new PointerEventData(EventSystem.current) { position = mouse }, hits);
+            return hits.Count == 0 || hits[0].gameObject.GetComponentInParent<Vision.Module.MonoVisionItem>() || hits[0].gameObject.GetComponent<VisionOperateTagreporter>();
         }
     }
 

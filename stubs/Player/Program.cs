@@ -10,9 +10,11 @@
 // object is named NAME (or whose path ends with /NAME; NAME[N]: the N-th of several, from 0), else presses the object of
 // that name that takes a press (a palette item) with the left button, released the next frame, else clicks the one that takes a click (a switch), else
 // moves the pointer onto the one that watches it (a list item) and presses the left button there; "keys K1+K2..." holds
-// these KeyCodes for one frame (e.g. "keys LeftControl+S"); "mouse X Y" clicks the left mouse button at that screen
-// position (pressed for one frame); "drag X1 Y1 X2 Y2" presses it at X1 Y1, moves the pointer to X2 Y2 (as the window
-// was at the press) in two steps and releases it, a step a frame (user32 gets the cursor and the button, and a window
+// these KeyCodes for one frame (e.g. "keys LeftControl+S"); "mouse X Y [K1+K2]" moves the pointer to that window
+// position (from its bottom left) and the next frame clicks the left mouse button there (pressed for one frame,
+// released the next), holding these keys with it;
+// "drag X1 Y1 X2 Y2" moves the pointer to X1 Y1, presses it there, moves it to X2 Y2 (as the window was at the press) in
+// two steps and releases it, a step a frame (user32 gets the cursor and the button, and a window
 // drag that it runs follows them); "file PATH" is what the user picks in the file dialogs that follow (none: cancel;
 // see stubs/FileBrowser); "answer BUTTON" is the button (Yes, No, Cancel, OK...) that the user presses in the next
 // message box (else its default).
@@ -42,7 +44,8 @@ namespace Player
         /// <summary>The scenes' objects that the code looks up, each by its script.</summary>
         static readonly string[][] SceneObjects = { new[] { "ApplicationLauncher", "GlobalCanvas", "UnityEngine.VisionFontSelection>GlobalCanvas", "VisionControlBoxGlobal>GlobalCanvas", "VisionControlBox>GlobalCanvas", "ControlBoxUserConduct>VisionControlBox", "ButtonColor@LoginLabel>ControlBoxUserConduct" }, new[] { "VisionUpgradeWindow", "EwbManager", "HomePageEventHandler", "MenuGroup", "HomePageCreateProjectOptions", "HomePageOpenTemplate", "LastOpenTemplateListManager", "HomePageDownloadTemplate", "HomePageTemplateDownloadHandler", "EventSystems.EventSystem", "Canvas", "HomePageTitleBar>Canvas" },
             new[] { "CameraView@Main Camera#MainCamera", "Vision2DEditorRaycaster@2D#2d", "Transform@3D#3d", "TextPropertiesPanel", "VisionEditorPanel", "VisionAnimationSystem", "EditorMenuTools", "UnityEngine.GroupPlayControl", "Evravel.ColorPicker",
-                "PrefabAndPropertiesPanelController", "LocalImageCollectionsPanel", "TextPrefabsPanel", "EnviournmentSetting", "SkyboxPreviewPanel", "ImagePropertiesPanel", "MultipleTextPropertiesPanel", "MixedPropertiesPanel", "EditorPanelManager", "MainSettingPanel", "EditorPreview", "CanvasSettingPanel", "UserCustomLogoPanel", "SVGShapePanel", "SVGShapePropertiesPanel", "MutiMediaInsertPannel", "VideoPropertiesPanel", "DragDropDisplay", "SelectionRectangle", "AnimationSettingPanel", "AnimateEnumPanel", "AnimatePropertiesPanel" } };
+                "PrefabAndPropertiesPanelController", "LocalImageCollectionsPanel", "TextPrefabsPanel", "EnviournmentSetting", "SkyboxPreviewPanel", "ImagePropertiesPanel", "MultipleTextPropertiesPanel", "MixedPropertiesPanel", "EditorPanelManager", "MainSettingPanel", "EditorPreview", "CanvasSettingPanel", "UserCustomLogoPanel", "SVGShapePanel", "SVGShapePropertiesPanel", "MutiMediaInsertPannel", "VideoPropertiesPanel", "DragDropDisplay", "SelectionRectangle", "AnimationSettingPanel", "AnimateEnumPanel", "AnimatePropertiesPanel",
+                "EventSystems.EventSystem", "VisionCursor", "Vision2DEditorDisplayer" } };
 
         /// <summary>The prefabs that the program loads from Resources (path: script), blank but for their script and what it points to (also those that a scene's field points to, Links).</summary>
         static readonly Dictionary<string, string> Prefabs = new Dictionary<string, string>
@@ -114,6 +117,20 @@ namespace Player
             ["CustomLogoEdit"] = new[] { typeof(UnityEngine.UI.RawImage) },
             ["AnimateEnumPanel"] = new[] { typeof(UnityEngine.UI.ToggleGroup) }, ["AnimateEnumPanel.fan"] = new[] { typeof(UnityEngine.UI.Toggle) }, // the catalogue's tabs
             ["VisionAnimateInfoPreview"] = new[] { typeof(UnityEngine.UI.Image) },
+            ["MonoVisionCanvas"] = new[] { typeof(UnityEngine.UI.Image) }, ["Vision2DEditorDisplayer"] = new[] { typeof(CanvasGroup) },
+        };
+
+        /// <summary>
+        /// How the scenes lay out an object or placeholder of a script (or of a field, Script.field): "world" (its canvas is
+        /// in world space, seen by the main camera), "size=W,H", "scale=S", "in=FIELD" (placed under the object of that
+        /// field of the same script), "corner=X,Y" (anchored at that corner of its parent).
+        /// </summary>
+        static readonly Dictionary<string, string> Rects = new Dictionary<string, string>
+        {
+            ["Vision2DEditorRaycaster"] = "world scale=0.001", ["MonoVisionCanvas"] = "size=1920,1080", // the 2D editor's canvases: 1.92 x 1.08 in the world
+            ["Vision2DEditorDisplayer.RT"] = "scale=0.01", // the selection's outline, sized 100 times an item's size (a tenth of a canvas's)
+            ["Vision2DEditorDisplayer.tL"] = "in=RT corner=0,1", ["Vision2DEditorDisplayer.tR"] = "in=RT corner=1,1",
+            ["Vision2DEditorDisplayer.bL"] = "in=RT corner=0,0", ["Vision2DEditorDisplayer.bR"] = "in=RT corner=1,0",
         };
 
         /// <summary>The child objects (by their component) that an object or placeholder of a script holds, as the scene's objects do; a field of the script of that type points to it.</summary>
@@ -276,7 +293,28 @@ namespace Player
                 foreach (var type in beside) go.AddComponent(type);
             if (Children.TryGetValue(script.Name, out var children))
                 foreach (var type in children) new GameObject(type.Name, typeof(RectTransform), type).transform.SetParent(go.transform, false);
+            Lay(script.Name, go, null);
             return go;
+        }
+
+        static void Lay(string key, GameObject go, object owner)
+        {
+            if (!Rects.TryGetValue(key, out var spec))
+                return;
+            var rt = (RectTransform)go.transform;
+            foreach (var part in spec.Split(' '))
+            {
+                var pair = part.Split('=');
+                Func<Vector2> xy = () => { var v = pair[1].Split(',').Select(float.Parse).ToArray(); return new Vector2(v[0], v.Length > 1 ? v[1] : v[0]); };
+                switch (pair[0])
+                {
+                    case "world": go.GetComponent<Canvas>().renderMode = RenderMode.WorldSpace; break;
+                    case "size": rt.sizeDelta = xy(); break;
+                    case "scale": rt.localScale = Vector3.one * xy().x; break;
+                    case "in": rt.SetParent(((Component)owner.GetType().GetField(pair[1], Everything).GetValue(owner)).transform, false); break;
+                    case "corner": rt.anchorMin = rt.anchorMax = xy(); rt.anchoredPosition = Vector2.zero; break;
+                }
+            }
         }
 
         /// <summary>
@@ -312,6 +350,7 @@ namespace Player
                         var go = Placeholder(type, f.Name, parent);
                         if (Beside.TryGetValue(t.Name + "." + f.Name, out var beside))
                             foreach (var b in beside) go.AddComponent(b);
+                        Lay(t.Name + "." + f.Name, go, target);
                         if (type == typeof(GameObject))
                         {
                             f.SetValue(target, go);
@@ -447,15 +486,16 @@ namespace Player
                         Input.SetKey(key, true);
                     break;
                 case "mouse":
-                    var xy = arg.Split(' ').Select(float.Parse).ToArray();
-                    Input.SetMousePosition(new Vector3(xy[0], xy[1], 0));
-                    PressLeftButton();
+                    var xy = arg.Split(' ');
+                    Input.SetMousePosition(new Vector3(float.Parse(xy[0]), float.Parse(xy[1]), 0)); // the pointer comes, then clicks with these keys
+                    pointerSteps.Enqueue(() => PressLeftButton(xy.Skip(2).SelectMany(k => k.Split('+')).Select(k => (KeyCode)Enum.Parse(typeof(KeyCode), k)).ToArray()));
                     break;
                 case "drag":
                     var d = arg.Split(' ').Select(int.Parse).ToArray();
                     GetWindowRect(GetForegroundWindow(), windowRect);
                     int left = windowRect[0], bottom = windowRect[3];
-                    Pointer(left + d[0], bottom - d[1], true);
+                    Pointer(left + d[0], bottom - d[1], null); // the pointer comes, then presses
+                    pointerSteps.Enqueue(() => Pointer(left + d[0], bottom - d[1], true));
                     pointerSteps.Enqueue(() => Pointer(left + (d[0] + d[2]) / 2, bottom - (d[1] + d[3]) / 2, null));
                     pointerSteps.Enqueue(() => Pointer(left + d[2], bottom - d[3], null));
                     pointerSteps.Enqueue(() => Pointer(left + d[2], bottom - d[3], false));
@@ -469,11 +509,13 @@ namespace Player
             }
         }
 
-        /// <summary>The left mouse button held for this frame (released at the start of the next).</summary>
-        static void PressLeftButton()
+        /// <summary>The left mouse button held for this frame, released at the start of the next (with these keys still held), which takes no other action.</summary>
+        static void PressLeftButton(params KeyCode[] with)
         {
             heldKeys = new[] { KeyCode.Mouse0 };
-            Input.SetKey(KeyCode.Mouse0, true);
+            foreach (var key in heldKeys.Concat(with))
+                Input.SetKey(key, true);
+            pointerSteps.Enqueue(() => heldKeys = with);
         }
 
         static string PathOf(Transform t) => t.parent ? PathOf(t.parent) + "/" + t.name : t.name;

@@ -29,6 +29,7 @@ namespace UnityEngine.EventSystems
         internal void NotifyRectTransformDimensionsChange() => OnRectTransformDimensionsChange();
     }
 
+    [DefaultExecutionOrder(-1000)] // as a Unity project's script execution order has it: pointer events come before the scripts' Update
     public class EventSystem : UIBehaviour
     {
         static readonly List<EventSystem> m_EventSystems = new List<EventSystem>();
