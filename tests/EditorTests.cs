@@ -32,30 +32,70 @@ namespace Vision.Tests
             Assert.Single(groups[0].Images);
             Assert.Single(groups[1].Images);
         }
-        // 3. Selection with the mouse in a new project's canvas (1.92 x 1.08 in front of the camera, a 1920x1024 window: it
-        // leaves a strip of 54 pixels free on either side) holding three shapes, A, B and C (from the shape panel, where
-        // the pointer clicked): a click selects (C), one in empty space clears it, so Backspace deletes nothing; on the
-        // selected canvas a rubber band around A selects it (deleted); a click on B, Shift and a click on C, Ctrl and a
-        // click on C leave B alone selected (deleted). C alone is saved.
-        [Fact]
-        public void ItemsAreSelectedByClickShiftCtrlAndRubberBand()
+        /// <summary>A new project's first steps: a canvas (1.92 x 1.08 in front of the camera: in the 1920x1024 window, from x 54 to 1866) and two shapes where the pointer clicked, A (an arrow) at 500 512 and B (a circle) at 1400 512.</summary>
+        static readonly string[] TwoShapes = { "click CreateNew\nmouse 500 512", "click group/toggle[8]\nclick SvgShape_DoubleArrowHorizontal", "mouse 1400 512", "click group/toggle[8]\nclick SvgShape_Circle" };
+
+        /// <summary>A new project in the Player, each step a second after the one before is done (no double click); it ends once the file `saved` is written.</summary>
+        static string RunSteps(string saved, params string[] steps)
         {
-            string saved = Path.Combine(Path.GetTempPath(), "vision-editor-tests", "select.fsv");
             Directory.CreateDirectory(Path.GetDirectoryName(saved));
             File.Delete(saved);
-            string[] steps = { "click CreateNew\nmouse 500 512", "click group/toggle[8]\nclick SvgShape_DoubleArrowHorizontal", "mouse 1400 512", "click group/toggle[8]\nclick SvgShape_Circle",
-                "mouse 960 300", "click group/toggle[8]\nclick SvgShape_Triangle", "mouse 960 300", "mouse 20 512", "keys Backspace", "mouse 960 900", "drag 300 700 700 350", "keys Backspace",
-                "mouse 1400 512", "mouse 960 300 LeftShift", "mouse 960 300 LeftControl", "keys Backspace", $"file {saved}\nkeys LeftControl+S" };
-            int step = 0; // each a second after the last (no double click), once the one before is done
-            var (_, log) = StartTests.RunPlayer("mode=high", line =>
+            int step = 0;
+            return StartTests.RunPlayer("mode=high", line =>
                 line.Contains("[Player] scene 1 (HomePage) loaded") ? "click CreateNewVisionProject\nclick CreateEmpty" :
                 line.Contains("[Player] scene 2 (Editor) loaded") ? steps[0] :
                 step + 1 < steps.Length && line == "[Player] " + steps[step].Split('\n').Last() ? HomePageTests.Later(steps[++step]) : null,
-                done: _ => File.Exists(saved) && Ionic.Zip.ZipFile.IsZipFile(saved, true));
+                done: _ => File.Exists(saved) && Ionic.Zip.ZipFile.IsZipFile(saved, true)).output;
+        }
+
+        static string Saved(string name) => Path.Combine(Path.GetTempPath(), "vision-editor-tests", name);
+
+        // 3. Selection with the mouse, among the shapes A, B and C (a triangle at 960 300): a click selects (C), one in
+        // empty space (left of the canvas) clears it, so Backspace deletes nothing; on the selected canvas a rubber band
+        // around A selects it (deleted); a click on B, Shift and a click on C, Ctrl and a click on C leave B alone
+        // selected (deleted). C alone is saved.
+        [Fact]
+        public void ItemsAreSelectedByClickShiftCtrlAndRubberBand()
+        {
+            string saved = Saved("select.fsv");
+            string log = RunSteps(saved, TwoShapes.Concat(new[] { "mouse 960 300", "click group/toggle[8]\nclick SvgShape_Triangle", "mouse 960 300", "mouse 20 512", "keys Backspace",
+                "mouse 960 900", "drag 300 700 700 350", "keys Backspace", "mouse 1400 512", "mouse 960 300 LeftShift", "mouse 960 300 LeftControl", "keys Backspace", $"file {saved}\nkeys LeftControl+S" }).ToArray());
+
+            Assert.True(File.Exists(saved), log);
+            Assert.Equal(new[] { "SvgShape_Triangle" }, ProjectTests.ReadProject(saved).Data.Single().Shapes.Select(s => s.svgModule.Type));
+        }
+
+        // 4. Dragging the selected A moves it with the pointer (200 pixels right and down: 0.212 in the canvas' plane,
+        // 1.085 high); B dragged up 200 pixels is moved back by Ctrl+Z.
+        [Fact]
+        public void SelectionIsMovedWithTheMouseAndUndone()
+        {
+            string saved = Saved("move.fsv");
+            string log = RunSteps(saved, TwoShapes.Concat(new[] { "mouse 500 512", "drag 500 512 700 312", "mouse 1400 512", "drag 1400 512 1400 712", "keys LeftControl+Z", $"file {saved}\nkeys LeftControl+S" }).ToArray());
 
             Assert.True(File.Exists(saved), log);
             var shapes = ProjectTests.ReadProject(saved).Data.Single().Shapes;
-            Assert.Equal(new[] { "SvgShape_Triangle" }, shapes.Select(s => s.svgModule.Type));
+            float pixel = 2 * 0.94f * UnityEngine.Mathf.Tan(30 * UnityEngine.Mathf.Deg2Rad) / 1024;
+            Assert.True(UnityEngine.Vector3.Distance(new UnityEngine.Vector3(-260 * pixel, -200 * pixel, 0.94f), shapes[0].location.Position) < 0.005f, log);
+            Assert.True(UnityEngine.Vector3.Distance(new UnityEngine.Vector3(440 * pixel, 0, 0.94f), shapes[1].location.Position) < 0.005f, log);
+        }
+
+        // 5. Ctrl+C and Ctrl+V copy A (two arrows), Ctrl+X and Ctrl+V move B (50 to the right and down in the canvas), Delete
+        // deletes it; Ctrl+Z brings it back (saved as undo.fsv), Ctrl+Y deletes it again.
+        [Fact]
+        public void ClipboardAndDeleteAreUndoneAndRedone()
+        {
+            string undone = Saved("undo.fsv"), redone = Saved("redo.fsv");
+            File.Delete(undone);
+            string log = RunSteps(redone, TwoShapes.Concat(new[] { "mouse 500 512", "keys LeftControl+C", "keys LeftControl+V", "mouse 1400 512", "keys LeftControl+X", "keys LeftControl+V",
+                "keys Delete", "keys LeftControl+Z", $"file {undone}\nkeys LeftControl+LeftShift+S", "keys LeftControl+Y", $"file {redone}\nkeys LeftControl+LeftShift+S" }).ToArray());
+
+            Assert.True(File.Exists(redone), log);
+            var shapes = ProjectTests.ReadProject(undone).Data.Single().Shapes;
+            Assert.Equal(new[] { "SvgShape_Circle", "SvgShape_DoubleArrowHorizontal", "SvgShape_DoubleArrowHorizontal" }, shapes.Select(s => s.svgModule.Type).OrderBy(t => t));
+            float pixel = 2 * 0.94f * UnityEngine.Mathf.Tan(30 * UnityEngine.Mathf.Deg2Rad) / 1024;
+            Assert.True(UnityEngine.Vector3.Distance(new UnityEngine.Vector3(440 * pixel + 0.05f, -0.05f, 0.94f), shapes.Single(s => s.svgModule.Type == "SvgShape_Circle").location.Position) < 0.005f, log);
+            Assert.Equal(new[] { "SvgShape_DoubleArrowHorizontal", "SvgShape_DoubleArrowHorizontal" }, ProjectTests.ReadProject(redone).Data.Single().Shapes.Select(s => s.svgModule.Type));
         }
     }
 }
