@@ -97,5 +97,40 @@ namespace Vision.Tests
             Assert.True(UnityEngine.Vector3.Distance(new UnityEngine.Vector3(440 * pixel + 0.05f, -0.05f, 0.94f), shapes.Single(s => s.svgModule.Type == "SvgShape_Circle").location.Position) < 0.005f, log);
             Assert.Equal(new[] { "SvgShape_DoubleArrowHorizontal", "SvgShape_DoubleArrowHorizontal" }, ProjectTests.ReadProject(redone).Data.Single().Shapes.Select(s => s.svgModule.Type));
         }
+        // 6. The layer buttons reorder the selection among the canvas' items (A, B, C): A to the top, C one up, then one
+        // down, A to the bottom (above the canvas' first child) leave B, A, C.
+        [Fact]
+        public void LayerButtonsReorderTheSelection()
+        {
+            string saved = Saved("layers.fsv");
+            string log = RunSteps(saved, TwoShapes.Concat(new[] { "mouse 960 300", "click group/toggle[8]\nclick SvgShape_Triangle", "mouse 500 512", "click LayerTools/TopMost", "mouse 960 300",
+                "click LayerTools/Top", "mouse 960 300", "click LayerTools/Bottom", "mouse 500 512", "click LayerTools/BottomMost", $"file {saved}\nkeys LeftControl+S" }).ToArray());
+
+            Assert.True(File.Exists(saved), log);
+            Assert.Equal(new[] { "SvgShape_Circle", "SvgShape_DoubleArrowHorizontal", "SvgShape_Triangle" }, ProjectTests.ReadProject(saved).Data.Single().Shapes.Select(s => s.svgModule.Type));
+        }
+
+        // 7. A and B selected together (Shift): the mixed properties panel moves both 100 to the right in the canvas (0.1
+        // in the world), turns them by 30 degrees and makes them 300 wide.
+        [Fact]
+        public void MixedPropertiesChangeEverySelectedItem()
+        {
+            string saved = Saved("mixed.fsv");
+            string log = RunSteps(saved, TwoShapes.Concat(new[] { "mouse 500 512", "mouse 1400 512 LeftShift", "type MixedPropertiesPanel/offsetX/InputField 100",
+                "type MixedPropertiesPanel/AngleZ/InputField 30", "type MixedPropertiesPanel/width/InputField 0.3", $"file {saved}\nkeys LeftControl+S" }).ToArray());
+
+            Assert.True(File.Exists(saved), log);
+            var shapes = ProjectTests.ReadProject(saved).Data.Single().Shapes;
+            float pixel = 2 * 0.94f * UnityEngine.Mathf.Tan(30 * UnityEngine.Mathf.Deg2Rad) / 1024;
+            Assert.Equal(new[] { -460 * pixel + 0.1f, 440 * pixel + 0.1f }, shapes.Select(s => s.location.Position.x), new FloatComparer());
+            Assert.All(shapes, s => Assert.Equal(30f, s.location.EulerAngles.z, 2));
+            Assert.All(shapes, s => Assert.Equal(300f, s.svgModule.Width, 1));
+        }
+
+        class FloatComparer : System.Collections.Generic.IEqualityComparer<float>
+        {
+            public bool Equals(float a, float b) => System.Math.Abs(a - b) < 0.005f;
+            public int GetHashCode(float f) => 0;
+        }
     }
 }

@@ -15,7 +15,7 @@
 // released the next), holding these keys with it;
 // "drag X1 Y1 X2 Y2" moves the pointer to X1 Y1, presses it there, moves it to X2 Y2 (as the window was at the press) in
 // two steps and releases it, a step a frame (user32 gets the cursor and the button, and a window
-// drag that it runs follows them); "file PATH" is what the user picks in the file dialogs that follow (none: cancel;
+// drag that it runs follows them); "type NAME TEXT" types the text into the input field NAME, then Enter; "file PATH" is what the user picks in the file dialogs that follow (none: cancel;
 // see stubs/FileBrowser); "answer BUTTON" is the button (Yes, No, Cancel, OK...) that the user presses in the next
 // message box (else its default).
 // It runs in the program's working folder (the one holding Managed/); when started elsewhere it moves to its own folder.
@@ -45,7 +45,7 @@ namespace Player
         static readonly string[][] SceneObjects = { new[] { "ApplicationLauncher", "GlobalCanvas", "UnityEngine.VisionFontSelection>GlobalCanvas", "VisionControlBoxGlobal>GlobalCanvas", "VisionControlBox>GlobalCanvas", "ControlBoxUserConduct>VisionControlBox", "ButtonColor@LoginLabel>ControlBoxUserConduct" }, new[] { "VisionUpgradeWindow", "EwbManager", "HomePageEventHandler", "MenuGroup", "HomePageCreateProjectOptions", "HomePageOpenTemplate", "LastOpenTemplateListManager", "HomePageDownloadTemplate", "HomePageTemplateDownloadHandler", "EventSystems.EventSystem", "Canvas", "HomePageTitleBar>Canvas" },
             new[] { "CameraView@Main Camera#MainCamera", "Vision2DEditorRaycaster@2D#2d", "Transform@3D#3d", "TextPropertiesPanel", "VisionEditorPanel", "VisionAnimationSystem", "EditorMenuTools", "UnityEngine.GroupPlayControl", "Evravel.ColorPicker",
                 "PrefabAndPropertiesPanelController", "LocalImageCollectionsPanel", "TextPrefabsPanel", "EnviournmentSetting", "SkyboxPreviewPanel", "ImagePropertiesPanel", "MultipleTextPropertiesPanel", "MixedPropertiesPanel", "EditorPanelManager", "MainSettingPanel", "EditorPreview", "CanvasSettingPanel", "UserCustomLogoPanel", "SVGShapePanel", "SVGShapePropertiesPanel", "MutiMediaInsertPannel", "VideoPropertiesPanel", "DragDropDisplay", "SelectionRectangle", "AnimationSettingPanel", "AnimateEnumPanel", "AnimatePropertiesPanel",
-                "EventSystems.EventSystem", "VisionCursor", "Vision2DEditorDisplayer" } };
+                "EventSystems.EventSystem", "VisionCursor", "Vision2DEditorDisplayer", "LayerTools" } };
 
         /// <summary>The prefabs that the program loads from Resources (path: script), blank but for their script and what it points to (also those that a scene's field points to, Links).</summary>
         static readonly Dictionary<string, string> Prefabs = new Dictionary<string, string>
@@ -499,6 +499,11 @@ namespace Player
                     pointerSteps.Enqueue(() => Pointer(left + (d[0] + d[2]) / 2, bottom - (d[1] + d[3]) / 2, null));
                     pointerSteps.Enqueue(() => Pointer(left + d[2], bottom - d[3], null));
                     pointerSteps.Enqueue(() => Pointer(left + d[2], bottom - d[3], false));
+                    break;
+                case "type": // an input field named NAME (or whose path ends with /NAME): the text typed in it, then Enter
+                    var input = UnityEngine.Object.FindObjectsOfType<UnityEngine.UI.InputField>().First(f => ("/" + PathOf(f.transform)).EndsWith("/" + arg.Split(' ')[0]));
+                    input.text = arg.Substring(arg.IndexOf(' ') + 1);
+                    input.onEndEdit.Invoke(input.text);
                     break;
                 case "answer":
                     Environment.SetEnvironmentVariable("MESSAGEBOX_ANSWER", arg);
