@@ -80,6 +80,26 @@ namespace Vision.Tests
             Assert.True(UnityEngine.Vector3.Distance(new UnityEngine.Vector3(440 * pixel, 0, 0.94f), shapes[1].location.Position) < 0.005f, log);
         }
 
+        // 4. A 16x8 picture is added in the middle of the canvas (350 long: 0.313 x 0.157); its outline's handle at the
+        // bottom right corner (1108 438 on the screen), dragged 100 pixels right and down, makes it 0.106 wider and higher;
+        // Ctrl+Z takes it back.
+        [Fact]
+        public void SelectionIsResizedByItsHandleAndUndone()
+        {
+            string resized = Saved("resize.fsv"), undone = Saved("resize-undo.fsv"), png = Saved("resize.png");
+            File.Delete(resized);
+            using (var bitmap = new Bitmap(16, 8))
+                bitmap.Save(png, ImageFormat.Png);
+            string log = RunSteps(undone, $"click CreateNew\nclick toggle[0]\nfile {png}\nclick Upload", "mouse 900 540", "drag 1108 438 1208 338",
+                $"file {resized}\nkeys LeftControl+LeftShift+S", "keys LeftControl+Z", $"file {undone}\nkeys LeftControl+LeftShift+S");
+
+            Assert.True(File.Exists(undone), log);
+            var size = ProjectTests.ReadProject(resized).Data.Single().Images.Single().SizeDelta;
+            Assert.True(UnityEngine.Vector2.Distance(size, new UnityEngine.Vector2(313 + 106, 156.5f + 106)) < 3, size.ToString());
+            size = ProjectTests.ReadProject(undone).Data.Single().Images.Single().SizeDelta;
+            Assert.True(UnityEngine.Vector2.Distance(size, new UnityEngine.Vector2(313, 156.5f)) < 1, size.ToString());
+        }
+
         // 5. Ctrl+C and Ctrl+V copy A (two arrows), Ctrl+X and Ctrl+V move B (50 to the right and down in the canvas), Delete
         // deletes it; Ctrl+Z brings it back (saved as undo.fsv), Ctrl+Y deletes it again.
         [Fact]

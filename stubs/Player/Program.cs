@@ -45,7 +45,7 @@ namespace Player
         static readonly string[][] SceneObjects = { new[] { "ApplicationLauncher", "GlobalCanvas", "UnityEngine.VisionFontSelection>GlobalCanvas", "VisionControlBoxGlobal>GlobalCanvas", "VisionControlBox>GlobalCanvas", "ControlBoxUserConduct>VisionControlBox", "ButtonColor@LoginLabel>ControlBoxUserConduct" }, new[] { "VisionUpgradeWindow", "EwbManager", "HomePageEventHandler", "MenuGroup", "HomePageCreateProjectOptions", "HomePageOpenTemplate", "LastOpenTemplateListManager", "HomePageDownloadTemplate", "HomePageTemplateDownloadHandler", "EventSystems.EventSystem", "Canvas", "HomePageTitleBar>Canvas" },
             new[] { "CameraView@Main Camera#MainCamera", "Vision2DEditorRaycaster@2D#2d", "Transform@3D#3d", "TextPropertiesPanel", "VisionEditorPanel", "VisionAnimationSystem", "EditorMenuTools", "UnityEngine.GroupPlayControl", "Evravel.ColorPicker",
                 "PrefabAndPropertiesPanelController", "LocalImageCollectionsPanel", "TextPrefabsPanel", "EnviournmentSetting", "SkyboxPreviewPanel", "ImagePropertiesPanel", "MultipleTextPropertiesPanel", "MixedPropertiesPanel", "EditorPanelManager", "MainSettingPanel", "EditorPreview", "CanvasSettingPanel", "UserCustomLogoPanel", "SVGShapePanel", "SVGShapePropertiesPanel", "MutiMediaInsertPannel", "VideoPropertiesPanel", "DragDropDisplay", "SelectionRectangle", "AnimationSettingPanel", "AnimateEnumPanel", "AnimatePropertiesPanel",
-                "EventSystems.EventSystem", "VisionCursor", "Vision2DEditorDisplayer", "LayerTools" } };
+                "EventSystems.EventSystem", "VisionCursor", "LayerTools", "Canvas@Handles", "Vision2DEditorDisplayer>Handles", "VisionOperateTagreporter@ResizeHandle>Handles" } };
 
         /// <summary>The prefabs that the program loads from Resources (path: script), blank but for their script and what it points to (also those that a scene's field points to, Links).</summary>
         static readonly Dictionary<string, string> Prefabs = new Dictionary<string, string>
@@ -75,6 +75,8 @@ namespace Player
         /// <summary>Serialized values (Script.field) that the scenes set.</summary>
         static readonly Dictionary<string, object> Values = new Dictionary<string, object>
         {
+            ["VisionOperateTagreporter.return"] = Enum.Parse(Type.GetType("Vision.Editor.OperateType, Assembly-CSharp", true), "Resize"), // the outline's handle at its bottom right corner
+            ["VisionOperateTagreporter.returnAxis"] = Enum.Parse(Type.GetType("Vision.Editor.OperateAxis, Assembly-CSharp", true), "downRight"),
             ["LimitedPanel.size"] = new Vector2(120, 90), // a page of thumbnails: their size
         };
 
@@ -117,13 +119,14 @@ namespace Player
             ["CustomLogoEdit"] = new[] { typeof(UnityEngine.UI.RawImage) },
             ["AnimateEnumPanel"] = new[] { typeof(UnityEngine.UI.ToggleGroup) }, ["AnimateEnumPanel.fan"] = new[] { typeof(UnityEngine.UI.Toggle) }, // the catalogue's tabs
             ["VisionAnimateInfoPreview"] = new[] { typeof(UnityEngine.UI.Image) },
-            ["MonoVisionCanvas"] = new[] { typeof(UnityEngine.UI.Image) }, ["Vision2DEditorDisplayer"] = new[] { typeof(CanvasGroup) },
+            ["MonoVisionCanvas"] = new[] { typeof(UnityEngine.UI.Image) }, ["Vision2DEditorDisplayer"] = new[] { typeof(CanvasGroup) }, ["VisionOperateTagreporter"] = new[] { typeof(UnityEngine.UI.Image) },
         };
 
         /// <summary>
         /// How the scenes lay out an object or placeholder of a script (or of a field, Script.field): "world" (its canvas is
         /// in world space, seen by the main camera), "size=W,H", "scale=S", "in=FIELD" (placed under the object of that
-        /// field of the same script), "corner=X,Y" (anchored at that corner of its parent).
+        /// field of the same script), "corner=X,Y" (anchored at that corner of its parent), "under=Object/field" (once the
+        /// scene is filled: placed on the object of that field of that scene object).
         /// </summary>
         static readonly Dictionary<string, string> Rects = new Dictionary<string, string>
         {
@@ -131,6 +134,7 @@ namespace Player
             ["Vision2DEditorDisplayer.RT"] = "scale=0.01", // the selection's outline, sized 100 times an item's size (a tenth of a canvas's)
             ["Vision2DEditorDisplayer.tL"] = "in=RT corner=0,1", ["Vision2DEditorDisplayer.tR"] = "in=RT corner=1,1",
             ["Vision2DEditorDisplayer.bL"] = "in=RT corner=0,0", ["Vision2DEditorDisplayer.bR"] = "in=RT corner=1,0",
+            ["Vision2DEditorDisplayer.textRewidth"] = "size=0,0", ["VisionOperateTagreporter"] = "size=20,20 under=Vision2DEditorDisplayer/sbR", // on the outline's screen corner
         };
 
         /// <summary>The child objects (by their component) that an object or placeholder of a script holds, as the scene's objects do; a field of the script of that type points to it.</summary>
@@ -234,6 +238,8 @@ namespace Player
             foreach (var target in objects.Take(count))
                 foreach (var array in Elements.Where(e => e.Key.StartsWith(target.GetType().Name + ".")))
                     SetElements(target, target.GetType().GetField(array.Key.Substring(array.Key.IndexOf('.') + 1), Everything), array.Value, objects);
+            foreach (var target in objects.Take(count))
+                Lay(target.GetType().Name, target.gameObject, objects);
             for (int i = 0; i < count; i++)
                 objects[i].gameObject.SetActive(true);
             foreach (var call in OnClick)
@@ -313,6 +319,10 @@ namespace Player
                     case "scale": rt.localScale = Vector3.one * xy().x; break;
                     case "in": rt.SetParent(((Component)owner.GetType().GetField(pair[1], Everything).GetValue(owner)).transform, false); break;
                     case "corner": rt.anchorMin = rt.anchorMax = xy(); rt.anchoredPosition = Vector2.zero; break;
+                    case "under" when owner is List<Component> scene:
+                        rt.SetParent(scene.First(c => c.name == pair[1].Split('/')[0]).transform.Find(pair[1].Split('/')[1]), false);
+                        rt.anchoredPosition = Vector2.zero;
+                        break;
                 }
             }
         }
