@@ -14,8 +14,9 @@
 // position (from its bottom left) and the next frame clicks the left mouse button there (pressed for one frame,
 // released the next), holding these keys with it;
 // "drag X1 Y1 X2 Y2" moves the pointer to X1 Y1, presses it there, moves it to X2 Y2 (as the window was at the press) in
-// two steps and releases it, a step a frame (user32 gets the cursor and the button, and a window
-// drag that it runs follows them); "type NAME TEXT" types the text into the input field NAME, then Enter; "file PATH" is what the user picks in the file dialogs that follow (none: cancel;
+// two steps and releases it, a step a frame (user32 gets the cursor and the button, and a window drag that it runs
+// follows them); "type NAME TEXT" types the text into the input field NAME, then Enter; "file PATH" is what the user
+// picks in the file dialogs that follow (none: cancel;
 // see stubs/FileBrowser); "answer BUTTON" is the button (Yes, No, Cancel, OK...) that the user presses in the next
 // message box (else its default).
 // It runs in the program's working folder (the one holding Managed/); when started elsewhere it moves to its own folder.
@@ -134,7 +135,7 @@ namespace Player
             ["Vision2DEditorDisplayer.RT"] = "scale=0.01", // the selection's outline, sized 100 times an item's size (a tenth of a canvas's)
             ["Vision2DEditorDisplayer.tL"] = "in=RT corner=0,1", ["Vision2DEditorDisplayer.tR"] = "in=RT corner=1,1",
             ["Vision2DEditorDisplayer.bL"] = "in=RT corner=0,0", ["Vision2DEditorDisplayer.bR"] = "in=RT corner=1,0",
-            ["Vision2DEditorDisplayer.textRewidth"] = "size=0,0", ["VisionOperateTagreporter"] = "size=20,20 under=Vision2DEditorDisplayer/sbR", // on the outline's screen corner
+            ["Vision2DEditorDisplayer.textRewidth"] = "size=0,0", /* a text's width mark: no area that takes the pointer */ ["VisionOperateTagreporter"] = "size=20,20 under=Vision2DEditorDisplayer/sbR", // on the outline's screen corner
         };
 
         /// <summary>The child objects (by their component) that an object or placeholder of a script holds, as the scene's objects do; a field of the script of that type points to it.</summary>
