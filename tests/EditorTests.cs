@@ -32,5 +32,125 @@ namespace Vision.Tests
             Assert.Single(groups[0].Images);
             Assert.Single(groups[1].Images);
         }
+        /// <summary>A new project's first steps: a canvas (1.92 x 1.08 in front of the camera: in the 1920x1024 window, from x 54 to 1866) and two shapes where the pointer clicked, A (an arrow) at 500 512 and B (a circle) at 1400 512.</summary>
+        static readonly string[] TwoShapes = { "click CreateNew\nmouse 500 512", "click group/toggle[8]\nclick SvgShape_DoubleArrowHorizontal", "mouse 1400 512", "click group/toggle[8]\nclick SvgShape_Circle" };
+
+        /// <summary>A new project in the Player, each step a second after the one before is done (no double click); it ends once the file `saved` is written.</summary>
+        static string RunSteps(string saved, params string[] steps)
+        {
+            Directory.CreateDirectory(Path.GetDirectoryName(saved));
+            File.Delete(saved);
+            int step = 0;
+            return StartTests.RunPlayer("mode=high", line =>
+                line.Contains("[Player] scene 1 (HomePage) loaded") ? "click CreateNewVisionProject\nclick CreateEmpty" :
+                line.Contains("[Player] scene 2 (Editor) loaded") ? steps[0] :
+                step + 1 < steps.Length && line == "[Player] " + steps[step].Split('\n').Last() ? HomePageTests.Later(steps[++step]) : null,
+                done: _ => File.Exists(saved) && Ionic.Zip.ZipFile.IsZipFile(saved, true)).output;
+        }
+
+        static string Saved(string name) => Path.Combine(Path.GetTempPath(), "vision-editor-tests", name);
+
+        // 3. Selection with the mouse, among the shapes A, B and C (a triangle at 960 300): a click selects (C), one in
+        // empty space (left of the canvas) clears it, so Backspace deletes nothing; on the selected canvas a rubber band
+        // around A selects it (deleted); a click on B, Shift and a click on C, Ctrl and a click on C leave B alone
+        // selected (deleted). C alone is saved.
+        [Fact]
+        public void ItemsAreSelectedByClickShiftCtrlAndRubberBand()
+        {
+            string saved = Saved("select.fsv");
+            string log = RunSteps(saved, TwoShapes.Concat(new[] { "mouse 960 300", "click group/toggle[8]\nclick SvgShape_Triangle", "mouse 960 300", "mouse 20 512", "keys Backspace",
+                "mouse 960 900", "drag 300 700 700 350", "keys Backspace", "mouse 1400 512", "mouse 960 300 LeftShift", "mouse 960 300 LeftControl", "keys Backspace", $"file {saved}\nkeys LeftControl+S" }).ToArray());
+
+            Assert.True(File.Exists(saved), log);
+            Assert.Equal(new[] { "SvgShape_Triangle" }, ProjectTests.ReadProject(saved).Data.Single().Shapes.Select(s => s.svgModule.Type));
+        }
+
+        // 4. Dragging the selected A moves it with the pointer (200 pixels right and down: 0.212 in the canvas' plane,
+        // 1.085 high); B dragged up 200 pixels is moved back by Ctrl+Z.
+        [Fact]
+        public void SelectionIsMovedWithTheMouseAndUndone()
+        {
+            string saved = Saved("move.fsv");
+            string log = RunSteps(saved, TwoShapes.Concat(new[] { "mouse 500 512", "drag 500 512 700 312", "mouse 1400 512", "drag 1400 512 1400 712", "keys LeftControl+Z", $"file {saved}\nkeys LeftControl+S" }).ToArray());
+
+            Assert.True(File.Exists(saved), log);
+            var shapes = ProjectTests.ReadProject(saved).Data.Single().Shapes;
+            float pixel = 2 * 0.94f * UnityEngine.Mathf.Tan(30 * UnityEngine.Mathf.Deg2Rad) / 1024;
+            Assert.True(UnityEngine.Vector3.Distance(new UnityEngine.Vector3(-260 * pixel, -200 * pixel, 0.94f), shapes[0].location.Position) < 0.005f, log);
+            Assert.True(UnityEngine.Vector3.Distance(new UnityEngine.Vector3(440 * pixel, 0, 0.94f), shapes[1].location.Position) < 0.005f, log);
+        }
+
+        // 4. A 16x8 picture is added in the middle of the canvas (350 long: 0.313 x 0.157); its outline's handle at the
+        // bottom right corner (1108 438 on the screen), dragged 100 pixels right and down, makes it 0.106 wider and higher;
+        // Ctrl+Z takes it back.
+        [Fact]
+        public void SelectionIsResizedByItsHandleAndUndone()
+        {
+            string resized = Saved("resize.fsv"), undone = Saved("resize-undo.fsv"), png = Saved("resize.png");
+            File.Delete(resized);
+            using (var bitmap = new Bitmap(16, 8))
+                bitmap.Save(png, ImageFormat.Png);
+            string log = RunSteps(undone, $"click CreateNew\nclick toggle[0]\nfile {png}\nclick Upload", "mouse 900 540", "drag 1108 438 1208 338",
+                $"file {resized}\nkeys LeftControl+LeftShift+S", "keys LeftControl+Z", $"file {undone}\nkeys LeftControl+LeftShift+S");
+
+            Assert.True(File.Exists(undone), log);
+            var size = ProjectTests.ReadProject(resized).Data.Single().Images.Single().SizeDelta;
+            Assert.True(UnityEngine.Vector2.Distance(size, new UnityEngine.Vector2(313 + 106, 156.5f + 106)) < 3, size.ToString());
+            size = ProjectTests.ReadProject(undone).Data.Single().Images.Single().SizeDelta;
+            Assert.True(UnityEngine.Vector2.Distance(size, new UnityEngine.Vector2(313, 156.5f)) < 1, size.ToString());
+        }
+
+        // 5. Ctrl+C and Ctrl+V copy A (two arrows), Ctrl+X and Ctrl+V move B (50 to the right and down in the canvas), Delete
+        // deletes it; Ctrl+Z brings it back (saved as undo.fsv), Ctrl+Y deletes it again.
+        [Fact]
+        public void ClipboardAndDeleteAreUndoneAndRedone()
+        {
+            string undone = Saved("undo.fsv"), redone = Saved("redo.fsv");
+            File.Delete(undone);
+            string log = RunSteps(redone, TwoShapes.Concat(new[] { "mouse 500 512", "keys LeftControl+C", "keys LeftControl+V", "mouse 1400 512", "keys LeftControl+X", "keys LeftControl+V",
+                "keys Delete", "keys LeftControl+Z", $"file {undone}\nkeys LeftControl+LeftShift+S", "keys LeftControl+Y", $"file {redone}\nkeys LeftControl+LeftShift+S" }).ToArray());
+
+            Assert.True(File.Exists(redone), log);
+            var shapes = ProjectTests.ReadProject(undone).Data.Single().Shapes;
+            Assert.Equal(new[] { "SvgShape_Circle", "SvgShape_DoubleArrowHorizontal", "SvgShape_DoubleArrowHorizontal" }, shapes.Select(s => s.svgModule.Type).OrderBy(t => t));
+            float pixel = 2 * 0.94f * UnityEngine.Mathf.Tan(30 * UnityEngine.Mathf.Deg2Rad) / 1024;
+            Assert.True(UnityEngine.Vector3.Distance(new UnityEngine.Vector3(440 * pixel + 0.05f, -0.05f, 0.94f), shapes.Single(s => s.svgModule.Type == "SvgShape_Circle").location.Position) < 0.005f, log);
+            Assert.Equal(new[] { "SvgShape_DoubleArrowHorizontal", "SvgShape_DoubleArrowHorizontal" }, ProjectTests.ReadProject(redone).Data.Single().Shapes.Select(s => s.svgModule.Type));
+        }
+        // 6. The layer buttons reorder the selection among the canvas' items (A, B, C): A to the top, C one up, then one
+        // down, A to the bottom (above the canvas' first child) leave B, A, C.
+        [Fact]
+        public void LayerButtonsReorderTheSelection()
+        {
+            string saved = Saved("layers.fsv");
+            string log = RunSteps(saved, TwoShapes.Concat(new[] { "mouse 960 300", "click group/toggle[8]\nclick SvgShape_Triangle", "mouse 500 512", "click LayerTools/TopMost", "mouse 960 300",
+                "click LayerTools/Top", "mouse 960 300", "click LayerTools/Bottom", "mouse 500 512", "click LayerTools/BottomMost", $"file {saved}\nkeys LeftControl+S" }).ToArray());
+
+            Assert.True(File.Exists(saved), log);
+            Assert.Equal(new[] { "SvgShape_Circle", "SvgShape_DoubleArrowHorizontal", "SvgShape_Triangle" }, ProjectTests.ReadProject(saved).Data.Single().Shapes.Select(s => s.svgModule.Type));
+        }
+
+        // 7. A and B selected together (Shift): the mixed properties panel moves both 100 to the right in the canvas (0.1
+        // in the world), turns them by 30 degrees and makes them 300 wide.
+        [Fact]
+        public void MixedPropertiesChangeEverySelectedItem()
+        {
+            string saved = Saved("mixed.fsv");
+            string log = RunSteps(saved, TwoShapes.Concat(new[] { "mouse 500 512", "mouse 1400 512 LeftShift", "click MixedPropertiesPanel/offsetX/InputField\ntype 100\\n",
+                "click MixedPropertiesPanel/AngleZ/InputField\ntype 30\\n", "click MixedPropertiesPanel/width/InputField\ntype 0.3\\n", $"file {saved}\nkeys LeftControl+S" }).ToArray());
+
+            Assert.True(File.Exists(saved), log);
+            var shapes = ProjectTests.ReadProject(saved).Data.Single().Shapes;
+            float pixel = 2 * 0.94f * UnityEngine.Mathf.Tan(30 * UnityEngine.Mathf.Deg2Rad) / 1024;
+            Assert.Equal(new[] { -460 * pixel + 0.1f, 440 * pixel + 0.1f }, shapes.Select(s => s.location.Position.x), new FloatComparer());
+            Assert.All(shapes, s => Assert.Equal(30f, s.location.EulerAngles.z, 2));
+            Assert.All(shapes, s => Assert.Equal(300f, s.svgModule.Width, 1));
+        }
+
+        class FloatComparer : System.Collections.Generic.IEqualityComparer<float>
+        {
+            public bool Equals(float a, float b) => System.Math.Abs(a - b) < 0.005f;
+            public int GetHashCode(float f) => 0;
+        }
     }
 }

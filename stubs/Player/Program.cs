@@ -11,10 +11,12 @@
 // that name that takes a press (a palette item) with the left button, released the next frame, else clicks the one that
 // takes a click (a switch), else drags out the one that is dragged (a preset, dropped where the pointer is), else
 // moves the pointer onto the one that watches it (a list item; off the one it was on) and presses the left button there; "keys K1+K2..." holds
-// these KeyCodes for one frame (e.g. "keys LeftControl+S"); "mouse X Y" clicks the left mouse button at that screen
-// position (pressed for one frame); "drag X1 Y1 X2 Y2" presses it at X1 Y1, moves the pointer to X2 Y2 (as the window
-// was at the press) in two steps and releases it, a step a frame (user32 gets the cursor and the button, and a window
-// drag that it runs follows them); "file PATH" is what the user picks in the file dialogs that follow (none: cancel;
+// these KeyCodes for one frame (e.g. "keys LeftControl+S"); "mouse X Y [K1+K2]" moves the pointer to that window
+// position (from its bottom left) and the next frame clicks the left mouse button there (pressed for one frame,
+// released the next), holding these keys with it;
+// "drag X1 Y1 X2 Y2" moves the pointer to X1 Y1, presses it there, moves it to X2 Y2 (as the window was at the press) in
+// two steps and releases it, a step a frame (user32 gets the cursor and the button, and a window drag that it runs
+// follows them); "file PATH" is what the user picks in the file dialogs that follow (none: cancel;
 // see stubs/FileBrowser); "answer BUTTON" is the button (Yes, No, Cancel, OK...) that the user presses in the next
 // message box (else its default); "type TEXT" types TEXT into the field that has the focus ("\n" in it: Return);
 // "text NAME" prints what the text named NAME shows (or showed last, if hidden since).
@@ -46,7 +48,8 @@ namespace Player
             new[] { "EventSystems.EventSystem", "CameraView@Main Camera#MainCamera", "Vision2DEditorRaycaster@2D#2d", "Transform@3D#3d", "TextPropertiesPanel", "VisionEditorPanel", "VisionAnimationSystem", "EditorMenuTools", "UnityEngine.GroupPlayControl", "Evravel.ColorPicker",
                 "PrefabAndPropertiesPanelController", "LocalImageCollectionsPanel", "TextPrefabsPanel", "EnviournmentSetting", "SkyboxPreviewPanel", "ImagePropertiesPanel", "MultipleTextPropertiesPanel", "MixedPropertiesPanel", "EditorPanelManager", "MainSettingPanel", "EditorPreview", "CanvasSettingPanel", "UserCustomLogoPanel", "SVGShapePanel", "SVGShapePropertiesPanel", "MutiMediaInsertPannel", "VideoPropertiesPanel", "DragDropDisplay", "SelectionRectangle", "AnimationSettingPanel", "AnimateEnumPanel", "AnimatePropertiesPanel",
                 "AnimationSettingExtent>AnimationSettingPanel", "CanvasSwitchAnimationSettingPanel>AnimationSettingPanel", "EditorSystem",
-                "EditorOutputPanel", "VideoOutputConfig>EditorOutputPanel", "VideoOutputFramerateConfig>VideoOutputConfig", "VideoOutputResolutionConfig>VideoOutputConfig", "ExeOutputConfig>EditorOutputPanel", "VisionVideoOutputProgressBar", "VisionProgressBar", "UnityEngine.CameraScreenShoter" } };
+                "EditorOutputPanel", "VideoOutputConfig>EditorOutputPanel", "VideoOutputFramerateConfig>VideoOutputConfig", "VideoOutputResolutionConfig>VideoOutputConfig", "ExeOutputConfig>EditorOutputPanel", "VisionVideoOutputProgressBar", "VisionProgressBar", "UnityEngine.CameraScreenShoter",
+                "VisionCursor", "LayerTools", "Canvas@Handles", "Vision2DEditorDisplayer>Handles", "VisionOperateTagreporter@ResizeHandle>Handles" } };
 
         /// <summary>The prefabs that the program loads from Resources (path: script), blank but for their script and what it points to (also those that a scene's field points to, Links).</summary>
         static readonly Dictionary<string, string> Prefabs = new Dictionary<string, string>
@@ -77,6 +80,8 @@ namespace Player
         /// <summary>Serialized values (Script.field, or Script.field.property: of the object the field points to) that the scenes set.</summary>
         static readonly Dictionary<string, object> Values = new Dictionary<string, object>
         {
+            ["VisionOperateTagreporter.return"] = Enum.Parse(Type.GetType("Vision.Editor.OperateType, Assembly-CSharp", true), "Resize"), // the outline's handle at its bottom right corner
+            ["VisionOperateTagreporter.returnAxis"] = Enum.Parse(Type.GetType("Vision.Editor.OperateAxis, Assembly-CSharp", true), "downRight"),
             ["LimitedPanel.size"] = new Vector2(120, 90), // a page of thumbnails: their size
             ["UserCustomLogoPanel.AnchorDropDownSet.options"] = Enumerable.Range(0, 9).Select(i => new UnityEngine.UI.Dropdown.OptionData(((TextAnchor)i).ToString())).ToList(), // the nine anchor cells
             ["IN_NumberBox.step"] = 0.1f, // a number box's ± buttons: their step
@@ -126,6 +131,22 @@ namespace Player
             ["VisionAnimateInfoPreview"] = new[] { typeof(UnityEngine.UI.Image) },
             ["HierarchyItem3D"] = new[] { typeof(UnityEngine.UI.Image) }, // a row of the 3D object list: its background marks the selection
             ["ColorBlockItem.btn"] = new[] { typeof(UnityEngine.UI.Image) }, // a used colour's swatch
+            ["MonoVisionCanvas"] = new[] { typeof(UnityEngine.UI.Image) }, ["Vision2DEditorDisplayer"] = new[] { typeof(CanvasGroup) }, ["VisionOperateTagreporter"] = new[] { typeof(UnityEngine.UI.Image) },
+        };
+
+        /// <summary>
+        /// How the scenes lay out an object or placeholder of a script (or of a field, Script.field): "world" (its canvas is
+        /// in world space, seen by the main camera), "size=W,H", "scale=S", "in=FIELD" (placed under the object of that
+        /// field of the same script), "corner=X,Y" (anchored at that corner of its parent), "under=Object/field" (once the
+        /// scene is filled: placed on the object of that field of that scene object).
+        /// </summary>
+        static readonly Dictionary<string, string> Rects = new Dictionary<string, string>
+        {
+            ["Vision2DEditorRaycaster"] = "world scale=0.001", ["MonoVisionCanvas"] = "size=1920,1080", // the 2D editor's canvases: 1.92 x 1.08 in the world
+            ["Vision2DEditorDisplayer.RT"] = "scale=0.01", // the selection's outline, sized 100 times an item's size (a tenth of a canvas's)
+            ["Vision2DEditorDisplayer.tL"] = "in=RT corner=0,1", ["Vision2DEditorDisplayer.tR"] = "in=RT corner=1,1",
+            ["Vision2DEditorDisplayer.bL"] = "in=RT corner=0,0", ["Vision2DEditorDisplayer.bR"] = "in=RT corner=1,0",
+            ["Vision2DEditorDisplayer.textRewidth"] = "size=0,0", /* a text's width mark: no area that takes the pointer */ ["VisionOperateTagreporter"] = "size=20,20 under=Vision2DEditorDisplayer/sbR", // on the outline's screen corner
         };
 
         /// <summary>The child objects (by their component) that an object or placeholder of a script holds, as the scene's objects do; a field of the script of that type points to it.</summary>
@@ -236,6 +257,8 @@ namespace Player
             foreach (var target in objects.Take(count))
                 foreach (var array in Elements.Where(e => e.Key.StartsWith(target.GetType().Name + ".")))
                     SetElements(target, target.GetType().GetField(array.Key.Substring(array.Key.IndexOf('.') + 1), Everything), array.Value, objects);
+            foreach (var target in objects.Take(count))
+                Lay(target.GetType().Name, target.gameObject, objects);
             for (int i = 0; i < count; i++)
                 objects[i].gameObject.SetActive(true);
             foreach (var call in OnClick)
@@ -295,7 +318,32 @@ namespace Player
                 foreach (var type in beside) go.AddComponent(type);
             if (Children.TryGetValue(script.Name, out var children))
                 foreach (var type in children) new GameObject(type.Name, typeof(RectTransform), type).transform.SetParent(go.transform, false);
+            Lay(script.Name, go, null);
             return go;
+        }
+
+        static void Lay(string key, GameObject go, object owner)
+        {
+            if (!Rects.TryGetValue(key, out var spec))
+                return;
+            var rt = (RectTransform)go.transform;
+            foreach (var part in spec.Split(' '))
+            {
+                var pair = part.Split('=');
+                Func<Vector2> xy = () => { var v = pair[1].Split(',').Select(float.Parse).ToArray(); return new Vector2(v[0], v.Length > 1 ? v[1] : v[0]); };
+                switch (pair[0])
+                {
+                    case "world": go.GetComponent<Canvas>().renderMode = RenderMode.WorldSpace; break;
+                    case "size": rt.sizeDelta = xy(); break;
+                    case "scale": rt.localScale = Vector3.one * xy().x; break;
+                    case "in": rt.SetParent(((Component)owner.GetType().GetField(pair[1], Everything).GetValue(owner)).transform, false); break;
+                    case "corner": rt.anchorMin = rt.anchorMax = xy(); rt.anchoredPosition = Vector2.zero; break;
+                    case "under" when owner is List<Component> scene:
+                        rt.SetParent(scene.First(c => c.name == pair[1].Split('/')[0]).transform.Find(pair[1].Split('/')[1]), false);
+                        rt.anchoredPosition = Vector2.zero;
+                        break;
+                }
+            }
         }
 
         /// <summary>
@@ -336,6 +384,7 @@ namespace Player
                             go.name = under.Split('>')[0];
                             go.transform.SetParent(((Component)t.GetField(under.Split('>')[1], Everything).GetValue(target)).transform, false);
                         }
+                        Lay(t.Name + "." + f.Name, go, target);
                         if (type == typeof(GameObject))
                         {
                             f.SetValue(target, go);
@@ -480,15 +529,16 @@ namespace Player
                         Input.SetKey(key, true);
                     break;
                 case "mouse":
-                    var xy = arg.Split(' ').Select(float.Parse).ToArray();
-                    Input.SetMousePosition(new Vector3(xy[0], xy[1], 0));
-                    PressLeftButton();
+                    var xy = arg.Split(' ');
+                    Input.SetMousePosition(new Vector3(float.Parse(xy[0]), float.Parse(xy[1]), 0)); // the pointer comes, then clicks with these keys
+                    pointerSteps.Enqueue(() => PressLeftButton(xy.Skip(2).SelectMany(k => k.Split('+')).Select(k => (KeyCode)Enum.Parse(typeof(KeyCode), k)).ToArray()));
                     break;
                 case "drag":
                     var d = arg.Split(' ').Select(int.Parse).ToArray();
                     GetWindowRect(GetForegroundWindow(), windowRect);
                     int left = windowRect[0], bottom = windowRect[3];
-                    Pointer(left + d[0], bottom - d[1], true);
+                    Pointer(left + d[0], bottom - d[1], null); // the pointer comes, then presses
+                    pointerSteps.Enqueue(() => Pointer(left + d[0], bottom - d[1], true));
                     pointerSteps.Enqueue(() => Pointer(left + (d[0] + d[2]) / 2, bottom - (d[1] + d[3]) / 2, null));
                     pointerSteps.Enqueue(() => Pointer(left + d[2], bottom - d[3], null));
                     pointerSteps.Enqueue(() => Pointer(left + d[2], bottom - d[3], false));
@@ -509,11 +559,13 @@ namespace Player
             }
         }
 
-        /// <summary>The left mouse button held for this frame (released at the start of the next).</summary>
-        static void PressLeftButton()
+        /// <summary>The left mouse button held for this frame, released at the start of the next (with these keys still held), which takes no other action.</summary>
+        static void PressLeftButton(params KeyCode[] with)
         {
             heldKeys = new[] { KeyCode.Mouse0 };
-            Input.SetKey(KeyCode.Mouse0, true);
+            foreach (var key in heldKeys.Concat(with))
+                Input.SetKey(key, true);
+            pointerSteps.Enqueue(() => heldKeys = with);
         }
 
         static string PathOf(Transform t) => t.parent ? PathOf(t.parent) + "/" + t.name : t.name;
