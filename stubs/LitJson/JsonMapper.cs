@@ -3,7 +3,8 @@
 // a setter of any visibility), ignores attributes, writes enums as numbers, compact text with non-ASCII escaped as \uXXXX,
 // and always builds new member values when reading (it never fills the objects a constructor made).
 // Unity's value types (Vector2/3/4, Quaternion, Color, Rect...) go as their public fields only ({"x":..,"y":..}), as
-// LitJson builds for Unity map them; their computed properties (normalized, magnitude...) would otherwise recurse.
+// LitJson builds for Unity map them; their computed properties (normalized, magnitude...) would otherwise recurse. One
+// without public fields (Keyframe: time, value, inTangent...) goes by its properties.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -37,7 +38,7 @@ namespace LitJson
 
         class LitJsonContractResolver : DefaultContractResolver
         {
-            static bool FieldsOnly(Type t) => t.IsValueType && !t.IsPrimitive && !t.IsEnum && t.Namespace == "UnityEngine";
+            static bool FieldsOnly(Type t) => t.IsValueType && !t.IsPrimitive && !t.IsEnum && t.Namespace == "UnityEngine" && t.GetFields(BindingFlags.Public | BindingFlags.Instance).Length > 0;
 
             protected override List<MemberInfo> GetSerializableMembers(Type objectType)
             {

@@ -8,12 +8,14 @@
 // standard input are the user's actions on the window, one at the start of each frame: "close" closes the window
 // (Unity then asks the program, as Application.Quit does); "click NAME" clicks the active, interactable button (or toggle) whose
 // object is named NAME (or whose path ends with /NAME; NAME[N]: the N-th of several, from 0), else presses the object of
-// that name that takes a press (a palette item) with the left button, released the next frame, else clicks the one that takes a click (a switch), else
+// that name (or script) that takes a press (a palette item) with the left button, released the next frame, else clicks the one that takes a click (a switch), else
 // moves the pointer onto the one that watches it (a list item) and presses the left button there; "keys K1+K2..." holds
 // these KeyCodes for one frame (e.g. "keys LeftControl+S"); "mouse X Y" clicks the left mouse button at that screen
 // position (pressed for one frame); "drag X1 Y1 X2 Y2" presses it at X1 Y1, moves the pointer to X2 Y2 (as the window
 // was at the press) in two steps and releases it, a step a frame (user32 gets the cursor and the button, and a window
-// drag that it runs follows them); "file PATH" is what the user picks in the file dialogs that follow (none: cancel;
+// drag that it runs follows them); "drag X1 Y1 X2 Y2 K1+K2" holds these KeyCodes through the drag in place of the left
+// button (e.g. Mouse1+LeftAlt: the right button with Alt); "wheel X Y N" puts the pointer at X Y (as "mouse") and, the
+// next frame, turns the mouse wheel N notches (negative: towards the user); "file PATH" is what the user picks in the file dialogs that follow (none: cancel;
 // see stubs/FileBrowser); "answer BUTTON" is the button (Yes, No, Cancel, OK...) that the user presses in the next
 // message box (else its default).
 // It runs in the program's working folder (the one holding Managed/); when started elsewhere it moves to its own folder.
@@ -42,7 +44,8 @@ namespace Player
         /// <summary>The scenes' objects that the code looks up, each by its script.</summary>
         static readonly string[][] SceneObjects = { new[] { "ApplicationLauncher", "GlobalCanvas", "UnityEngine.VisionFontSelection>GlobalCanvas", "VisionControlBoxGlobal>GlobalCanvas", "VisionControlBox>GlobalCanvas", "ControlBoxUserConduct>VisionControlBox", "ButtonColor@LoginLabel>ControlBoxUserConduct" }, new[] { "VisionUpgradeWindow", "EwbManager", "HomePageEventHandler", "MenuGroup", "HomePageCreateProjectOptions", "HomePageOpenTemplate", "LastOpenTemplateListManager", "HomePageDownloadTemplate", "HomePageTemplateDownloadHandler", "EventSystems.EventSystem", "Canvas", "HomePageTitleBar>Canvas" },
             new[] { "CameraView@Main Camera#MainCamera", "Vision2DEditorRaycaster@2D#2d", "Transform@3D#3d", "TextPropertiesPanel", "VisionEditorPanel", "VisionAnimationSystem", "EditorMenuTools", "UnityEngine.GroupPlayControl", "Evravel.ColorPicker",
-                "PrefabAndPropertiesPanelController", "LocalImageCollectionsPanel", "TextPrefabsPanel", "EnviournmentSetting", "SkyboxPreviewPanel", "ImagePropertiesPanel", "MultipleTextPropertiesPanel", "MixedPropertiesPanel", "EditorPanelManager", "MainSettingPanel", "EditorPreview", "CanvasSettingPanel", "UserCustomLogoPanel", "SVGShapePanel", "SVGShapePropertiesPanel", "MutiMediaInsertPannel", "VideoPropertiesPanel", "DragDropDisplay", "SelectionRectangle", "AnimationSettingPanel", "AnimateEnumPanel", "AnimatePropertiesPanel" } };
+                "PrefabAndPropertiesPanelController", "LocalImageCollectionsPanel", "TextPrefabsPanel", "EnviournmentSetting", "SkyboxPreviewPanel", "ImagePropertiesPanel", "MultipleTextPropertiesPanel", "MixedPropertiesPanel", "EditorPanelManager", "MainSettingPanel", "EditorPreview", "CanvasSettingPanel", "UserCustomLogoPanel", "SVGShapePanel", "SVGShapePropertiesPanel", "MutiMediaInsertPannel", "VideoPropertiesPanel", "DragDropDisplay", "SelectionRectangle", "AnimationSettingPanel", "AnimateEnumPanel", "AnimatePropertiesPanel",
+                "GroundSelectTable", "VisionFake3DEditor", "RoamingModePanel", "EditorOperateMask", "VisionRuntimeEditor", "Battlehub.RTEditor.RuntimeEditor, Battlehub" } };
 
         /// <summary>The prefabs that the program loads from Resources (path: script), blank but for their script and what it points to (also those that a scene's field points to, Links).</summary>
         static readonly Dictionary<string, string> Prefabs = new Dictionary<string, string>
@@ -67,6 +70,7 @@ namespace Player
             ["VisionControlBoxGlobal.root"] = "VisionControlBox", ["Vision2DEditorRaycaster.rayCaster"] = "2D",
             ["GlobalCanvas._LoginPanel"] = "Prefabs/LoginPanel", ["GlobalCanvas._RegisterPanel"] = "Prefabs/RegisterPanel", ["GlobalCanvas._AccountStatus"] = "Prefabs/AccountStatus",
             ["ControlBoxUserConduct.LoginLabel"] = "LoginLabel",
+            ["VisionFake3DEditor.mainCamera"] = "Main Camera",
         };
 
         /// <summary>Serialized values (Script.field) that the scenes set.</summary>
@@ -90,6 +94,7 @@ namespace Player
         {
             ["CustomLogo"] = "UserCustomLogoPanel.SetOn", // the editor's custom logo button opens the logo panel
             ["AnimationPanel"] = "AnimationSettingPanel.SetOn", // the editor's animation tab opens the animation list
+            ["GroundSelect"] = "GroundSelectTable.SetOn", ["ClearSkybox"] = "SkyboxPreviewPanel.ClearSkybox", // the ground list's button, the skybox list's "clear"
         };
 
         /// <summary>The components that an object or placeholder of a script (or of a field, Script.field) carries beside it, as the scene's objects do.</summary>
@@ -105,8 +110,8 @@ namespace Player
             ["MonoVisionSVG"] = new[] { typeof(UnityEngine.UI.RawImage) },
             ["MonoVisionVideo"] = new[] { typeof(UnityEngine.UI.RawImage) },
             ["MonoVisionText"] = new[] { typeof(TMPro.TMP_InputFieldCustom) },
-            ["CameraView"] = new[] { typeof(Camera) }, ["CameraDisplayerBridge"] = new[] { typeof(UnityEngine.UI.RawImage) },
-            ["SkyboxInfoItem"] = new[] { typeof(UnityEngine.UI.Image) }, ["UIButton"] = new[] { typeof(UnityEngine.UI.Image) }, ["Vision2DEditorRaycaster"] = new[] { typeof(Canvas), typeof(UnityEngine.UI.GraphicRaycaster) },
+            ["CameraView"] = new[] { typeof(Camera), Type.GetType("CameraRoamMode, Assembly-CSharp", true) }, ["CameraDisplayerBridge"] = new[] { typeof(UnityEngine.UI.RawImage) },
+            ["SkyboxInfoItem"] = new[] { typeof(UnityEngine.UI.Image) }, ["GroundPreviewItem"] = new[] { typeof(UnityEngine.UI.Image) }, ["UIButton"] = new[] { typeof(UnityEngine.UI.Image) }, ["Vision2DEditorRaycaster"] = new[] { typeof(Canvas), typeof(UnityEngine.UI.GraphicRaycaster) },
             ["ButtonColor"] = new[] { typeof(UnityEngine.UI.Text) },
             ["EventSystem"] = new[] { typeof(UnityEngine.EventSystems.StandaloneInputModule) },
             ["Canvas"] = new[] { typeof(UnityEngine.UI.GraphicRaycaster) },
@@ -205,7 +210,7 @@ namespace Player
             foreach (var entry in entries)
             {
                 var m = Regex.Match(entry, @"^([^@#>]+)(?:@([^#>]+))?(?:#([^>]+))?(?:>(.+))?$");
-                var script = Type.GetType(m.Groups[1].Value + ", Assembly-CSharp") ?? typeof(GameObject).Assembly.GetType("UnityEngine." + m.Groups[1].Value, true);
+                var script = Type.GetType(m.Groups[1].Value + (m.Groups[1].Value.Contains(",") ? "" : ", Assembly-CSharp")) ?? typeof(GameObject).Assembly.GetType("UnityEngine." + m.Groups[1].Value, true);
                 var go = Placeholder(script, m.Groups[2].Success ? m.Groups[2].Value : script.Name, null);
                 if (m.Groups[3].Success) go.tag = m.Groups[3].Value;
                 if (m.Groups[4].Success) go.transform.SetParent(objects.First(o => o.name == m.Groups[4].Value).transform, false);
@@ -344,6 +349,9 @@ namespace Player
             string exe = Path.GetFullPath(Path.Combine("VendorApi", "VendorApi.exe"));
             if (!File.Exists(exe))
                 return;
+            // the asset bundles that it serves (skyboxes, grounds): each holds one material, named after its file
+            foreach (var file in Directory.GetFiles(Path.Combine("VendorApi", "data", "files.example", "vision3d", "materials")))
+                EngineHost.RegisterAssetBundle(file, new Dictionary<string, UnityEngine.Object> { [Path.GetFileName(file) + ".mat"] = new Material(Shader.Find("Standard")) { name = Path.GetFileName(file) } });
             var server = Process.Start(new ProcessStartInfo(exe, "--port 0 --attached") { UseShellExecute = false, RedirectStandardInput = true, RedirectStandardOutput = true });
             string line;
             while ((line = server.StandardOutput.ReadLine()) != null)
@@ -386,14 +394,16 @@ namespace Player
         /// The pointer to a screen position (x, y) and the left button down or up (null: as it is), for user32 and for the
         /// engine's Input (on the window, from its bottom left).
         /// </summary>
-        static void Pointer(int x, int y, bool? down)
+        static void Pointer(int x, int y, bool? down, KeyCode[] held = null)
         {
             SetCursorPos(x, y);
             if (down != null)
-            {
-                mouse_event(down.Value ? 0x2u : 0x4u, 0, 0, 0, UIntPtr.Zero); // MOUSEEVENTF_LEFTDOWN, MOUSEEVENTF_LEFTUP
-                Input.SetKey(KeyCode.Mouse0, down.Value);
-            }
+                foreach (var key in held ?? new[] { KeyCode.Mouse0 })
+                {
+                    if (key == KeyCode.Mouse0 || key == KeyCode.Mouse1) // MOUSEEVENTF_LEFTDOWN/LEFTUP, RIGHTDOWN/RIGHTUP
+                        mouse_event((key == KeyCode.Mouse0 ? 0x2u : 0x8u) << (down.Value ? 0 : 1), 0, 0, 0, UIntPtr.Zero);
+                    Input.SetKey(key, down.Value);
+                }
             GetWindowRect(GetForegroundWindow(), windowRect);
             Input.SetMousePosition(new Vector3(x - windowRect[0], windowRect[3] - y, 0));
         }
@@ -421,7 +431,7 @@ namespace Player
                     int skip = nth.Groups[2].Success ? int.Parse(nth.Groups[2].Value) : 0;
                     Func<Component, bool> named = b => ("/" + PathOf(b.transform)).EndsWith("/" + clicked);
                     var pointer = new UnityEngine.EventSystems.PointerEventData(UnityEngine.EventSystems.EventSystem.current);
-                    var scripts = UnityEngine.Object.FindObjectsOfType<MonoBehaviour>().Where(b => !(b is UnityEngine.UI.Selectable) && named(b));
+                    var scripts = UnityEngine.Object.FindObjectsOfType<MonoBehaviour>().Where(b => !(b is UnityEngine.UI.Selectable) && (named(b) || b.GetType().Name == clicked));
                     var button = UnityEngine.Object.FindObjectsOfType<UnityEngine.UI.Selectable>().Where(b => b is UnityEngine.EventSystems.IPointerClickHandler && b.IsInteractable() && named(b))
                         .Skip(skip).FirstOrDefault();
                     if (button) ((UnityEngine.EventSystems.IPointerClickHandler)button).OnPointerClick(pointer);
@@ -452,13 +462,19 @@ namespace Player
                     PressLeftButton();
                     break;
                 case "drag":
-                    var d = arg.Split(' ').Select(int.Parse).ToArray();
+                    var d = arg.Split(' ').Take(4).Select(int.Parse).ToArray();
+                    var held = arg.Split(' ').Skip(4).Select(k => k.Split('+').Select(n => (KeyCode)Enum.Parse(typeof(KeyCode), n)).ToArray()).FirstOrDefault();
                     GetWindowRect(GetForegroundWindow(), windowRect);
                     int left = windowRect[0], bottom = windowRect[3];
-                    Pointer(left + d[0], bottom - d[1], true);
+                    Pointer(left + d[0], bottom - d[1], true, held);
                     pointerSteps.Enqueue(() => Pointer(left + (d[0] + d[2]) / 2, bottom - (d[1] + d[3]) / 2, null));
                     pointerSteps.Enqueue(() => Pointer(left + d[2], bottom - d[3], null));
-                    pointerSteps.Enqueue(() => Pointer(left + d[2], bottom - d[3], false));
+                    pointerSteps.Enqueue(() => Pointer(left + d[2], bottom - d[3], false, held));
+                    break;
+                case "wheel":
+                    var w = arg.Split(' ').Select(float.Parse).ToArray();
+                    Input.SetMousePosition(new Vector3(w[0], w[1], 0));
+                    pointerSteps.Enqueue(() => Input.SetMouseScrollDelta(new Vector2(0, w[2])));
                     break;
                 case "answer":
                     Environment.SetEnvironmentVariable("MESSAGEBOX_ANSWER", arg);

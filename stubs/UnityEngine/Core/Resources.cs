@@ -1,7 +1,7 @@
 // Stands in for Unity's engine (no rendering): Resources, AssetBundle and TextAsset. The project's assets are not here, so both
 // give back what the host registered (EngineHost.RegisterResource / RegisterAssetBundle). Paths ignore case and take
-// '\' as '/'. A bundle is registered under its file path; LoadFromMemory and LoadFromStream find it by the bytes of
-// that file. Asynchronous calls complete at the start of the next frame. Unload(true) forgets the bundle but leaves
+// '\' as '/'. A bundle is registered under its file path; LoadFromMemory and LoadFromStream (and LoadFromFile of a
+// copy) find it by the bytes of that file. Asynchronous calls complete at the start of the next frame. Unload(true) forgets the bundle but leaves
 // its assets alive (the host's placeholders are shared by every load of the bundle).
 using System;
 using System.Collections.Generic;
@@ -145,7 +145,8 @@ namespace UnityEngine
             return null;
         }
 
-        public static AssetBundle LoadFromFile(string path) => Open(Key(path), path);
+        /// <summary>A copy of a registered bundle's file (saved elsewhere, downloaded) loads as that bundle.</summary>
+        public static AssetBundle LoadFromFile(string path) => Open(s_Registered.ContainsKey(Key(path)) || !File.Exists(path) ? Key(path) : KeyOfBytes(File.ReadAllBytes(path)) ?? Key(path), path);
         public static AssetBundle LoadFromFile(string path, uint crc) => LoadFromFile(path);
         public static AssetBundle LoadFromFile(string path, uint crc, ulong offset) => LoadFromFile(path);
         public static AssetBundleCreateRequest LoadFromFileAsync(string path) => Async(() => LoadFromFile(path));
