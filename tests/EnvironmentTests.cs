@@ -27,6 +27,8 @@ namespace Vision.Tests
         // A skybox (the skybox tab's list, SkyboxPreviewPanel) and a ground (GroundSelectTable) chosen from the vendor's
         // lists are downloaded, loaded as asset bundles and kept in .fsv~, which Ctrl+S packs into the project. Opened
         // again, both are loaded from the project; the lists' "clear" removes them, and the project saved then holds none.
+        // (The project is opened once the home page has its templates: a page arriving after it is left stops the
+        // downloads of lists for good, see DownloadHelper.JsonDownloader.)
         [Fact]
         public void GroundAndSkyboxAreChosenSavedRestoredAndCleared()
         {
@@ -38,7 +40,8 @@ namespace Vision.Tests
                 bool started = false;
                 var (_, log) = StartTests.RunPlayer("mode=high", line =>
                 {
-                    if (line.Contains("[Player] scene 1 (HomePage) loaded")) return $"file {path}\nclick OpenExistProject";
+                    if (line.Contains("GET http://www.vendor.example/client/resource/fsvs-template2?")) // the home page shows its templates, then the project is opened
+                        return HomePageTests.Later($"file {path}\nclick OpenExistProject");
                     if (line == "[Player] keys LeftControl+S")
                         for (int i = 0; i < 100 && File.GetLastWriteTimeUtc(path) == written; i++) System.Threading.Thread.Sleep(100);
                     started |= line == "0"; // the project is restored
