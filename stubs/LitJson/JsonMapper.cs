@@ -4,7 +4,7 @@
 // and always builds new member values when reading (it never fills the objects a constructor made).
 // Unity's value types (Vector2/3/4, Quaternion, Color, Rect...) go as their public fields only ({"x":..,"y":..}), as
 // LitJson builds for Unity map them; their computed properties (normalized, magnitude...) would otherwise recurse. One
-// without public fields (Keyframe: time, value, inTangent...) goes by its properties.
+// without public fields whose properties can all be set (Keyframe: time, value, inTangent...) goes by them.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -38,7 +38,8 @@ namespace LitJson
 
         class LitJsonContractResolver : DefaultContractResolver
         {
-            static bool FieldsOnly(Type t) => t.IsValueType && !t.IsPrimitive && !t.IsEnum && t.Namespace == "UnityEngine" && t.GetFields(BindingFlags.Public | BindingFlags.Instance).Length > 0;
+            static bool FieldsOnly(Type t) => t.IsValueType && !t.IsPrimitive && !t.IsEnum && t.Namespace == "UnityEngine" &&
+                (t.GetFields(BindingFlags.Public | BindingFlags.Instance).Length > 0 || t.GetProperties(BindingFlags.Public | BindingFlags.Instance).Any(p => p.GetSetMethod() == null));
 
             protected override List<MemberInfo> GetSerializableMembers(Type objectType)
             {
