@@ -88,6 +88,33 @@ namespace Vision.Tests
             Assert.Equal(clips[1].config.Split('|')[2], left.config.Split('|')[2]); // on the fade-in's text
         }
 
+        // 2. Two new texts get a fade-in and a rotate-in; the rotate-in's row (the panel's rows lie under its middle, 46
+        // apart) is dragged up to the fade-in's height (AnimationSettingPanel.GetPointerPointItem: 302 below the top), and the
+        // save holds the rotate-in first.
+        [Fact]
+        public void AnimationRowIsDraggedAboveAnother()
+        {
+            string opened = ProjectTests.WriteProject("dragged.fsv"), saved = Path.Combine(Path.GetDirectoryName(opened), "dragged-saved.fsv");
+            File.Delete(saved);
+            int made = 0, width = 0, height = 0;
+            var (_, log) = StartTests.RunPlayer("mode=high", line =>
+            {
+                var window = System.Text.RegularExpressions.Regex.Match(line, @"\[Player\] window (\d+)x(\d+)");
+                if (window.Success) (width, height) = (int.Parse(window.Groups[1].Value), int.Parse(window.Groups[2].Value));
+                return line.Contains("[Player] scene 1 (HomePage) loaded") ? $"file {opened}\nclick OpenExistProject" :
+                    line == "0" && made == 0 ? HomePageTests.Later("click GroupPlayControl/First\nclick toggle[1]\nclick AnimationPanel\nclick CreateTextButton") :
+                    line == "[Player] click CreateTextButton" ? HomePageTests.Later($"click AddAnimate\nclick AnimateEnumPanel/prefab(Clone)[{++made}]" + (made == 1 ? "\nclick CreateTextButton" : "")) :
+                    line == "[Player] click AnimateEnumPanel/prefab(Clone)[2]" ? HomePageTests.Later(
+                        $"drag {width / 2} {height / 2 - 100} {width / 2} {height - 295}\nfile {saved}\nkeys LeftControl+LeftShift+S") : null;
+            }, done: _ => ReadAnimates(saved) != null);
+
+            var animates = ReadAnimates(saved);
+            Assert.True(animates != null, log);
+            var group = ProjectTests.ReadProject(saved).Data.Single();
+            Assert.Equal(new[] { typeof(A_YA_MviRotateIn).FullName, typeof(A_YA_MviFadeIn).FullName },
+                animates[group.Canvas.uid].Select(a => new AnimateClipConstructInfo(a).TypeName));
+        }
+
         // 2. A clip's settings (AnimatePropertiesPanel): the duration and delay typed are the clip's (a delay that is no
         // number is shown and taken as 0); "apply to all" gives every clip of every canvas the duration typed.
         [Fact]

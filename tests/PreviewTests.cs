@@ -84,13 +84,17 @@ namespace Vision.Tests
             finally { File.Delete(".fsv~/animate.ainf"); }
         }
 
-        // 4. With no canvas the preview is refused (a tip), the editor stays.
+        // 4. With no canvas the preview is refused (a tip), the editor stays; with one, while something loads (LoadingBlock) too.
         [Fact]
-        public void PreviewIsRefusedWithoutACanvas()
+        public void PreviewIsRefusedWithoutACanvasOrWhileLoading()
         {
             EngineHost.Reset();
             new GameObject("2D").tag = "2d";
             Vision.Editor.VisionEditorUtility.Initialize();
+            EditorSystem.PreviewCurrent(0);
+            Assert.False(EditorSystem.InPreviewing);
+            VisionApp.Editor.Data.CanvasDatas.Add(new GameObject("canvas").AddComponent<MonoVisionCanvas>());
+            PropertyTests.SetSerialized(new GameObject("LoadingBlock").AddComponent<LoadingBlock>(), "isOn", true);
             EditorSystem.PreviewCurrent(0);
             Assert.False(EditorSystem.InPreviewing);
         }
