@@ -73,6 +73,23 @@ namespace Vision.Tests
                 Assert.True(zip.ContainsEntry(crc + ".img"));
         }
 
+        // 2. An image uploaded into a new canvas is listed in the image library's local page (本地, the filter's last
+        // category, after the vendor's one); a local item, pressed and released with the pointer on an empty spot of the
+        // editor, adds a second image to the canvas; both are saved.
+        [Fact]
+        public void LocalImageIsDraggedIntoTheEditor()
+        {
+            string path = ProjectTests.WriteProject("local.fsv"), first = Png(Path.GetDirectoryName(path), "first.png", 16, 8);
+            int restored = 0;
+            var (_, log) = StartTests.RunPlayer("mode=high", line =>
+                line.Contains("[Player] scene 1 (HomePage) loaded") ? $"file {path}\nclick OpenExistProject" :
+                line == "0" && ++restored == 1 ? $"click CreateNew\nmouse 1800 100\nclick toggle[0]\nfile {first}\nclick Upload" :
+                line.Contains("[FileBrowser] -> " + first) ? HomePageTests.Later("click ImageFilter\nclick Item 1\nclick prefab(Clone)") :
+                line == "[Player] click prefab(Clone)" ? HomePageTests.Later("keys LeftControl+S\nclose") : null);
+
+            Assert.True(ProjectTests.ReadProject(path).Data[1].Images.Count == 2, log);
+        }
+
         // 2. The image library's local page: each image of the program's assets (one loaded from a file) gets an item of
         // the container (a copy of its hidden prefab), showing its thumbnail and its file's name.
         [Fact]

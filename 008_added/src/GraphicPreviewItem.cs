@@ -1,22 +1,27 @@
 using UnityEngine;
+using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using VisionManager.Assets.Image;
 
 /// <summary>
 /// 图片库里的一格：显示本地图片（SetImageAssets）或网络图片（SetGAR，缩略图异步下载）的缩略图与标题；
-/// 回收进对象池前 Reborn 清空。
+/// 回收进对象池前 Reborn 清空。本地图片可拖进编辑区，建成新图片（同 ImageDragblaePreviewItem）。
 /// </summary>
-public class GraphicPreviewItem : MonoBehaviour
+public class GraphicPreviewItem : MonoBehaviour, IPointerEnterHandler, IPointerExitHandler
 {
     [SerializeField] private RawImage preview;
     [SerializeField] private Text title;
 
     private string requestId;
+    private ImageAsset asset;
+    bool MouseOn;
+    bool Runup;
 
     public bool SetImageAssets(ImageAsset asset)
     {
         Reborn();
         if (asset == null) return false;
+        this.asset = asset;
         if (title) title.text = System.IO.Path.GetFileNameWithoutExtension(asset.SourcePath ?? string.Empty);
         if (preview) preview.texture = asset.Thumbnail;
         return true;
@@ -36,7 +41,28 @@ public class GraphicPreviewItem : MonoBehaviour
     public void Reborn()
     {
         requestId = null;
+        asset = null;
         if (preview) preview.texture = null;
         if (title) title.text = string.Empty;
     }
+
+    void Update()
+    {
+        if (MouseOn && asset != null && UserInputUtility.GetDown(0))
+        {
+            DragDropDisplay.SetOn(preview.texture, 1.0f);
+            Runup = true;
+        }
+        if (UserInputUtility.GetUp(0))
+        {
+            DragDropDisplay.SetOff();
+            if (VisionApp.MouseInEditorArea && Runup)
+                VisionApp.Editor.BuildNewImage(asset);
+            Runup = false;
+        }
+    }
+
+    public void OnPointerEnter(PointerEventData eventData) => MouseOn = true;
+
+    public void OnPointerExit(PointerEventData eventData) => MouseOn = false;
 }

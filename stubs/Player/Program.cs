@@ -345,6 +345,14 @@ namespace Player
                             type.GetProperty(member.Key.Split('.')[2]).SetValue(component, member.Value);
                         foreach (var child in go.GetComponentsInChildren<UnityEngine.UI.Graphic>(true).Where(c => c.transform.parent == go.transform)) // Children
                             type.GetFields(Everything).FirstOrDefault(c => c.FieldType == child.GetType() && c.GetValue(component) == null)?.SetValue(component, child);
+                        if (component is UnityEngine.UI.Dropdown dropdown) // its list's hidden template: an item (a toggle and its label), cloned per option when it opens
+                        {
+                            var item = new GameObject("Item", typeof(RectTransform), typeof(UnityEngine.UI.Toggle)).transform;
+                            item.SetParent(dropdown.template = new GameObject("Template", typeof(RectTransform)).GetComponent<RectTransform>(), false);
+                            dropdown.template.SetParent(go.transform, false);
+                            dropdown.template.gameObject.SetActive(false);
+                            (dropdown.itemText = new GameObject("Item Label", typeof(RectTransform), typeof(UnityEngine.UI.Text)).GetComponent<UnityEngine.UI.Text>()).transform.SetParent(item, false);
+                        }
                         if (singleton)
                             scene.Add(component);
                         if (depth < 3 && type.Assembly != typeof(GameObject).Assembly)
