@@ -2,7 +2,6 @@ using System;
 using SerializeField = UnityEngine.SerializeField;
 
 using SO = System.Object;
-using CalraRio.Editor;
 using CalraRio.Unity;
 using UnityEngine;
 
