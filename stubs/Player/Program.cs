@@ -46,7 +46,8 @@ namespace Player
             new[] { "EventSystems.EventSystem", "CameraView@Main Camera#MainCamera", "Vision2DEditorRaycaster@2D#2d", "Transform@3D#3d", "TextPropertiesPanel", "VisionEditorPanel", "VisionAnimationSystem", "EditorMenuTools", "UnityEngine.GroupPlayControl", "Evravel.ColorPicker",
                 "PrefabAndPropertiesPanelController", "LocalImageCollectionsPanel", "TextPrefabsPanel", "EnviournmentSetting", "SkyboxPreviewPanel", "ImagePropertiesPanel", "MultipleTextPropertiesPanel", "MixedPropertiesPanel", "EditorPanelManager", "MainSettingPanel", "EditorPreview", "CanvasSettingPanel", "UserCustomLogoPanel", "SVGShapePanel", "SVGShapePropertiesPanel", "MutiMediaInsertPannel", "VideoPropertiesPanel", "DragDropDisplay", "SelectionRectangle", "AnimationSettingPanel", "AnimateEnumPanel", "AnimatePropertiesPanel",
                 "AnimationSettingExtent>AnimationSettingPanel", "CanvasSwitchAnimationSettingPanel>AnimationSettingPanel", "EditorSystem",
-                "EditorOutputPanel", "VideoOutputConfig>EditorOutputPanel", "VideoOutputFramerateConfig>VideoOutputConfig", "VideoOutputResolutionConfig>VideoOutputConfig", "ExeOutputConfig>EditorOutputPanel", "VisionVideoOutputProgressBar", "VisionProgressBar", "UnityEngine.CameraScreenShoter" } };
+                "EditorOutputPanel", "VideoOutputConfig>EditorOutputPanel", "VideoOutputFramerateConfig>VideoOutputConfig", "VideoOutputResolutionConfig>VideoOutputConfig", "ExeOutputConfig>EditorOutputPanel", "VisionVideoOutputProgressBar", "VisionProgressBar", "UnityEngine.CameraScreenShoter",
+                "Canvas@UI", "UnityEngine.GroupPreviewController>UI" } };
 
         /// <summary>The prefabs that the program loads from Resources (path: script), blank but for their script and what it points to (also those that a scene's field points to, Links).</summary>
         static readonly Dictionary<string, string> Prefabs = new Dictionary<string, string>
@@ -78,6 +79,8 @@ namespace Player
         static readonly Dictionary<string, object> Values = new Dictionary<string, object>
         {
             ["LimitedPanel.size"] = new Vector2(120, 90), // a page of thumbnails: their size
+            ["InfinityScrollDragableListBase`1.childSize"] = new Vector2(170, 105), ["InfinityScrollDragableListBase`1.Spacing"] = new Vector2(0, 10), // the canvas list: one column of thumbnails
+            ["InfinityScrollDragableListBase`1.LockRow"] = true, ["InfinityScrollDragableListBase`1.Row"] = 1,
             ["UserCustomLogoPanel.AnchorDropDownSet.options"] = Enumerable.Range(0, 9).Select(i => new UnityEngine.UI.Dropdown.OptionData(((TextAnchor)i).ToString())).ToList(), // the nine anchor cells
         };
 

@@ -22,6 +22,7 @@ namespace Vision.Editor
             Caster = new VisionRaycaster();
             Editor = new VisionEditor();
             Selecter = new VisionSelecter();
+            GroupPreviewItemV2.Init(); // the canvas list's hovered items
         }
 
         /// <summary>

@@ -1,0 +1,37 @@
+using System.Linq;
+using System.Text.RegularExpressions;
+using Xunit;
+
+namespace Vision.Tests
+{
+    /// <summary>The 2D editor's canvas list and canvas settings (issue 6), run from the start (the Player).</summary>
+    public class CanvasTests
+    {
+        // 1. The canvas list shows the canvases in order (one column of items 115 apart below the screen's middle, as the
+        // scene places it); dragging the first item onto the second swaps them; an item's settings button opens the
+        // canvas settings, whose "show on this canvas only" and "apply" change that canvas; an item's delete removes its
+        // canvas. Ctrl+S saves the order and the settings.
+        [Fact]
+        public void CanvasListReordersSetsAndDeletesCanvases()
+        {
+            string path = ProjectTests.WriteProject("canvases.fsv");
+            int restored = 0, w = 0, h = 0;
+            StartTests.RunPlayer("mode=high", line =>
+            {
+                var size = Regex.Match(line, @"\[Player\] window (\d+)x(\d+)");
+                if (size.Success) { w = int.Parse(size.Groups[1].Value); h = int.Parse(size.Groups[2].Value); }
+                return line.Contains("[Player] scene 1 (HomePage) loaded") ? $"file {path}\nclick OpenExistProject" :
+                    line == "0" && ++restored == 1 ? HomePageTests.Later("click CreateNew\nclick CreateNew") :
+                    line.Contains("[Player] click CreateNew") && restored++ == 2 ? HomePageTests.Later($"drag {w / 2 + 85} {h / 2 - 102} {w / 2 + 85} {h / 2 - 217}") :
+                    line.StartsWith("[Player] drag") ? HomePageTests.Later("click Prefab.1/m_ShowSetting\nclick m_ShowOnCurrentOnly\nclick m_Apply\nclick Prefab.2/DeleteButton\nkeys LeftControl+S\nclose") : null;
+            });
+
+            var groups = ProjectTests.ReadProject(path).Data;
+            Assert.Equal(2, groups.Length);
+            Assert.Empty(groups[0].Texts);
+            Assert.True(groups[0].Canvas.AlwaysDisplay);
+            Assert.Equal("第一幕", groups[1].Canvas.DisplayName);
+            Assert.False(groups[1].Canvas.AlwaysDisplay);
+        }
+    }
+}
