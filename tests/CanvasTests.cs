@@ -10,7 +10,7 @@ namespace Vision.Tests
         // 1. The canvas list shows the canvases in order (one column of items 115 apart below the screen's middle, as the
         // scene places it); dragging the first item onto the second swaps them; an item's settings button opens the
         // canvas settings, whose "show on this canvas only" and "apply" change that canvas; an item's delete removes its
-        // canvas. Ctrl+S saves the order and the settings.
+        // canvas, Ctrl+Z brings it back. Ctrl+S saves the order and the settings.
         [Fact]
         public void CanvasListReordersSetsAndDeletesCanvases()
         {
@@ -23,7 +23,8 @@ namespace Vision.Tests
                 return line.Contains("[Player] scene 1 (HomePage) loaded") ? $"file {path}\nclick OpenExistProject" :
                     line == "0" && ++restored == 1 ? HomePageTests.Later("click CreateNew\nclick CreateNew") :
                     line.Contains("[Player] click CreateNew") && restored++ == 2 ? HomePageTests.Later($"drag {w / 2 + 85} {h / 2 - 102} {w / 2 + 85} {h / 2 - 217}") :
-                    line.StartsWith("[Player] drag") ? HomePageTests.Later("click Prefab.1/m_ShowSetting\nclick m_ShowOnCurrentOnly\nclick m_Apply\nclick Prefab.2/DeleteButton\nkeys LeftControl+S\nclose") : null;
+                    line.StartsWith("[Player] drag") ? HomePageTests.Later("click Prefab.1/m_ShowSetting\nclick m_ShowOnCurrentOnly\nclick m_Apply\nclick Prefab.1/DeleteButton\nkeys LeftControl+Z") :
+                    line == "[Player] keys LeftControl+Z" ? HomePageTests.Later("click Prefab.2/DeleteButton\nkeys LeftControl+S\nclose") : null;
             });
 
             var groups = ProjectTests.ReadProject(path).Data;
