@@ -53,7 +53,8 @@ namespace Player
                 "AnimationSettingExtent>AnimationSettingPanel", "CanvasSwitchAnimationSettingPanel>AnimationSettingPanel", "EditorSystem",
                 "EditorOutputPanel", "VideoOutputConfig>EditorOutputPanel", "VideoOutputFramerateConfig>VideoOutputConfig", "VideoOutputResolutionConfig>VideoOutputConfig", "ExeOutputConfig>EditorOutputPanel", "VisionVideoOutputProgressBar", "VisionProgressBar", "UnityEngine.CameraScreenShoter",
                 "VisionCursor", "LayerTools", "Canvas@Handles", "Vision2DEditorDisplayer>Handles", "VisionOperateTagreporter@ResizeHandle>Handles",
-                "GroundSelectTable", "VisionFake3DEditor", "RoamingModePanel", "EditorOperateMask", "VisionRuntimeEditor", "Battlehub.RTEditor.RuntimeEditor, Battlehub" } };
+                "GroundSelectTable", "VisionFake3DEditor", "RoamingModePanel", "EditorOperateMask", "VisionRuntimeEditor", "Battlehub.RTEditor.RuntimeEditor, Battlehub",
+                "Canvas@UI", "UnityEngine.GroupPreviewController>UI" } };
 
         /// <summary>The prefabs that the program loads from Resources (path: script), blank but for their script and what it points to (also those that a scene's field points to, Links).</summary>
         static readonly Dictionary<string, string> Prefabs = new Dictionary<string, string>
@@ -88,6 +89,8 @@ namespace Player
             ["VisionOperateTagreporter.return"] = Enum.Parse(Type.GetType("Vision.Editor.OperateType, Assembly-CSharp", true), "Resize"), // the outline's handle at its bottom right corner
             ["VisionOperateTagreporter.returnAxis"] = Enum.Parse(Type.GetType("Vision.Editor.OperateAxis, Assembly-CSharp", true), "downRight"),
             ["LimitedPanel.size"] = new Vector2(120, 90), // a page of thumbnails: their size
+            ["InfinityScrollDragableListBase`1.childSize"] = new Vector2(170, 105), ["InfinityScrollDragableListBase`1.Spacing"] = new Vector2(0, 10), // the canvas list: one column of thumbnails
+            ["InfinityScrollDragableListBase`1.LockRow"] = true, ["InfinityScrollDragableListBase`1.Row"] = 1,
             ["UserCustomLogoPanel.AnchorDropDownSet.options"] = Enumerable.Range(0, 9).Select(i => new UnityEngine.UI.Dropdown.OptionData(((TextAnchor)i).ToString())).ToList(), // the nine anchor cells
             ["IN_NumberBox.step"] = 0.1f, // a number box's ± buttons: their step
         };
