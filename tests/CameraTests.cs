@@ -45,7 +45,7 @@ namespace Vision.Tests
             Assert.True(Vector3.Distance(seen[2].Position, start.Position) < 1e-2f, all); // and back
             Assert.True(Mathf.Abs(Mathf.DeltaAngle(seen[3].LocalEulerAngles.y, start.LocalEulerAngles.y)) > 1, all); // turned
             Vector3 moved = seen[4].Position - seen[3].Position;
-            Assert.True(Vector3.Dot(moved, seen[3].Rotation * Vector3.left) > 0.5f, all); // panned
+            Assert.True(Vector3.Dot(moved, seen[3].Rotation * Vector3.left) > 0.1f, all); // panned (as far as the canvas under the pointer is near)
             Assert.True(Vector3.Dot(moved, seen[3].Rotation * Vector3.forward) > 0.5f, all); // roamed
             Assert.InRange(seen[5].Position.y, 9.9f, 10.1f);
         }

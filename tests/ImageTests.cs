@@ -47,7 +47,7 @@ namespace Vision.Tests
                 Assert.True(zip.ContainsEntry(crc + ".img"), log);
             Assert.Equal(47.434f, image.SizeDelta.x, 2); // 30x10 at the size of 30x40
             Assert.Equal(15.811f, image.SizeDelta.y, 2);
-            var position = image.location.Position - canvas.Canvas.location.Position; // the canvas turned nowhere
+            var position = (image.location.Position - canvas.Canvas.location.Position) * 1000; // the canvas turned nowhere, a pixel 0.001 in the world (the 2D root's scale)
             Assert.Equal(new[] { 0.25f, -0.125f, 30f }, new[] { position.x, position.y, (float)System.Math.Round(image.location.EulerAngles.z, 4) });
             Assert.True(image.ImageColor == new UnityEngine.Color(0.2f, 0.4f, 0.8f, 0.5f), image.ImageColor.ToString()); // Color's ==: to within 1e-5
             Assert.True(image.HorizonFlip && !image.VerticalFlip);
