@@ -33,10 +33,10 @@ namespace Vision.Tests
             Assert.Single(groups[1].Images);
         }
         /// <summary>A new project's first steps: a canvas (1.92 x 1.08 in front of the camera: in the 1920x1024 window, from x 54 to 1866) and two shapes where the pointer clicked, A (an arrow) at 500 512 and B (a circle) at 1400 512.</summary>
-        static readonly string[] TwoShapes = { "click CreateNew\nmouse 500 512", "click group/toggle[8]\nclick SvgShape_DoubleArrowHorizontal", "mouse 1400 512", "click group/toggle[8]\nclick SvgShape_Circle" };
+        internal static readonly string[] TwoShapes = { "click CreateNew\nmouse 500 512", "click group/toggle[8]\nclick SvgShape_DoubleArrowHorizontal", "mouse 1400 512", "click group/toggle[8]\nclick SvgShape_Circle" };
 
         /// <summary>A new project in the Player, each step a second after the one before is done (no double click); it ends once the file `saved` is written.</summary>
-        static string RunSteps(string saved, params string[] steps)
+        internal static string RunSteps(string saved, params string[] steps)
         {
             Directory.CreateDirectory(Path.GetDirectoryName(saved));
             File.Delete(saved);
@@ -48,7 +48,7 @@ namespace Vision.Tests
                 done: _ => File.Exists(saved) && Ionic.Zip.ZipFile.IsZipFile(saved, true)).output;
         }
 
-        static string Saved(string name) => Path.Combine(Path.GetTempPath(), "vision-editor-tests", name);
+        internal static string Saved(string name) => Path.Combine(Path.GetTempPath(), "vision-editor-tests", name);
 
         // 3. Selection with the mouse, among the shapes A, B and C (a triangle at 960 300): a click selects (C), one in
         // empty space (left of the canvas) clears it, so Backspace deletes nothing; on the selected canvas a rubber band

@@ -52,7 +52,7 @@ namespace Player
                 "PrefabAndPropertiesPanelController", "LocalImageCollectionsPanel", "TextPrefabsPanel", "EnviournmentSetting", "SkyboxPreviewPanel", "ImagePropertiesPanel", "MultipleTextPropertiesPanel", "MixedPropertiesPanel", "EditorPanelManager", "MainSettingPanel", "EditorPreview", "CanvasSettingPanel", "UserCustomLogoPanel", "SVGShapePanel", "SVGShapePropertiesPanel", "MutiMediaInsertPannel", "VideoPropertiesPanel", "DragDropDisplay", "SelectionRectangle", "Canvas@AnimationCanvas", "AnimationSettingPanel>AnimationCanvas", "AnimateEnumPanel", "AnimatePropertiesPanel",
                 "AnimationSettingExtent>AnimationSettingPanel", "CanvasSwitchAnimationSettingPanel>AnimationSettingPanel", "EditorSystem",
                 "EditorOutputPanel", "VideoOutputConfig>EditorOutputPanel", "VideoOutputFramerateConfig>VideoOutputConfig", "VideoOutputResolutionConfig>VideoOutputConfig", "ExeOutputConfig>EditorOutputPanel", "VisionVideoOutputProgressBar", "VisionProgressBar", "UnityEngine.CameraScreenShoter",
-                "VisionCursor", "LayerTools", "Canvas@Handles", "Vision2DEditorDisplayer>Handles", "VisionOperateTagreporter@ResizeHandle>Handles",
+                "VisionCursor", "LayerTools", "VisionHierarchy", "Canvas@Handles", "Vision2DEditorDisplayer>Handles", "VisionOperateTagreporter@ResizeHandle>Handles",
                 "GroundSelectTable", "VisionFake3DEditor", "RoamingModePanel", "EditorOperateMask", "VisionRuntimeEditor", "Battlehub.RTEditor.RuntimeEditor, Battlehub" } };
 
         /// <summary>The prefabs that the program loads from Resources (path: script), blank but for their script and what it points to (also those that a scene's field points to, Links).</summary>
@@ -109,6 +109,7 @@ namespace Player
             ["CustomLogo"] = "UserCustomLogoPanel.SetOn", // the editor's custom logo button opens the logo panel
             ["AnimationPanel"] = "AnimationSettingPanel.SetOn", // the editor's animation tab opens the animation list
             ["OutputVideo"] = "VideoOutputConfig.Output", ["OutputExe"] = "ExeOutputConfig.Output", // the output panel's buttons
+            ["HierarchyTab"] = "VisionHierarchy.SetOn", // the editor's hierarchy tab opens the list of canvases and items
             ["GroundSelect"] = "GroundSelectTable.SetOn", ["ClearSkybox"] = "SkyboxPreviewPanel.ClearSkybox", // the ground list's button, the skybox list's "clear"
         };
 
@@ -135,6 +136,7 @@ namespace Player
             ["CustomLogoEdit"] = new[] { typeof(UnityEngine.UI.RawImage) },
             ["AnimateEnumPanel"] = new[] { typeof(UnityEngine.UI.ToggleGroup) }, ["AnimateEnumPanel.fan"] = new[] { typeof(UnityEngine.UI.Toggle) }, // the catalogue's tabs
             ["VisionAnimateInfoPreview"] = new[] { typeof(UnityEngine.UI.Image) },
+            ["VisionHierarchyItem"] = new[] { typeof(UnityEngine.UI.Toggle) }, // a row of the canvas/item list: a toggle, selected on click
             ["HierarchyItem3D"] = new[] { typeof(UnityEngine.UI.Image) }, // a row of the 3D object list: its background marks the selection
             ["ColorBlockItem.btn"] = new[] { typeof(UnityEngine.UI.Image) }, // a used colour's swatch
             ["MonoVisionCanvas"] = new[] { typeof(UnityEngine.UI.Image) }, ["Vision2DEditorDisplayer"] = new[] { typeof(CanvasGroup) }, ["VisionOperateTagreporter"] = new[] { typeof(UnityEngine.UI.Image) },
@@ -148,7 +150,7 @@ namespace Player
         /// </summary>
         static readonly Dictionary<string, string> Rects = new Dictionary<string, string>
         {
-            ["Vision2DEditorRaycaster"] = "world scale=0.001", ["MonoVisionCanvas"] = "size=1920,1080", // the 2D editor's canvases: 1.92 x 1.08 in the world
+            ["Vision2DEditorRaycaster"] = "world scale=0.001", ["MonoVisionCanvas"] = "size=1920,1080", ["VisionHierarchy"] = "size=240,600", // the 2D editor's canvases: 1.92 x 1.08 in the world
             ["Vision2DEditorDisplayer.RT"] = "scale=0.01", // the selection's outline, sized 100 times an item's size (a tenth of a canvas's)
             ["Vision2DEditorDisplayer.tL"] = "in=RT corner=0,1", ["Vision2DEditorDisplayer.tR"] = "in=RT corner=1,1",
             ["Vision2DEditorDisplayer.bL"] = "in=RT corner=0,0", ["Vision2DEditorDisplayer.bR"] = "in=RT corner=1,0",
