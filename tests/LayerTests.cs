@@ -7,15 +7,17 @@ namespace Vision.Tests
     /// <summary>Layers (issue 6, job 6), run from the start (the Player): the hierarchy panel's list of canvases and items.</summary>
     public class LayerTests
     {
-        // 6. The hierarchy tab lists the canvas and its shapes A and B (a shape's number: its layer as last saved); A's row
+        // 6. The hierarchy tab lists the canvas and its shapes A and B (a shape's number: its layer as last saved),
+        // the layer panel counts the canvas's two; A's row
         // clicked selects A, which Backspace deletes: B alone is saved.
         [Fact]
         public void HierarchyListsTheItemsAndSelectsTheClickedOne()
         {
             string saved = EditorTests.Saved("hierarchy.fsv");
-            string log = EditorTests.RunSteps(saved, EditorTests.TwoShapes.Concat(new[] { "click HierarchyTab", "text txtComponent", "click 图形 - 0[0]", "keys Backspace", $"file {saved}\nkeys LeftControl+S" }).ToArray());
+            string log = EditorTests.RunSteps(saved, EditorTests.TwoShapes.Concat(new[] { "click HierarchyTab", "text txtComponent\ntext HierarchyItemNumber", "click 图形 - 0[0]", "keys Backspace", $"file {saved}\nkeys LeftControl+S" }).ToArray());
 
             Assert.True(File.Exists(saved), log);
+            Assert.Contains("text HierarchyItemNumber: 对象数量：2", log); // the layer panel's count of the current canvas's items
             const string row = "[Player] text txtComponent: "; // the rows' labels (the hidden template's blank)
             Assert.Equal(new[] { "镜头 - 1", "图形 - 0", "图形 - 0" }, log.Split('\n').Where(l => l.StartsWith(row)).Select(l => l.Substring(row.Length).Trim()).Where(l => l != ""));
             Assert.Equal(new[] { "SvgShape_Circle" }, ProjectTests.ReadProject(saved).Data.Single().Shapes.Select(s => s.svgModule.Type));
