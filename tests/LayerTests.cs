@@ -22,5 +22,16 @@ namespace Vision.Tests
             Assert.Equal(new[] { "镜头 - 1", "图形 - 0", "图形 - 0" }, log.Split('\n').Where(l => l.StartsWith(row)).Select(l => l.Substring(row.Length).Trim()).Where(l => l != ""));
             Assert.Equal(new[] { "SvgShape_Circle" }, ProjectTests.ReadProject(saved).Data.Single().Shapes.Select(s => s.svgModule.Type));
         }
+
+        // 6. In the layer panel B's row clicked and "MoveUp" (one place back among the canvas's children) put B before A.
+        [Fact]
+        public void LayerPanelMovesTheClickedRowsItem()
+        {
+            string saved = EditorTests.Saved("layer-panel.fsv");
+            string log = EditorTests.RunSteps(saved, EditorTests.TwoShapes.Concat(new[] { "click 图形:SvgShape_Circle", "click MoveUp", $"file {saved}\nkeys LeftControl+S" }).ToArray());
+
+            Assert.True(File.Exists(saved), log);
+            Assert.Equal(new[] { "SvgShape_Circle", "SvgShape_DoubleArrowHorizontal" }, ProjectTests.ReadProject(saved).Data.Single().Shapes.Select(s => s.svgModule.Type));
+        }
     }
 }
