@@ -100,6 +100,25 @@ namespace Vision.Tests
             Assert.True(UnityEngine.Vector2.Distance(size, new UnityEngine.Vector2(313, 156.5f)) < 1, size.ToString());
         }
 
+        // 4. The picture's rotate handle at the outline's bottom left corner (812 438), dragged a quarter turn
+        // anticlockwise around its middle (960 512) to 1034 364, turns it 90 degrees; Ctrl+Z takes it back.
+        [Fact]
+        public void SelectionIsRotatedByItsHandleAndUndone()
+        {
+            string rotated = Saved("rotate.fsv"), undone = Saved("rotate-undo.fsv"), png = Saved("rotate.png");
+            File.Delete(rotated);
+            using (var bitmap = new Bitmap(16, 8))
+                bitmap.Save(png, ImageFormat.Png);
+            string log = RunSteps(undone, $"click CreateNew\nclick toggle[0]\nfile {png}\nclick Upload", "mouse 900 540", "drag 812 438 1034 364",
+                $"file {rotated}\nkeys LeftControl+LeftShift+S", "keys LeftControl+Z", $"file {undone}\nkeys LeftControl+LeftShift+S");
+
+            Assert.True(File.Exists(undone), log);
+            float angle = ProjectTests.ReadProject(rotated).Data.Single().Images.Single().location.EulerAngles.z;
+            Assert.True(System.Math.Abs((angle + 450) % 360 - 180) < 3, angle.ToString());
+            angle = ProjectTests.ReadProject(undone).Data.Single().Images.Single().location.EulerAngles.z;
+            Assert.True(System.Math.Abs((angle + 540) % 360 - 180) < 1, angle.ToString());
+        }
+
         // 5. Ctrl+C and Ctrl+V copy A (two arrows), Ctrl+X and Ctrl+V move B (50 to the right and down in the canvas), Delete
         // deletes it; Ctrl+Z brings it back (saved as undo.fsv), Ctrl+Y deletes it again.
         [Fact]

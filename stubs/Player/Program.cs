@@ -52,7 +52,7 @@ namespace Player
                 "PrefabAndPropertiesPanelController", "LocalImageCollectionsPanel", "TextPrefabsPanel", "EnviournmentSetting", "SkyboxPreviewPanel", "ImagePropertiesPanel", "MultipleTextPropertiesPanel", "MixedPropertiesPanel", "EditorPanelManager", "MainSettingPanel", "EditorPreview", "CanvasSettingPanel", "UserCustomLogoPanel", "SVGShapePanel", "SVGShapePropertiesPanel", "MutiMediaInsertPannel", "VideoPropertiesPanel", "DragDropDisplay", "SelectionRectangle", "Canvas@AnimationCanvas", "AnimationSettingPanel>AnimationCanvas", "AnimateEnumPanel", "AnimatePropertiesPanel",
                 "AnimationSettingExtent>AnimationSettingPanel", "CanvasSwitchAnimationSettingPanel>AnimationSettingPanel", "EditorSystem",
                 "EditorOutputPanel", "VideoOutputConfig>EditorOutputPanel", "VideoOutputFramerateConfig>VideoOutputConfig", "VideoOutputResolutionConfig>VideoOutputConfig", "ExeOutputConfig>EditorOutputPanel", "VisionVideoOutputProgressBar", "VisionProgressBar", "UnityEngine.CameraScreenShoter",
-                "VisionCursor", "LayerTools", "VisionHierarchy", "CanvasLayerPanel", "HierarchyIndeControlExtent", "Canvas@Handles", "Vision2DEditorDisplayer>Handles", "VisionOperateTagreporter@ResizeHandle>Handles",
+                "VisionCursor", "LayerTools", "VisionHierarchy", "CanvasLayerPanel", "HierarchyIndeControlExtent", "Canvas@Handles", "Vision2DEditorDisplayer>Handles", "VisionOperateTagreporter@ResizeHandle>Handles", "VisionOperateTagreporter@RotateHandle>Handles",
                 "GroundSelectTable", "VisionFake3DEditor", "RoamingModePanel", "EditorOperateMask", "VisionRuntimeEditor", "Battlehub.RTEditor.RuntimeEditor, Battlehub",
                 "Canvas@UI", "UnityEngine.GroupPreviewController>UI" } };
 
@@ -88,6 +88,7 @@ namespace Player
         {
             ["VisionOperateTagreporter.return"] = Enum.Parse(Type.GetType("Vision.Editor.OperateType, Assembly-CSharp", true), "Resize"), // the outline's handle at its bottom right corner
             ["VisionOperateTagreporter.returnAxis"] = Enum.Parse(Type.GetType("Vision.Editor.OperateAxis, Assembly-CSharp", true), "downRight"),
+            ["VisionOperateTagreporter@RotateHandle.return"] = Enum.Parse(Type.GetType("Vision.Editor.OperateType, Assembly-CSharp", true), "Ratate"), // a second handle (Script@Object.field: that object's), at the bottom left corner
             ["LimitedPanel.size"] = new Vector2(120, 90), // a page of thumbnails: their size
             ["InfinityScrollDragableListBase`1.childSize"] = new Vector2(170, 105), ["InfinityScrollDragableListBase`1.Spacing"] = new Vector2(0, 10), // the canvas list: one column of thumbnails
             ["InfinityScrollDragableListBase`1.LockRow"] = true, ["InfinityScrollDragableListBase`1.Row"] = 1,
@@ -158,6 +159,7 @@ namespace Player
             ["Vision2DEditorDisplayer.tL"] = "in=RT corner=0,1", ["Vision2DEditorDisplayer.tR"] = "in=RT corner=1,1",
             ["Vision2DEditorDisplayer.bL"] = "in=RT corner=0,0", ["Vision2DEditorDisplayer.bR"] = "in=RT corner=1,0",
             ["Vision2DEditorDisplayer.textRewidth"] = "size=0,0", /* a text's width mark: no area that takes the pointer */ ["VisionOperateTagreporter"] = "size=20,20 under=Vision2DEditorDisplayer/sbR", // on the outline's screen corner
+            ["VisionOperateTagreporter@RotateHandle"] = "size=20,20 under=Vision2DEditorDisplayer/sbL",
         };
 
         /// <summary>The child objects (by their component) that an object or placeholder of a script holds, as the scene's objects do; a field of the script of that type points to it.</summary>
@@ -269,7 +271,7 @@ namespace Player
                 foreach (var array in Elements.Where(e => e.Key.StartsWith(target.GetType().Name + ".")))
                     SetElements(target, target.GetType().GetField(array.Key.Substring(array.Key.IndexOf('.') + 1), Everything), array.Value, objects);
             foreach (var target in objects.Take(count))
-                Lay(target.GetType().Name, target.gameObject, objects);
+                Lay(target.GetType().Name + (Rects.ContainsKey(target.GetType().Name + "@" + target.name) ? "@" + target.name : ""), target.gameObject, objects);
             for (int i = 0; i < count; i++)
                 objects[i].gameObject.SetActive(true);
             foreach (var call in OnClick)
@@ -369,7 +371,7 @@ namespace Player
                 {
                     if (!(f.IsPublic || f.IsDefined(typeof(SerializeField), false)) || f.IsDefined(typeof(NonSerializedAttribute), false))
                         continue;
-                    if (Values.TryGetValue(t.Name + "." + f.Name, out var set))
+                    if (target is Component named && Values.TryGetValue(t.Name + "@" + named.name + "." + f.Name, out var set) || Values.TryGetValue(t.Name + "." + f.Name, out set))
                     {
                         f.SetValue(target, set);
                         continue;
