@@ -22,10 +22,11 @@ namespace Vision.Tests
             var seen = new List<VirtualTransform>();
             var echoes = new Queue<string>(); // the step's actions that the Player has yet to take
             var written = File.GetLastWriteTimeUtc(path);
+            int restored = 0;
             StartTests.RunPlayer("mode=high", line =>
             {
                 if (line.Contains("[Player] scene 1 (HomePage) loaded")) return $"file {path}\nclick OpenExistProject";
-                if (line == "0") return HomePageTests.Later("keys LeftControl+S"); // "0": the project is restored
+                if (line == "0" && ++restored == 1) return HomePageTests.Later("keys LeftControl+S"); // "0": the project is restored (once)
                 if (echoes.Count > 0 && line == "[Player] " + echoes.Peek() && echoes.Dequeue() != null && echoes.Count == 0)
                     return HomePageTests.Later(HomePageTests.Later(HomePageTests.Later(HomePageTests.Later("keys LeftControl+S"))));
                 if (line != "[Player] keys LeftControl+S") return null;
