@@ -82,22 +82,24 @@ namespace Vision.Tests
 
         // 4. A 16x8 picture is added in the middle of the canvas (350 long: 0.313 x 0.157); its outline's handle at the
         // bottom right corner (1108 438 on the screen), dragged 100 pixels right and down, makes it 0.106 wider and higher;
-        // Ctrl+Z takes it back.
+        // Ctrl+Z takes it back. The same drag with Shift keeps the picture's aspect (2:1, as long as that diagonal).
         [Fact]
-        public void SelectionIsResizedByItsHandleAndUndone()
+        public void SelectionIsResizedByItsHandleAndUndoneAndShiftKeepsAnImagesAspect()
         {
-            string resized = Saved("resize.fsv"), undone = Saved("resize-undo.fsv"), png = Saved("resize.png");
+            string resized = Saved("resize.fsv"), undone = Saved("resize-undo.fsv"), png = Saved("resize.png"), shift = Saved("resize-shift.fsv");
             File.Delete(resized);
             using (var bitmap = new Bitmap(16, 8))
                 bitmap.Save(png, ImageFormat.Png);
-            string log = RunSteps(undone, $"click CreateNew\nclick toggle[0]\nfile {png}\nclick Upload", "mouse 900 540", "drag 1108 438 1208 338",
-                $"file {resized}\nkeys LeftControl+LeftShift+S", "keys LeftControl+Z", $"file {undone}\nkeys LeftControl+LeftShift+S");
+            string log = RunSteps(shift, $"click CreateNew\nclick toggle[0]\nfile {png}\nclick Upload", "mouse 900 540", "drag 1108 438 1208 338",
+                $"file {resized}\nkeys LeftControl+LeftShift+S", "keys LeftControl+Z", $"file {undone}\nkeys LeftControl+LeftShift+S", "mouse 900 540", "drag 1108 438 1208 338 Mouse0+LeftShift", $"file {shift}\nkeys LeftControl+LeftShift+S");
 
-            Assert.True(File.Exists(undone), log);
+            Assert.True(File.Exists(shift), log);
             var size = ProjectTests.ReadProject(resized).Data.Single().Images.Single().SizeDelta;
             Assert.True(UnityEngine.Vector2.Distance(size, new UnityEngine.Vector2(313 + 106, 156.5f + 106)) < 3, size.ToString());
             size = ProjectTests.ReadProject(undone).Data.Single().Images.Single().SizeDelta;
             Assert.True(UnityEngine.Vector2.Distance(size, new UnityEngine.Vector2(313, 156.5f)) < 1, size.ToString());
+            size = ProjectTests.ReadProject(shift).Data.Single().Images.Single().SizeDelta;
+            Assert.True(UnityEngine.Vector2.Distance(size, new UnityEngine.Vector2(442.2f, 221.1f)) < 3, size.ToString());
         }
 
         // 4. The picture's rotate handle at the outline's bottom left corner (812 438), dragged a quarter turn

@@ -36,7 +36,13 @@ namespace UnityEngine
         public Vector3 position
         {
             get => m_Parent == null ? localPosition : m_Parent.TransformPoint(localPosition);
-            set => localPosition = m_Parent == null ? value : m_Parent.InverseTransformPoint(value);
+            set
+            {
+                if (float.IsNaN(value.x + value.y + value.z) || float.IsInfinity(value.x + value.y + value.z)) // refused, as the engine does
+                    Debug.LogError($"transform.position assign attempt for '{name}' is not valid. Input position is {{ {value.x}, {value.y}, {value.z} }}.");
+                else
+                    localPosition = m_Parent == null ? value : m_Parent.InverseTransformPoint(value);
+            }
         }
         public Quaternion rotation
         {
