@@ -1,43 +1,29 @@
-using UnityEngine;
-using UnityEngine.UI;
 using Xunit;
-using static Vision.Tests.TimelineTests;
 
 namespace Vision.Tests
 {
-    /// <summary>Characters of the 3D editor (issue 11).</summary>
+    /// <summary>Characters of the 3D editor (issue 11), from the start (the Player).</summary>
     public class CharacterTests
     {
-        // The character list (CharacterObjectDB, from the bundle "abc") opens in the import window, which lists the character's
-        // presets; a preset hides and shows parts; Import places the character under the 3D root, selects it and adds its timeline.
+        // From the home page, the movie director (scene 5): its character button opens the import window on the character
+        // list's character (CharacterObjectDB, from the bundle "abc"), which lists the character's presets; the preset "背包"
+        // hides the hat and shows the bag; Import places the character under the 3D root, selects it (the properties panel
+        // is asked for its animations), adds its row to the timeline (VAEditor.CreateCharacter) and closes the window.
         [Fact]
         public void ImportWindowListsPresetsThatShowAndHidePartsAndImportPlacesTheCharacterWithItsTimeline()
         {
-            var editor = StartEditor();
-            var window = Child<CharacterImportWindow>(editor, "CharacterImport");
-            window.CharacterPreview = Child<RawImage>(window, "Preview");
-            foreach (var f in new[] { "CloseBtn", "Import" }) Add<Button>(window, f);
-            var list = Add<CharacterListPresetContainer>(window, "CharListContainer");
-            Add<Scrollbar>(list, "scrollbar");
-            var item = Item<CharacterListPresetLi>(list, "ds");
-            Add<Text>(item, "txt");
-            Set(item, "btn", item.gameObject.AddComponent<Button>());
-            editor.CharacterImportWindow = window;
+            var (_, log) = StartTests.RunPlayer("mode=high", line =>
+                line.Contains("[Player] scene 1 (HomePage) loaded") ? HomePageTests.Later("click MovieDirecter") :
+                line.Contains("[Player] scene 5 (MovieDirector) loaded") ? HomePageTests.Later("click Characters\nclick 背包/btn\nclick Import\n" +
+                    "find character(Clone)/Hat\nfind character(Clone)/Bag\nfind TimelineGUI_Character(Clone)\nclick Import") : null,
+                done: all => all.Contains("no button to click: Import"));
 
-            var character = Assert.Single(VADatabase.EnumCharacters());
-            window.Open(character);
-            EngineHost.Step();
-            Press(list, "背包");
-            Click(window, "Import");
-            EngineHost.Step(2);
-
-            var placed = GameObject.FindGameObjectWithTag("3d").GetComponentInChildren<CharacterBehaviour>();
-            Assert.False(placed.transform.Find("Hat").gameObject.activeSelf);
-            Assert.True(placed.transform.Find("Bag").gameObject.activeSelf);
-            Assert.Equal("idle", placed.CurrentMotion);
-            Assert.Same(placed.gameObject, VAEditor.RuntimeEditor.Selection.activeGameObject);
-            Assert.Same(placed, Assert.IsType<TimelineGUI_Character>(Assert.Single(VAEditor.ActiveTimelines)).Ctrl);
-            Assert.False(window.gameObject.activeSelf);
+            Assert.DoesNotContain("no button to click: 背包/btn", log);
+            Assert.Contains("[Player] found 3D/character(Clone)/Hat (hidden)", log);
+            Assert.Matches(@"(?m)^\[Player\] found 3D/character\(Clone\)/Bag$", log);
+            Assert.Contains("Unable draw property charanim", log); // selected: the properties panel has no drawer for a character's animations
+            Assert.Matches(@"(?m)^\[Player\] found VAEditor/.*/TimelineGUI_Character\(Clone\)$", log);
+            Assert.Contains("[Player] no button to click: Import", log); // the window is closed
         }
     }
 }

@@ -22,7 +22,8 @@
 // file dialogs that follow (none: cancel;
 // see stubs/FileBrowser); "answer BUTTON" is the button (Yes, No, Cancel, OK...) that the user presses in the next
 // message box (else its default); "type TEXT" types TEXT into the field that has the focus ("\n" in it: Return);
-// "text NAME" prints what the text named NAME shows (or showed last, if hidden since).
+// "text NAME" prints what the text named NAME shows (or showed last, if hidden since); "find NAME" prints the paths of the
+// objects whose path ends with /NAME, "(hidden)" after an inactive one.
 // It runs in the program's working folder (the one holding Managed/); when started elsewhere it moves to its own folder.
 // As this machine's setting for the vendor's servers, it starts their stand-in (VendorApi/VendorApi.exe beside it) and
 // points the proxy at it, so that the code's URLs reach it as written (https too: it trusts the stand-in's certificate).
@@ -54,13 +55,17 @@ namespace Player
                 "EditorOutputPanel", "VideoOutputConfig>EditorOutputPanel", "VideoOutputFramerateConfig>VideoOutputConfig", "VideoOutputResolutionConfig>VideoOutputConfig", "ExeOutputConfig>EditorOutputPanel", "VisionVideoOutputProgressBar", "VisionProgressBar", "UnityEngine.CameraScreenShoter",
                 "VisionCursor", "LayerTools", "VisionHierarchy", "CanvasLayerPanel", "HierarchyIndeControlExtent", "Canvas@Handles", "Vision2DEditorDisplayer>Handles", "VisionOperateTagreporter@ResizeHandle>Handles", "VisionOperateTagreporter@RotateHandle>Handles",
                 "GroundSelectTable", "VisionFake3DEditor", "RoamingModePanel", "EditorOperateMask", "VisionRuntimeEditor", "Battlehub.RTEditor.RuntimeEditor, Battlehub",
-                "Canvas@UI", "UnityEngine.GroupPreviewController>UI" } };
+                "Canvas@UI", "UnityEngine.GroupPreviewController>UI" },
+            new string[0], new string[0], // the previewer and the loading scene: nothing that the code looks up
+            new[] { "EventSystems.EventSystem", "Camera@Main Camera#MainCamera", "Transform@3D#3d", "Transform@2D#2d", "Battlehub.RTEditor.RuntimeEditor, Battlehub", "TimelineGUIOffset", "DynamicPropertiesDrawer",
+                "VAEditor", "CharacterImportWindow", "CharacterListPresetContainer>CharacterImportWindow" } }; // the 3D character editor (movie director)
 
         /// <summary>The prefabs that the program loads from Resources (path: script), blank but for their script and what it points to (also those that a scene's field points to, Links).</summary>
         static readonly Dictionary<string, string> Prefabs = new Dictionary<string, string>
         {
             ["Prefabs/Canvas"] = "MonoVisionCanvas", ["Prefabs/Text"] = "MonoVisionText", ["Prefabs/Image"] = "MonoVisionImage",
             ["Prefabs/Video"] = "MonoVisionVideo", ["Prefabs/SVG"] = "MonoVisionSVG",
+            ["Timeline/Character"] = "TimelineGUI_Character", ["Timeline/CharacterChannel"] = "TimelineGUI_Character_Chanel", // a character's timeline row and channel (TimelinePrefabs)
             ["Prefabs/LoginPanel"] = "AccountLoginPanel", ["Prefabs/RegisterPanel"] = "AccountRegisterPanel", ["Prefabs/AccountStatus"] = "AccountStatePanel",
         };
 
@@ -81,6 +86,8 @@ namespace Player
             ["ControlBoxUserConduct.LoginLabel"] = "LoginLabel",
             ["EditorPanelManager.OutputSetting"] = "EditorOutputPanel", ["VideoOutputConfig.FrameRate"] = "VideoOutputFramerateConfig", ["VideoOutputConfig.Resolution"] = "VideoOutputResolutionConfig",
             ["VisionFake3DEditor.mainCamera"] = "Main Camera",
+            ["VAEditor.CharacterImportWindow"] = "CharacterImportWindow", ["CharacterImportWindow.CharListContainer"] = "CharacterListPresetContainer",
+            ["VAEditor.GUIOffset"] = "TimelineGUIOffset", ["TimelineManagerGUI.GUIOffset"] = "TimelineGUIOffset",
         };
 
         /// <summary>Serialized values (Script.field, or Script.field.property: of the object the field points to) that the scenes set.</summary>
@@ -104,10 +111,11 @@ namespace Player
                 "itemName=TextPropertiesPanel panel=TextPropertiesPanel toggle>group", "itemName=TextsPropertiesPanel panel=MultipleTextPropertiesPanel toggle>group", "itemName=MixedPropertiesPanel panel=MixedPropertiesPanel toggle>group",
                 "itemName=ShapeOn panel=SVGShapePanel toggle>group", "itemName=SVGShapePropertiesPanel panel=SVGShapePropertiesPanel toggle>group",
                 "itemName=MutiMediaInsertPannel panel=MutiMediaInsertPannel toggle>group", "itemName=VideoPropertiesPanel panel=VideoPropertiesPanel toggle>group" },
+            ["VAEditor.StaticTimelines"] = new string[0], ["TimelinePrefabs.list"] = new[] { "type=timeline_chars Prefab=Timeline/Character PrefabChanel=Timeline/CharacterChannel" }, // the 3D editor's timeline: rows by type
             ["VideoOutputFramerateConfig.connecters"] = new string[0], ["VideoOutputResolutionConfig.connecters"] = new string[0], ["ExeOutputConfig.Connecters"] = new string[0], // the output windows' choices: their defaults (24 fps, 480p)
         };
 
-        /// <summary>Buttons of a scene whose onClick the scene wires to a method of one of its objects (persistent listeners, which no code adds): name: "Script.Method".</summary>
+        /// <summary>Buttons of a scene whose onClick the scene wires to a method of one of its objects (persistent listeners, which no code adds): name: "Script.Method" (or "Script.Method(Type.List)": with the first item of that static list).</summary>
         static readonly Dictionary<string, string> OnClick = new Dictionary<string, string>
         {
             ["CustomLogo"] = "UserCustomLogoPanel.SetOn", // the editor's custom logo button opens the logo panel
@@ -115,6 +123,7 @@ namespace Player
             ["OutputVideo"] = "VideoOutputConfig.Output", ["OutputExe"] = "ExeOutputConfig.Output", // the output panel's buttons
             ["HierarchyTab"] = "VisionHierarchy.SetOn", // the editor's hierarchy tab opens the list of canvases and items
             ["GroundSelect"] = "GroundSelectTable.SetOn", ["ClearSkybox"] = "SkyboxPreviewPanel.ClearSkybox", // the ground list's button, the skybox list's "clear"
+            ["Characters"] = "CharacterImportWindow.Open(VADatabase.EnumCharacters)", // the 3D editor's character button: the import window on the list's character (nothing in the first commit opens it)
         };
 
         /// <summary>The components that an object or placeholder of a script (or of a field, Script.field) carries beside it, as the scene's objects do.</summary>
@@ -160,6 +169,7 @@ namespace Player
             ["Vision2DEditorDisplayer.bL"] = "in=RT corner=0,0", ["Vision2DEditorDisplayer.bR"] = "in=RT corner=1,0",
             ["Vision2DEditorDisplayer.textRewidth"] = "size=0,0", /* a text's width mark: no area that takes the pointer */ ["VisionOperateTagreporter"] = "size=20,20 under=Vision2DEditorDisplayer/sbR", // on the outline's screen corner
             ["VisionOperateTagreporter@RotateHandle"] = "size=20,20 under=Vision2DEditorDisplayer/sbL",
+            ["CharacterImportWindow.CharacterPreview"] = "size=256,256", // the character's thumbnail
         };
 
         /// <summary>The child objects (by their component) that an object or placeholder of a script holds, as the scene's objects do; a field of the script of that type points to it.</summary>
@@ -189,6 +199,7 @@ namespace Player
             int.TryParse(limitArg.Substring(7), out frameLimit);
 
             StartVendorApi();
+            RegisterCharacters();
             Environment.SetEnvironmentVariable("FILEBROWSER_ANSWER", "cancel"); // the file dialogs' answer until a "file" line
             // The program ends the process in its own quitting handler; the host, first in line, ends it with the exit code.
             Application.quitting += () => Exit(EngineHost.ExitCode, "the program quit");
@@ -269,31 +280,36 @@ namespace Player
                 Fill(objects[i], objects[i].transform, 0, objects);
             foreach (var target in objects.Take(count))
                 foreach (var array in Elements.Where(e => e.Key.StartsWith(target.GetType().Name + ".")))
-                    SetElements(target, target.GetType().GetField(array.Key.Substring(array.Key.IndexOf('.') + 1), Everything), array.Value, objects);
+                    SetElements(target, target.transform, target.GetType().GetField(array.Key.Substring(array.Key.IndexOf('.') + 1), Everything), array.Value, objects);
             foreach (var target in objects.Take(count))
                 Lay(target.GetType().Name + (Rects.ContainsKey(target.GetType().Name + "@" + target.name) ? "@" + target.name : ""), target.gameObject, objects);
             for (int i = 0; i < count; i++)
                 objects[i].gameObject.SetActive(true);
             foreach (var call in OnClick)
                 if (objects.Take(count).FirstOrDefault(o => o.GetType().Name == call.Value.Split('.')[0]) is Component target)
-                    new GameObject(call.Key, typeof(RectTransform)).AddComponent<UnityEngine.UI.Button>().onClick
-                        .AddListener(() => target.GetType().GetMethod(call.Value.Split('.')[1], Type.EmptyTypes).Invoke(target, null));
+                {
+                    var m = Regex.Match(call.Value, @"^\w+\.(\w+)(?:\((\w+)\.(\w+)\))?$");
+                    Func<object[]> args = () => m.Groups[2].Success ? new[] { ((System.Collections.IList)Type.GetType(m.Groups[2].Value + ", Assembly-CSharp", true).GetMethod(m.Groups[3].Value).Invoke(null, null))[0] } : null;
+                    new GameObject(call.Key, typeof(RectTransform)).AddComponent<UnityEngine.UI.Button>().onClick.AddListener(() =>
+                        target.GetType().GetMethods().First(x => x.Name == m.Groups[1].Value && x.GetParameters().Length == (m.Groups[2].Success ? 1 : 0)).Invoke(target, args()));
+                }
         }
 
         const BindingFlags Everything = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic;
 
         /// <summary>
-        /// Fills a serialized array with elements filled as usual, then set as its specs say ("a.b=value": a field, or a
-        /// field of a field, set to a string or to the object of that name in the scene or under the target; "a>name": the
+        /// Fills a serialized array (or list) with elements filled as usual, then set as its specs say ("a.b=value": a field, or a
+        /// field of a field, set to a string or to the object of that name in the scene, under the target or among the prefabs; "a>name": the
         /// field's object placed under that object).
         /// </summary>
-        static void SetElements(Component target, FieldInfo f, string[] specs, List<Component> scene)
+        static void SetElements(object target, Transform parent, FieldInfo f, string[] specs, List<Component> scene)
         {
-            var array = Array.CreateInstance(f.FieldType.GetElementType(), specs.Length);
+            var type = f.FieldType.IsArray ? f.FieldType.GetElementType() : f.FieldType.GetGenericArguments()[0];
+            var array = (System.Collections.IList)Activator.CreateInstance(typeof(List<>).MakeGenericType(type));
             for (int i = 0; i < specs.Length; i++)
             {
-                var element = Activator.CreateInstance(f.FieldType.GetElementType(), true);
-                Fill(element, target.transform, 1, scene);
+                var element = Activator.CreateInstance(type, true);
+                Fill(element, parent, 1, scene);
                 foreach (var spec in specs[i].Split(' '))
                 {
                     var pair = spec.Split('=', '>');
@@ -302,15 +318,15 @@ namespace Player
                     foreach (var name in path.Take(path.Length - 1))
                         owner = owner.GetType().GetField(name, Everything).GetValue(owner);
                     var field = owner.GetType().GetField(path.Last(), Everything);
-                    var named = scene.FirstOrDefault(c => c.name == pair[1])?.transform ?? target.transform.Find(pair[1]);
+                    Func<Transform> named = () => scene.FirstOrDefault(c => c.name == pair[1])?.transform ?? parent.Find(pair[1]) ?? Resources.Load<Component>(pair[1]).transform;
                     if (spec.Contains('>'))
-                        ((Component)field.GetValue(owner)).transform.SetParent(named, false);
+                        ((Component)field.GetValue(owner)).transform.SetParent(named(), false);
                     else
-                        field.SetValue(owner, field.FieldType == typeof(string) ? pair[1] : (object)named.GetComponent(field.FieldType));
+                        field.SetValue(owner, field.FieldType == typeof(string) ? pair[1] : (object)named().GetComponent(field.FieldType));
                 }
-                array.SetValue(element, i);
+                array.Add(element);
             }
-            f.SetValue(target, array);
+            f.SetValue(target, f.FieldType.IsArray ? array.GetType().GetMethod("ToArray").Invoke(array, null) : array);
         }
 
         /// <summary>A script that keeps a static reference to its one instance (a panel, a window): one object in a scene.</summary>
@@ -387,6 +403,13 @@ namespace Player
                     }
                     else if (value == null && singleton && scene.FirstOrDefault(c => type.IsInstanceOfType(c)) is Component one)
                         f.SetValue(target, one);
+                    else if (value == null && typeof(ScriptableObject).IsAssignableFrom(type) && Elements.Keys.Any(k => k.StartsWith(type.Name + "."))) // an asset whose lists Elements gives (the timeline's prefabs)
+                    {
+                        var asset = ScriptableObject.CreateInstance(type);
+                        foreach (var list in Elements.Where(e => e.Key.StartsWith(type.Name + ".")))
+                            SetElements(asset, parent, type.GetField(list.Key.Substring(list.Key.IndexOf('.') + 1), Everything), list.Value, scene);
+                        f.SetValue(target, asset);
+                    }
                     else if (value == null && (type == typeof(GameObject) || typeof(Component).IsAssignableFrom(type) && !type.IsAbstract))
                     {
                         var go = Placeholder(type, f.Name, parent);
@@ -456,6 +479,25 @@ namespace Player
                     new Thread(() => { while ((line = server.StandardOutput.ReadLine()) != null) Console.WriteLine("[VendorApi] " + line); }) { IsBackground = true }.Start();
                     return;
                 }
+            }
+        }
+
+        /// <summary>
+        /// The character list's bundle "abc" (CharacterObjectDB), as the host's placeholder: a blank character with parts Hat and
+        /// Bag (hidden) and animations idle and wave, and its data: base motion idle, one preset "背包" that hides the hat and shows the bag.
+        /// </summary>
+        static void RegisterCharacters()
+        {
+            using (EngineHost.CreatingAssets())
+            {
+                var model = new GameObject("character");
+                foreach (var part in new[] { "Hat", "Bag" }) new GameObject(part).transform.SetParent(model.transform);
+                model.transform.Find("Bag").gameObject.SetActive(false);
+                var clips = new[] { "idle", "wave" }.Select(n => new AnimationClip { name = n }).ToArray();
+                model.AddComponent<Animator>().runtimeAnimatorController = new RuntimeAnimatorController(clips, clips.Select(c => new AnimatorControllerParameter { name = c.name, type = AnimatorControllerParameterType.Trigger }).ToArray());
+                var data = ScriptableObject.CreateInstance(Type.GetType("v3dCharacter.Character.CharacterDataObject, Assembly-CSharp", true));
+                JsonUtility.FromJsonOverwrite("{'baseMotions':'idle','CharacterSelections':[{'Hiden':['character/Hat'],'Shown':['character/Bag']}],'CharacterDesciptions':['背包']}", data);
+                EngineHost.RegisterAssetBundle("abc", new Dictionary<string, UnityEngine.Object> { ["character"] = model, ["data"] = data });
             }
         }
 
@@ -583,6 +625,10 @@ namespace Player
                     break;
                 case "file":
                     Environment.SetEnvironmentVariable("FILEBROWSER_ANSWER", arg.Length > 0 ? arg : "cancel");
+                    break;
+                case "find": // the objects (of the scenes, and assets) whose path ends with /NAME, hidden or not
+                    foreach (var t in Resources.FindObjectsOfTypeAll<Transform>().Where(t => ("/" + PathOf(t)).EndsWith("/" + arg)))
+                        Console.WriteLine($"[Player] found {PathOf(t)}{(t.gameObject.activeInHierarchy ? "" : " (hidden)")}");
                     break;
                 case "text": // what the text named NAME (path ending) shows, or showed last if hidden since
                     foreach (var text in Resources.FindObjectsOfTypeAll<UnityEngine.UI.Text>().Where(t => ("/" + PathOf(t.transform)).EndsWith("/" + arg)))
