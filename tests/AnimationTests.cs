@@ -11,7 +11,7 @@ namespace Vision.Tests
     public class AnimationTests
     {
         /// <summary>The animations that a saved project holds (animate.ainf): canvas uid → its clips, in order; null if none.</summary>
-        static Dictionary<string, List<string>> ReadAnimates(string path)
+        internal static Dictionary<string, List<string>> ReadAnimates(string path)
         {
             try
             {

@@ -1,135 +1,91 @@
-using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using System.Reflection;
-using Battlehub.RTEditor;
 using com.unity.anim.expose;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
-using Object = UnityEngine.Object;
 
 namespace Vision.Tests
 {
     using Animation = UnityEngine.Animation;
 
-    /// <summary>3D models (issue 11, job 4) and their animation events (issue 9, job 5), in-process: the model browser's
-    /// list needs VisionApp.Offline, which the environment's work brings.</summary>
+    /// <summary>3D models (issue 11, job 4) and their animation events (issue 9, job 5), run from the start (the Player): the
+    /// model library lists the tree of the local bundle Data/models (Data/models.prel, category 环境 in global.ini).</summary>
     public class ModelTests
     {
-        static readonly MethodInfo fill = Type.GetType("Player.Program, Player", true).GetMethod("Fill", BindingFlags.NonPublic | BindingFlags.Static);
-
-        /// <summary>An object of the editor scene, its serialized fields pointing to placeholders as the start fills them.</summary>
-        static T Scene<T>() where T : Component
-        {
-            var go = new GameObject(typeof(T).Name, typeof(RectTransform));
-            go.SetActive(false);
-            var component = go.AddComponent<T>();
-            fill.Invoke(null, new object[] { component, go.transform, 0, new List<Component>() });
-            go.SetActive(true);
-            return component;
-        }
-
-        /// <summary>The editor with a model bundle loaded (a tree with the clips idle and wave); the tree clicked in the model browser.</summary>
-        static MonoVisionPlayable PlaceModel()
-        {
-            EngineHost.Reset();
-            new GameObject("3D").tag = "3d"; // the editor scene's roots
-            new GameObject("2D").tag = "2d";
-            VisionApp.INIT(); // as the launcher starts, and enters the editor
-            VisionApp.assets.Init();
-            Vision.Editor.VisionEditorUtility.Initialize();
-            new GameObject("Main Camera") { tag = "MainCamera" }.AddComponent<Camera>();
-            new GameObject("RuntimeEditor").AddComponent<RuntimeEditor>();
-            new GameObject("SceneInput").AddComponent<Battlehub.RTHandles.RuntimeSceneInput>();
-            Scene<VisionRuntimeEditor>();
-            var tree = new GameObject("tree");
-            tree.AddComponent<MeshRenderer>().localBounds = new Bounds(Vector3.up, new Vector3(1, 2, 1));
-            var animation = tree.AddComponent<Animation>();
-            foreach (var name in new[] { "idle", "wave" })
-            {
-                var clip = new AnimationClip { name = name, legacy = true };
-                clip.SetCurve("", typeof(Transform), "localScale.y", AnimationCurve.Linear(0, 1, 1, 2));
-                animation.AddClip(clip, name);
-            }
-            EngineHost.RegisterAssetBundle("Data/models", new Dictionary<string, Object> { ["tree"] = tree });
-            VisionApp.LocalBundleManager.LoadFromFile("Data/models");
-
-            var preview = Scene<VisionPrefabPreview>();
-            preview.Reborn();
-            preview.SetPrefab(new AssetInfo { BundleFileName = "models", ObjectName = "tree" });
-            preview.OnPointerClick(null);
-            return Object.FindObjectOfType<MonoVisionPlayable>();
-        }
-
-        // 4. A model clicked in the model browser is placed in the 3D scene, listed in the hierarchy panel and selected from
-        // there; the properties panel moves it and changes its default animation.
+        // 4. With the properties panel open, the tree clicked in the model library's 环境 category is placed under the 3D
+        // root and listed in the hierarchy panel; its row selects it (the view frames it); the properties panel, following
+        // the selection, moves it (x typed) and changes its default animation to wave. The save holds the tree where it was moved.
         [Fact]
         public void ModelIsPlacedListedSelectedAndEdited()
         {
-            var model = PlaceModel();
-            Assert.Same(VisionApp.Editor.Data.D3Root, model.transform.parent);
+            string saved = EditorTests.Saved("model.fsv");
+            string log = EditorTests.RunSteps(saved, "click ObjectProperties", "click Grasses", "click VisionPrefabPreview", "click Hierarchy3D\ntext 1.tree/txtComponent",
+                "click 1.tree", "click ObjectPropertiesPanel/transformComponent/position/x/input\ntype 3\\n",
+                "click animationsOption/defaultAnimations\nclick Item 1\ntext tree(Clone)", $"file {saved}\nkeys LeftControl+S");
 
-            var hierarchy = Scene<HierarchyPanel>();
-            ((RectTransform)hierarchy.transform.Find("Container")).sizeDelta = new Vector2(200, 300);
-            ((RectTransform)hierarchy.transform.Find("prefab")).sizeDelta = new Vector2(200, 20);
-            EngineHost.Step();
-            VisionApp.D3Selecter.Select(null);
-            hierarchy.SetOn();
-            var row = hierarchy.GetComponentsInChildren<HierarchyItem3D>().Single();
-            Assert.Equal("#1:tree", row.GetComponentInChildren<Text>().text);
-            EngineHost.Step();
-            row.GetComponent<Button>().onClick.Invoke();
-            EngineHost.Step(20);
-            Assert.True(VisionApp.D3Selecter.IsObjectSelect(model));
-            Assert.NotEqual(Color.white, row.GetComponent<Image>().color);
-            Assert.True(Camera.main.transform.position.z < -1);  // the view frames the model
-
-            var properties = Scene<ObjectPropertiesPanel>();
-            EngineHost.Step();
-            properties.SetOn();
-            EngineHost.Step(2);
-            var x = properties.transform.Find("transformComponent/position/x").GetComponentInChildren<InputField>();
-            x.text = "3";
-            x.onEndEdit.Invoke("3");
-            Assert.Equal(3f, model.transform.position.x);
-            var animations = properties.transform.Find("animationsOption/defaultAnimations").GetComponent<Dropdown>();
-            Assert.Equal(new[] { "idle", "wave" }, animations.options.Select(o => o.text));
-            Assert.Equal("idle", animations.captionText.text);
-            animations.value = 1;
-            Assert.True(model.GetComponent<Animation>().IsPlaying("wave"));
+            Assert.True(File.Exists(saved), log);
+            Assert.Contains("[Player] text 1.tree/txtComponent: #1:tree", log);
+            Assert.Contains("[Player] text tree(Clone): wave", log);
+            var project = ProjectTests.ReadProject(saved);
+            var tree = project.Playbles.Single();
+            Assert.Equal(("models", "tree"), (tree.ObjectInfo.BundleFileName, tree.ObjectInfo.ObjectName));
+            Assert.Equal(3f, tree.location.Position.x, 3);
+            var camera = project.EditorModule.viewInfo.CameraPosition.Position; // framing the tree (1 x 2 x 1 around y 1, at x 0 then) at 60°
+            Assert.True(Vector3.Distance(new Vector3(0, 1, -Mathf.Sqrt(1.5f) * 2), camera) < 0.01f, camera.ToString());
         }
 
-        // 9.5. The model's "create animation" window (refused while there is no canvas) adds a clip that plays one of its
-        // animations on a canvas and falls back to its idle one; a new-state clip sets its states.
+        // 9.5. With a canvas, the selected tree's "create animation" (its properties' animations part) opens the window, whose
+        // wave option is added as a clip of the canvas (it falls back to the default, idle); the save holds it (animate.ainf),
+        // and the preview plays wave on the tree (idle till then) at the clip's step.
         [Fact]
-        public void ModelAnimationEventIsAddedAndDrivesItsStates()
+        public void ModelAnimationEventIsAddedSavedAndPlayed()
         {
-            var model = PlaceModel();
-            var animation = model.GetComponent<Animation>();
-            Scene<VisionAnimationSystem>();
-            var window = Scene<AddAnimationPlayEventWindow>();
-            var submit = window.transform.Find("submit").GetComponent<Button>();
+            string saved = EditorTests.Saved("model-animation.fsv");
+            string log = EditorTests.RunSteps(saved, "click CreateNew", "click Grasses", "click VisionPrefabPreview", "click ObjectProperties\nclick createAnimations",
+                "click AddAnimationPlayEventWindow/prefab(Clone)/toggle[1]\nclick AddAnimationPlayEventWindow/submit", "click PreviewAll", "text tree(Clone)", "text tree(Clone)", "keys Space", "text tree(Clone)", "keys Escape",
+                $"file {saved}\nkeys LeftControl+S");
+
+            Assert.True(File.Exists(saved), log);
+            var project = ProjectTests.ReadProject(saved);
+            var clip = new AnimateClipConstructInfo(AnimationTests.ReadAnimates(saved)[project.Data.Single().Canvas.uid].Single());
+            Assert.Equal(typeof(A_YA_Mvp_SendAnimationOption).FullName, clip.TypeName);
+            var sent = new A_YA_Mvp_SendAnimationOption();
+            sent.SetConfig(clip.config);
+            Assert.Equal((project.Playbles.Single().uid, "wave", "idle"), (sent.ItemUid, sent.option.ParmName, sent.fallbackAnimate.ParmName));
+            int idle = log.IndexOf("[Player] text tree(Clone): idle"), wave = log.IndexOf("[Player] text tree(Clone): wave");
+            Assert.True(idle > 0 && wave > idle, log); // the preview waits for a step, then plays wave
+        }
+
+        // 9.5. The window refuses while there is no canvas to play the clip in; a new-state clip (A_YA_Mvp_SendNewAnimateState,
+        // which no window makes yet) sets the tree's states and its reset goes back to the default one.
+        [Fact]
+        public void ModelAnimationNeedsACanvasAndNewStateClipSetsItsStates()
+        {
+            EngineHost.Reset();
+            new GameObject("Main Camera") { tag = "MainCamera" }.AddComponent<Camera>();
+            var tree = new GameObject("tree");
+            tree.AddComponent<MeshRenderer>().localBounds = new Bounds(Vector3.up, Vector3.one);
+            var animation = tree.AddComponent<Animation>();
+            foreach (var clip in new[] { "idle", "wave" }.Select(n => new AnimationClip { name = n, legacy = true }))
+            {
+                clip.SetCurve("", typeof(Transform), "localScale.y", AnimationCurve.Linear(0, 1, 1, 2));
+                animation.AddClip(clip, clip.name);
+            }
+            var model = tree.AddComponent<MonoVisionPlayable>();
+            model.SetData(new VisionPlayable()); // as the model library places it
+            var go = new GameObject("window", typeof(RectTransform));
+            go.SetActive(false);
+            var window = go.AddComponent<AddAnimationPlayEventWindow>();
+            System.Type.GetType("Player.Program, Player", true).GetMethod("Fill", BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, new object[] { window, go.transform, 0, new List<Component>() });
+            go.SetActive(true);
             EngineHost.Step();
             AddAnimationPlayEventWindow.SetOn(model.Controller);
-            Assert.False(submit.interactable); // no canvas (shot) to play it in yet
-            var canvas = VisionApp.Builder.RestoreCanvas(new Vision.Module.VisionCanvas());
-            AddAnimationPlayEventWindow.SetOn(model.Controller);
-            EngineHost.Step();
-            window.GetComponentsInChildren<AnimationPlayOptionItem>().Single(i => i.Option.ParmName == "wave").toggle.isOn = true;
-            submit.onClick.Invoke();
+            Assert.False(go.transform.Find("submit").GetComponent<Button>().interactable);
 
-            var sent = (A_YA_Mvp_SendAnimationOption)VisionAnimationSystem.GetAnimationClips(canvas).Single().animate;
-            Assert.Equal(model.GetUID(), sent.ItemUid);
-            Assert.Equal("idle", sent.fallbackAnimate.ParmName);
-            animation.Stop();
-            sent.Prepare();
-            Assert.True(animation.IsPlaying("idle"));
-            model.StartCoroutine(sent.WaitAnimate());
-            Assert.True(EngineHost.RunUntil(() => animation.IsPlaying("wave"), 10));
-            Assert.True(EngineHost.RunUntil(() => animation.IsPlaying("idle"), 100));
-
-            var state = new A_YA_Mvp_SendNewAnimateState { ItemUid = model.GetUID(), state = new AnimateOptionState { Opts = new[] { sent.option } } };
+            var state = new A_YA_Mvp_SendNewAnimateState { ItemUid = model.GetUID(), state = new AnimateOptionState { Opts = model.Controller.GetAnimationClips().Where(o => o.ParmName == "wave").ToArray() } };
             model.StartCoroutine(state.WaitAnimate());
             Assert.True(EngineHost.RunUntil(() => animation.IsPlaying("wave"), 10));
             state.Reset();

@@ -7,10 +7,11 @@ public static partial class VisionApp
     // (FontCollection: VisionApp.fonts.cs)
 
     /// <summary>
-    /// 与资源服务器同步资源列表（update.json）到本地数据库
+    /// 把本地的资源包文件（Data/ 与 Download/，表 LocalBundleFiles：模型库按包名从这里找到包文件）与资源服务器的资源列表（update.json）同步到本地数据库
     /// </summary>
     public static void HandleRemoteResource()
     {
+        LocalResourceManager.UpdateLocalDatabase();
         RemoteResourceManager.HandleRemoteJsonUpdate();
     }
 

@@ -22,7 +22,7 @@
 // file dialogs that follow (none: cancel;
 // see stubs/FileBrowser); "answer BUTTON" is the button (Yes, No, Cancel, OK...) that the user presses in the next
 // message box (else its default); "type TEXT" types TEXT into the field that has the focus ("\n" in it: Return);
-// "text NAME" prints what the text named NAME shows (or showed last, if hidden since).
+// "text NAME" prints what the text named NAME shows (or showed last, if hidden since), or the animations that the model named NAME plays.
 // It runs in the program's working folder (the one holding Managed/); when started elsewhere it moves to its own folder.
 // As this machine's setting for the vendor's servers, it starts their stand-in (VendorApi/VendorApi.exe beside it) and
 // points the proxy at it, so that the code's URLs reach it as written (https too: it trusts the stand-in's certificate).
@@ -54,7 +54,8 @@ namespace Player
                 "EditorOutputPanel", "VideoOutputConfig>EditorOutputPanel", "VideoOutputFramerateConfig>VideoOutputConfig", "VideoOutputResolutionConfig>VideoOutputConfig", "ExeOutputConfig>EditorOutputPanel", "VisionVideoOutputProgressBar", "VisionProgressBar", "UnityEngine.CameraScreenShoter",
                 "VisionCursor", "LayerTools", "VisionHierarchy", "CanvasLayerPanel", "HierarchyIndeControlExtent", "Canvas@Handles", "Vision2DEditorDisplayer>Handles", "VisionOperateTagreporter@ResizeHandle>Handles", "VisionOperateTagreporter@RotateHandle>Handles",
                 "GroundSelectTable", "VisionFake3DEditor", "RoamingModePanel", "EditorOperateMask", "VisionRuntimeEditor", "Battlehub.RTEditor.RuntimeEditor, Battlehub",
-                "Canvas@UI", "UnityEngine.GroupPreviewController>UI" } };
+                "Canvas@UI", "UnityEngine.GroupPreviewController>UI",
+                "VisionPrefabsPreviewControllerLimitedPanel", "HomePageOptionsContainer", "HierarchyPanel", "ObjectPropertiesPanel", "AddAnimationPlayEventWindow", "Battlehub.RTHandles.RuntimeSceneInput, Battlehub" } };
 
         /// <summary>The prefabs that the program loads from Resources (path: script), blank but for their script and what it points to (also those that a scene's field points to, Links).</summary>
         static readonly Dictionary<string, string> Prefabs = new Dictionary<string, string>
@@ -81,6 +82,7 @@ namespace Player
             ["ControlBoxUserConduct.LoginLabel"] = "LoginLabel",
             ["EditorPanelManager.OutputSetting"] = "EditorOutputPanel", ["VideoOutputConfig.FrameRate"] = "VideoOutputFramerateConfig", ["VideoOutputConfig.Resolution"] = "VideoOutputResolutionConfig",
             ["VisionFake3DEditor.mainCamera"] = "Main Camera",
+            ["HomePageOptionsContainer.panel"] = "VisionPrefabsPreviewControllerLimitedPanel", // the model library's category buttons
         };
 
         /// <summary>Serialized values (Script.field, or Script.field.property: of the object the field points to) that the scenes set.</summary>
@@ -115,6 +117,7 @@ namespace Player
             ["OutputVideo"] = "VideoOutputConfig.Output", ["OutputExe"] = "ExeOutputConfig.Output", // the output panel's buttons
             ["HierarchyTab"] = "VisionHierarchy.SetOn", // the editor's hierarchy tab opens the list of canvases and items
             ["GroundSelect"] = "GroundSelectTable.SetOn", ["ClearSkybox"] = "SkyboxPreviewPanel.ClearSkybox", // the ground list's button, the skybox list's "clear"
+            ["Hierarchy3D"] = "HierarchyPanel.SetOn", ["ObjectProperties"] = "ObjectPropertiesPanel.SetOn", // the 3D side's tabs: its object list and the selected object's properties
         };
 
         /// <summary>The components that an object or placeholder of a script (or of a field, Script.field) carries beside it, as the scene's objects do.</summary>
@@ -160,6 +163,7 @@ namespace Player
             ["Vision2DEditorDisplayer.bL"] = "in=RT corner=0,0", ["Vision2DEditorDisplayer.bR"] = "in=RT corner=1,0",
             ["Vision2DEditorDisplayer.textRewidth"] = "size=0,0", /* a text's width mark: no area that takes the pointer */ ["VisionOperateTagreporter"] = "size=20,20 under=Vision2DEditorDisplayer/sbR", // on the outline's screen corner
             ["VisionOperateTagreporter@RotateHandle"] = "size=20,20 under=Vision2DEditorDisplayer/sbL",
+            ["HierarchyItem3D"] = "size=200,20", // a row of the 3D object list
         };
 
         /// <summary>The child objects (by their component) that an object or placeholder of a script holds, as the scene's objects do; a field of the script of that type points to it.</summary>
@@ -189,6 +193,23 @@ namespace Player
             int.TryParse(limitArg.Substring(7), out frameLimit);
 
             StartVendorApi();
+            // the model bundles that the local preload lists name (Data/*.prel): each object a blank model, a renderer with
+            // the legacy animations idle and wave (the engine's art is not here)
+            using (EngineHost.CreatingAssets())
+            foreach (var prel in Directory.GetFiles("Data", "*.prel"))
+                foreach (Match o in Regex.Matches(File.ReadAllText(prel), @"\{[^}]*\}"))
+                {
+                    var info = Regex.Matches(o.Value, "\"(\\w+)\"\\s*:\\s*\"([^\"]*)\"").Cast<Match>().ToDictionary(m => m.Groups[1].Value, m => m.Groups[2].Value);
+                    var model = new GameObject(info["ObjectName"]);
+                    model.AddComponent<MeshRenderer>().localBounds = new Bounds(Vector3.up, new Vector3(1, 2, 1));
+                    var animation = model.AddComponent<Animation>();
+                    foreach (var clip in new[] { "idle", "wave" }.Select(n => new AnimationClip { name = n, legacy = true }))
+                    {
+                        clip.SetCurve("", typeof(Transform), "localScale.y", AnimationCurve.Linear(0, 1, 5, 2));
+                        animation.AddClip(clip, clip.name);
+                    }
+                    EngineHost.RegisterAssetBundle(Path.Combine("Data", info["BundleFileName"]), new Dictionary<string, UnityEngine.Object> { [model.name] = model });
+                }
             Environment.SetEnvironmentVariable("FILEBROWSER_ANSWER", "cancel"); // the file dialogs' answer until a "file" line
             // The program ends the process in its own quitting handler; the host, first in line, ends it with the exit code.
             Application.quitting += () => Exit(EngineHost.ExitCode, "the program quit");
@@ -587,6 +608,8 @@ namespace Player
                 case "text": // what the text named NAME (path ending) shows, or showed last if hidden since
                     foreach (var text in Resources.FindObjectsOfTypeAll<UnityEngine.UI.Text>().Where(t => ("/" + PathOf(t.transform)).EndsWith("/" + arg)))
                         Console.WriteLine($"[Player] text {arg}: {text.text}");
+                    foreach (var model in UnityEngine.Object.FindObjectsOfType<Animation>().Where(a => ("/" + PathOf(a.transform)).EndsWith("/" + arg))) // a model: the animations it plays
+                        Console.WriteLine($"[Player] text {arg}: " + string.Join(",", model.Cast<AnimationState>().Where(a => a.enabled).Select(a => a.name)));
                     break;
             }
         }
