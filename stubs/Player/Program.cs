@@ -193,23 +193,7 @@ namespace Player
             int.TryParse(limitArg.Substring(7), out frameLimit);
 
             StartVendorApi();
-            // the model bundles that the local preload lists name (Data/*.prel): each object a blank model, a renderer with
-            // the legacy animations idle and wave (the engine's art is not here)
-            using (EngineHost.CreatingAssets())
-            foreach (var prel in Directory.GetFiles("Data", "*.prel"))
-                foreach (Match o in Regex.Matches(File.ReadAllText(prel), @"\{[^}]*\}"))
-                {
-                    var info = Regex.Matches(o.Value, "\"(\\w+)\"\\s*:\\s*\"([^\"]*)\"").Cast<Match>().ToDictionary(m => m.Groups[1].Value, m => m.Groups[2].Value);
-                    var model = new GameObject(info["ObjectName"]);
-                    model.AddComponent<MeshRenderer>().localBounds = new Bounds(Vector3.up, new Vector3(1, 2, 1));
-                    var animation = model.AddComponent<Animation>();
-                    foreach (var clip in new[] { "idle", "wave" }.Select(n => new AnimationClip { name = n, legacy = true }))
-                    {
-                        clip.SetCurve("", typeof(Transform), "localScale.y", AnimationCurve.Linear(0, 1, 5, 2));
-                        animation.AddClip(clip, clip.name);
-                    }
-                    EngineHost.RegisterAssetBundle(Path.Combine("Data", info["BundleFileName"]), new Dictionary<string, UnityEngine.Object> { [model.name] = model });
-                }
+            RegisterModels();
             Environment.SetEnvironmentVariable("FILEBROWSER_ANSWER", "cancel"); // the file dialogs' answer until a "file" line
             // The program ends the process in its own quitting handler; the host, first in line, ends it with the exit code.
             Application.quitting += () => Exit(EngineHost.ExitCode, "the program quit");
@@ -478,6 +462,29 @@ namespace Player
                     return;
                 }
             }
+        }
+
+        /// <summary>
+        /// The model bundles that the local preload lists name (Data/*.prel): each object a blank model, a renderer with the
+        /// legacy animations idle and wave (the engine's art is not here).
+        /// </summary>
+        static void RegisterModels()
+        {
+            using (EngineHost.CreatingAssets())
+                foreach (var prel in Directory.GetFiles("Data", "*.prel"))
+                    foreach (Match o in Regex.Matches(File.ReadAllText(prel), @"\{[^}]*\}"))
+                    {
+                        var info = Regex.Matches(o.Value, "\"(\\w+)\"\\s*:\\s*\"([^\"]*)\"").Cast<Match>().ToDictionary(m => m.Groups[1].Value, m => m.Groups[2].Value);
+                        var model = new GameObject(info["ObjectName"]);
+                        model.AddComponent<MeshRenderer>().localBounds = new Bounds(Vector3.up, new Vector3(1, 2, 1));
+                        var animation = model.AddComponent<Animation>();
+                        foreach (var clip in new[] { "idle", "wave" }.Select(n => new AnimationClip { name = n, legacy = true }))
+                        {
+                            clip.SetCurve("", typeof(Transform), "localScale.y", AnimationCurve.Linear(0, 1, 5, 2));
+                            animation.AddClip(clip, clip.name);
+                        }
+                        EngineHost.RegisterAssetBundle(Path.Combine("Data", info["BundleFileName"]), new Dictionary<string, UnityEngine.Object> { [model.name] = model });
+                    }
         }
 
         [DllImport("libuser32.so")] static extern IntPtr GetForegroundWindow();
