@@ -16,12 +16,10 @@ namespace Vision.Tests
         public void ItemsAreAddedToTheSelectedCanvasAndUndone()
         {
             string path = ProjectTests.WriteProject("editor.fsv"), png = Path.Combine(Path.GetDirectoryName(path), "picture.png");
-            using (var bitmap = new Bitmap(16, 8))
-                bitmap.Save(png, ImageFormat.Png);
             int restored = 0; // "0": InitializeScene's log once the project is restored
             StartTests.RunPlayer("mode=high", line =>
                 line.Contains("[Player] scene 1 (HomePage) loaded") ? $"file {path}\nclick OpenExistProject" :
-                line == "0" && ++restored == 1 ? $"click CreateNew\nclick toggle[0]\nfile {png}\nclick Upload" :
+                line == "0" && ++restored == 1 ? NewPicture(png) :
                 line.Contains("[FileBrowser] -> " + png) ? HomePageTests.Later("click GroupPlayControl/First\nclick toggle[1]\nclick CreateTextButton\nclick GroupPlayControl/Last\nclick CreateTextButton\n" +
                     "keys LeftControl+Z\nkeys LeftControl+S\nclose") : null);
 
@@ -80,6 +78,14 @@ namespace Vision.Tests
             Assert.True(UnityEngine.Vector3.Distance(new UnityEngine.Vector3(440 * pixel, 0, 0.94f), shapes[1].location.Position) < 0.005f, log);
         }
 
+        /// <summary>The step that adds a 16x8 picture (saved as PNG) to a new canvas.</summary>
+        static string NewPicture(string png)
+        {
+            using (var bitmap = new Bitmap(16, 8))
+                bitmap.Save(png, ImageFormat.Png);
+            return $"click CreateNew\nclick toggle[0]\nfile {png}\nclick Upload";
+        }
+
         // 4. A 16x8 picture is added in the middle of the canvas (350 long: 0.313 x 0.157); its outline's handle at the
         // bottom right corner (1108 438 on the screen), dragged 100 pixels right and down, makes it 0.106 wider and higher;
         // Ctrl+Z takes it back. The same drag with Shift keeps the picture's aspect (2:1, as long as that diagonal).
@@ -88,9 +94,7 @@ namespace Vision.Tests
         {
             string resized = Saved("resize.fsv"), undone = Saved("resize-undo.fsv"), png = Saved("resize.png"), shift = Saved("resize-shift.fsv");
             File.Delete(resized);
-            using (var bitmap = new Bitmap(16, 8))
-                bitmap.Save(png, ImageFormat.Png);
-            string log = RunSteps(shift, $"click CreateNew\nclick toggle[0]\nfile {png}\nclick Upload", "mouse 900 540", "drag 1108 438 1208 338",
+            string log = RunSteps(shift, NewPicture(png), "mouse 900 540", "drag 1108 438 1208 338",
                 $"file {resized}\nkeys LeftControl+LeftShift+S", "keys LeftControl+Z", $"file {undone}\nkeys LeftControl+LeftShift+S", "mouse 900 540", "drag 1108 438 1208 338 Mouse0+LeftShift", $"file {shift}\nkeys LeftControl+LeftShift+S");
 
             Assert.True(File.Exists(shift), log);
@@ -109,9 +113,7 @@ namespace Vision.Tests
         {
             string rotated = Saved("rotate.fsv"), undone = Saved("rotate-undo.fsv"), png = Saved("rotate.png");
             File.Delete(rotated);
-            using (var bitmap = new Bitmap(16, 8))
-                bitmap.Save(png, ImageFormat.Png);
-            string log = RunSteps(undone, $"click CreateNew\nclick toggle[0]\nfile {png}\nclick Upload", "mouse 900 540", "drag 812 438 1034 364",
+            string log = RunSteps(undone, NewPicture(png), "mouse 900 540", "drag 812 438 1034 364",
                 $"file {rotated}\nkeys LeftControl+LeftShift+S", "keys LeftControl+Z", $"file {undone}\nkeys LeftControl+LeftShift+S");
 
             Assert.True(File.Exists(undone), log);
