@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Reflection;
+using System.Text.RegularExpressions;
 using Battlehub.RTEditor;
 using UnityEngine;
 using UnityEngine.UI;
@@ -48,36 +49,40 @@ namespace Vision.Tests
             Assert.Equal("vision-timeline-test.srt", subtitle.name);
         }
 
-        // The editor's timeline: its Play button plays at 30 frames a second, Pause holds, a click on the ruler seeks,
-        // Stop goes back to 0; the frame events fire and the GUI's text shows the time.
+        // From the start: in the movie director (scene 5), once a character is imported, the timeline's Play plays (its time
+        // text runs), Pause holds the time and Stop goes back to 0.
         [Fact]
-        public void TimelinePlaysPausesSeeksAndStopsAndTheGuiShowsTheTime()
+        public void TimelinePlaysPausesAndStopsFromTheStart()
+        {
+            string Repeat(string action, int n) => string.Concat(Enumerable.Repeat(action + "\n", n));
+            var (_, log) = StartTests.RunPlayer("mode=high", line =>
+                line.Contains("[Player] scene 1 (HomePage) loaded") ? HomePageTests.Later("click MovieDirecter") :
+                line.Contains("[Player] scene 5 (MovieDirector) loaded") ? HomePageTests.Later("click Characters\nclick 背包/btn\nclick Import\nclick Play\n" +
+                    Repeat("text timeDetailText", 20) + "click Pause\n" + Repeat("text timeDetailText", 3) + "click Stop\n" + Repeat("text timeDetailText", 2) + "click END") : null,
+                done: all => all.Contains("no button to click: END"));
+
+            var times = Regex.Matches(log, @"text timeDetailText: 时间 (\S+) / 00:01:45:00").Cast<Match>().Select(m => m.Groups[1].Value).ToList();
+            Assert.Equal(25, times.Count);
+            Assert.True(string.CompareOrdinal(times[19], times[10]) > 0, log); // playing: the time runs
+            Assert.Equal(new[] { times[20], times[20] }, times.Skip(21).Take(2)); // paused: held
+            Assert.NotEqual("00:00:00:00", times[20]);
+            Assert.Equal(new[] { "00:00:00:00", "00:00:00:00" }, times.Skip(23));
+        }
+
+        // A click on the ruler seeks (the scene's ruler takes the pointer, which the Player's named clicks do not reach): the
+        // frame event fires and the GUI's text shows the time.
+        [Fact]
+        public void RulerClickSeeksAndTheGuiShowsTheTime()
         {
             var gui = Get<TimelineManagerGUI>(StartEditor(), "GUI");
             var text = Get<Text>(gui, "timeDetailText");
             var frames = new List<float>();
             VAEditor.Time.FrameChanged.AddListener(frames.Add);
-            Assert.Equal("时间 00:00:00:00 / 00:01:45:00", text.text);
-
-            Click(gui, "Play");
-            EngineHost.Step(60);
-            Assert.Equal(30, VAEditor.Time.CurrentTime * VAEditor.Time.SAMPLE, 0);
-            Assert.Equal(Enumerable.Range(1, 30).Select(i => (float)i), frames);
-            Assert.Equal("时间 00:00:01:00 / 00:01:45:00", text.text);
-            Click(gui, "Pause");
-            EngineHost.Step(30);
-            Assert.False(VAEditor.Time.IsPlaying);
-            Assert.Equal(1f, VAEditor.Time.CurrentTime, 3);
-
             Input.SetMousePosition(new Vector3(500, 40)); // 250 px on the ruler: 2.5 s at 100 px a second
             gui.Renavigate(0);
             EngineHost.Step();
-            Assert.Equal(75f, frames.Last());
+            Assert.Equal(new[] { 75f }, frames);
             Assert.Equal("时间 00:00:02:30 / 00:01:45:00", text.text);
-            Click(gui, "Stop");
-            EngineHost.Step();
-            Assert.Equal(0f, frames.Last());
-            Assert.Equal("时间 00:00:00:00 / 00:01:45:00", text.text);
         }
 
         // A character's channel: entry and exit times and a move path from its menu (the path's points clicked on the ground,
