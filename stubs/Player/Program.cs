@@ -24,6 +24,7 @@
 // message box (else its default); "type TEXT" types TEXT into the field that has the focus ("\n" in it: Return);
 // "text NAME" prints what the text named NAME shows (or showed last, if hidden since), or the animations that the model named
 // NAME plays; "find NAME" prints the paths of the objects whose path ends with /NAME, "(hidden)" after an inactive one.
+// "rclick NAME X Y" moves the pointer to X Y, where the object named NAME (a right-click area) takes a click of the right button.
 // It runs in the program's working folder (the one holding Managed/); when started elsewhere it moves to its own folder.
 // As this machine's setting for the vendor's servers, it starts their stand-in (VendorApi/VendorApi.exe beside it) and
 // points the proxy at it, so that the code's URLs reach it as written (https too: it trusts the stand-in's certificate).
@@ -59,7 +60,7 @@ namespace Player
                 "VisionPrefabsPreviewControllerLimitedPanel", "HomePageOptionsContainer", "HierarchyPanel", "ObjectPropertiesPanel", "AddAnimationPlayEventWindow", "Battlehub.RTHandles.RuntimeSceneInput, Battlehub" },
             new string[0], new string[0], // the previewer and the loading scene: nothing that the code looks up
             new[] { "EventSystems.EventSystem", "Camera@Main Camera#MainCamera", "Transform@3D#3d", "Transform@2D#2d", "Battlehub.RTEditor.RuntimeEditor, Battlehub", "TimelineGUIOffset", "DynamicPropertiesDrawer",
-                "VAEditor", "CharacterImportWindow", "CharacterListPresetContainer>CharacterImportWindow" } }; // the 3D character editor (movie director)
+                "VAEditor", "CharacterImportWindow", "CharacterListPresetContainer>CharacterImportWindow", "VisionPopupMenu" } }; // the 3D character editor (movie director)
 
         /// <summary>The prefabs that the program loads from Resources (path: script), blank but for their script and what it points to (also those that a scene's field points to, Links).</summary>
         static readonly Dictionary<string, string> Prefabs = new Dictionary<string, string>
@@ -129,6 +130,12 @@ namespace Player
             ["Hierarchy3D"] = "HierarchyPanel.SetOn", ["ObjectProperties"] = "ObjectPropertiesPanel.SetOn", // the 3D side's tabs: its object list and the selected object's properties
         };
 
+        /// <summary>Right-click areas (child objects with a RightClickGraphic) of an object or placeholder of a script, whose OnClicked its prefab wires to a method of that script (persistent listeners, see PersistentCall): "Area=Method" or "Area=Method(int)".</summary>
+        static readonly Dictionary<string, string> OnRightClick = new Dictionary<string, string>
+        {
+            ["TimelineGUI_Character_Chanel"] = "PathArea=ChanelClickIndex(1) AnimationArea=ChanelClickIndex(2)", // a character's channel: its entry/exit/path menu, its animation menu
+        };
+
         /// <summary>The components that an object or placeholder of a script (or of a field, Script.field) carries beside it, as the scene's objects do.</summary>
         static readonly Dictionary<string, Type[]> Beside = new Dictionary<string, Type[]>
         {
@@ -152,7 +159,7 @@ namespace Player
             ["CustomLogoEdit"] = new[] { typeof(UnityEngine.UI.RawImage) },
             ["AnimateEnumPanel"] = new[] { typeof(UnityEngine.UI.ToggleGroup) }, ["AnimateEnumPanel.fan"] = new[] { typeof(UnityEngine.UI.Toggle) }, // the catalogue's tabs
             ["VisionAnimateInfoPreview"] = new[] { typeof(UnityEngine.UI.Image) },
-            ["VisionHierarchyItem"] = new[] { typeof(UnityEngine.UI.Toggle) }, // a row of the canvas/item list: a toggle, selected on click
+            ["VisionHierarchyItem"] = new[] { typeof(UnityEngine.UI.Toggle) }, ["VisionPopupMenuItem"] = new[] { typeof(UnityEngine.UI.Button) }, // an item of a popup menu // a row of the canvas/item list: a toggle, selected on click
             ["HierarchyItem3D"] = new[] { typeof(UnityEngine.UI.Image) }, // a row of the 3D object list: its background marks the selection
             ["ColorBlockItem.btn"] = new[] { typeof(UnityEngine.UI.Image) }, // a used colour's swatch
             ["MonoVisionCanvas"] = new[] { typeof(UnityEngine.UI.Image) }, ["Vision2DEditorDisplayer"] = new[] { typeof(CanvasGroup) }, ["VisionOperateTagreporter"] = new[] { typeof(UnityEngine.UI.Image) },
@@ -352,6 +359,13 @@ namespace Player
                 foreach (var type in beside) go.AddComponent(type);
             if (Children.TryGetValue(script.Name, out var children))
                 foreach (var type in children) new GameObject(type.Name, typeof(RectTransform), type).transform.SetParent(go.transform, false);
+            if (OnRightClick.TryGetValue(script.Name, out var areas))
+                foreach (Match area in Regex.Matches(areas, @"(\w+)=(\w+)(?:\((\d+)\))?"))
+                {
+                    var call = new GameObject(area.Groups[1].Value, typeof(RectTransform), Type.GetType("RightClickGraphic, Assembly-CSharp", true), typeof(PersistentCall)).GetComponent<PersistentCall>();
+                    call.transform.SetParent(go.transform, false);
+                    (call.target, call.script, call.method, call.argument) = (go, script.Name, area.Groups[2].Value, area.Groups[3].Value);
+                }
             Lay(script.Name, go, null);
             return go;
         }
@@ -593,7 +607,7 @@ namespace Player
                     Func<Component, bool> named = b => ("/" + PathOf(b.transform)).EndsWith("/" + clicked);
                     var pointer = new UnityEngine.EventSystems.PointerEventData(UnityEngine.EventSystems.EventSystem.current);
                     var scripts = UnityEngine.Object.FindObjectsOfType<MonoBehaviour>().Where(b => !(b is UnityEngine.UI.Selectable) && (named(b) || b.GetType().Name == clicked));
-                    var button = UnityEngine.Object.FindObjectsOfType<UnityEngine.UI.Selectable>().Where(b => b is UnityEngine.EventSystems.IPointerClickHandler && b.IsInteractable() && named(b))
+                    var button = UnityEngine.Object.FindObjectsOfType<UnityEngine.UI.Selectable>().Where(b => b is UnityEngine.EventSystems.IPointerClickHandler && b.IsInteractable() && (named(b) || b.GetComponentInChildren<UnityEngine.UI.Text>()?.text == clicked))
                         .Skip(skip).FirstOrDefault();
                     if (button) ((UnityEngine.EventSystems.IPointerClickHandler)button).OnPointerClick(pointer);
                     else if (scripts.OfType<UnityEngine.EventSystems.IPointerDownHandler>().FirstOrDefault() is UnityEngine.EventSystems.IPointerDownHandler pressed)
@@ -618,6 +632,13 @@ namespace Player
                         PressLeftButton();
                     }
                     else Console.WriteLine("[Player] no button to click: " + arg);
+                    break;
+                case "rclick": // the pointer to X Y, where the object named NAME takes a click of the right button
+                    var r = arg.Split(' ');
+                    Input.SetMousePosition(new Vector3(float.Parse(r[1]), float.Parse(r[2]), 0));
+                    var area = UnityEngine.Object.FindObjectsOfType<MonoBehaviour>().OfType<UnityEngine.EventSystems.IPointerClickHandler>().FirstOrDefault(b => ("/" + PathOf(((Component)b).transform)).EndsWith("/" + r[0]));
+                    if (area != null) area.OnPointerClick(new UnityEngine.EventSystems.PointerEventData(UnityEngine.EventSystems.EventSystem.current) { button = UnityEngine.EventSystems.PointerEventData.InputButton.Right, position = Input.mousePosition });
+                    else Console.WriteLine("[Player] nothing to right-click: " + r[0]);
                     break;
                 case "keys":
                     heldKeys = arg.Split('+').Select(k => (KeyCode)Enum.Parse(typeof(KeyCode), k)).ToArray();
@@ -684,6 +705,24 @@ namespace Player
             Console.Out.Flush();
             Environment.Exit(code);
             return code;
+        }
+    }
+
+    /// <summary>
+    /// A persistent listener as a prefab file holds it (OnRightClick): the OnClicked event of this object's RightClickGraphic
+    /// calls the method of the target's script (with its int argument, if any); Instantiate copies it with the copy's target.
+    /// </summary>
+    class PersistentCall : MonoBehaviour
+    {
+        public GameObject target;
+        public string script, method, argument;
+
+        void Awake()
+        {
+            var graphic = GetComponent(Type.GetType("RightClickGraphic, Assembly-CSharp", true));
+            var owner = target.GetComponent(Type.GetType(script + ", Assembly-CSharp", true));
+            var call = owner.GetType().GetMethod(method);
+            ((UnityEngine.Events.UnityEvent)graphic.GetType().GetField("OnClicked").GetValue(graphic)).AddListener(() => call.Invoke(owner, argument.Length > 0 ? new object[] { int.Parse(argument) } : null));
         }
     }
 }
