@@ -7,7 +7,7 @@
 // Host-only parts: `frames=N` (or the environment variable VISION_PLAYER_FRAMES) ends the run after N frames. Lines on
 // standard input are the user's actions on the window, one at the start of each frame: "close" closes the window
 // (Unity then asks the program, as Application.Quit does); "click NAME" clicks the active, interactable button (or toggle) whose
-// object is named NAME (or whose path ends with /NAME; NAME[N]: the N-th of several, from 0), else presses the object of
+// object is named NAME (or whose path ends with /NAME; NAME[N]: the N-th of several, from 0; else whose text shows NAME), else presses the object of
 // that name (or script) that takes a press (a palette item) with the left button, released the next frame, else clicks the one that
 // takes a click (a switch), else drags out the one that is dragged (a preset, dropped where the pointer is), else
 // moves the pointer onto the one that watches it (a list item; off the one it was on) and presses the left button there; "keys K1+K2..." holds
@@ -159,7 +159,8 @@ namespace Player
             ["CustomLogoEdit"] = new[] { typeof(UnityEngine.UI.RawImage) },
             ["AnimateEnumPanel"] = new[] { typeof(UnityEngine.UI.ToggleGroup) }, ["AnimateEnumPanel.fan"] = new[] { typeof(UnityEngine.UI.Toggle) }, // the catalogue's tabs
             ["VisionAnimateInfoPreview"] = new[] { typeof(UnityEngine.UI.Image) },
-            ["VisionHierarchyItem"] = new[] { typeof(UnityEngine.UI.Toggle) }, ["VisionPopupMenuItem"] = new[] { typeof(UnityEngine.UI.Button) }, // an item of a popup menu // a row of the canvas/item list: a toggle, selected on click
+            ["VisionHierarchyItem"] = new[] { typeof(UnityEngine.UI.Toggle) }, // a row of the canvas/item list: a toggle, selected on click
+            ["VisionPopupMenuItem"] = new[] { typeof(UnityEngine.UI.Button) }, // an item of a popup menu (the timeline's)
             ["HierarchyItem3D"] = new[] { typeof(UnityEngine.UI.Image) }, // a row of the 3D object list: its background marks the selection
             ["ColorBlockItem.btn"] = new[] { typeof(UnityEngine.UI.Image) }, // a used colour's swatch
             ["MonoVisionCanvas"] = new[] { typeof(UnityEngine.UI.Image) }, ["Vision2DEditorDisplayer"] = new[] { typeof(CanvasGroup) }, ["VisionOperateTagreporter"] = new[] { typeof(UnityEngine.UI.Image) },
@@ -607,8 +608,8 @@ namespace Player
                     Func<Component, bool> named = b => ("/" + PathOf(b.transform)).EndsWith("/" + clicked);
                     var pointer = new UnityEngine.EventSystems.PointerEventData(UnityEngine.EventSystems.EventSystem.current);
                     var scripts = UnityEngine.Object.FindObjectsOfType<MonoBehaviour>().Where(b => !(b is UnityEngine.UI.Selectable) && (named(b) || b.GetType().Name == clicked));
-                    var button = UnityEngine.Object.FindObjectsOfType<UnityEngine.UI.Selectable>().Where(b => b is UnityEngine.EventSystems.IPointerClickHandler && b.IsInteractable() && (named(b) || b.GetComponentInChildren<UnityEngine.UI.Text>()?.text == clicked))
-                        .Skip(skip).FirstOrDefault();
+                    var buttons = UnityEngine.Object.FindObjectsOfType<UnityEngine.UI.Selectable>().Where(b => b is UnityEngine.EventSystems.IPointerClickHandler && b.IsInteractable());
+                    var button = buttons.Where(named).Skip(skip).FirstOrDefault() ?? buttons.Where(b => b.GetComponentInChildren<UnityEngine.UI.Text>()?.text == clicked).Skip(skip).FirstOrDefault(); // else by its text (a popup menu's item)
                     if (button) ((UnityEngine.EventSystems.IPointerClickHandler)button).OnPointerClick(pointer);
                     else if (scripts.OfType<UnityEngine.EventSystems.IPointerDownHandler>().FirstOrDefault() is UnityEngine.EventSystems.IPointerDownHandler pressed)
                     {
