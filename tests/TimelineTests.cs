@@ -51,15 +51,19 @@ namespace Vision.Tests
 
         // From the start: in the movie director (scene 5), once a character is imported, a right click on its channel at 6 s
         // opens the channel's menu (the popup menu, showing that time), whose "再当前时间出现" sets the character's entry there;
+        // the animation menu at 7 s inserts an animation picked in the animations window, whose key's menu opens the clip's
+        // properties window, which sets its length;
         // the timeline's Play plays (its time text runs; the character is out before its entry), Pause holds the time and Stop goes back to 0.
         [Fact]
-        public void TimelinePlaysPausesAndStopsAndTheChannelMenuSetsTheEntryFromTheStart()
+        public void TimelinePlaysPausesAndStopsAndTheChannelMenusSetTheEntryAndAnimationFromTheStart()
         {
             string Repeat(string action, int n) => string.Concat(Enumerable.Repeat(action + "\n", n));
             var (_, log) = StartTests.RunPlayer("mode=high", line =>
                 line.Contains("[Player] scene 1 (HomePage) loaded") ? HomePageTests.Later("click MovieDirecter") :
                 line.Contains("[Player] scene 5 (MovieDirector) loaded") ? HomePageTests.Later("click Characters\nclick 背包/btn\nclick Import\n" +
-                    "rclick PathArea 852 100\ntext txtField\nclick 再当前时间出现\nclick Play\n" + Repeat("text timeDetailText", 20) + "find 3D/character(Clone)\nclick Pause\n" + Repeat("text timeDetailText", 3) + "click Stop\n" + Repeat("text timeDetailText", 2) + "click END") : null,
+                    "rclick PathArea 852 100\ntext txtField\nclick 再当前时间出现\n" +
+                    "rclick AnimationArea 952 100\nclick 插入动画\nclick wave\ntext txt\nrclick MotionArea 0 0\nclick 调整时间长度\nclick lengthField\ntype 3\nclick characterAnimationClipPropertiesEditWindow/ok\n" +
+                    "rclick MotionArea 0 0\nclick 调整时间长度\ntext lengthField/Text\nclick characterAnimationClipPropertiesEditWindow/cancel\nclick Play\n" + Repeat("text timeDetailText", 20) + "find 3D/character(Clone)\nclick Pause\n" + Repeat("text timeDetailText", 3) + "click Stop\n" + Repeat("text timeDetailText", 2) + "click END") : null,
                 done: all => all.Contains("no button to click: END"));
 
             var times = Regex.Matches(log, @"text timeDetailText: 时间 (\S+) / 00:01:45:00").Cast<Match>().Select(m => m.Groups[1].Value).ToList();
@@ -70,6 +74,8 @@ namespace Vision.Tests
             Assert.Equal(new[] { "00:00:00:00", "00:00:00:00" }, times.Skip(23));
             Assert.Contains("[Player] text txtField: 位置: 0时:0分:6秒:00", log); // the menu at the pointer's time: 600 px past the channel's start
             Assert.Contains("[Player] found 3D/character(Clone) (hidden)", log); // not entered yet
+            Assert.Contains("[Player] text txt: wave", log); // the animation inserted from the animation menu's window: its key on the channel
+            Assert.Contains("[Player] text lengthField/Text: 3.00", log); // its length, as set in the clip's properties window
         }
 
         // A click on the ruler seeks (the scene's ruler takes the pointer, which the Player's named clicks do not reach): the

@@ -58,6 +58,7 @@ public static partial class VisionApp
         LocalBundleManager = new LocalBundleManager();
         BundlesManifest = new ManifestTable("Data/_manifest/");
         bundleCache = new Dictionary<string, byte[]>();
+        Global.EditorConf = UnityEngine.Resources.Load<Vision.Config.EditorConfig>("EditorConfig"); // 编辑器配置（资源）
     }
     #endregion
 

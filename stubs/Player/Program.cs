@@ -134,6 +134,7 @@ namespace Player
         static readonly Dictionary<string, string> OnRightClick = new Dictionary<string, string>
         {
             ["TimelineGUI_Character_Chanel"] = "PathArea=ChanelClickIndex(1) AnimationArea=ChanelClickIndex(2)", // a character's channel: its entry/exit/path menu, its animation menu
+            ["TimelineGUI_Character_ChannelKey_CharMotion"] = "MotionArea=Ev_RightClick", // an animation's key on the channel: its menu
         };
 
         /// <summary>The components that an object or placeholder of a script (or of a field, Script.field) carries beside it, as the scene's objects do.</summary>
@@ -161,6 +162,7 @@ namespace Player
             ["VisionAnimateInfoPreview"] = new[] { typeof(UnityEngine.UI.Image) },
             ["VisionHierarchyItem"] = new[] { typeof(UnityEngine.UI.Toggle) }, // a row of the canvas/item list: a toggle, selected on click
             ["VisionPopupMenuItem"] = new[] { typeof(UnityEngine.UI.Button) }, // an item of a popup menu (the timeline's)
+            ["CharacterAnimationsWindow.prefab"] = new[] { typeof(UnityEngine.UI.Text) }, // an animation's button: its name
             ["HierarchyItem3D"] = new[] { typeof(UnityEngine.UI.Image) }, // a row of the 3D object list: its background marks the selection
             ["ColorBlockItem.btn"] = new[] { typeof(UnityEngine.UI.Image) }, // a used colour's swatch
             ["MonoVisionCanvas"] = new[] { typeof(UnityEngine.UI.Image) }, ["Vision2DEditorDisplayer"] = new[] { typeof(CanvasGroup) }, ["VisionOperateTagreporter"] = new[] { typeof(UnityEngine.UI.Image) },
@@ -237,6 +239,7 @@ namespace Player
                     go.SetActive(true);
                     EngineHost.RegisterResource(prefab.Key, component);
                 }
+            EngineHost.RegisterResource("EditorConfig", ScriptableObject.CreateInstance(Type.GetType("Vision.Config.EditorConfig, Assembly-CSharp", true))); // the editor's configuration (blank: no translations)
             for (int i = 0; i < Scenes.Length; i++)
             {
                 var objects = i < SceneObjects.Length ? SceneObjects[i] : new string[0];
@@ -514,6 +517,7 @@ namespace Player
                 foreach (var part in new[] { "Hat", "Bag" }) new GameObject(part).transform.SetParent(model.transform);
                 model.transform.Find("Bag").gameObject.SetActive(false);
                 var clips = new[] { "idle", "wave" }.Select(n => new AnimationClip { name = n }).ToArray();
+                foreach (var clip in clips) clip.SetCurve("", typeof(Transform), "localScale.x", AnimationCurve.Linear(0, 1, 2, 1)); // 2 s long
                 model.AddComponent<Animator>().runtimeAnimatorController = new RuntimeAnimatorController(clips, clips.Select(c => new AnimatorControllerParameter { name = c.name, type = AnimatorControllerParameterType.Trigger }).ToArray());
                 var data = ScriptableObject.CreateInstance(Type.GetType("v3dCharacter.Character.CharacterDataObject, Assembly-CSharp", true));
                 JsonUtility.FromJsonOverwrite("{'baseMotions':'idle','CharacterSelections':[{'Hiden':['character/Hat'],'Shown':['character/Bag']}],'CharacterDesciptions':['背包']}", data);
