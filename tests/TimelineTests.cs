@@ -52,10 +52,11 @@ namespace Vision.Tests
         // From the start: in the movie director (scene 5), once a character is imported, a right click on its channel at 6 s
         // opens the channel's menu (the popup menu, showing that time), whose "再当前时间出现" sets the character's entry there;
         // the animation menu at 7 s inserts an animation picked in the animations window, whose key's menu opens the clip's
-        // properties window, which sets its length;
+        // properties window, which sets its length; the path menu at 8 s inserts a move path whose points are clicked on the
+        // ground and which a long right press ends;
         // the timeline's Play plays (its time text runs; the character is out before its entry), Pause holds the time and Stop goes back to 0.
         [Fact]
-        public void TimelinePlaysPausesAndStopsAndTheChannelMenusSetTheEntryAndAnimationFromTheStart()
+        public void TimelinePlaysPausesAndStopsAndTheChannelMenusSetTheEntryAnimationAndPathFromTheStart()
         {
             string Repeat(string action, int n) => string.Concat(Enumerable.Repeat(action + "\n", n));
             var (_, log) = StartTests.RunPlayer("mode=high", line =>
@@ -63,7 +64,8 @@ namespace Vision.Tests
                 line.Contains("[Player] scene 5 (MovieDirector) loaded") ? HomePageTests.Later("click Characters\nclick 背包/btn\nclick Import\n" +
                     "rclick PathArea 852 100\ntext txtField\nclick 再当前时间出现\n" +
                     "rclick AnimationArea 952 100\nclick 插入动画\nclick wave\ntext txt\nrclick MotionArea 0 0\nclick 调整时间长度\nclick lengthField\ntype 3\nclick characterAnimationClipPropertiesEditWindow/ok\n" +
-                    "rclick MotionArea 0 0\nclick 调整时间长度\ntext lengthField/Text\nclick characterAnimationClipPropertiesEditWindow/cancel\nclick Play\n" + Repeat("text timeDetailText", 20) + "find 3D/character(Clone)\nclick Pause\n" + Repeat("text timeDetailText", 3) + "click Stop\n" + Repeat("text timeDetailText", 2) + "click END") : null,
+                    "rclick MotionArea 0 0\nclick 调整时间长度\ntext lengthField/Text\nclick characterAnimationClipPropertiesEditWindow/cancel\n" +
+                    "rclick PathArea 1052 100\nclick 插入移动线路\n" + Repeat("text none", 60) + "mouse 960 200\ntext none\ntext none\nmouse 1160 200\ntext none\ntext none\n" + Repeat("keys Mouse1", 200) + "text txt\nclick Play\n" + Repeat("text timeDetailText", 20) + "find 3D/character(Clone)\nclick Pause\n" + Repeat("text timeDetailText", 3) + "click Stop\n" + Repeat("text timeDetailText", 2) + "click END") : null,
                 done: all => all.Contains("no button to click: END"));
 
             var times = Regex.Matches(log, @"text timeDetailText: 时间 (\S+) / 00:01:45:00").Cast<Match>().Select(m => m.Groups[1].Value).ToList();
@@ -76,6 +78,7 @@ namespace Vision.Tests
             Assert.Contains("[Player] found 3D/character(Clone) (hidden)", log); // not entered yet
             Assert.Contains("[Player] text txt: wave", log); // the animation inserted from the animation menu's window: its key on the channel
             Assert.Contains("[Player] text lengthField/Text: 3.00", log); // its length, as set in the clip's properties window
+            Assert.Contains("[Player] text txt: 移动路劲:3.65米", log); // the move path: from the character (at 0,0,0) to the ground's points clicked (0,-1,2.84), (0.64,-1,2.84)
         }
 
         // A click on the ruler seeks (the scene's ruler takes the pointer, which the Player's named clicks do not reach): the
@@ -94,9 +97,9 @@ namespace Vision.Tests
             Assert.Equal("时间 00:00:02:30 / 00:01:45:00", text.text);
         }
 
-        // A character's channel: entry and exit times and a move path from its menu (the path's points clicked on the ground,
-        // a long right press ends it), an animation from the animations window, lengthened in the clip's properties window
-        // and dragged on the channel; a seek poses the character on its path in its animation, playing takes it out after its exit time.
+        // A character's channel (its menus from the start: TimelinePlaysPausesAndStopsAndTheChannelMenusSetTheEntryAnimationAndPathFromTheStart):
+        // an animation's key dragged on the channel moves it; a seek poses the character on its path (its position and heading)
+        // in its animation, playing takes it out after its exit time.
         [Fact]
         public void CharacterChannelTakesEntryExitAnimationAndPathAndTheTimelinePlaysThem()
         {
@@ -114,17 +117,12 @@ namespace Vision.Tests
             Menu(452, () => channel.ChanelClickIndex(2), "插入动画"); // 2 s
             Press(VAEditor.CharAnimationsWindow, "挥手");
             var motion = channel.GetComponentInChildren<TimelineGUI_Character_ChannelKey_CharMotion>();
-            Menu(452, motion.Ev_RightClick, "调整时间长度");
-            var edit = Get<CharacterAnimationClipPropertiesEditWindow>(editor, "characterAnimationClipPropertiesEditWindow");
-            Get<InputField>(edit, "lengthField").text = "3";
-            Click(edit, "ok");
-            Assert.Equal(new Vector2(350, 300), new Vector2(motion.Rect.anchoredPosition.x, motion.Rect.sizeDelta.x)); // 2 s to 5 s
-            var drag = new UnityEngine.EventSystems.PointerEventData(null) { pressPosition = new Vector2(602, 100), position = new Vector2(602, 100) };
-            motion.OnPointerDown(drag); // the key's middle, dragged 50 px on
-            drag.position = new Vector2(652, 100);
+            var drag = new UnityEngine.EventSystems.PointerEventData(null) { pressPosition = new Vector2(527, 100), position = new Vector2(527, 100) };
+            motion.OnPointerDown(drag); // the key's middle (2 s to 3.5 s), dragged 100 px on
+            drag.position = new Vector2(627, 100);
             motion.OnDrag(drag);
             motion.OnPointerUp(drag);
-            Assert.Equal(2.5f, motion.Reference.Start, 3);
+            Assert.Equal(3f, motion.Reference.Start, 3);
 
             Menu(552, () => channel.ChanelClickIndex(1), "插入移动线路"); // 3 s
             EngineHost.Step(20);

@@ -60,7 +60,7 @@ namespace Player
                 "VisionPrefabsPreviewControllerLimitedPanel", "HomePageOptionsContainer", "HierarchyPanel", "ObjectPropertiesPanel", "AddAnimationPlayEventWindow", "Battlehub.RTHandles.RuntimeSceneInput, Battlehub" },
             new string[0], new string[0], // the previewer and the loading scene: nothing that the code looks up
             new[] { "EventSystems.EventSystem", "Camera@Main Camera#MainCamera", "Transform@3D#3d", "Transform@2D#2d", "Battlehub.RTEditor.RuntimeEditor, Battlehub", "TimelineGUIOffset", "DynamicPropertiesDrawer",
-                "VAEditor", "CharacterImportWindow", "CharacterListPresetContainer>CharacterImportWindow", "VisionPopupMenu" } }; // the 3D character editor (movie director)
+                "VAEditor", "CharacterImportWindow", "CharacterListPresetContainer>CharacterImportWindow", "VisionPopupMenu", "PathEditor", "BoxCollider@Ground" } }; // the 3D character editor (movie director)
 
         /// <summary>The prefabs that the program loads from Resources (path: script), blank but for their script and what it points to (also those that a scene's field points to, Links).</summary>
         static readonly Dictionary<string, string> Prefabs = new Dictionary<string, string>
@@ -170,7 +170,7 @@ namespace Player
 
         /// <summary>
         /// How the scenes lay out an object or placeholder of a script (or of a field, Script.field): "world" (its canvas is
-        /// in world space, seen by the main camera), "size=W,H", "scale=S", "in=FIELD" (placed under the object of that
+        /// in world space, seen by the main camera), "size=W,H", "scale=S", "at=X,Y,Z" (its position), "in=FIELD" (placed under the object of that
         /// field of the same script), "corner=X,Y" (anchored at that corner of its parent), "under=Object/field" (once the
         /// scene is filled: placed on the object of that field of that scene object).
         /// </summary>
@@ -184,6 +184,7 @@ namespace Player
             ["VisionOperateTagreporter@RotateHandle"] = "size=20,20 under=Vision2DEditorDisplayer/sbL",
             ["CharacterImportWindow.CharacterPreview"] = "size=256,256", // the character's thumbnail
             ["HierarchyItem3D"] = "size=200,20", // a row of the 3D object list
+            ["BoxCollider@Ground"] = "scale=100 at=0,-51,0", // the movie director's ground: its top 1 m below the camera
         };
 
         /// <summary>The child objects (by their component) that an object or placeholder of a script holds, as the scene's objects do; a field of the script of that type points to it.</summary>
@@ -388,6 +389,7 @@ namespace Player
                     case "world": go.GetComponent<Canvas>().renderMode = RenderMode.WorldSpace; break;
                     case "size": rt.sizeDelta = xy(); break;
                     case "scale": rt.localScale = Vector3.one * xy().x; break;
+                    case "at": var at = pair[1].Split(',').Select(float.Parse).ToArray(); rt.localPosition = new Vector3(at[0], at[1], at[2]); break;
                     case "in": rt.SetParent(((Component)owner.GetType().GetField(pair[1], Everything).GetValue(owner)).transform, false); break;
                     case "corner": rt.anchorMin = rt.anchorMax = xy(); rt.anchoredPosition = Vector2.zero; break;
                     case "under" when owner is List<Component> scene:
