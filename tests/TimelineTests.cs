@@ -53,10 +53,10 @@ namespace Vision.Tests
         // opens the channel's menu (the popup menu, showing that time), whose "再当前时间出现" sets the character's entry there;
         // the animation menu at 7 s inserts an animation picked in the animations window, whose key's menu opens the clip's
         // properties window, which sets its length; the path menu at 8 s inserts a move path whose points are clicked on the
-        // ground and which a long right press ends;
+        // ground and which a long right press ends; the camera row's menu keys the camera at the start and a move at 4 s;
         // the timeline's Play plays (its time text runs; the character is out before its entry), Pause holds the time and Stop goes back to 0.
         [Fact]
-        public void TimelinePlaysPausesAndStopsAndTheChannelMenusSetTheEntryAnimationAndPathFromTheStart()
+        public void TimelinePlaysPausesAndStopsAndTheChannelMenusSetTheEntryAnimationPathAndCameraFromTheStart()
         {
             string Repeat(string action, int n) => string.Concat(Enumerable.Repeat(action + "\n", n));
             var (_, log) = StartTests.RunPlayer("mode=high", line =>
@@ -65,7 +65,8 @@ namespace Vision.Tests
                     "rclick PathArea 852 100\ntext txtField\nclick 再当前时间出现\n" +
                     "rclick AnimationArea 952 100\nclick 插入动画\nclick wave\ntext txt\nrclick MotionArea 0 0\nclick 调整时间长度\nclick lengthField\ntype 3\nclick characterAnimationClipPropertiesEditWindow/ok\n" +
                     "rclick MotionArea 0 0\nclick 调整时间长度\ntext lengthField/Text\nclick characterAnimationClipPropertiesEditWindow/cancel\n" +
-                    "rclick PathArea 1052 100\nclick 插入移动线路\n" + Repeat("text none", 60) + "mouse 960 200\ntext none\ntext none\nmouse 1160 200\ntext none\ntext none\n" + Repeat("keys Mouse1", 200) + "text txt\nclick Play\n" + Repeat("text timeDetailText", 20) + "find 3D/character(Clone)\nclick Pause\n" + Repeat("text timeDetailText", 3) + "click Stop\n" + Repeat("text timeDetailText", 2) + "click END") : null,
+                    "rclick PathArea 1052 100\nclick 插入移动线路\n" + Repeat("text none", 60) + "mouse 960 200\ntext none\ntext none\nmouse 1160 200\ntext none\ntext none\n" + Repeat("keys Mouse1", 200) +
+                    "rclick CameraArea 252 100\nclick 设置当前位置为初始位置\nrclick CameraArea 652 100\nclick 从上一节点运镜到此处\ntext txt\nclick Play\n" + Repeat("text timeDetailText", 20) + "find 3D/character(Clone)\nclick Pause\n" + Repeat("text timeDetailText", 3) + "click Stop\n" + Repeat("text timeDetailText", 2) + "click END") : null,
                 done: all => all.Contains("no button to click: END"));
 
             var times = Regex.Matches(log, @"text timeDetailText: 时间 (\S+) / 00:01:45:00").Cast<Match>().Select(m => m.Groups[1].Value).ToList();
@@ -78,6 +79,7 @@ namespace Vision.Tests
             Assert.Contains("[Player] found 3D/character(Clone) (hidden)", log); // not entered yet
             Assert.Contains("[Player] text txt: wave", log); // the animation inserted from the animation menu's window: its key on the channel
             Assert.Contains("[Player] text lengthField/Text: 3.00", log); // its length, as set in the clip's properties window
+            Assert.Contains("[Player] text txt: 运镜", log); // the camera's move key at 4 s
             Assert.Contains("[Player] text txt: 移动路劲:3.65米", log); // the move path: from the character (at 0,0,0) to the ground's points clicked (0,-1,2.84), (0.64,-1,2.84)
         }
 
@@ -97,7 +99,7 @@ namespace Vision.Tests
             Assert.Equal("时间 00:00:02:30 / 00:01:45:00", text.text);
         }
 
-        // A character's channel (its menus from the start: TimelinePlaysPausesAndStopsAndTheChannelMenusSetTheEntryAnimationAndPathFromTheStart):
+        // A character's channel (its menus from the start: TimelinePlaysPausesAndStopsAndTheChannelMenusSetTheEntryAnimationPathAndCameraFromTheStart):
         // an animation's key dragged on the channel moves it; a seek poses the character on its path (its position and heading)
         // in its animation, playing takes it out after its exit time.
         [Fact]
@@ -173,8 +175,8 @@ namespace Vision.Tests
             return ((TimelineGUI_Character)VAEditor.ActiveTimelines[0]).ChanelMain;
         }
 
-        // Camera keys: the camera channel's menu keys the camera where it is at the start and, later, a move to where it is
-        // then; playing moves the camera between the two.
+        // Camera keys (the menu from the start: TimelinePlaysPausesAndStops...FromTheStart; nothing in scene 5 moves the camera):
+        // a key of the camera where it is at the start and, later, a move to where it is then; playing moves the camera between the two.
         [Fact]
         public void CameraKeysMoveTheCameraBetweenThemWhilePlaying()
         {

@@ -60,7 +60,7 @@ namespace Player
                 "VisionPrefabsPreviewControllerLimitedPanel", "HomePageOptionsContainer", "HierarchyPanel", "ObjectPropertiesPanel", "AddAnimationPlayEventWindow", "Battlehub.RTHandles.RuntimeSceneInput, Battlehub" },
             new string[0], new string[0], // the previewer and the loading scene: nothing that the code looks up
             new[] { "EventSystems.EventSystem", "Camera@Main Camera#MainCamera", "Transform@3D#3d", "Transform@2D#2d", "Battlehub.RTEditor.RuntimeEditor, Battlehub", "TimelineGUIOffset", "DynamicPropertiesDrawer",
-                "VAEditor", "CharacterImportWindow", "CharacterListPresetContainer>CharacterImportWindow", "VisionPopupMenu", "PathEditor", "BoxCollider@Ground" } }; // the 3D character editor (movie director)
+                "VAEditor", "CharacterImportWindow", "CharacterListPresetContainer>CharacterImportWindow", "VisionPopupMenu", "PathEditor", "BoxCollider@Ground", "TimelineGUI_Camera>VAEditor" } }; // the 3D character editor (movie director)
 
         /// <summary>The prefabs that the program loads from Resources (path: script), blank but for their script and what it points to (also those that a scene's field points to, Links).</summary>
         static readonly Dictionary<string, string> Prefabs = new Dictionary<string, string>
@@ -89,7 +89,7 @@ namespace Player
             ["EditorPanelManager.OutputSetting"] = "EditorOutputPanel", ["VideoOutputConfig.FrameRate"] = "VideoOutputFramerateConfig", ["VideoOutputConfig.Resolution"] = "VideoOutputResolutionConfig",
             ["VisionFake3DEditor.mainCamera"] = "Main Camera",
             ["VAEditor.CharacterImportWindow"] = "CharacterImportWindow", ["CharacterImportWindow.CharListContainer"] = "CharacterListPresetContainer",
-            ["VAEditor.GUIOffset"] = "TimelineGUIOffset", ["TimelineManagerGUI.GUIOffset"] = "TimelineGUIOffset",
+            ["VAEditor.GUIOffset"] = "TimelineGUIOffset", ["TimelineManagerGUI.GUIOffset"] = "TimelineGUIOffset", ["TimelineGUI_Camera_Chanel.offsetProvider"] = "TimelineGUIOffset",
             ["HomePageOptionsContainer.panel"] = "VisionPrefabsPreviewControllerLimitedPanel", // the model library's category buttons
         };
 
@@ -114,7 +114,8 @@ namespace Player
                 "itemName=TextPropertiesPanel panel=TextPropertiesPanel toggle>group", "itemName=TextsPropertiesPanel panel=MultipleTextPropertiesPanel toggle>group", "itemName=MixedPropertiesPanel panel=MixedPropertiesPanel toggle>group",
                 "itemName=ShapeOn panel=SVGShapePanel toggle>group", "itemName=SVGShapePropertiesPanel panel=SVGShapePropertiesPanel toggle>group",
                 "itemName=MutiMediaInsertPannel panel=MutiMediaInsertPannel toggle>group", "itemName=VideoPropertiesPanel panel=VideoPropertiesPanel toggle>group" },
-            ["VAEditor.StaticTimelines"] = new string[0], ["TimelinePrefabs.list"] = new[] { "type=timeline_chars Prefab=Timeline/Character PrefabChanel=Timeline/CharacterChannel" }, // the 3D editor's timeline: rows by type
+            ["VAEditor.StaticTimelines"] = new[] { "TimelineGUI_Camera" }, // the camera's row (an object of the scene, by its name)
+            ["TimelinePrefabs.list"] = new[] { "type=timeline_chars Prefab=Timeline/Character PrefabChanel=Timeline/CharacterChannel" }, // the 3D editor's timeline: rows by type
             ["VideoOutputFramerateConfig.connecters"] = new string[0], ["VideoOutputResolutionConfig.connecters"] = new string[0], ["ExeOutputConfig.Connecters"] = new string[0], // the output windows' choices: their defaults (24 fps, 480p)
         };
 
@@ -135,6 +136,7 @@ namespace Player
         {
             ["TimelineGUI_Character_Chanel"] = "PathArea=ChanelClickIndex(1) AnimationArea=ChanelClickIndex(2)", // a character's channel: its entry/exit/path menu, its animation menu
             ["TimelineGUI_Character_ChannelKey_CharMotion"] = "MotionArea=Ev_RightClick", // an animation's key on the channel: its menu
+            ["TimelineGUI_Camera_Chanel"] = "CameraArea=Ev__ShowMenu", // the camera's channel: its key menu
         };
 
         /// <summary>The components that an object or placeholder of a script (or of a field, Script.field) carries beside it, as the scene's objects do.</summary>
@@ -315,7 +317,7 @@ namespace Player
         const BindingFlags Everything = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic;
 
         /// <summary>
-        /// Fills a serialized array (or list) with elements filled as usual, then set as its specs say ("a.b=value": a field, or a
+        /// Fills a serialized array (or list) with the scene's objects of these names, or with elements filled as usual, then set as its specs say ("a.b=value": a field, or a
         /// field of a field, set to a string or to the object of that name in the scene, under the target or among the prefabs; "a>name": the
         /// field's object placed under that object).
         /// </summary>
@@ -325,6 +327,11 @@ namespace Player
             var array = (System.Collections.IList)Activator.CreateInstance(typeof(List<>).MakeGenericType(type));
             for (int i = 0; i < specs.Length; i++)
             {
+                if (typeof(Component).IsAssignableFrom(type)) // an object of the scene, by its name
+                {
+                    array.Add(scene.First(c => c.name == specs[i]).GetComponent(type));
+                    continue;
+                }
                 var element = Activator.CreateInstance(type, true);
                 Fill(element, parent, 1, scene);
                 foreach (var spec in specs[i].Split(' '))
