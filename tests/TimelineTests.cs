@@ -49,24 +49,28 @@ namespace Vision.Tests
             Assert.Equal("vision-timeline-test.srt", subtitle.name);
         }
 
-        // From the start: in the movie director (scene 5), once a character is imported, a right click on its channel at 6 s
+        // From the start: in the movie director (scene 5), once a character is imported, a right click on its channel at 2 s
         // opens the channel's menu (the popup menu, showing that time), whose "再当前时间出现" sets the character's entry there;
         // the animation menu at 7 s inserts an animation picked in the animations window, whose key's menu opens the clip's
-        // properties window, which sets its length; the path menu at 8 s inserts a move path whose points are clicked on the
+        // properties window, which sets its length; the path menu at 2.5 s inserts a move path whose points are clicked on the
         // ground and which a long right press ends; the camera row's menu keys the camera at the start and a move at 4 s;
-        // the timeline's Play plays (its time text runs; the character is out before its entry), Pause holds the time and Stop goes back to 0.
+        // the timeline's Play plays (its time text runs; the character is out before its entry), Pause holds the time and Stop goes
+        // back to 0; played again past the path, the character has walked it.
         [Fact]
         public void TimelinePlaysPausesAndStopsAndTheChannelMenusSetTheEntryAnimationPathAndCameraFromTheStart()
         {
             string Repeat(string action, int n) => string.Concat(Enumerable.Repeat(action + "\n", n));
+            string where = null;
             var (_, log) = StartTests.RunPlayer("mode=high", line =>
                 line.Contains("[Player] scene 1 (HomePage) loaded") ? HomePageTests.Later("click MovieDirecter") :
                 line.Contains("[Player] scene 5 (MovieDirector) loaded") ? HomePageTests.Later("click Characters\nclick 背包/btn\nclick Import\n" +
-                    "rclick PathArea 852 100\ntext txtField\nclick 再当前时间出现\n" +
+                    "rclick PathArea 452 100\ntext txtField\nclick 再当前时间出现\n" +
                     "rclick AnimationArea 952 100\nclick 插入动画\nclick wave\ntext txt\nrclick MotionArea 0 0\nclick 调整时间长度\nclick lengthField\ntype 3\nclick characterAnimationClipPropertiesEditWindow/ok\n" +
                     "rclick MotionArea 0 0\nclick 调整时间长度\ntext lengthField/Text\nclick characterAnimationClipPropertiesEditWindow/cancel\n" +
-                    "rclick PathArea 1052 100\nclick 插入移动线路\n" + Repeat("text none", 60) + "mouse 960 200\ntext none\ntext none\nmouse 1160 200\ntext none\ntext none\n" + Repeat("keys Mouse1", 200) +
-                    "rclick CameraArea 252 100\nclick 设置当前位置为初始位置\nrclick CameraArea 652 100\nclick 从上一节点运镜到此处\ntext txt\nclick Play\n" + Repeat("text timeDetailText", 20) + "find 3D/character(Clone)\nclick Pause\n" + Repeat("text timeDetailText", 3) + "click Stop\n" + Repeat("text timeDetailText", 2) + "click END") : null,
+                    "rclick PathArea 502 100\nclick 插入移动线路\n" + Repeat("text none", 60) + "mouse 960 200\ntext none\ntext none\nmouse 1160 200\ntext none\ntext none\n" + Repeat("keys Mouse1", 200) +
+                    "rclick CameraArea 252 100\nclick 设置当前位置为初始位置\nrclick CameraArea 652 100\nclick 从上一节点运镜到此处\ntext txt\nclick Play\n" + Repeat("text timeDetailText", 20) + "find 3D/character(Clone)\nclick Pause\n" + Repeat("text timeDetailText", 3) + "click Stop\n" + Repeat("text timeDetailText", 2) +
+                    "click Play\nwhere 3D/character(Clone)") :
+                line.StartsWith("[Player] 3D/character(Clone) at") ? (line.EndsWith("heading 90") && line == where ? "click END" : (where = line) != null ? "where 3D/character(Clone)" : null) : null, // played until it stops on its path
                 done: all => all.Contains("no button to click: END"));
 
             var times = Regex.Matches(log, @"text timeDetailText: 时间 (\S+) / 00:01:45:00").Cast<Match>().Select(m => m.Groups[1].Value).ToList();
@@ -75,12 +79,13 @@ namespace Vision.Tests
             Assert.Equal(new[] { times[20], times[20] }, times.Skip(21).Take(2)); // paused: held
             Assert.NotEqual("00:00:00:00", times[20]);
             Assert.Equal(new[] { "00:00:00:00", "00:00:00:00" }, times.Skip(23));
-            Assert.Contains("[Player] text txtField: 位置: 0时:0分:6秒:00", log); // the menu at the pointer's time: 600 px past the channel's start
+            Assert.Contains("[Player] text txtField: 位置: 0时:0分:2秒:00", log); // the menu at the pointer's time: 200 px past the channel's start
             Assert.Contains("[Player] found 3D/character(Clone) (hidden)", log); // not entered yet
             Assert.Contains("[Player] text txt: wave", log); // the animation inserted from the animation menu's window: its key on the channel
             Assert.Contains("[Player] text lengthField/Text: 3.00", log); // its length, as set in the clip's properties window
             Assert.Contains("[Player] text txt: 运镜", log); // the camera's move key at 4 s
             Assert.Contains("[Player] text txt: 移动路劲:3.65米", log); // the move path: from the character (at 0,0,0) to the ground's points clicked (0,-1,2.84), (0.64,-1,2.84)
+            Assert.Matches(@"at \(0\.(5\d|6[0-4]), -1\.00, 2\.84\), heading 90$", where); // played past the path's end (4.3 s at 2 m/s), the character stands at its last point (less its last frame's step), heading along its last leg
         }
 
         // A click on the ruler seeks (the scene's ruler takes the pointer, which the Player's named clicks do not reach): the

@@ -24,7 +24,8 @@
 // message box (else its default); "type TEXT" types TEXT into the field that has the focus ("\n" in it: Return);
 // "text NAME" prints what the text named NAME shows (or showed last, if hidden since), or the animations that the model named
 // NAME plays; "find NAME" prints the paths of the objects whose path ends with /NAME, "(hidden)" after an inactive one.
-// "rclick NAME X Y" moves the pointer to X Y, where the object named NAME (a right-click area) takes a click of the right button.
+// "rclick NAME X Y" moves the pointer to X Y, where the object named NAME (a right-click area) takes a click of the right button;
+// "where NAME" prints where the objects whose path ends with /NAME are and their heading.
 // It runs in the program's working folder (the one holding Managed/); when started elsewhere it moves to its own folder.
 // As this machine's setting for the vendor's servers, it starts their stand-in (VendorApi/VendorApi.exe beside it) and
 // points the proxy at it, so that the code's URLs reach it as written (https too: it trusts the stand-in's certificate).
@@ -692,6 +693,10 @@ namespace Player
                 case "find": // the objects (of the scenes, and assets) whose path ends with /NAME, hidden or not
                     foreach (var t in Resources.FindObjectsOfTypeAll<Transform>().Where(t => ("/" + PathOf(t)).EndsWith("/" + arg)))
                         Console.WriteLine($"[Player] found {PathOf(t)}{(t.gameObject.activeInHierarchy ? "" : " (hidden)")}");
+                    break;
+                case "where": // where the objects whose path ends with /NAME are, and their heading
+                    foreach (var t in Resources.FindObjectsOfTypeAll<Transform>().Where(t => ("/" + PathOf(t)).EndsWith("/" + arg)))
+                        Console.WriteLine($"[Player] {PathOf(t)} at {t.position}, heading {t.eulerAngles.y:F0}");
                     break;
                 case "text": // what the text named NAME (path ending) shows, or showed last if hidden since
                     foreach (var text in Resources.FindObjectsOfTypeAll<UnityEngine.UI.Text>().Where(t => ("/" + PathOf(t.transform)).EndsWith("/" + arg)))
