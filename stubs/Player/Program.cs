@@ -61,7 +61,7 @@ namespace Player
                 "VisionPrefabsPreviewControllerLimitedPanel", "HomePageOptionsContainer", "HierarchyPanel", "ObjectPropertiesPanel", "AddAnimationPlayEventWindow", "Battlehub.RTHandles.RuntimeSceneInput, Battlehub" },
             new string[0], new string[0], // the previewer and the loading scene: nothing that the code looks up
             new[] { "EventSystems.EventSystem", "Camera@Main Camera#MainCamera", "Transform@3D#3d", "Transform@2D#2d", "Battlehub.RTEditor.RuntimeEditor, Battlehub", "TimelineGUIOffset", "DynamicPropertiesDrawer",
-                "VAEditor", "CharacterImportWindow", "CharacterListPresetContainer>CharacterImportWindow", "VisionPopupMenu", "PathEditor", "BoxCollider@Ground", "TimelineGUI_Camera>VAEditor" } }; // the 3D character editor (movie director)
+                "VAEditor", "CharacterImportWindow", "CharacterListPresetContainer>CharacterImportWindow", "VisionPopupMenu", "PathEditor", "BoxCollider@Ground", "TimelineGUI_Camera>VAEditor", "ViewController" } }; // the 3D character editor (movie director; ViewController: its camera's mouse controls)
 
         /// <summary>The prefabs that the program loads from Resources (path: script), blank but for their script and what it points to (also those that a scene's field points to, Links).</summary>
         static readonly Dictionary<string, string> Prefabs = new Dictionary<string, string>
