@@ -186,8 +186,8 @@ namespace Vision.Tests
             return ((TimelineGUI_Character)VAEditor.ActiveTimelines[0]).ChanelMain;
         }
 
-        // Camera keys (the menu from the start: TimelinePlaysPausesAndStops...FromTheStart; nothing in scene 5 moves the camera):
-        // a key of the camera where it is at the start and, later, a move to where it is then; playing moves the camera between the two.
+        // Camera keys (from the start: TimelinePlaysPausesAndStops...FromTheStart): a key of the camera where it is at the start and,
+        // later, a move to where it is then; playing moves the camera between the two (half way at half the time).
         [Fact]
         public void CameraKeysMoveTheCameraBetweenThemWhilePlaying()
         {
