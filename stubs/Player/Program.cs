@@ -24,7 +24,8 @@
 // message box (else its default); "type TEXT" types TEXT into the field that has the focus ("\n" in it: Return);
 // "text NAME" prints what the text named NAME shows (or showed last, if hidden since), or the animations that the model named
 // NAME plays; "find NAME" prints the paths of the objects whose path ends with /NAME, "(hidden)" after an inactive one.
-// "rclick NAME X Y" moves the pointer to X Y, where the object named NAME (a right-click area) takes a click of the right button.
+// "rclick NAME X Y" moves the pointer to X Y, where the object named NAME (a right-click area) takes a click of the right button;
+// "where NAME" prints where the objects whose path ends with /NAME are and their heading.
 // It runs in the program's working folder (the one holding Managed/); when started elsewhere it moves to its own folder.
 // As this machine's setting for the vendor's servers, it starts their stand-in (VendorApi/VendorApi.exe beside it) and
 // points the proxy at it, so that the code's URLs reach it as written (https too: it trusts the stand-in's certificate).
@@ -60,7 +61,7 @@ namespace Player
                 "VisionPrefabsPreviewControllerLimitedPanel", "HomePageOptionsContainer", "HierarchyPanel", "ObjectPropertiesPanel", "AddAnimationPlayEventWindow", "Battlehub.RTHandles.RuntimeSceneInput, Battlehub" },
             new string[0], new string[0], // the previewer and the loading scene: nothing that the code looks up
             new[] { "EventSystems.EventSystem", "Camera@Main Camera#MainCamera", "Transform@3D#3d", "Transform@2D#2d", "Battlehub.RTEditor.RuntimeEditor, Battlehub", "TimelineGUIOffset", "DynamicPropertiesDrawer",
-                "VAEditor", "CharacterImportWindow", "CharacterListPresetContainer>CharacterImportWindow", "VisionPopupMenu" } }; // the 3D character editor (movie director)
+                "VAEditor", "CharacterImportWindow", "CharacterListPresetContainer>CharacterImportWindow", "VisionPopupMenu", "PathEditor", "BoxCollider@Ground", "TimelineGUI_Camera>VAEditor", "ViewController" } }; // the 3D character editor (movie director; ViewController: its camera's mouse controls)
 
         /// <summary>The prefabs that the program loads from Resources (path: script), blank but for their script and what it points to (also those that a scene's field points to, Links).</summary>
         static readonly Dictionary<string, string> Prefabs = new Dictionary<string, string>
@@ -89,7 +90,7 @@ namespace Player
             ["EditorPanelManager.OutputSetting"] = "EditorOutputPanel", ["VideoOutputConfig.FrameRate"] = "VideoOutputFramerateConfig", ["VideoOutputConfig.Resolution"] = "VideoOutputResolutionConfig",
             ["VisionFake3DEditor.mainCamera"] = "Main Camera",
             ["VAEditor.CharacterImportWindow"] = "CharacterImportWindow", ["CharacterImportWindow.CharListContainer"] = "CharacterListPresetContainer",
-            ["VAEditor.GUIOffset"] = "TimelineGUIOffset", ["TimelineManagerGUI.GUIOffset"] = "TimelineGUIOffset",
+            ["VAEditor.GUIOffset"] = "TimelineGUIOffset", ["TimelineManagerGUI.GUIOffset"] = "TimelineGUIOffset", ["TimelineGUI_Camera_Chanel.offsetProvider"] = "TimelineGUIOffset",
             ["HomePageOptionsContainer.panel"] = "VisionPrefabsPreviewControllerLimitedPanel", // the model library's category buttons
         };
 
@@ -114,7 +115,8 @@ namespace Player
                 "itemName=TextPropertiesPanel panel=TextPropertiesPanel toggle>group", "itemName=TextsPropertiesPanel panel=MultipleTextPropertiesPanel toggle>group", "itemName=MixedPropertiesPanel panel=MixedPropertiesPanel toggle>group",
                 "itemName=ShapeOn panel=SVGShapePanel toggle>group", "itemName=SVGShapePropertiesPanel panel=SVGShapePropertiesPanel toggle>group",
                 "itemName=MutiMediaInsertPannel panel=MutiMediaInsertPannel toggle>group", "itemName=VideoPropertiesPanel panel=VideoPropertiesPanel toggle>group" },
-            ["VAEditor.StaticTimelines"] = new string[0], ["TimelinePrefabs.list"] = new[] { "type=timeline_chars Prefab=Timeline/Character PrefabChanel=Timeline/CharacterChannel" }, // the 3D editor's timeline: rows by type
+            ["VAEditor.StaticTimelines"] = new[] { "TimelineGUI_Camera" }, // the camera's row (an object of the scene, by its name)
+            ["TimelinePrefabs.list"] = new[] { "type=timeline_chars Prefab=Timeline/Character PrefabChanel=Timeline/CharacterChannel" }, // the 3D editor's timeline: rows by type
             ["VideoOutputFramerateConfig.connecters"] = new string[0], ["VideoOutputResolutionConfig.connecters"] = new string[0], ["ExeOutputConfig.Connecters"] = new string[0], // the output windows' choices: their defaults (24 fps, 480p)
         };
 
@@ -134,6 +136,8 @@ namespace Player
         static readonly Dictionary<string, string> OnRightClick = new Dictionary<string, string>
         {
             ["TimelineGUI_Character_Chanel"] = "PathArea=ChanelClickIndex(1) AnimationArea=ChanelClickIndex(2)", // a character's channel: its entry/exit/path menu, its animation menu
+            ["TimelineGUI_Character_ChannelKey_CharMotion"] = "MotionArea=Ev_RightClick", // an animation's key on the channel: its menu
+            ["TimelineGUI_Camera_Chanel"] = "CameraArea=Ev__ShowMenu", // the camera's channel: its key menu
         };
 
         /// <summary>The components that an object or placeholder of a script (or of a field, Script.field) carries beside it, as the scene's objects do.</summary>
@@ -161,6 +165,7 @@ namespace Player
             ["VisionAnimateInfoPreview"] = new[] { typeof(UnityEngine.UI.Image) },
             ["VisionHierarchyItem"] = new[] { typeof(UnityEngine.UI.Toggle) }, // a row of the canvas/item list: a toggle, selected on click
             ["VisionPopupMenuItem"] = new[] { typeof(UnityEngine.UI.Button) }, // an item of a popup menu (the timeline's)
+            ["CharacterAnimationsWindow.prefab"] = new[] { typeof(UnityEngine.UI.Text) }, // an animation's button: its name
             ["HierarchyItem3D"] = new[] { typeof(UnityEngine.UI.Image) }, // a row of the 3D object list: its background marks the selection
             ["ColorBlockItem.btn"] = new[] { typeof(UnityEngine.UI.Image) }, // a used colour's swatch
             ["MonoVisionCanvas"] = new[] { typeof(UnityEngine.UI.Image) }, ["Vision2DEditorDisplayer"] = new[] { typeof(CanvasGroup) }, ["VisionOperateTagreporter"] = new[] { typeof(UnityEngine.UI.Image) },
@@ -168,7 +173,7 @@ namespace Player
 
         /// <summary>
         /// How the scenes lay out an object or placeholder of a script (or of a field, Script.field): "world" (its canvas is
-        /// in world space, seen by the main camera), "size=W,H", "scale=S", "in=FIELD" (placed under the object of that
+        /// in world space, seen by the main camera), "size=W,H", "scale=S", "at=X,Y,Z" (its position), "in=FIELD" (placed under the object of that
         /// field of the same script), "corner=X,Y" (anchored at that corner of its parent), "under=Object/field" (once the
         /// scene is filled: placed on the object of that field of that scene object).
         /// </summary>
@@ -182,6 +187,7 @@ namespace Player
             ["VisionOperateTagreporter@RotateHandle"] = "size=20,20 under=Vision2DEditorDisplayer/sbL",
             ["CharacterImportWindow.CharacterPreview"] = "size=256,256", // the character's thumbnail
             ["HierarchyItem3D"] = "size=200,20", // a row of the 3D object list
+            ["BoxCollider@Ground"] = "scale=100 at=0,-51,0", // the movie director's ground: its top 1 m below the camera
         };
 
         /// <summary>The child objects (by their component) that an object or placeholder of a script holds, as the scene's objects do; a field of the script of that type points to it.</summary>
@@ -237,6 +243,7 @@ namespace Player
                     go.SetActive(true);
                     EngineHost.RegisterResource(prefab.Key, component);
                 }
+            EngineHost.RegisterResource("EditorConfig", ScriptableObject.CreateInstance(Type.GetType("Vision.Config.EditorConfig, Assembly-CSharp", true))); // the editor's configuration (blank: no translations)
             for (int i = 0; i < Scenes.Length; i++)
             {
                 var objects = i < SceneObjects.Length ? SceneObjects[i] : new string[0];
@@ -311,7 +318,7 @@ namespace Player
         const BindingFlags Everything = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic;
 
         /// <summary>
-        /// Fills a serialized array (or list) with elements filled as usual, then set as its specs say ("a.b=value": a field, or a
+        /// Fills a serialized array (or list) with the scene's objects of these names, or with elements filled as usual, then set as its specs say ("a.b=value": a field, or a
         /// field of a field, set to a string or to the object of that name in the scene, under the target or among the prefabs; "a>name": the
         /// field's object placed under that object).
         /// </summary>
@@ -321,6 +328,11 @@ namespace Player
             var array = (System.Collections.IList)Activator.CreateInstance(typeof(List<>).MakeGenericType(type));
             for (int i = 0; i < specs.Length; i++)
             {
+                if (typeof(Component).IsAssignableFrom(type)) // an object of the scene, by its name
+                {
+                    array.Add(scene.First(c => c.name == specs[i]).GetComponent(type));
+                    continue;
+                }
                 var element = Activator.CreateInstance(type, true);
                 Fill(element, parent, 1, scene);
                 foreach (var spec in specs[i].Split(' '))
@@ -385,6 +397,7 @@ namespace Player
                     case "world": go.GetComponent<Canvas>().renderMode = RenderMode.WorldSpace; break;
                     case "size": rt.sizeDelta = xy(); break;
                     case "scale": rt.localScale = Vector3.one * xy().x; break;
+                    case "at": var at = pair[1].Split(',').Select(float.Parse).ToArray(); rt.localPosition = new Vector3(at[0], at[1], at[2]); break;
                     case "in": rt.SetParent(((Component)owner.GetType().GetField(pair[1], Everything).GetValue(owner)).transform, false); break;
                     case "corner": rt.anchorMin = rt.anchorMax = xy(); rt.anchoredPosition = Vector2.zero; break;
                     case "under" when owner is List<Component> scene:
@@ -514,6 +527,7 @@ namespace Player
                 foreach (var part in new[] { "Hat", "Bag" }) new GameObject(part).transform.SetParent(model.transform);
                 model.transform.Find("Bag").gameObject.SetActive(false);
                 var clips = new[] { "idle", "wave" }.Select(n => new AnimationClip { name = n }).ToArray();
+                foreach (var clip in clips) clip.SetCurve("", typeof(Transform), "localScale.x", AnimationCurve.Linear(0, 1, 2, 1)); // 2 s long
                 model.AddComponent<Animator>().runtimeAnimatorController = new RuntimeAnimatorController(clips, clips.Select(c => new AnimatorControllerParameter { name = c.name, type = AnimatorControllerParameterType.Trigger }).ToArray());
                 var data = ScriptableObject.CreateInstance(Type.GetType("v3dCharacter.Character.CharacterDataObject, Assembly-CSharp", true));
                 JsonUtility.FromJsonOverwrite("{'baseMotions':'idle','CharacterSelections':[{'Hiden':['character/Hat'],'Shown':['character/Bag']}],'CharacterDesciptions':['背包']}", data);
@@ -679,6 +693,10 @@ namespace Player
                 case "find": // the objects (of the scenes, and assets) whose path ends with /NAME, hidden or not
                     foreach (var t in Resources.FindObjectsOfTypeAll<Transform>().Where(t => ("/" + PathOf(t)).EndsWith("/" + arg)))
                         Console.WriteLine($"[Player] found {PathOf(t)}{(t.gameObject.activeInHierarchy ? "" : " (hidden)")}");
+                    break;
+                case "where": // where the objects whose path ends with /NAME are, and their heading
+                    foreach (var t in Resources.FindObjectsOfTypeAll<Transform>().Where(t => ("/" + PathOf(t)).EndsWith("/" + arg)))
+                        Console.WriteLine($"[Player] {PathOf(t)} at {t.position}, heading {t.eulerAngles.y:F0}");
                     break;
                 case "text": // what the text named NAME (path ending) shows, or showed last if hidden since
                     foreach (var text in Resources.FindObjectsOfTypeAll<UnityEngine.UI.Text>().Where(t => ("/" + PathOf(t.transform)).EndsWith("/" + arg)))
