@@ -543,10 +543,9 @@ namespace Player
         {
             using (EngineHost.CreatingAssets())
                 foreach (var prel in Directory.GetFiles("Data", "*.prel"))
-                    foreach (Match o in Regex.Matches(File.ReadAllText(prel), @"\{[^}]*\}"))
+                    foreach (var info in LitJson.JsonMapper.ToObject<List<AssetInfo>>(File.ReadAllText(prel))) // as the program reads it (LocalResourceManager)
                     {
-                        var info = Regex.Matches(o.Value, "\"(\\w+)\"\\s*:\\s*\"([^\"]*)\"").Cast<Match>().ToDictionary(m => m.Groups[1].Value, m => m.Groups[2].Value);
-                        var model = new GameObject(info["ObjectName"]);
+                        var model = new GameObject(info.ObjectName);
                         model.AddComponent<MeshRenderer>().localBounds = new Bounds(Vector3.up, new Vector3(1, 2, 1));
                         var animation = model.AddComponent<Animation>();
                         foreach (var clip in new[] { "idle", "wave" }.Select(n => new AnimationClip { name = n, legacy = true }))
@@ -554,7 +553,7 @@ namespace Player
                             clip.SetCurve("", typeof(Transform), "localScale.y", AnimationCurve.Linear(0, 1, 5, 2));
                             animation.AddClip(clip, clip.name);
                         }
-                        EngineHost.RegisterAssetBundle(Path.Combine("Data", info["BundleFileName"]), new Dictionary<string, UnityEngine.Object> { [model.name] = model });
+                        EngineHost.RegisterAssetBundle(Path.Combine("Data", info.BundleFileName), new Dictionary<string, UnityEngine.Object> { [model.name] = model });
                     }
         }
 
@@ -619,7 +618,7 @@ namespace Player
                     var nth = Regex.Match(arg, @"^(.+?)(?:\[(\d+)\])?$"); // NAME[N]: the N-th (from 0) of several such buttons
                     string clicked = nth.Groups[1].Value;
                     int skip = nth.Groups[2].Success ? int.Parse(nth.Groups[2].Value) : 0;
-                    Func<Component, bool> named = b => ("/" + PathOf(b.transform)).EndsWith("/" + clicked);
+                    Func<Component, bool> named = b => Named(b, clicked);
                     var pointer = new UnityEngine.EventSystems.PointerEventData(UnityEngine.EventSystems.EventSystem.current);
                     var scripts = UnityEngine.Object.FindObjectsOfType<MonoBehaviour>().Where(b => !(b is UnityEngine.UI.Selectable) && (named(b) || b.GetType().Name == clicked));
                     var buttons = UnityEngine.Object.FindObjectsOfType<UnityEngine.UI.Selectable>().Where(b => b is UnityEngine.EventSystems.IPointerClickHandler && b.IsInteractable());
@@ -651,7 +650,7 @@ namespace Player
                 case "rclick": // the pointer to X Y, where the object named NAME takes a click of the right button
                     var r = arg.Split(' ');
                     Input.SetMousePosition(new Vector3(float.Parse(r[1]), float.Parse(r[2]), 0));
-                    var area = UnityEngine.Object.FindObjectsOfType<MonoBehaviour>().OfType<UnityEngine.EventSystems.IPointerClickHandler>().FirstOrDefault(b => ("/" + PathOf(((Component)b).transform)).EndsWith("/" + r[0]));
+                    var area = UnityEngine.Object.FindObjectsOfType<MonoBehaviour>().OfType<UnityEngine.EventSystems.IPointerClickHandler>().FirstOrDefault(b => Named((Component)b, r[0]));
                     if (area != null) area.OnPointerClick(new UnityEngine.EventSystems.PointerEventData(UnityEngine.EventSystems.EventSystem.current) { button = UnityEngine.EventSystems.PointerEventData.InputButton.Right, position = Input.mousePosition });
                     else Console.WriteLine("[Player] nothing to right-click: " + r[0]);
                     break;
@@ -691,17 +690,17 @@ namespace Player
                     Environment.SetEnvironmentVariable("FILEBROWSER_ANSWER", arg.Length > 0 ? arg : "cancel");
                     break;
                 case "find": // the objects (of the scenes, and assets) whose path ends with /NAME, hidden or not
-                    foreach (var t in Resources.FindObjectsOfTypeAll<Transform>().Where(t => ("/" + PathOf(t)).EndsWith("/" + arg)))
+                    foreach (var t in Resources.FindObjectsOfTypeAll<Transform>().Where(t => Named(t, arg)))
                         Console.WriteLine($"[Player] found {PathOf(t)}{(t.gameObject.activeInHierarchy ? "" : " (hidden)")}");
                     break;
                 case "where": // where the objects whose path ends with /NAME are, and their heading
-                    foreach (var t in Resources.FindObjectsOfTypeAll<Transform>().Where(t => ("/" + PathOf(t)).EndsWith("/" + arg)))
+                    foreach (var t in Resources.FindObjectsOfTypeAll<Transform>().Where(t => Named(t, arg)))
                         Console.WriteLine($"[Player] {PathOf(t)} at {t.position}, heading {t.eulerAngles.y:F0}");
                     break;
                 case "text": // what the text named NAME (path ending) shows, or showed last if hidden since
-                    foreach (var text in Resources.FindObjectsOfTypeAll<UnityEngine.UI.Text>().Where(t => ("/" + PathOf(t.transform)).EndsWith("/" + arg)))
+                    foreach (var text in Resources.FindObjectsOfTypeAll<UnityEngine.UI.Text>().Where(t => Named(t, arg)))
                         Console.WriteLine($"[Player] text {arg}: {text.text}");
-                    foreach (var model in UnityEngine.Object.FindObjectsOfType<Animation>().Where(a => ("/" + PathOf(a.transform)).EndsWith("/" + arg))) // a model: the animations it plays
+                    foreach (var model in UnityEngine.Object.FindObjectsOfType<Animation>().Where(a => Named(a, arg))) // a model: the animations it plays
                         Console.WriteLine($"[Player] text {arg}: " + string.Join(",", model.Cast<AnimationState>().Where(a => a.enabled).Select(a => a.name)));
                     break;
             }
@@ -717,6 +716,9 @@ namespace Player
         }
 
         static string PathOf(Transform t) => t.parent ? PathOf(t.parent) + "/" + t.name : t.name;
+
+        /// <summary>The object is named NAME, or its path ends with /NAME.</summary>
+        static bool Named(Component c, string name) => ("/" + PathOf(c.transform)).EndsWith("/" + name);
 
         static int Exit(int code, string why)
         {
