@@ -61,10 +61,12 @@ namespace Vision.Tests
             string path = ProjectTests.WriteProject("picture.fsv"), url = "http://files.example/vision3d/pictures/sky.png";
             string crc = sha_1.Get_SHA1(File.ReadAllBytes(Path.Combine("VendorApi", "data", "files.example", "vision3d", "pictures", "sky.png")));
             int restored = 0;
+            bool listed = false, downloaded = false; // saved once both are in: the list's page comes when it comes
             var (_, log) = StartTests.RunPlayer("mode=high", line =>
                 line.Contains("[Player] scene 1 (HomePage) loaded") ? $"file {path}\nclick OpenExistProject" :
                 line == "0" && ++restored == 1 ? $"click CreateNew\nclick toggle[0]\nclick AddressInputField\ntype {url}\\n\nclick Download" :
-                line.Contains($"GET {url} -> 200") ? HomePageTests.Later("keys LeftControl+S\nclose") : null);
+                (line.Contains("GET http://images.example/client/resource/fsvs-picture?catid=") ? !listed & (listed = true) & downloaded :
+                 line.Contains($"GET {url} -> 200") && !downloaded & (downloaded = true) & listed) ? HomePageTests.Later("keys LeftControl+S\nclose") : null);
 
             Assert.Contains("GET http://images.example/client/resource/fsvs-picture/taxonomy -> 200", log);
             Assert.Contains("GET http://images.example/client/resource/fsvs-picture?catid=", log);
