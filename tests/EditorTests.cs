@@ -46,7 +46,7 @@ namespace Vision.Tests
                 done: _ => File.Exists(saved) && Ionic.Zip.ZipFile.IsZipFile(saved, true)).output;
         }
 
-        internal static string Saved(string name) => Path.Combine(Path.GetTempPath(), "vision-editor-tests", name);
+        internal static string Saved(string name) => Path.Combine(Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "vision-editor-tests")).FullName, name);
 
         // 3. Selection with the mouse, among the shapes A, B and C (a triangle at 960 300): a click selects (C), one in
         // empty space (left of the canvas) clears it, so Backspace deletes nothing; on the selected canvas a rubber band
