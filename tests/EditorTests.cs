@@ -124,16 +124,21 @@ namespace Vision.Tests
         }
 
         // 5. Ctrl+C and Ctrl+V copy A (two arrows), Ctrl+X and Ctrl+V move B (50 to the right and down in the canvas), Delete
-        // deletes it; Ctrl+Z brings it back (saved as undo.fsv), Ctrl+Y deletes it again.
+        // deletes it; Ctrl+Z brings it back (saved as undo.fsv), Ctrl+Y deletes it again. The canvas (clicked above the
+        // shapes) copied and pasted: a second canvas with the two arrows, saved.
         [Fact]
         public void ClipboardAndDeleteAreUndoneAndRedone()
         {
-            string undone = Saved("undo.fsv"), redone = Saved("redo.fsv");
+            string undone = Saved("undo.fsv"), redone = Saved("redo.fsv"), pasted = Saved("paste-canvas.fsv");
             File.Delete(undone);
-            string log = RunSteps(redone, TwoShapes.Concat(new[] { "mouse 500 512", "keys LeftControl+C", "keys LeftControl+V", "mouse 1400 512", "keys LeftControl+X", "keys LeftControl+V",
-                "keys Delete", "keys LeftControl+Z", $"file {undone}\nkeys LeftControl+LeftShift+S", "keys LeftControl+Y", $"file {redone}\nkeys LeftControl+LeftShift+S" }).ToArray());
+            File.Delete(redone);
+            string log = RunSteps(pasted, TwoShapes.Concat(new[] { "mouse 500 512", "keys LeftControl+C", "keys LeftControl+V", "mouse 1400 512", "keys LeftControl+X", "keys LeftControl+V",
+                "keys Delete", "keys LeftControl+Z", $"file {undone}\nkeys LeftControl+LeftShift+S", "keys LeftControl+Y", $"file {redone}\nkeys LeftControl+LeftShift+S",
+                "mouse 960 900", "keys LeftControl+C", "keys LeftControl+V", $"file {pasted}\nkeys LeftControl+LeftShift+S" }).ToArray());
 
-            Assert.True(File.Exists(redone), log);
+            Assert.True(File.Exists(pasted), log);
+            Assert.All(ProjectTests.ReadProject(pasted).Data, g => Assert.Equal(new[] { "SvgShape_DoubleArrowHorizontal", "SvgShape_DoubleArrowHorizontal" }, g.Shapes.Select(s => s.svgModule.Type)));
+            Assert.Equal(2, ProjectTests.ReadProject(pasted).Data.Length);
             var shapes = ProjectTests.ReadProject(undone).Data.Single().Shapes;
             Assert.Equal(new[] { "SvgShape_Circle", "SvgShape_DoubleArrowHorizontal", "SvgShape_DoubleArrowHorizontal" }, shapes.Select(s => s.svgModule.Type).OrderBy(t => t));
             float pixel = 2 * 0.94f * UnityEngine.Mathf.Tan(30 * UnityEngine.Mathf.Deg2Rad) / 1024;

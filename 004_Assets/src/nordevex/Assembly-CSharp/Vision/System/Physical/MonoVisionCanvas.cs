@@ -96,7 +96,7 @@ public class MonoVisionCanvas : MonoVisionCanvasItem
     {
         MonoVisionCanvas c =  GameObject.Instantiate(this,transform.parent);
 
-        MonoVisionItem[] mvis = c.GetComponentsInChildren<MonoVisionItem>();
+        MonoVisionItem[] mvis = c.GetComponentsInChildren<MonoVisionItem>(true);
         for (int i = 0; i < mvis.Length; i++)
         {
             if (!(mvis[i] is MonoVisionCanvas))
@@ -105,7 +105,7 @@ public class MonoVisionCanvas : MonoVisionCanvasItem
             }
         }
 
-        mvis = this.transform.GetComponentsInChildren<MonoVisionItem>();
+        mvis = this.transform.GetComponentsInChildren<MonoVisionItem>(true);
         for (int i = 0; i < mvis.Length; i++)
         {
             if (!(object.ReferenceEquals( mvis[i],this)) && !(mvis[i] is MonoVisionCanvas))
