@@ -145,17 +145,17 @@ namespace Vision.Tests
             Assert.True(UnityEngine.Vector3.Distance(new UnityEngine.Vector3(440 * pixel + 0.05f, -0.05f, 0.94f), shapes.Single(s => s.svgModule.Type == "SvgShape_Circle").location.Position) < 0.005f, log);
             Assert.Equal(new[] { "SvgShape_DoubleArrowHorizontal", "SvgShape_DoubleArrowHorizontal" }, ProjectTests.ReadProject(redone).Data.Single().Shapes.Select(s => s.svgModule.Type));
         }
-        // 6. The layer buttons reorder the selection among the canvas' items (A, B, C): A to the top, C one up, then one
-        // down, A to the bottom (above the canvas' first child) leave B, A, C.
+        // 6. The layer buttons reorder the selection among the canvas' items (A, B, C): A to the top (B C A), C one up
+        // (B A C), A, the second, one down (A B C), C to the bottom leave C, A, B.
         [Fact]
         public void LayerButtonsReorderTheSelection()
         {
             string saved = Saved("layers.fsv");
             string log = RunSteps(saved, TwoShapes.Concat(new[] { "mouse 960 300", "click group/toggle[8]\nclick SvgShape_Triangle", "mouse 500 512", "click LayerTools/TopMost", "mouse 960 300",
-                "click LayerTools/Top", "mouse 960 300", "click LayerTools/Bottom", "mouse 500 512", "click LayerTools/BottomMost", $"file {saved}\nkeys LeftControl+S" }).ToArray());
+                "click LayerTools/Top", "mouse 500 512", "click LayerTools/Bottom", "mouse 960 300", "click LayerTools/BottomMost", $"file {saved}\nkeys LeftControl+S" }).ToArray());
 
             Assert.True(File.Exists(saved), log);
-            Assert.Equal(new[] { "SvgShape_Circle", "SvgShape_DoubleArrowHorizontal", "SvgShape_Triangle" }, ProjectTests.ReadProject(saved).Data.Single().Shapes.Select(s => s.svgModule.Type));
+            Assert.Equal(new[] { "SvgShape_Triangle", "SvgShape_DoubleArrowHorizontal", "SvgShape_Circle" }, ProjectTests.ReadProject(saved).Data.Single().Shapes.Select(s => s.svgModule.Type));
         }
 
         // 7. A and B selected together (Shift): the mixed properties panel moves both 100 to the right in the canvas (0.1

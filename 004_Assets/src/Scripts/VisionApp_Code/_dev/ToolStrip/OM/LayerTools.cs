@@ -35,7 +35,7 @@ public class LayerTools : MonoBehaviour
         MonoVisionItem[] mvis = GetSelectedMvis();
         for (int i = mvis.Length; i > 0; i--)
         {
-            mvis[i - 1].transform.SetSiblingIndex(1);
+            mvis[i - 1].transform.SetSiblingIndex(0);
             Debug.Log("最底层");
         }
     }
@@ -47,7 +47,7 @@ public class LayerTools : MonoBehaviour
         for (int i = 0; i < mvis.Length; i++)
         {
             Transform transform = mvis[i].transform;
-            if (transform.GetSiblingIndex() > i + 1)
+            if (transform.GetSiblingIndex() > i)
             {
                 transform.SetSiblingIndex(transform.GetSiblingIndex() - 1);
             }
