@@ -1,5 +1,6 @@
 using System.IO;
 using System.Linq;
+using System.Text.RegularExpressions;
 using Xunit;
 
 namespace Vision.Tests
@@ -23,15 +24,22 @@ namespace Vision.Tests
             Assert.Equal(new[] { "SvgShape_Circle" }, ProjectTests.ReadProject(saved).Data.Single().Shapes.Select(s => s.svgModule.Type));
         }
 
-        // 6. In the layer panel B's row clicked and "MoveUp" (one place back among the canvas's children) put B before A.
+        // 6. A to the top by the toolbar's top-most: the layer panel's rows follow, B's first (number 1, above), A's second.
+        // Then in the layer panel A's row clicked and "MoveUp" (one place back among the canvas's children) put A before B.
         [Fact]
         public void LayerPanelMovesTheClickedRowsItem()
         {
             string saved = EditorTests.Saved("layer-panel.fsv");
-            string log = EditorTests.RunSteps(saved, EditorTests.TwoShapes.Concat(new[] { "click 图形:SvgShape_Circle", "click MoveUp", $"file {saved}\nkeys LeftControl+S" }).ToArray());
+            string log = EditorTests.RunSteps(saved, EditorTests.TwoShapes.Concat(new[] { "mouse 500 512", "click LayerTools/TopMost",
+                "text 图形:SvgShape_Circle/index\ntext 图形:SvgShape_DoubleArrowHorizontal/index\nwhere 图形:SvgShape_Circle\nwhere 图形:SvgShape_DoubleArrowHorizontal",
+                "click 图形:SvgShape_DoubleArrowHorizontal", "click MoveUp", $"file {saved}\nkeys LeftControl+S" }).ToArray());
 
             Assert.True(File.Exists(saved), log);
-            Assert.Equal(new[] { "SvgShape_Circle", "SvgShape_DoubleArrowHorizontal" }, ProjectTests.ReadProject(saved).Data.Single().Shapes.Select(s => s.svgModule.Type));
+            Assert.Contains("text 图形:SvgShape_Circle/index: 1", log);
+            Assert.Contains("text 图形:SvgShape_DoubleArrowHorizontal/index: 2", log);
+            var y = Regex.Matches(log, @"CanvasLayerPanel/图形:SvgShape_\w+ at \([-\d.]+, ([-\d.]+)").Cast<Match>().Select(m => float.Parse(m.Groups[1].Value, System.Globalization.CultureInfo.InvariantCulture)).ToArray();
+            Assert.True(y.Length == 2 && y[0] > y[1], log); // B's row above A's
+            Assert.Equal(new[] { "SvgShape_DoubleArrowHorizontal", "SvgShape_Circle" }, ProjectTests.ReadProject(saved).Data.Single().Shapes.Select(s => s.svgModule.Type));
         }
     }
 }

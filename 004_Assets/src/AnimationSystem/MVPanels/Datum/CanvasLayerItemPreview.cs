@@ -37,6 +37,8 @@ public class CanvasLayerItemPreview : MonoBehaviour, IRecyclable, IThumbDriver,
             var targetRect = VirtualItem.PanelPosition;
             var currentrirect = Rect.anchoredPosition;
             Rect.anchoredPosition = Vector2.Lerp(currentrirect, targetRect, 0.25f);
+            if (index)
+                index.text = VirtualItem.HierarchyIndex.ToString();
         }
         if (isSelected)
         {

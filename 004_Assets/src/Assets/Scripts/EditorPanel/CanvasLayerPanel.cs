@@ -279,6 +279,7 @@ public class CanvasLayerPanel : EditorPanel<CanvasLayerPanel>, IRangeProvider
             return;
         }
         virtualContainer.UpdateWith(CurrentSelect);
+        virtualContainer.UpdateLocations();
         HierarchyItemNumber.text = $"对象数量：{virtualContainer.DataContainer.Count}";
 
         Displayable.Clear();
