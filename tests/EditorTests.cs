@@ -158,16 +158,19 @@ namespace Vision.Tests
             Assert.Equal(new[] { "SvgShape_Triangle", "SvgShape_DoubleArrowHorizontal", "SvgShape_Circle" }, ProjectTests.ReadProject(saved).Data.Single().Shapes.Select(s => s.svgModule.Type));
         }
 
-        // 7. A and B selected together (Shift): the mixed properties panel moves both 100 to the right in the canvas (0.1
-        // in the world), turns them by 30 degrees and makes them 300 wide.
+        // 7. A, B and a picture (in the canvas' middle) selected together (Shift): the mixed properties panel moves them
+        // 100 to the right in the canvas (0.1 in the world), turns them by 30 degrees, makes them 300 wide and the
+        // picture's alpha 0.4.
         [Fact]
         public void MixedPropertiesChangeEverySelectedItem()
         {
             string saved = Saved("mixed.fsv");
-            string log = RunSteps(saved, TwoShapes.Concat(new[] { "mouse 500 512", "mouse 1400 512 LeftShift", "click MixedPropertiesPanel/offsetX/InputField\ntype 100\\n",
-                "click MixedPropertiesPanel/AngleZ/InputField\ntype 30\\n", "click MixedPropertiesPanel/width/InputField\ntype 0.3\\n", $"file {saved}\nkeys LeftControl+S" }).ToArray());
+            string log = RunSteps(saved, new[] { NewPicture(Saved("mixed.png")), "mouse 500 512" }.Concat(TwoShapes.Skip(1)).Concat(new[] { "mouse 500 512", "mouse 1400 512 LeftShift", "mouse 900 540 LeftShift",
+                "click MixedPropertiesPanel/offsetX/InputField\ntype 100\\n", "click MixedPropertiesPanel/AngleZ/InputField\ntype 30\\n", "click MixedPropertiesPanel/width/InputField\ntype 0.3\\n",
+                "click MixedPropertiesPanel/Alpha/InputField\ntype 0.4\\n", $"file {saved}\nkeys LeftControl+S" }).ToArray());
 
             Assert.True(File.Exists(saved), log);
+            Assert.Equal(0.4f, ProjectTests.ReadProject(saved).Data.Single().Images.Single().ImageColor.a, 3);
             var shapes = ProjectTests.ReadProject(saved).Data.Single().Shapes;
             float pixel = 2 * 0.94f * UnityEngine.Mathf.Tan(30 * UnityEngine.Mathf.Deg2Rad) / 1024;
             Assert.Equal(new[] { -460 * pixel + 0.1f, 440 * pixel + 0.1f }, shapes.Select(s => s.location.Position.x), new FloatComparer());

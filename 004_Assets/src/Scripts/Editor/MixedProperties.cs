@@ -71,7 +71,12 @@ public class MixedPropertiesPanel : EditorPanel<MixedPropertiesPanel>
                 mvt.txtComponent.color = c;
             }
             if (mvi is MonoVisionImage)
-                (mvi as MonoVisionImage).RawImage.CrossFadeAlpha(value, 0, true);
+            {
+                var mvim = mvi as MonoVisionImage;
+                var c = mvim.RawImage.color;
+                c.a = value;
+                mvim.RawImage.color = c;
+            }
         });
     }
     void SetSizeY(float value)
