@@ -14,7 +14,7 @@ namespace Vision.Tests
     {
         // 4. The multimedia panel's button inserts the .mp4 picked in the file dialog into the selected canvas: ffmpeg gives its
         // size, its file goes to Media/ by its MD5 and the saved project holds both; a file that ffmpeg cannot read is refused with
-        // ffmpeg's message, before it is copied: nothing is added.
+        // ffmpeg's message, before it is copied: nothing is added. Reopened (issue 21, job 1), the project restores the video.
         [Fact]
         public void VideoIsInsertedAndSavedWithItsFile()
         {
@@ -44,6 +44,15 @@ namespace Vision.Tests
             Assert.True(log.IndexOf("[FileBrowser] -> " + bad) < log.IndexOf("Invalid data found when processing input"), log);
             Assert.False(File.Exists(Path.Combine("Media", badMd5)));
             Assert.DoesNotContain("Unable fetch video component.", log);
+
+            // a fresh start reopens the project with its video (its "play video" animation finds it): a save-as holds it
+            string again = Path.Combine(folder, "video-again.fsv");
+            File.Delete(again);
+            var (_, log2) = StartTests.RunPlayer("mode=high", line =>
+                line.Contains("[Player] scene 1 (HomePage) loaded") ? $"file {path}\nclick OpenExistProject" :
+                line == "0" ? $"file {again}\nkeys LeftControl+LeftShift+S" : null, done: _ => File.Exists(again) && ZipFile.IsZipFile(again, true));
+            Assert.Equal(md5, ProjectTests.ReadProject(again).Data[0].Videos.Single().mediaName);
+            Assert.DoesNotContain("Error Get Video Component", log2);
         }
 
         static string Md5(string file)

@@ -759,6 +759,7 @@ public class PlayerBuilder : IVisionBuilder
 		collections.AddRange(visionGroup.Images);
 		collections.AddRange(visionGroup.Texts);
 		collections.AddRange(visionGroup.Shapes);
+		collections.AddRange(visionGroup.Videos);
 		collections.Sort(new VisionItemHierarchyIndex());
 		for (int j = 0; j < collections.Count; j++)
 		{
@@ -774,6 +775,10 @@ public class PlayerBuilder : IVisionBuilder
 			else if (item is VisionShape)
 			{
 				svgBuilder.Restore(item, parent);
+			}
+			else if (item is VisionVideo)
+			{
+				videoBuilder.Restore(item, parent);
 			}
 			else
 			{
