@@ -17,7 +17,8 @@ namespace Vision.Tests
     {
         // 4. With the properties panel open, the tree clicked in the model library's 环境 category is placed under the 3D
         // root and listed in the hierarchy panel; its row selects it (the view frames it); the properties panel, following
-        // the selection, moves it (x typed) and changes its default animation to wave. The save holds the tree where it was moved.
+        // the selection, moves it (x typed) and changes its default animation to wave. The save holds the tree where it was moved,
+        // and its bundle.
         [Fact]
         public void ModelIsPlacedListedSelectedAndEdited()
         {
@@ -33,6 +34,9 @@ namespace Vision.Tests
             var tree = project.Playbles.Single();
             Assert.Equal(("models", "tree"), (tree.ObjectInfo.BundleFileName, tree.ObjectInfo.ObjectName));
             Assert.Equal(3f, tree.location.Position.x, 3);
+            using (var zip = Ionic.Zip.ZipFile.Read(saved))
+                Assert.NotNull(zip["models"]); // the tree's bundle (Data/models), packed for a machine without it (issue 21, job 3)
+            Assert.DoesNotContain("Error: models", log);
             var camera = project.EditorModule.viewInfo.CameraPosition.Position; // framing the tree (1 x 2 x 1 around y 1, at x 0 then) at 60°
             Assert.True(Vector3.Distance(new Vector3(0, 1, -Mathf.Sqrt(1.5f) * 2), camera) < 0.01f, camera.ToString());
         }

@@ -10,7 +10,7 @@ public class ifbh_LocalResourceFileHandler : IFsvBundleHandler
 
     public bool CouldHandle(string bundleName)
     {
-        return LocalResourceManager.TryRequestFile(bundleName, out requestName);
+        return LocalResourceManager.TryRequestFileByName(bundleName, out requestName);
     }
     public bool Handle(ZipFile zip, string bundleName)
     {
