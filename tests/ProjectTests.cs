@@ -191,7 +191,8 @@ namespace Vision.Tests
         }
 
         // 6. Quit with unsaved changes: a canvas added (GroupPlayControl's "new") makes the project changed, so closing
-        // asks; Cancel keeps the program running, Yes saves the project where it was opened from and quits.
+        // asks; Cancel keeps the program running. Right after Ctrl+S closing asks only whether to quit (issue 21, job 2; No
+        // stays); another canvas added, Yes saves the project where it was opened from and quits.
         [Fact]
         public void QuitWithUnsavedChangesAsksAndSaves()
         {
@@ -200,10 +201,12 @@ namespace Vision.Tests
             var (exitCode, log) = StartTests.RunPlayer("mode=high", line =>
                 line.Contains("[Player] scene 1 (HomePage) loaded") ? $"file {path}\nclick OpenExistProject" :
                 line == "0" && ++restored == 1 ? "click CreateNew\nanswer Cancel\nclose" :
-                line.Contains("[MessageBox] 退出程序: 项目有更改且尚未保存") && ++asked == 1 ? "click CreateNew\nclose" : null);
+                line.Contains("[MessageBox] 退出程序: 项目有更改且尚未保存") && ++asked == 1 ? "keys LeftControl+S\nanswer No\nclose" :
+                line.Contains("[MessageBox] 退出程序: 是否退出程序") ? "click CreateNew\nclose" : null);
 
             Assert.Equal(0, exitCode);
             Assert.Equal(2, asked);
+            Assert.Contains("[MessageBox] 退出程序: 是否退出程序", log);
             Assert.Equal(3, ReadProject(path).Data.Length);
         }
     }

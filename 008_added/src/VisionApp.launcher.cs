@@ -50,6 +50,7 @@ public static partial class VisionApp
     public static void LoadEditor()
     {
         templateUpdated = false;
+        savedStep = null;
         ApplicationLauncher.singleton.LoadEditor();
     }
     public static void LoadMovieDirector() => ApplicationLauncher.singleton.LoadMovieDirector();
@@ -77,6 +78,7 @@ public static partial class VisionApp
 
     #region 项目的更改
     static bool templateUpdated;
+    static object savedStep;
 
     /// <summary>
     /// 模板（画布设置等不经撤销历史的内容）有了更改
@@ -87,11 +89,20 @@ public static partial class VisionApp
     }
 
     /// <summary>
-    /// 编辑中的项目是否有尚未保存的更改：模板有更改，或有可撤销的编辑
+    /// 项目已保存到它的文件：此后直到下一次编辑（或撤销、重做）没有尚未保存的更改
+    /// </summary>
+    public static void MarkAsSaved()
+    {
+        templateUpdated = false;
+        savedStep = History?.LastStep;
+    }
+
+    /// <summary>
+    /// 编辑中的项目是否有尚未保存的更改：模板有更改，或可撤销的编辑不再是保存时（或载入时）的那一步
     /// </summary>
     public static bool GetIsProjectHasNew()
     {
-        return AppState == ApplicationState.Edit && (templateUpdated || (History?.CanUndo ?? false));
+        return AppState == ApplicationState.Edit && (templateUpdated || (History != null && History.LastStep != savedStep));
     }
     #endregion
 

@@ -11,6 +11,10 @@ namespace CalraRio.Unity
     {
         bool CanUndo { get; }
         bool CanRedo { get; }
+        /// <summary>
+        /// 最近一步可撤销的编辑（没有时为 null）：与保存时的一步比较，得知保存后是否又有编辑
+        /// </summary>
+        object LastStep { get; }
         void Undo();
         void Redo();
 

@@ -25,6 +25,7 @@ namespace CalraRio.Unity
 
         public bool CanUndo => undos.Count > 0;
         public bool CanRedo => redos.Count > 0;
+        public object LastStep => CanUndo ? undos[undos.Count - 1] : null;
 
         public void Undo()
         {

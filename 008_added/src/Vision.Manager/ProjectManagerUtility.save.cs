@@ -90,6 +90,8 @@ namespace Vision.Manager
             }
             else
             {
+                if (path == ProjectSaver.GetSaveLocation()) // 保存到项目的文件（输出 .exe 时另存到打包处的不算）
+                    VisionApp.MarkAsSaved();
                 log.Finished?.Invoke(true, path);
             }
         }
