@@ -29,7 +29,8 @@ namespace Vision.Tests
         // 1. A video inserted into the project's canvas (with its "play video" animation), the project saved; the output panel's
         // video window: the path picked in the file dialog loses its illegal characters and gets ".mp4"; the output plays
         // the project while capturing at 480p (the unpaid size), mixes the video's audio, from where it played, with the
-        // background music, and leaves an .mp4 with video and audio; the progress bar ends at 100%.
+        // background music, and leaves an .mp4 with video and audio; the progress bar ends at 100%. A canvas added after the
+        // save is filmed too: the output films the editor's content (issue 21, job 4).
         [Fact]
         public void VideoIsOutputWithTheMixedAudio()
         {
@@ -49,7 +50,7 @@ namespace Vision.Tests
             var (_, log) = StartTests.RunPlayer("mode=high", line =>
                 line.Contains("[Player] scene 1 (HomePage) loaded") ? $"file {path}\nclick OpenExistProject" :
                 line == "0" && ++restored == 1 ? $"click toggle[10]\nclick GroupPlayControl/First\nfile {clip}\nclick insertVideoButton" :
-                line.Contains("[FileBrowser] -> " + clip) ? HomePageTests.Later($"keys LeftControl+S\nclick Output\nfile {Folder}/fi<lm?\nclick VideoOutputConfig/Browser") :
+                line.Contains("[FileBrowser] -> " + clip) ? HomePageTests.Later($"keys LeftControl+S\nclick CreateNew\nclick Output\nfile {Folder}/fi<lm?\nclick VideoOutputConfig/Browser") :
                 line.Contains("[FileBrowser] -> " + Folder + "/fi") ? HomePageTests.Later("click OutputVideo") :
                 line == "Video output finished." ? "text processTxt" : null,
                 done: all => all.Contains("[Player] text processTxt:"), seconds: 180);
@@ -60,6 +61,7 @@ namespace Vision.Tests
             Assert.Matches(@"Stream #0:\d.*: Video: h264.* 854x480", info);
             Assert.Matches(@"Stream #0:\d.*: Audio:", info);
             Assert.Contains("[Player] text processTxt: 视频合成:100.00%", log);
+            Assert.Contains("JumpPage 1", log); // the canvas added after the save
         }
 
         // 1. The video path typed in the field: a missing folder is offered; refused (the box's default, No), the path stays;

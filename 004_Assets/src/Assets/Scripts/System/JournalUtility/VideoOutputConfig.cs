@@ -135,6 +135,7 @@ public class VideoOutputConfig : OutputConfigWindow
         Vector2Int resolution = Resolution.GetResolution();
         float fps = FrameRate.Fps;
         AudioMixer = new AudioMixer();
+        EditorPreview.TinyFlush();
         VideoRenderer.StartRenderer(Vision.Manager.ProjectManagerUtility.Current, resolution.y, resolution.x, fps, OnRenderFinished);
     }
 
