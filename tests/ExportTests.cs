@@ -89,7 +89,8 @@ namespace Vision.Tests
         }
 
         // 2. The output panel's .exe window: the project is saved and packed into the chosen file (".exe" added), an archive
-        // holding it under the player's password; output to a path that a folder holds fails, and the failure is reported.
+        // holding it under the player's password; output to a path that a folder holds fails, and the failure is reported
+        // (issue 21, job 5): the progress bar ends in "错误", not "输出完成".
         [Fact]
         public void ExeIsOutputWithTheProjectAndAFailureIsReported()
         {
@@ -101,10 +102,13 @@ namespace Vision.Tests
                 line.Contains("[Player] scene 1 (HomePage) loaded") ? $"file {path}\nclick OpenExistProject" :
                 line == "0" && ++restored == 1 ? HomePageTests.Later($"click Output\nfile {Folder}/game\nclick ExeOutputConfig/Browser") :
                 line.Contains("[FileBrowser] -> " + Folder) ? HomePageTests.Later("click OutputExe") :
-                line == "输出完毕" && ++done == 1 ? $"file {taken}\nclick ExeOutputConfig/Browser" : null,
-                done: _ => done == 2, seconds: 120);
+                line == "输出完毕" && ++done == 1 ? $"file {taken}\nclick ExeOutputConfig/Browser" :
+                line.StartsWith("Error: System.UnauthorizedAccessException") ? HomePageTests.Later("text VisionProgressBar/tipsText") : null,
+                done: all => all.Contains("[Player] text VisionProgressBar/tipsText:"), seconds: 120);
 
             Assert.Contains($"Error: System.UnauthorizedAccessException: Access to the path '{taken}' is denied.", log);
+            Assert.Contains("[Player] text VisionProgressBar/tipsText: 错误. (即将关闭...0 s)", log);
+            Assert.Equal(1, done);
             using (var player = ZipFile.Read(exe))
             using (var saved = new MemoryStream())
             {

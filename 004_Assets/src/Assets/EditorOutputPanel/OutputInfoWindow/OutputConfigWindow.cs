@@ -473,6 +473,7 @@ public class ExeOutputConfig : OutputConfigWindow
         {
             hasError = true;
             Debug.LogError(exc);
+            CompileLoger.log(0, "错误", false, true, exc.ToString());
         };
         CompileLoger.log(0.6f, "编译");
         var ao = CompilerHelper.ASyncBuild_MHX_DATA(pms, HandleError);
