@@ -61,7 +61,7 @@ namespace Vision.Tests
             Assert.Matches(@"Stream #0:\d.*: Video: h264.* 854x480", info);
             Assert.Matches(@"Stream #0:\d.*: Audio:", info);
             Assert.Contains("[Player] text processTxt: 视频合成:100.00%", log);
-            Assert.Contains("JumpPage 1", log); // the canvas added after the save
+            Assert.Contains("JumpPage 2", log); // past the canvas added after the save, the second
         }
 
         // 1. The video path typed in the field: a missing folder is offered; refused (the box's default, No), the path stays;
