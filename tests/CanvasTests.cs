@@ -10,7 +10,7 @@ namespace Vision.Tests
         // 1. The canvas list shows the canvases in order (one column of items 115 apart below the screen's middle, as the
         // scene places it); dragging the first item onto the second swaps them; an item's settings button opens the
         // canvas settings, whose "show on this canvas only" and "apply" change that canvas; an item's delete removes its
-        // canvas, Ctrl+Z brings it back. Ctrl+S saves the order and the settings.
+        // canvas, Ctrl+Z brings it back. Ctrl+S saves the order and the settings (the times and the background kept as they were).
         [Fact]
         public void CanvasListReordersSetsAndDeletesCanvases()
         {
@@ -33,6 +33,8 @@ namespace Vision.Tests
             Assert.True(groups[0].Canvas.AlwaysDisplay);
             Assert.Equal("第一幕", groups[1].Canvas.DisplayName);
             Assert.False(groups[1].Canvas.AlwaysDisplay);
+            Assert.Equal(new[] { 2f, 1f, 0.25f }, new[] { groups[1].Canvas.StayTime, groups[1].Canvas.EnterTime, groups[1].Canvas.BackgroundAlpha });
+            Assert.False(groups[1].Canvas.FillBackGround);
         }
     }
 }

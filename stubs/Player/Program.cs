@@ -105,6 +105,7 @@ namespace Player
             ["InfinityScrollDragableListBase`1.LockRow"] = true, ["InfinityScrollDragableListBase`1.Row"] = 1,
             ["UserCustomLogoPanel.AnchorDropDownSet.options"] = Enumerable.Range(0, 9).Select(i => new UnityEngine.UI.Dropdown.OptionData(((TextAnchor)i).ToString())).ToList(), // the nine anchor cells
             ["IN_NumberBox.step"] = 0.1f, // a number box's ± buttons: their step
+            ["UINumberBoxF@m_StayTime.m_MaxValue"] = 999f, ["UINumberBoxF@m_EnterTime.m_MaxValue"] = 20f, ["UINumberBoxF@m_Alpha.m_MaxValue"] = 100f, // the canvas settings' boxes: up to what "apply to all" keeps, the background's alpha in percent
         };
 
         /// <summary>Serialized arrays (Script.field) and their elements' fields, "field=value ..." (see SetElements); the rest is filled as usual.</summary>

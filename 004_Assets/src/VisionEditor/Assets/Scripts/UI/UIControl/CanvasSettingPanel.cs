@@ -5,6 +5,7 @@ using UnityEngine.UI;
 using Vision.Animation;
 using Vision.Module;
 
+[DefaultExecutionOrder(1)]//面板的数字框先启动(默认值),再隐藏面板
 public class CanvasSettingPanel : MonoBehaviour
 {
     private static float setOffTime;
