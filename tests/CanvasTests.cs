@@ -10,7 +10,8 @@ namespace Vision.Tests
         // 1. The canvas list shows the canvases in order (one column of items 115 apart below the screen's middle, as the
         // scene places it); dragging the first item onto the second swaps them; an item's settings button opens the
         // canvas settings, whose "show on this canvas only" and "apply" change that canvas; an item's delete removes its
-        // canvas, Ctrl+Z brings it back. Ctrl+S saves the order and the settings (the times and the background kept as they were).
+        // canvas, Ctrl+Z brings it back; after a second delete "last" selects the last canvas left, where a text is added.
+        // Ctrl+S saves the order and the settings (the times and the background kept as they were).
         [Fact]
         public void CanvasListReordersSetsAndDeletesCanvases()
         {
@@ -24,7 +25,7 @@ namespace Vision.Tests
                     line == "0" && ++restored == 1 ? HomePageTests.Later("click CreateNew\nclick CreateNew") :
                     line.Contains("[Player] click CreateNew") && restored++ == 2 ? HomePageTests.Later($"drag {w / 2 + 85} {h / 2 - 102} {w / 2 + 85} {h / 2 - 217}") :
                     line.StartsWith("[Player] drag") ? HomePageTests.Later("click Prefab.1/m_ShowSetting\nclick m_ShowOnCurrentOnly\nclick m_Apply\nclick Prefab.1/DeleteButton\nkeys LeftControl+Z") :
-                    line == "[Player] keys LeftControl+Z" ? HomePageTests.Later("click Prefab.2/DeleteButton\nkeys LeftControl+S\nclose") : null;
+                    line == "[Player] keys LeftControl+Z" ? HomePageTests.Later("click Prefab.2/DeleteButton\nclick GroupPlayControl/Last\nclick toggle[1]\nclick CreateTextButton\nkeys LeftControl+S\nclose") : null;
             });
 
             var groups = ProjectTests.ReadProject(path).Data;
@@ -35,6 +36,7 @@ namespace Vision.Tests
             Assert.False(groups[1].Canvas.AlwaysDisplay);
             Assert.Equal(new[] { 2f, 1f, 0.25f }, new[] { groups[1].Canvas.StayTime, groups[1].Canvas.EnterTime, groups[1].Canvas.BackgroundAlpha });
             Assert.False(groups[1].Canvas.FillBackGround);
+            Assert.Equal(new[] { "欢迎", "示例文本" }, groups[1].Texts.Select(t => t.PlainText.TrimEnd('\u200b')));
         }
     }
 }

@@ -687,12 +687,12 @@ namespace Vision.Editor
         {
             if (v == -1)
             {
-                v = Data.CanvasDatas.Count;
+                v = Data.CanvasDataActives.Count;
             }
             v--;
-            v = Mathf.Clamp(v, 0, Data.CanvasDatas.Count - 1);
+            v = Mathf.Clamp(v, 0, Data.CanvasDataActives.Count - 1);
 
-            Selecter.ManaulSelect(Data.CanvasDatas[v]);
+            Selecter.ManaulSelect(Data.CanvasDataActives[v]);
             CameraView.Singleton.FocusTo(Selecter?.item?.GetObservationPoint());//图层面板选择,使用聚焦动画过度
 
         }
