@@ -14,13 +14,14 @@ namespace Vision.Tests
     {
         // 4. The multimedia panel's button inserts the .mp4 picked in the file dialog into the selected canvas: ffmpeg gives its
         // size, its file goes to Media/ by its MD5 and the saved project holds both; a file that ffmpeg cannot read is refused with
-        // ffmpeg's message, before it is copied: nothing is added.
+        // ffmpeg's message, before it is copied: nothing is added. Ctrl+Z twice takes back the video and the text added before it.
         [Fact]
         public void VideoIsInsertedAndSavedWithItsFile()
         {
             string path = ProjectTests.WriteProject("video.fsv"), folder = Path.GetDirectoryName(path);
-            string mp4 = Path.Combine(folder, "clip.mp4"), bad = Path.Combine(folder, "notavideo.mp4");
+            string mp4 = Path.Combine(folder, "clip.mp4"), bad = Path.Combine(folder, "notavideo.mp4"), undone = Path.Combine(folder, "video-undone.fsv");
             File.Delete(mp4);
+            File.Delete(undone);
             using (var ffmpeg = Process.Start(new ProcessStartInfo("ffmpeg", $"-loglevel error -f lavfi -i testsrc=size=64x48:rate=10 -f lavfi -i sine -t 1 -shortest \"{mp4}\"") { UseShellExecute = false }))
                 ffmpeg.WaitForExit();
             File.WriteAllText(bad, "not a video");
@@ -30,9 +31,11 @@ namespace Vision.Tests
             int restored = 0; // "0": InitializeScene's log once the project is restored
             var (_, log) = StartTests.RunPlayer("mode=high", line =>
                 line.Contains("[Player] scene 1 (HomePage) loaded") ? $"file {path}\nclick OpenExistProject" :
-                line == "0" && ++restored == 1 ? $"click toggle[10]\nclick GroupPlayControl/First\nfile {mp4}\nclick insertVideoButton" :
+                line == "0" && ++restored == 1 ? $"click toggle[1]\nclick GroupPlayControl/First\nclick CreateTextButton\nclick toggle[10]\nfile {mp4}\nclick insertVideoButton" :
                 line.Contains("[FileBrowser] -> " + mp4) ? HomePageTests.Later($"click toggle[10]\nfile {bad}\nclick insertVideoButton") :
-                line.Contains("[FileBrowser] -> " + bad) ? HomePageTests.Later("keys LeftControl+S\nclose") : null);
+                line.Contains("[FileBrowser] -> " + bad) ? HomePageTests.Later("keys LeftControl+S") :
+                line == "[Player] keys LeftControl+S" ? HomePageTests.Later($"keys LeftControl+Z\nfile {undone}\nkeys LeftControl+Z\nkeys LeftControl+LeftShift+S") :
+                line.Contains("[FileBrowser] -> " + undone) ? HomePageTests.Later("close") : null);
 
             var video = ProjectTests.ReadProject(path).Data[0].Videos.Single();
             Assert.Equal(md5, video.mediaName);
@@ -44,6 +47,9 @@ namespace Vision.Tests
             Assert.True(log.IndexOf("[FileBrowser] -> " + bad) < log.IndexOf("Invalid data found when processing input"), log);
             Assert.False(File.Exists(Path.Combine("Media", badMd5)));
             Assert.DoesNotContain("Unable fetch video component.", log);
+            var group = ProjectTests.ReadProject(undone).Data[0];
+            Assert.Empty(group.Videos);
+            Assert.Equal(new[] { "欢迎" }, group.Texts.Select(t => t.PlainText.TrimEnd('\u200b')));
         }
 
         static string Md5(string file)

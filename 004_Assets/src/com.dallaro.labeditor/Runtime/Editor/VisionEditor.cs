@@ -65,7 +65,6 @@ namespace Vision.Editor
             duplicate.transform.localEulerAngles = Vector3.zero;
 
             Selecter.ManaulSelect(duplicate);
-            UndoSystem.RegisterCreatedObjects(duplicate);
         }
 
         internal void BuildNewImage(ImageAsset data)
