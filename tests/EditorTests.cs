@@ -106,6 +106,17 @@ namespace Vision.Tests
             Assert.True(UnityEngine.Vector2.Distance(size, new UnityEngine.Vector2(442.2f, 221.1f)) < 3, size.ToString());
         }
 
+        // 4. B (240 x 240: 226 pixels) resized by its handle (1513 399) 100 pixels right and down; Ctrl+Z takes it back.
+        [Fact]
+        public void ShapeIsResizedByItsHandleAndUndone()
+        {
+            string saved = Saved("resize-shape.fsv");
+            string log = RunSteps(saved, TwoShapes.Concat(new[] { "mouse 1400 512", "drag 1513 399 1613 299", "keys LeftControl+Z", $"file {saved}\nkeys LeftControl+S" }).ToArray());
+
+            Assert.True(File.Exists(saved), log);
+            Assert.Equal(new[] { 240f, 240f }, ProjectTests.ReadProject(saved).Data.Single().Shapes.Select(s => s.svgModule.Width));
+        }
+
         // 4. The picture's rotate handle at the outline's bottom left corner (812 438), dragged a quarter turn
         // anticlockwise around its middle (960 512) to 1034 364, turns it 90 degrees; Ctrl+Z takes it back.
         [Fact]

@@ -117,6 +117,7 @@ namespace Vision.Editor
                 (mvi as MonoVisionImage)?.BeginRecord();
                 (mvi as MonoVisionText)?.BeginRecord();
                 (mvi as MonoVisionVideo)?.BeginRecord();
+                (mvi as MonoVisionSVG)?.BeginRecord();
             }
             if (mvi && UserInputUtility.Get(0))
             {
