@@ -134,7 +134,7 @@ namespace Vision.Tests
             Assert.True(System.Math.Abs((angle + 540) % 360 - 180) < 1, angle.ToString());
         }
 
-        // 5. Ctrl+C and Ctrl+V copy A (two arrows), Ctrl+X and Ctrl+V move B (50 to the right and down in the canvas), Delete
+        // 5. Ctrl+C and Ctrl+V copy A (two arrows, the copy 50 to the right and down), Ctrl+X and Ctrl+V move B (50 to the right and down in the canvas), Delete
         // deletes it; Ctrl+Z brings it back (saved as undo.fsv), Ctrl+Y deletes it again.
         [Fact]
         public void ClipboardAndDeleteAreUndoneAndRedone()
@@ -149,6 +149,7 @@ namespace Vision.Tests
             Assert.Equal(new[] { "SvgShape_Circle", "SvgShape_DoubleArrowHorizontal", "SvgShape_DoubleArrowHorizontal" }, shapes.Select(s => s.svgModule.Type).OrderBy(t => t));
             float pixel = 2 * 0.94f * UnityEngine.Mathf.Tan(30 * UnityEngine.Mathf.Deg2Rad) / 1024;
             Assert.True(UnityEngine.Vector3.Distance(new UnityEngine.Vector3(440 * pixel + 0.05f, -0.05f, 0.94f), shapes.Single(s => s.svgModule.Type == "SvgShape_Circle").location.Position) < 0.005f, log);
+            Assert.Contains(shapes, s => UnityEngine.Vector3.Distance(new UnityEngine.Vector3(-460 * pixel + 0.05f, -0.05f, 0.94f), s.location.Position) < 0.005f);
             Assert.Equal(new[] { "SvgShape_DoubleArrowHorizontal", "SvgShape_DoubleArrowHorizontal" }, ProjectTests.ReadProject(redone).Data.Single().Shapes.Select(s => s.svgModule.Type));
         }
         // 6. The layer buttons reorder the selection among the canvas' items (A, B, C): A to the top, C one up, then one

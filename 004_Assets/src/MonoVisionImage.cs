@@ -136,7 +136,7 @@ public class MonoVisionImage : MonoVisionCanvasItem
 
     public override Vision.Module.MonoVisionItem Clone()
     {
-        MonoVisionImage monoVisionImage = global::UnityEngine.Object.Instantiate<MonoVisionImage>(this);
+        MonoVisionImage monoVisionImage = global::UnityEngine.Object.Instantiate<MonoVisionImage>(this, base.transform.parent);
         monoVisionImage.Image = SerializeHelper.SerializeClone<Vision.Module.VisionImage>(this.Image);
         monoVisionImage.RawImage.texture = global::UnityEngine.Object.Instantiate<UnityEngine.Texture>(this.RawImage.texture);
         monoVisionImage.Image.GenerateUid("image_");

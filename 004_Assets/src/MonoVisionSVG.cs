@@ -108,7 +108,7 @@ public class MonoVisionSVG : MonoVisionCanvasItem
 
     public override MonoVisionItem Clone()
     {
-        MonoVisionSVG monoVisionSVG = global::UnityEngine.Object.Instantiate<MonoVisionSVG>(this);
+        MonoVisionSVG monoVisionSVG = global::UnityEngine.Object.Instantiate<MonoVisionSVG>(this, base.transform.parent);
         VisionShape visionShape = SerializeHelper.SerializeClone<VisionShape>(this.Shape);
         monoVisionSVG.Shape = visionShape;
         monoVisionSVG.Shape.GenerateUid("svg_shape_");

@@ -148,7 +148,7 @@ public class MonoVisionVideo : MonoVisionCanvasItem
 
     public override MonoVisionItem Clone()
     {
-        MonoVisionVideo mvv = Instantiate(this);
+        MonoVisionVideo mvv = Instantiate(this, transform.parent);
         mvv.video = SerializeHelper.SerializeClone<VisionVideo>(video);
         mvv.RawImage.texture = Instantiate(RawImage.texture);
         mvv.video.GenerateUid("video_");
