@@ -134,8 +134,8 @@ namespace Vision.Tests
             Assert.True(System.Math.Abs((angle + 540) % 360 - 180) < 1, angle.ToString());
         }
 
-        // 5. Ctrl+C and Ctrl+V copy A (two arrows, the copy 50 to the right and down), Ctrl+X and Ctrl+V move B (50 to the right and down in the canvas), Delete
-        // deletes it; Ctrl+Z brings it back (saved as undo.fsv), Ctrl+Y deletes it again.
+        // 5. Ctrl+C and Ctrl+V copy A (two arrows, the copy 50 to the right and down in the canvas), Ctrl+X and Ctrl+V move B
+        // (as far), Delete deletes it; Ctrl+Z brings it back (saved as undo.fsv), Ctrl+Y deletes it again.
         [Fact]
         public void ClipboardAndDeleteAreUndoneAndRedone()
         {
