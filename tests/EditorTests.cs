@@ -106,6 +106,17 @@ namespace Vision.Tests
             Assert.True(UnityEngine.Vector2.Distance(size, new UnityEngine.Vector2(442.2f, 221.1f)) < 3, size.ToString());
         }
 
+        // 4. B (240 x 240: 226 pixels) resized by its handle (1513 399) 100 pixels right and down; Ctrl+Z takes it back.
+        [Fact]
+        public void ShapeIsResizedByItsHandleAndUndone()
+        {
+            string saved = Saved("resize-shape.fsv");
+            string log = RunSteps(saved, TwoShapes.Concat(new[] { "mouse 1400 512", "drag 1513 399 1613 299", "keys LeftControl+Z", $"file {saved}\nkeys LeftControl+S" }).ToArray());
+
+            Assert.True(File.Exists(saved), log);
+            Assert.Equal(new[] { 240f, 240f }, ProjectTests.ReadProject(saved).Data.Single().Shapes.Select(s => s.svgModule.Width));
+        }
+
         // 4. The picture's rotate handle at the outline's bottom left corner (812 438), dragged a quarter turn
         // anticlockwise around its middle (960 512) to 1034 364, turns it 90 degrees; Ctrl+Z takes it back.
         [Fact]
@@ -123,9 +134,9 @@ namespace Vision.Tests
             Assert.True(System.Math.Abs((angle + 540) % 360 - 180) < 1, angle.ToString());
         }
 
-        // 5. Ctrl+C and Ctrl+V copy A (two arrows), Ctrl+X and Ctrl+V move B (50 to the right and down in the canvas), Delete
-        // deletes it; Ctrl+Z brings it back (saved as undo.fsv), Ctrl+Y deletes it again. The canvas (clicked above the
-        // shapes) copied and pasted: a second canvas with the two arrows, saved.
+        // 5. Ctrl+C and Ctrl+V copy A (two arrows, the copy 50 to the right and down in the canvas), Ctrl+X and Ctrl+V move B
+        // (as far), Delete deletes it; Ctrl+Z brings it back (saved as undo.fsv), Ctrl+Y deletes it again. The canvas
+        // (clicked above the shapes) copied and pasted: a second canvas with the two arrows, saved.
         [Fact]
         public void ClipboardAndDeleteAreUndoneAndRedone()
         {
@@ -143,6 +154,7 @@ namespace Vision.Tests
             Assert.Equal(new[] { "SvgShape_Circle", "SvgShape_DoubleArrowHorizontal", "SvgShape_DoubleArrowHorizontal" }, shapes.Select(s => s.svgModule.Type).OrderBy(t => t));
             float pixel = 2 * 0.94f * UnityEngine.Mathf.Tan(30 * UnityEngine.Mathf.Deg2Rad) / 1024;
             Assert.True(UnityEngine.Vector3.Distance(new UnityEngine.Vector3(440 * pixel + 0.05f, -0.05f, 0.94f), shapes.Single(s => s.svgModule.Type == "SvgShape_Circle").location.Position) < 0.005f, log);
+            Assert.Contains(shapes, s => UnityEngine.Vector3.Distance(new UnityEngine.Vector3(-460 * pixel + 0.05f, -0.05f, 0.94f), s.location.Position) < 0.005f);
             Assert.Equal(new[] { "SvgShape_DoubleArrowHorizontal", "SvgShape_DoubleArrowHorizontal" }, ProjectTests.ReadProject(redone).Data.Single().Shapes.Select(s => s.svgModule.Type));
         }
         // 6. The layer buttons reorder the selection among the canvas' items (A, B, C): A to the top (B C A), C one up
