@@ -72,6 +72,7 @@ public class CharacterListPresetContainer : MonoBehaviour,IPointerEnterHandler,I
     internal void DrawData(CharacterDataObject charData)
     {
         var list = charData.CharacterSelections;
+        ds.ClearAlreadyDisplay();
 
         for (int i = 0; i < list.Length; i++)
         {
