@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Text.RegularExpressions;
 using Ionic.Zip;
 using Xunit;
 
@@ -26,16 +27,17 @@ namespace Vision.Tests
 
         // A skybox (the skybox tab's list, SkyboxPreviewPanel) and a ground (GroundSelectTable) chosen from the vendor's
         // lists are downloaded, loaded as asset bundles and kept in .fsv~, which Ctrl+S packs into the project. Opened
-        // again, both are loaded from the project; the lists' "clear" removes them, and the project saved then holds none.
+        // again, both are loaded from the project; the lists' "clear" removes them, and the project saved then holds none. The
+        // skybox's material shows on the main camera's Skybox, chosen or restored, and none once cleared.
         // (The project is opened once the home page has its templates: a page arriving after it is left stops the
         // downloads of lists for good, see DownloadHelper.JsonDownloader.)
         [Fact]
         public void GroundAndSkyboxAreChosenSavedRestoredAndCleared()
         {
             string path = ProjectTests.WriteProject("environment.fsv");
-            foreach (var actions in new[] { "click toggle[3]|click SkyboxInfoItem|click GroundSelect|click GroundPreviewItem", "click GroundSelect|click ClearGround|click ClearSkybox" })
+            foreach (var actions in new[] { "click toggle[3]|click SkyboxInfoItem|click GroundSelect|click GroundPreviewItem", "text Main Camera\nclick GroundSelect|click ClearGround|click ClearSkybox" })
             {
-                var steps = new System.Collections.Generic.Queue<string>((actions + "|keys LeftControl+S").Split('|'));
+                var steps = new System.Collections.Generic.Queue<string>((actions + "|text Main Camera\nkeys LeftControl+S").Split('|'));
                 var written = File.GetLastWriteTimeUtc(path);
                 bool started = false;
                 var (_, log) = StartTests.RunPlayer("mode=high", line =>
@@ -51,6 +53,8 @@ namespace Vision.Tests
                 Assert.DoesNotContain("Unable to open archive file", log);
                 bool cleared = actions.Contains("Clear");
                 Assert.True(Same(cleared ? null : "grass_ground", Entry(path, "____ground")) && Same(cleared ? null : "sunny_sky", Entry(path, "____skybox")), log);
+                var skybox = Regex.Matches(log, @"\[Player\] text Main Camera: (.*)").Cast<Match>().Select(m => m.Groups[1].Value.Trim()).ToList();
+                Assert.Equal(cleared ? new[] { "sunny_sky", "" } : new[] { "sunny_sky" }, skybox); // chosen, or restored, then cleared
             }
         }
     }

@@ -23,7 +23,7 @@
 // see stubs/FileBrowser); "answer BUTTON" is the button (Yes, No, Cancel, OK...) that the user presses in the next
 // message box (else its default); "type TEXT" types TEXT into the field that has the focus ("\n" in it: Return);
 // "text NAME" prints what the text named NAME shows (or showed last, if hidden since), or the animations that the model named
-// NAME plays; "find NAME" prints the paths of the objects whose path ends with /NAME, "(hidden)" after an inactive one.
+// NAME plays, or the material of the skybox of the camera named NAME; "find NAME" prints the paths of the objects whose path ends with /NAME, "(hidden)" after an inactive one.
 // "rclick NAME X Y" moves the pointer to X Y, where the object named NAME (a right-click area) takes a click of the right button;
 // "where NAME" prints where the objects whose path ends with /NAME are and their heading.
 // It runs in the program's working folder (the one holding Managed/); when started elsewhere it moves to its own folder.
@@ -153,7 +153,7 @@ namespace Player
             ["MonoVisionSVG"] = new[] { typeof(UnityEngine.UI.RawImage) },
             ["MonoVisionVideo"] = new[] { typeof(UnityEngine.UI.RawImage) },
             ["MonoVisionText"] = new[] { typeof(TMPro.TMP_InputFieldCustom) },
-            ["CameraView"] = new[] { typeof(Camera), Type.GetType("EditorMainCameraScreenShot, Assembly-CSharp", true), Type.GetType("CameraRoamMode, Assembly-CSharp", true) }, ["VisionCameraDirector"] = new[] { typeof(Camera) }, ["CameraDisplayerBridge"] = new[] { typeof(UnityEngine.UI.RawImage) },
+            ["CameraView"] = new[] { typeof(Camera), typeof(Skybox), Type.GetType("EditorMainCameraScreenShot, Assembly-CSharp", true), Type.GetType("CameraRoamMode, Assembly-CSharp", true) }, ["VisionCameraDirector"] = new[] { typeof(Camera) }, ["CameraDisplayerBridge"] = new[] { typeof(UnityEngine.UI.RawImage) },
             ["EditorPreview.director"] = new[] { typeof(Camera) }, // the preview's camera
             ["SkyboxInfoItem"] = new[] { typeof(UnityEngine.UI.Image) }, ["GroundPreviewItem"] = new[] { typeof(UnityEngine.UI.Image) }, ["UIButton"] = new[] { typeof(UnityEngine.UI.Image) }, ["Vision2DEditorRaycaster"] = new[] { typeof(Canvas), typeof(UnityEngine.UI.GraphicRaycaster) },
             ["ButtonColor"] = new[] { typeof(UnityEngine.UI.Text) },
@@ -702,6 +702,8 @@ namespace Player
                         Console.WriteLine($"[Player] text {arg}: {text.text}");
                     foreach (var model in UnityEngine.Object.FindObjectsOfType<Animation>().Where(a => Named(a, arg))) // a model: the animations it plays
                         Console.WriteLine($"[Player] text {arg}: " + string.Join(",", model.Cast<AnimationState>().Where(a => a.enabled).Select(a => a.name)));
+                    foreach (var sky in UnityEngine.Object.FindObjectsOfType<Skybox>().Where(s => Named(s, arg))) // a camera: its skybox's material
+                        Console.WriteLine($"[Player] text {arg}: " + (sky.material ? sky.material.name : ""));
                     break;
             }
         }
