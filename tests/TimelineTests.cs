@@ -49,11 +49,13 @@ namespace Vision.Tests
             Assert.Equal("vision-timeline-test.srt", subtitle.name);
         }
 
-        // From the start: in the movie director (scene 5), once a character is imported, a right click on its channel at 2 s
+        // From the start: in the movie director (scene 5), once a character is imported, the mouse wheel zooms the camera towards
+        // it (no window is open: the scene holds them closed until opened); a right click on its channel at 2 s
         // opens the channel's menu (the popup menu, showing that time), whose "再当前时间出现" sets the character's entry there;
         // the animation menu at 7 s inserts an animation picked in the animations window, whose key's menu opens the clip's
         // properties window, which sets its length; the path menu at 2.5 s inserts a move path whose points are clicked on the
-        // ground and which a long right press ends; the camera row's menu keys the camera at the start and, once the user
+        // ground and which a long right press ends; a click on the timeline's ruler at 3 s poses the character there (through
+        // the EventSystem: the ruler's ClickGraphic calls TimelineManagerGUI.Renavigate); the camera row's menu keys the camera at the start and, once the user
         // has turned it, a move at 4 s;
         // the timeline's Play plays (its time text runs; the character is out before its entry), Pause holds the time and Stop goes
         // back to 0; played again past the path, the character has walked it and the camera has moved to its second key.
@@ -61,17 +63,19 @@ namespace Vision.Tests
         public void TimelinePlaysPausesAndStopsAndTheChannelMenusSetTheEntryAnimationPathAndCameraFromTheStart()
         {
             string Repeat(string action, int n) => string.Concat(Enumerable.Repeat(action + "\n", n));
-            string where = null;
+            string where = null, seek = null;
             var (_, log) = StartTests.RunPlayer("mode=high", line =>
                 line.Contains("[Player] scene 1 (HomePage) loaded") ? HomePageTests.Later("click MovieDirecter") :
-                line.Contains("[Player] scene 5 (MovieDirector) loaded") ? HomePageTests.Later("click Characters\nclick 背包/btn\nclick Import\n" +
+                line.Contains("[Player] scene 5 (MovieDirector) loaded") ? HomePageTests.Later("click Characters\nclick 背包/btn\nclick Import\nwheel 960 700 1\n" + Repeat("text none", 30) + "where Main Camera\n" +
                     "rclick PathArea 452 100\ntext txtField\nclick 再当前时间出现\n" +
                     "rclick AnimationArea 952 100\nclick 插入动画\nclick wave\ntext txt\nrclick MotionArea 0 0\nclick 调整时间长度\nclick lengthField\ntype 3\nclick characterAnimationClipPropertiesEditWindow/ok\n" +
                     "rclick MotionArea 0 0\nclick 调整时间长度\ntext lengthField/Text\nclick characterAnimationClipPropertiesEditWindow/cancel\n" +
                     "rclick PathArea 502 100\nclick 插入移动线路\n" + Repeat("text none", 60) + "mouse 960 200\ntext none\ntext none\nmouse 1160 200\ntext none\ntext none\n" + Repeat("keys Mouse1", 200) +
+                    "mouse 550 10\ntext none\ntext none\nwhere 3D/character(Clone)\nclick Stop\n" +
                     "rclick CameraArea 252 100\nclick 设置当前位置为初始位置\ndrag 960 600 1060 600 Mouse1+LeftAlt\n" + Repeat("text none", 8) + "where Main Camera\nrclick CameraArea 652 100\nclick 从上一节点运镜到此处\ntext txt\nclick Play\nwhere Main Camera\n" + Repeat("text timeDetailText", 20) + "find 3D/character(Clone)\nclick Pause\n" + Repeat("text timeDetailText", 3) + "click Stop\n" + Repeat("text timeDetailText", 2) +
                     "click Play\nwhere 3D/character(Clone)") :
-                line.StartsWith("[Player] 3D/character(Clone) at") ? (line.EndsWith("heading 90") && line == where ? "where Main Camera\nclick END" : (where = line) != null ? "where 3D/character(Clone)" : null) : null, // played until it stops on its path
+                line.StartsWith("[Player] 3D/character(Clone) at") ? (seek == null && (seek = line) != null ? null : // first the pose at the ruler's seek, then played until it stops on its path
+                    line.EndsWith("heading 90") && line == where ? "where Main Camera\nclick END" : (where = line) != null ? "where 3D/character(Clone)" : null) : null,
                 done: all => all.Contains("no button to click: END"));
 
             var times = Regex.Matches(log, @"text timeDetailText: 时间 (\S+) / 00:01:45:00").Cast<Match>().Select(m => m.Groups[1].Value).ToList();
@@ -85,16 +89,18 @@ namespace Vision.Tests
             Assert.Contains("[Player] text txt: wave", log); // the animation inserted from the animation menu's window: its key on the channel
             Assert.Contains("[Player] text lengthField/Text: 3.00", log); // its length, as set in the clip's properties window
             Assert.Contains("[Player] text txt: 运镜", log); // the camera's move key at 4 s
-            Assert.Contains("[Player] text txt: 移动路劲:3.65米", log); // the move path: from the character (at 0,0,0) to the ground's points clicked (0,-1,2.84), (0.64,-1,2.84)
+            Assert.Contains("[Player] text txt: 移动路劲:7.02米", log); // the move path: from the character (at 0,0,0) to the ground's points clicked (0,0,-6.44), (0.58,0,-6.44)
+            Assert.Equal("[Player] 3D/character(Clone) at (0.00, 0.00, -1.00), heading 180", seek); // the ruler's 3 s: entered at 2 s, 1 m along its path's first leg (from 2.5 s at 2 m/s)
             var camera = Regex.Matches(log, @"\[Player\] Main Camera at .*").Cast<Match>().Select(m => m.Value).ToList();
-            Assert.Equal(3, camera.Count);
-            Assert.DoesNotMatch("heading 0$", camera[0]); // turned by the user (Alt and the right button) after the first key, keyed at 4 s
-            Assert.InRange(int.Parse(camera[1].Substring(camera[1].LastIndexOf(' '))), 0, 9); // playing from 0: at the first key, turning towards the second
-            Assert.Equal(camera[0], camera[2]); // played past 4 s: moved to the second key
-            Assert.Matches(@"at \(0\.(5\d|6[0-4]), -1\.00, 2\.84\), heading 90$", where); // played past the path's end (4.3 s at 2 m/s), the character stands at its last point (less its last frame's step), heading along its last leg
+            Assert.Equal(4, camera.Count);
+            Assert.Matches(@"at \(0\.00, 0\.9\d, -9\.0\d\), heading 0$", camera[0]); // a notch of the wheel: a tenth of the way from (0,1,-10) to the character
+            Assert.DoesNotMatch("heading 0$", camera[1]); // turned by the user (Alt and the right button) after the first key, keyed at 4 s
+            Assert.InRange(int.Parse(camera[2].Substring(camera[2].LastIndexOf(' '))), 0, 9); // playing from 0: at the first key, turning towards the second
+            Assert.Equal(camera[1], camera[3]); // played past 4 s: moved to the second key
+            Assert.Matches(@"at \(0\.5\d, 0\.00, -6\.44\), heading 90$", where); // played past the path's end (6 s at 2 m/s), the character stands at its last point (less its last frame's step), heading along its last leg
         }
 
-        // A click on the ruler seeks (the scene's ruler takes the pointer, which the Player's named clicks do not reach): the
+        // A click on the ruler seeks (from the start, the pose it gives: TimelinePlaysPausesAndStops...FromTheStart): the
         // frame event fires and the GUI's text shows the time.
         [Fact]
         public void RulerClickSeeksAndTheGuiShowsTheTime()

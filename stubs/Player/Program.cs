@@ -140,6 +140,12 @@ namespace Player
             ["TimelineGUI_Camera_Chanel"] = "CameraArea=Ev__ShowMenu", // the camera's channel: its key menu
         };
 
+        /// <summary>Fields (Script.field) whose object's OnClicked (its ClickGraphic's, Beside) the scene wires to a method of the script that takes the button (a dynamic int).</summary>
+        static readonly Dictionary<string, string> OnClicked = new Dictionary<string, string>
+        {
+            ["TimelineManagerGUI.ProviderRoot"] = "Renavigate", // a click on the timeline's ruler seeks there
+        };
+
         /// <summary>The components that an object or placeholder of a script (or of a field, Script.field) carries beside it, as the scene's objects do.</summary>
         static readonly Dictionary<string, Type[]> Beside = new Dictionary<string, Type[]>
         {
@@ -169,13 +175,14 @@ namespace Player
             ["HierarchyItem3D"] = new[] { typeof(UnityEngine.UI.Image) }, // a row of the 3D object list: its background marks the selection
             ["ColorBlockItem.btn"] = new[] { typeof(UnityEngine.UI.Image) }, // a used colour's swatch
             ["MonoVisionCanvas"] = new[] { typeof(UnityEngine.UI.Image) }, ["Vision2DEditorDisplayer"] = new[] { typeof(CanvasGroup) }, ["VisionOperateTagreporter"] = new[] { typeof(UnityEngine.UI.Image) },
+            ["VAEditor.GUI"] = new[] { typeof(Canvas), typeof(UnityEngine.UI.GraphicRaycaster) }, ["TimelineManagerGUI.ProviderRoot"] = new[] { typeof(UnityEngine.UI.Image), Type.GetType("ClickGraphic, Assembly-CSharp", true) }, // the timeline's GUI and its ruler, which takes clicks
         };
 
         /// <summary>
         /// How the scenes lay out an object or placeholder of a script (or of a field, Script.field): "world" (its canvas is
         /// in world space, seen by the main camera), "size=W,H", "scale=S", "at=X,Y,Z" (its position), "in=FIELD" (placed under the object of that
-        /// field of the same script), "corner=X,Y" (anchored at that corner of its parent), "under=Object/field" (once the
-        /// scene is filled: placed on the object of that field of that scene object).
+        /// field of the same script), "corner=X,Y" (anchored at that corner of its parent), "pivot=X,Y", "under=Object/field" (once the
+        /// scene is filled: placed on the object of that field of that scene object), "closed" (inactive until the program opens it).
         /// </summary>
         static readonly Dictionary<string, string> Rects = new Dictionary<string, string>
         {
@@ -187,7 +194,10 @@ namespace Player
             ["VisionOperateTagreporter@RotateHandle"] = "size=20,20 under=Vision2DEditorDisplayer/sbL",
             ["CharacterImportWindow.CharacterPreview"] = "size=256,256", // the character's thumbnail
             ["HierarchyItem3D"] = "size=200,20", // a row of the 3D object list
-            ["BoxCollider@Ground"] = "scale=100 at=0,-51,0", // the movie director's ground: its top 1 m below the camera
+            ["BoxCollider@Ground"] = "scale=100 at=0,-50,0", // the movie director's ground: its top at y = 0, where characters are placed
+            ["Camera@Main Camera"] = "at=0,1,-10", // the movie director's camera, where a new scene's is: above the ground, facing the origin
+            ["CharacterImportWindow"] = "closed", ["VAEditor.characterAnimationClipPropertiesEditWindow"] = "closed", // the movie director's windows
+            ["TimelineManagerGUI.ProviderRoot"] = "corner=0,0 pivot=0,0 size=0,20", // the timeline's ruler: along the bottom of its GUI
         };
 
         /// <summary>The child objects (by their component) that an object or placeholder of a script holds, as the scene's objects do; a field of the script of that type points to it.</summary>
@@ -304,7 +314,7 @@ namespace Player
             foreach (var target in objects.Take(count))
                 Lay(target.GetType().Name + (Rects.ContainsKey(target.GetType().Name + "@" + target.name) ? "@" + target.name : ""), target.gameObject, objects);
             for (int i = 0; i < count; i++)
-                objects[i].gameObject.SetActive(true);
+                objects[i].gameObject.SetActive(!(Rects.TryGetValue(objects[i].GetType().Name, out var spec) && spec.Contains("closed")));
             foreach (var call in OnClick)
                 if (objects.Take(count).FirstOrDefault(o => o.GetType().Name == call.Value.Split('.')[0]) is Component target)
                 {
@@ -400,6 +410,8 @@ namespace Player
                     case "at": var at = pair[1].Split(',').Select(float.Parse).ToArray(); rt.localPosition = new Vector3(at[0], at[1], at[2]); break;
                     case "in": rt.SetParent(((Component)owner.GetType().GetField(pair[1], Everything).GetValue(owner)).transform, false); break;
                     case "corner": rt.anchorMin = rt.anchorMax = xy(); rt.anchoredPosition = Vector2.zero; break;
+                    case "pivot": rt.pivot = xy(); break;
+                    case "closed": go.SetActive(false); break;
                     case "under" when owner is List<Component> scene:
                         rt.SetParent(scene.First(c => c.name == pair[1].Split('/')[0]).transform.Find(pair[1].Split('/')[1]), false);
                         rt.anchoredPosition = Vector2.zero;
@@ -448,6 +460,11 @@ namespace Player
                         var go = Placeholder(type, f.Name, parent);
                         if (Beside.TryGetValue(t.Name + "." + f.Name, out var beside))
                             foreach (var b in beside) go.AddComponent(b);
+                        if (OnClicked.TryGetValue(t.Name + "." + f.Name, out var clicked))
+                        {
+                            var call = go.AddComponent<PersistentCall>();
+                            (call.target, call.script, call.method, call.argument) = (((Component)target).gameObject, t.Name, clicked, "");
+                        }
                         if (Under.TryGetValue(t.Name + "." + f.Name, out var under))
                         {
                             go.name = under.Split('>')[0];
@@ -734,6 +751,7 @@ namespace Player
     /// <summary>
     /// A persistent listener as a prefab file holds it (OnRightClick): the OnClicked event of this object's RightClickGraphic
     /// calls the method of the target's script (with its int argument, if any); Instantiate copies it with the copy's target.
+    /// A ClickGraphic's OnClicked (OnClicked, a scene's) passes on its button.
     /// </summary>
     class PersistentCall : MonoBehaviour
     {
@@ -742,10 +760,14 @@ namespace Player
 
         void Awake()
         {
-            var graphic = GetComponent(Type.GetType("RightClickGraphic, Assembly-CSharp", true));
+            var graphic = GetComponents<MonoBehaviour>().First(c => c.GetType().GetField("OnClicked") != null); // a RightClickGraphic or a ClickGraphic
             var owner = target.GetComponent(Type.GetType(script + ", Assembly-CSharp", true));
             var call = owner.GetType().GetMethod(method);
-            ((UnityEngine.Events.UnityEvent)graphic.GetType().GetField("OnClicked").GetValue(graphic)).AddListener(() => call.Invoke(owner, argument.Length > 0 ? new object[] { int.Parse(argument) } : null));
+            var clicked = graphic.GetType().GetField("OnClicked").GetValue(graphic);
+            if (clicked is UnityEngine.Events.UnityEvent<int> withButton) // a ClickGraphic's: the button goes on to the method
+                withButton.AddListener(button => call.Invoke(owner, new object[] { button }));
+            else
+                ((UnityEngine.Events.UnityEvent)clicked).AddListener(() => call.Invoke(owner, argument.Length > 0 ? new object[] { int.Parse(argument) } : null));
         }
     }
 }
