@@ -42,7 +42,7 @@ namespace Vision.Tests
         }
 
         // 2. A template whose file is gone from the server: its download shows in the download list, fails, is reported,
-        // and nothing is opened or kept.
+        // and nothing is opened, kept or listed among the recently used templates (issue 22).
         [Fact]
         public void FailedDownloadIsReportedAndOpensNothing()
         {
@@ -57,6 +57,7 @@ namespace Vision.Tests
             Assert.DoesNotContain("no button to click", log);
             Assert.DoesNotContain("scene 2 (Editor) loaded", log);
             Assert.False(File.Exists(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Download", "_template", "gone.fsv")));
+            Assert.DoesNotContain(objectDao.Database.GetOpenTemlate(), t => t.url == template); // not among the recently used templates
         }
 
         // 3. Help menu: "online help" opens the help page in the browser; "check for updates" asks the vendor and opens the

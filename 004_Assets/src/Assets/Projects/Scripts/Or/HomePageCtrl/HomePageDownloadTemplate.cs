@@ -178,6 +178,7 @@ public class HomePageDownloadTemplate : MonoBehaviour
             if (downloadFile.Exists)
             {
                 HomePageOpenTemplate.OpenProject(downloadFile.FullName, false);
+                SaveOpentemlateHistory();
             }
             else
             {
@@ -188,7 +189,6 @@ public class HomePageDownloadTemplate : MonoBehaviour
         {
             MessageBox.ShowTopMost($"项目无法被实例化，请将错误反馈给开发者；\n error-03: currrent download project is empty.please check");
         }
-        SaveOpentemlateHistory();
     }
 
     private void SaveOpentemlateHistory()
