@@ -61,15 +61,17 @@ namespace Vision.Tests
         }
 
         // 3. Help menu: "online help" opens the help page in the browser; "check for updates" asks the vendor and opens the
-        // upgrade window (its buttons become clickable) with the newer version it serves.
+        // upgrade window (its buttons become clickable) with the newer version it serves. The QQ group entry, clicked under
+        // the pointer, opens the group's page.
         [Fact]
         public void HelpMenuOpensHelpAndChecksForUpdates()
         {
             int checks = 0;
             var (_, log) = StartTests.RunPlayer("mode=high", line =>
-                line.Contains("GET http://www.vendor.example/client/resource/fsvs-template2?") ? "click Cancel\nclick helpButton\nclick 在线帮助/btn\nclick helpButton\nclick 检查更新/btn" :
+                line.Contains("GET http://www.vendor.example/client/resource/fsvs-template2?") ? "click Cancel\nclick JoinQQGroupChatItem\nclick helpButton\nclick 在线帮助/btn\nclick helpButton\nclick 检查更新/btn" :
                 line.Contains("GET http://files.vendor.example/vision3d/upgrade/latest-editor") && ++checks == 2 ? Later("click Ignore\nclose") : null);
 
+            Assert.Contains("打开 https://jq.qq.com/?_wv=1027&k=GROUP_KEY_PLACEHOLDER", log);
             Assert.Contains("打开 http://www.help-center.example/help-517.html", log);
             Assert.Equal(2, checks);
             Assert.Contains("[Player] click Ignore", log);

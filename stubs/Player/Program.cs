@@ -50,7 +50,7 @@ namespace Player
         static readonly string[] Scenes = { "Launcher", "HomePage", "Editor", "Previewer", "Loading", "MovieDirector" };
 
         /// <summary>The scenes' objects that the code looks up, each by its script.</summary>
-        static readonly string[][] SceneObjects = { new[] { "ApplicationLauncher", "GlobalCanvas", "UnityEngine.VisionFontSelection>GlobalCanvas", "VisionControlBoxGlobal>GlobalCanvas", "VisionControlBox>GlobalCanvas", "ControlBoxUserConduct>VisionControlBox", "ButtonColor@LoginLabel>ControlBoxUserConduct" }, new[] { "VisionUpgradeWindow", "EwbManager", "HomePageEventHandler", "MenuGroup", "HomePageCreateProjectOptions", "HomePageOpenTemplate", "LastOpenTemplateListManager", "HomePageDownloadTemplate", "HomePageTemplateDownloadHandler", "EventSystems.EventSystem", "Canvas", "HomePageTitleBar>Canvas" },
+        static readonly string[][] SceneObjects = { new[] { "ApplicationLauncher", "GlobalCanvas", "UnityEngine.VisionFontSelection>GlobalCanvas", "VisionControlBoxGlobal>GlobalCanvas", "VisionControlBox>GlobalCanvas", "ControlBoxUserConduct>VisionControlBox", "ButtonColor@LoginLabel>ControlBoxUserConduct" }, new[] { "VisionUpgradeWindow", "EwbManager", "HomePageEventHandler", "MenuGroup", "HomePageCreateProjectOptions", "HomePageOpenTemplate", "LastOpenTemplateListManager", "HomePageDownloadTemplate", "HomePageTemplateDownloadHandler", "EventSystems.EventSystem", "Canvas", "HomePageTitleBar>Canvas", "JoinQQGroupChatItem" },
             new[] { "EventSystems.EventSystem", "CameraView@Main Camera#MainCamera", "Vision2DEditorRaycaster@2D#2d", "Transform@3D#3d", "TextPropertiesPanel", "VisionEditorPanel", "VisionAnimationSystem", "EditorMenuTools", "UnityEngine.GroupPlayControl", "Evravel.ColorPicker",
                 "PrefabAndPropertiesPanelController", "LocalImageCollectionsPanel", "TextPrefabsPanel", "EnviournmentSetting", "SkyboxPreviewPanel", "ImagePropertiesPanel", "MultipleTextPropertiesPanel", "MixedPropertiesPanel", "EditorPanelManager", "MainSettingPanel", "EditorPreview", "CanvasSettingPanel", "UserCustomLogoPanel", "SVGShapePanel", "SVGShapePropertiesPanel", "MutiMediaInsertPannel", "VideoPropertiesPanel", "DragDropDisplay", "SelectionRectangle", "Canvas@AnimationCanvas", "AnimationSettingPanel>AnimationCanvas", "AnimateEnumPanel", "AnimatePropertiesPanel",
                 "AnimationSettingExtent>AnimationSettingPanel", "CanvasSwitchAnimationSettingPanel>AnimationSettingPanel", "EditorSystem",
@@ -159,7 +159,7 @@ namespace Player
             ["ButtonColor"] = new[] { typeof(UnityEngine.UI.Text) },
             ["EventSystem"] = new[] { typeof(UnityEngine.EventSystems.StandaloneInputModule) },
             ["Canvas"] = new[] { typeof(UnityEngine.UI.GraphicRaycaster) },
-            ["HomePageTitleBar"] = new[] { typeof(UnityEngine.UI.Image) },
+            ["HomePageTitleBar"] = new[] { typeof(UnityEngine.UI.Image) }, ["JoinQQGroupChatItem"] = new[] { typeof(UnityEngine.UI.Image) }, // the QQ group entry
             ["CustomLogoEdit"] = new[] { typeof(UnityEngine.UI.RawImage) },
             ["AnimateEnumPanel"] = new[] { typeof(UnityEngine.UI.ToggleGroup) }, ["AnimateEnumPanel.fan"] = new[] { typeof(UnityEngine.UI.Toggle) }, // the catalogue's tabs
             ["VisionAnimateInfoPreview"] = new[] { typeof(UnityEngine.UI.Image) },

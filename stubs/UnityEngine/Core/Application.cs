@@ -108,8 +108,12 @@ namespace UnityEngine
             get { try { return NetworkInterface.GetIsNetworkAvailable() ? NetworkReachability.ReachableViaLocalAreaNetwork : NetworkReachability.NotReachable; } catch (Exception) { return NetworkReachability.NotReachable; } }
         }
 
-        /// <summary>Recorded for the host (EngineHost.OpenedUrls); nothing is opened.</summary>
-        public static void OpenURL(string url) => EngineHost.s_Urls.Add(url);
+        /// <summary>Recorded for the host (EngineHost.OpenedUrls) and printed, as the other openers do ("打开 URL"); nothing is opened.</summary>
+        public static void OpenURL(string url)
+        {
+            EngineHost.s_Urls.Add(url);
+            Debug.Log("打开 " + url);
+        }
 
         public static void Quit() => Quit(0);
 
