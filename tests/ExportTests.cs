@@ -27,7 +27,8 @@ namespace Vision.Tests
         static readonly string Folder = Path.Combine(Path.GetTempPath(), "vision-export-tests");
 
         // 1. A video inserted into the project's canvas (with its "play video" animation), the project saved; the output panel's
-        // video window: the path picked in the file dialog loses its illegal characters and gets ".mp4"; the output plays
+        // video window: 60 fps and 1080p, picked, are refused (paid; not signed in: the login page opens, issue 22); the path
+        // picked in the file dialog loses its illegal characters and gets ".mp4"; the output plays
         // the project while capturing at 480p (the unpaid size), mixes the video's audio, from where it played, with the
         // background music, and leaves an .mp4 with video and audio; the progress bar ends at 100%.
         [Fact]
@@ -49,7 +50,7 @@ namespace Vision.Tests
             var (_, log) = StartTests.RunPlayer("mode=high", line =>
                 line.Contains("[Player] scene 1 (HomePage) loaded") ? $"file {path}\nclick OpenExistProject" :
                 line == "0" && ++restored == 1 ? $"click toggle[10]\nclick GroupPlayControl/First\nfile {clip}\nclick insertVideoButton" :
-                line.Contains("[FileBrowser] -> " + clip) ? HomePageTests.Later($"keys LeftControl+S\nclick Output\nfile {Folder}/fi<lm?\nclick VideoOutputConfig/Browser") :
+                line.Contains("[FileBrowser] -> " + clip) ? HomePageTests.Later($"keys LeftControl+S\nclick Output\nclick 60fps/toggle\nclick 1920x1080/toggle\nfile {Folder}/fi<lm?\nclick VideoOutputConfig/Browser") :
                 line.Contains("[FileBrowser] -> " + Folder + "/fi") ? HomePageTests.Later("click OutputVideo") :
                 line == "Video output finished." ? "text processTxt" : null,
                 done: all => all.Contains("[Player] text processTxt:"), seconds: 180);
@@ -57,7 +58,9 @@ namespace Vision.Tests
             Assert.Matches(@"\[MixingAudio\] Temp/\w+\.tmp from 0s, 1(\.\d+)?s, at [1-9]", log); // the video's sound, from where it played
             Assert.Matches(@"\[MixingAudio\] Temp/\w+\.tmp from 0s, \d+(\.\d+)?s, at 0\.0000s", log); // the music, looped over the whole film
             string info = Probe(film);
-            Assert.Matches(@"Stream #0:\d.*: Video: h264.* 854x480", info);
+            Assert.Matches(@"Stream #0:\d.*: Video: h264.* 854x480.* 24 fps", info); // 60 fps and 1080p, picked, were refused (unpaid)
+            Assert.DoesNotContain("no button to click", log);
+            Assert.Contains("GET https://www.vendor.example/account/?app=YOUR_APP_ID -> 200", log); // not signed in: the login page
             Assert.Matches(@"Stream #0:\d.*: Audio:", info);
             Assert.Contains("[Player] text processTxt: 视频合成:100.00%", log);
         }

@@ -117,7 +117,10 @@ namespace Player
                 "itemName=MutiMediaInsertPannel panel=MutiMediaInsertPannel toggle>group", "itemName=VideoPropertiesPanel panel=VideoPropertiesPanel toggle>group" },
             ["VAEditor.StaticTimelines"] = new[] { "TimelineGUI_Camera" }, // the camera's row (an object of the scene, by its name)
             ["TimelinePrefabs.list"] = new[] { "type=timeline_chars Prefab=Timeline/Character PrefabChanel=Timeline/CharacterChannel" }, // the 3D editor's timeline: rows by type
-            ["VideoOutputFramerateConfig.connecters"] = new string[0], ["VideoOutputResolutionConfig.connecters"] = new string[0], ["ExeOutputConfig.Connecters"] = new string[0], // the output windows' choices: their defaults (24 fps, 480p)
+            ["VideoOutputFramerateConfig.connecters"] = new[] { "name=24fps Count=24 toggle>24fps toggle.m_IsOn=True", "name=30fps Count=30 toggle>30fps", "name=60fps Count=60 toggle>60fps" }, // the video output's frame rates and resolutions, each a toggle in its row (24fps/toggle...)
+            ["VideoOutputResolutionConfig.connecters"] = new[] { "name=r_480p resolution=r_480p toggle>480P toggle.m_IsOn=True", "name=r_XGA_HD resolution=r_XGA_HD toggle>1024x768", "name=r_720P resolution=r_720P toggle>1280x720",
+                "name=r_1080P resolution=r_1080P toggle>1920x1080", "name=r_custom resolution=r_custom toggle>custom" },
+            ["ExeOutputConfig.Connecters"] = new string[0], // the .exe output's choices: its default
         };
 
         /// <summary>Buttons of a scene whose onClick the scene wires to a method of one of its objects (persistent listeners, which no code adds): name: "Script.Method" (or "Script.Method(Type.List)": with the first item of that static list).</summary>
@@ -319,8 +322,8 @@ namespace Player
 
         /// <summary>
         /// Fills a serialized array (or list) with the scene's objects of these names, or with elements filled as usual, then set as its specs say ("a.b=value": a field, or a
-        /// field of a field, set to a string or to the object of that name in the scene, under the target or among the prefabs; "a>name": the
-        /// field's object placed under that object).
+        /// field of a field, set to a string, a number, an enum value or to the object of that name in the scene, under the target or among the prefabs; "a>name": the
+        /// field's object placed under that object, or under a new object of that name under the target).
         /// </summary>
         static void SetElements(object target, Transform parent, FieldInfo f, string[] specs, List<Component> scene)
         {
@@ -333,7 +336,7 @@ namespace Player
                     array.Add(scene.First(c => c.name == specs[i]).GetComponent(type));
                     continue;
                 }
-                var element = Activator.CreateInstance(type, true);
+                var element = New(type);
                 Fill(element, parent, 1, scene);
                 foreach (var spec in specs[i].Split(' '))
                 {
@@ -343,16 +346,20 @@ namespace Player
                     foreach (var name in path.Take(path.Length - 1))
                         owner = owner.GetType().GetField(name, Everything).GetValue(owner);
                     var field = owner.GetType().GetField(path.Last(), Everything);
-                    Func<Transform> named = () => scene.FirstOrDefault(c => c.name == pair[1])?.transform ?? parent.Find(pair[1]) ?? Resources.Load<Component>(pair[1]).transform;
+                    Func<Transform> named = () => scene.FirstOrDefault(c => c.name == pair[1])?.transform ?? parent.Find(pair[1]) ?? Resources.Load<Component>(pair[1])?.transform ?? Placeholder(typeof(RectTransform), pair[1], parent).transform; // else a new row of that name
                     if (spec.Contains('>'))
                         ((Component)field.GetValue(owner)).transform.SetParent(named(), false);
                     else
-                        field.SetValue(owner, field.FieldType == typeof(string) ? pair[1] : (object)named().GetComponent(field.FieldType));
+                        field.SetValue(owner, field.FieldType == typeof(string) ? pair[1] : field.FieldType.IsEnum ? Enum.Parse(field.FieldType, pair[1])
+                            : field.FieldType.IsPrimitive ? Convert.ChangeType(pair[1], field.FieldType, System.Globalization.CultureInfo.InvariantCulture) : (object)named().GetComponent(field.FieldType));
                 }
                 array.Add(element);
             }
             f.SetValue(target, f.FieldType.IsArray ? array.GetType().GetMethod("ToArray").Invoke(array, null) : array);
         }
+
+        /// <summary>An instance of a [Serializable] class, as a scene file's loading makes it (its constructor with no parameters, if it has one).</summary>
+        static object New(Type type) => type.GetConstructor(Everything, null, Type.EmptyTypes, null) != null ? Activator.CreateInstance(type, true) : System.Runtime.Serialization.FormatterServices.GetUninitializedObject(type);
 
         /// <summary>A script that keeps a static reference to its one instance (a panel, a window): one object in a scene.</summary>
         static bool IsSingleton(Type type)
@@ -482,8 +489,7 @@ namespace Player
                         f.SetValue(target, Activator.CreateInstance(type));
                     else if (depth < 3 && type.IsClass && type.IsSerializable && !type.IsAbstract && typeof(UnityEngine.Object).IsAssignableFrom(type) == false && type != typeof(string) && !type.IsArray && !type.IsGenericType)
                     {
-                        value = value ?? (type.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) != null
-                            ? Activator.CreateInstance(type, true) : System.Runtime.Serialization.FormatterServices.GetUninitializedObject(type));
+                        value = value ?? New(type);
                         Fill(value, parent, depth + 1, scene);
                         f.SetValue(target, value);
                     }
