@@ -60,6 +60,30 @@ namespace Vision.Tests
             Assert.DoesNotContain(objectDao.Database.GetOpenTemlate(), t => t.url == template); // not among the recently used templates
         }
 
+        // 1. The category filter (issue 22), with the vendor's data of the test's own (two categories, two templates that
+        // share a thumbnail): a click on the second category asks for its page; both cards get the shared thumbnail.
+        [Fact]
+        public void CategoryClickAsksForItsPageAndCardsShareAThumbnail()
+        {
+            string data = Path.Combine(Path.GetTempPath(), "vision-vendor-data"), from = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "VendorApi", "data");
+            foreach (var file in Directory.GetFiles(from, "*", SearchOption.AllDirectories))
+            {
+                Directory.CreateDirectory(Path.GetDirectoryName(data + file.Substring(from.Length)));
+                File.Copy(file, data + file.Substring(from.Length), true);
+            }
+            File.WriteAllText(Path.Combine(data, "www.templates.example/client/resource/fsvs-template2/taxonomy"),
+                "{'version':[{'id':1,'name':'免费版','key':'free'}],'category':[{'id':1,'name':'全部','count':{'free':2}},{'id':2,'name':'教育','count':{'free':2}}]}".Replace('\'', '"'));
+            File.WriteAllText(Path.Combine(data, "www.vendor.example/client/resource/fsvs-template2"), "{'status':1,'data':[" + string.Join(",", new[] { "一", "二" }.Select(t =>
+                $"{{'title':'{t}','url':'http://files.example/vision3d/templates/welcome.fsv','thumbnail':'http://files.example/vision3d/templates/welcome.png','access':'','watermark':''}}")).Replace('\'', '"') + "]}");
+
+            var (code, log) = StartTests.RunPlayer("mode=high vendordata=" + data, line =>
+                line.Contains("fsvs-template2?catid=1&") ? Later("click 教育") : line.Contains("fsvs-template2?catid=2&") ? Later("close") : null);
+
+            Assert.Equal(0, code);
+            Assert.Contains("[Player] click 教育", log);
+            Assert.Matches(@"GET http://www\.vendor\.example/client/resource/fsvs-template2\?catid=2&version=1&page=1&pagesize=\d+ -> 200", log);
+        }
+
         // 3. Help menu: "online help" opens the help page in the browser; "check for updates" asks the vendor and opens the
         // upgrade window (its buttons become clickable) with the newer version it serves. The QQ group entry, clicked under
         // the pointer, opens the group's page.

@@ -4,7 +4,8 @@
 // passes its command line on to the program (Environment.GetCommandLineArgs, e.g. `mode=high`), loads scene 0 and runs
 // the frame loop in real time, paced to Application.targetFrameRate, until the program quits; then it ends with the
 // program's exit code (Application.Quit). The engine's screen follows the window that the program sizes through user32.
-// Host-only parts: `frames=N` (or the environment variable VISION_PLAYER_FRAMES) ends the run after N frames. Lines on
+// Host-only parts: `frames=N` (or the environment variable VISION_PLAYER_FRAMES) ends the run after N frames; `vendordata=DIR`
+// gives the vendor's servers' stand-in that data folder. Lines on
 // standard input are the user's actions on the window, one at the start of each frame: "close" closes the window
 // (Unity then asks the program, as Application.Quit does); "click NAME" clicks the active, interactable button (or toggle) whose
 // object is named NAME (or whose path ends with /NAME; NAME[N]: the N-th of several, from 0; else whose text shows NAME), else presses the object of
@@ -204,6 +205,7 @@ namespace Player
         /// <summary>Fields (Script.field) whose object lies under the object of another field of the script, with its name in the scene: "name>field".</summary>
         static readonly Dictionary<string, string> Under = new[] { "TextPropertiesPanel", "MultipleTextPropertiesPanel" }.SelectMany(panel => new[] { "bold", "italic", "underline", "alignLeft", "alignCenter", "alignRight" }
             .Select(toggle => ($"{panel}.{toggle}", (toggle == "italic" ? "italics" : toggle) + (toggle.StartsWith("align") ? ">m_AlignStyle" : ">m_FontStyle")))) // the style and alignment groups' toggles
+            .Concat(new[] { ("VisionProjectListFilter.togglePrefabA", "togglePrefabA>filterA"), ("VisionProjectListFilter.togglePrefabB", "togglePrefabB>filterB") }) // the home page's version and category toggles, in their groups
             .ToDictionary(e => e.Item1, e => e.Item2);
 
         static readonly System.Collections.Concurrent.ConcurrentQueue<string> userActions = new System.Collections.Concurrent.ConcurrentQueue<string>();
@@ -505,7 +507,8 @@ namespace Player
             // the asset bundles that it serves (skyboxes, grounds): each holds one material, named after its file
             foreach (var file in Directory.GetFiles(Path.Combine("VendorApi", "data", "files.example", "vision3d", "materials")))
                 EngineHost.RegisterAssetBundle(file, new Dictionary<string, UnityEngine.Object> { [Path.GetFileName(file) + ".mat"] = new Material(Shader.Find("Standard")) { name = Path.GetFileName(file) } });
-            var server = Process.Start(new ProcessStartInfo(exe, "--port 0 --attached") { UseShellExecute = false, RedirectStandardInput = true, RedirectStandardOutput = true });
+            string data = Environment.GetCommandLineArgs().FirstOrDefault(a => a.StartsWith("vendordata=")); // vendordata=DIR: the servers' data from DIR
+            var server = Process.Start(new ProcessStartInfo(exe, "--port 0 --attached" + (data == null ? "" : $" --data \"{data.Substring(11)}\"")) { UseShellExecute = false, RedirectStandardInput = true, RedirectStandardOutput = true });
             string line;
             while ((line = server.StandardOutput.ReadLine()) != null)
             {
