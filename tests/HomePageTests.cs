@@ -82,6 +82,7 @@ namespace Vision.Tests
             Assert.Equal(0, code);
             Assert.Contains("[Player] click 教育", log);
             Assert.Matches(@"GET http://www\.vendor\.example/client/resource/fsvs-template2\?catid=2&version=1&page=1&pagesize=\d+ -> 200", log);
+            Assert.DoesNotContain("Exception", log); // the second card's request for the shared thumbnail takes the first one's entry
         }
 
         // 3. Help menu: "online help" opens the help page in the browser; "check for updates" asks the vendor and opens the

@@ -174,7 +174,7 @@ public abstract class AssetLib<T>
         
         yield return RemoteAssetUtil.GetRemoteAssetAsync(url, loger, (Asset ass)=>
         {
-            assetLib.Add(url, ass );
+            if (!assetLib.ContainsKey(url)) assetLib.Add(url, ass );
         });
     }
 
