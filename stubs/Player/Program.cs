@@ -4,7 +4,8 @@
 // passes its command line on to the program (Environment.GetCommandLineArgs, e.g. `mode=high`), loads scene 0 and runs
 // the frame loop in real time, paced to Application.targetFrameRate, until the program quits; then it ends with the
 // program's exit code (Application.Quit). The engine's screen follows the window that the program sizes through user32.
-// Host-only parts: `frames=N` (or the environment variable VISION_PLAYER_FRAMES) ends the run after N frames. Lines on
+// Host-only parts: `frames=N` (or the environment variable VISION_PLAYER_FRAMES) ends the run after N frames; `vendordata=DIR`
+// gives the vendor's servers' stand-in that data folder. Lines on
 // standard input are the user's actions on the window, one at the start of each frame: "close" closes the window
 // (Unity then asks the program, as Application.Quit does); "click NAME" clicks the active, interactable button (or toggle) whose
 // object is named NAME (or whose path ends with /NAME; NAME[N]: the N-th of several, from 0; else whose text shows NAME), else presses the object of
@@ -50,7 +51,7 @@ namespace Player
         static readonly string[] Scenes = { "Launcher", "HomePage", "Editor", "Previewer", "Loading", "MovieDirector" };
 
         /// <summary>The scenes' objects that the code looks up, each by its script.</summary>
-        static readonly string[][] SceneObjects = { new[] { "ApplicationLauncher", "GlobalCanvas", "UnityEngine.VisionFontSelection>GlobalCanvas", "VisionControlBoxGlobal>GlobalCanvas", "VisionControlBox>GlobalCanvas", "ControlBoxUserConduct>VisionControlBox", "ButtonColor@LoginLabel>ControlBoxUserConduct" }, new[] { "VisionUpgradeWindow", "EwbManager", "HomePageEventHandler", "MenuGroup", "HomePageCreateProjectOptions", "HomePageOpenTemplate", "LastOpenTemplateListManager", "HomePageDownloadTemplate", "HomePageTemplateDownloadHandler", "EventSystems.EventSystem", "Canvas", "HomePageTitleBar>Canvas" },
+        static readonly string[][] SceneObjects = { new[] { "ApplicationLauncher", "GlobalCanvas", "UnityEngine.VisionFontSelection>GlobalCanvas", "VisionControlBoxGlobal>GlobalCanvas", "VisionControlBox>GlobalCanvas", "ControlBoxUserConduct>VisionControlBox", "ButtonColor@LoginLabel>ControlBoxUserConduct" }, new[] { "VisionUpgradeWindow", "EwbManager", "HomePageEventHandler", "MenuGroup", "HomePageCreateProjectOptions", "HomePageOpenTemplate", "LastOpenTemplateListManager", "HomePageDownloadTemplate", "HomePageTemplateDownloadHandler", "EventSystems.EventSystem", "Canvas", "HomePageTitleBar>Canvas", "JoinQQGroupChatItem" },
             new[] { "EventSystems.EventSystem", "CameraView@Main Camera#MainCamera", "Vision2DEditorRaycaster@2D#2d", "Transform@3D#3d", "TextPropertiesPanel", "VisionEditorPanel", "VisionAnimationSystem", "EditorMenuTools", "UnityEngine.GroupPlayControl", "Evravel.ColorPicker",
                 "PrefabAndPropertiesPanelController", "LocalImageCollectionsPanel", "TextPrefabsPanel", "EnviournmentSetting", "SkyboxPreviewPanel", "ImagePropertiesPanel", "MultipleTextPropertiesPanel", "MixedPropertiesPanel", "EditorPanelManager", "MainSettingPanel", "EditorPreview", "CanvasSettingPanel", "UserCustomLogoPanel", "SVGShapePanel", "SVGShapePropertiesPanel", "MutiMediaInsertPannel", "VideoPropertiesPanel", "DragDropDisplay", "SelectionRectangle", "Canvas@AnimationCanvas", "AnimationSettingPanel>AnimationCanvas", "AnimateEnumPanel", "AnimatePropertiesPanel",
                 "AnimationSettingExtent>AnimationSettingPanel", "CanvasSwitchAnimationSettingPanel>AnimationSettingPanel", "EditorSystem",
@@ -118,7 +119,10 @@ namespace Player
                 "itemName=MutiMediaInsertPannel panel=MutiMediaInsertPannel toggle>group", "itemName=VideoPropertiesPanel panel=VideoPropertiesPanel toggle>group" },
             ["VAEditor.StaticTimelines"] = new[] { "TimelineGUI_Camera" }, // the camera's row (an object of the scene, by its name)
             ["TimelinePrefabs.list"] = new[] { "type=timeline_chars Prefab=Timeline/Character PrefabChanel=Timeline/CharacterChannel" }, // the 3D editor's timeline: rows by type
-            ["VideoOutputFramerateConfig.connecters"] = new string[0], ["VideoOutputResolutionConfig.connecters"] = new string[0], ["ExeOutputConfig.Connecters"] = new string[0], // the output windows' choices: their defaults (24 fps, 480p)
+            ["VideoOutputFramerateConfig.connecters"] = new[] { "name=24fps Count=24 toggle>24fps toggle.m_IsOn=True", "name=30fps Count=30 toggle>30fps", "name=60fps Count=60 toggle>60fps" }, // the video output's frame rates and resolutions, each a toggle in its row (24fps/toggle...)
+            ["VideoOutputResolutionConfig.connecters"] = new[] { "name=r_480p resolution=r_480p toggle>480P toggle.m_IsOn=True", "name=r_XGA_HD resolution=r_XGA_HD toggle>1024x768", "name=r_720P resolution=r_720P toggle>1280x720",
+                "name=r_1080P resolution=r_1080P toggle>1920x1080", "name=r_custom resolution=r_custom toggle>custom" },
+            ["ExeOutputConfig.Connecters"] = new string[0], // the .exe output's choices: its default
         };
 
         /// <summary>Buttons of a scene whose onClick the scene wires to a method of one of its objects (persistent listeners, which no code adds): name: "Script.Method" (or "Script.Method(Type.List)": with the first item of that static list).</summary>
@@ -166,7 +170,7 @@ namespace Player
             ["ButtonColor"] = new[] { typeof(UnityEngine.UI.Text) },
             ["EventSystem"] = new[] { typeof(UnityEngine.EventSystems.StandaloneInputModule) },
             ["Canvas"] = new[] { typeof(UnityEngine.UI.GraphicRaycaster) },
-            ["HomePageTitleBar"] = new[] { typeof(UnityEngine.UI.Image) },
+            ["HomePageTitleBar"] = new[] { typeof(UnityEngine.UI.Image) }, ["JoinQQGroupChatItem"] = new[] { typeof(UnityEngine.UI.Image) }, // the QQ group entry
             ["CustomLogoEdit"] = new[] { typeof(UnityEngine.UI.RawImage) },
             ["AnimateEnumPanel"] = new[] { typeof(UnityEngine.UI.ToggleGroup) }, ["AnimateEnumPanel.fan"] = new[] { typeof(UnityEngine.UI.Toggle) }, // the catalogue's tabs
             ["VisionAnimateInfoPreview"] = new[] { typeof(UnityEngine.UI.Image) },
@@ -212,6 +216,7 @@ namespace Player
         /// <summary>Fields (Script.field) whose object lies under the object of another field of the script, with its name in the scene: "name>field".</summary>
         static readonly Dictionary<string, string> Under = new[] { "TextPropertiesPanel", "MultipleTextPropertiesPanel" }.SelectMany(panel => new[] { "bold", "italic", "underline", "alignLeft", "alignCenter", "alignRight" }
             .Select(toggle => ($"{panel}.{toggle}", (toggle == "italic" ? "italics" : toggle) + (toggle.StartsWith("align") ? ">m_AlignStyle" : ">m_FontStyle")))) // the style and alignment groups' toggles
+            .Concat(new[] { ("VisionProjectListFilter.togglePrefabA", "togglePrefabA>filterA"), ("VisionProjectListFilter.togglePrefabB", "togglePrefabB>filterB") }) // the home page's version and category toggles, in their groups
             .ToDictionary(e => e.Item1, e => e.Item2);
 
         static readonly System.Collections.Concurrent.ConcurrentQueue<string> userActions = new System.Collections.Concurrent.ConcurrentQueue<string>();
@@ -330,8 +335,8 @@ namespace Player
 
         /// <summary>
         /// Fills a serialized array (or list) with the scene's objects of these names, or with elements filled as usual, then set as its specs say ("a.b=value": a field, or a
-        /// field of a field, set to a string or to the object of that name in the scene, under the target or among the prefabs; "a>name": the
-        /// field's object placed under that object).
+        /// field of a field, set to a string, a number, an enum value or to the object of that name in the scene, under the target or among the prefabs; "a>name": the
+        /// field's object placed under that object, or under a new object of that name under the target).
         /// </summary>
         static void SetElements(object target, Transform parent, FieldInfo f, string[] specs, List<Component> scene)
         {
@@ -344,7 +349,7 @@ namespace Player
                     array.Add(scene.First(c => c.name == specs[i]).GetComponent(type));
                     continue;
                 }
-                var element = Activator.CreateInstance(type, true);
+                var element = New(type);
                 Fill(element, parent, 1, scene);
                 foreach (var spec in specs[i].Split(' '))
                 {
@@ -354,16 +359,20 @@ namespace Player
                     foreach (var name in path.Take(path.Length - 1))
                         owner = owner.GetType().GetField(name, Everything).GetValue(owner);
                     var field = owner.GetType().GetField(path.Last(), Everything);
-                    Func<Transform> named = () => scene.FirstOrDefault(c => c.name == pair[1])?.transform ?? parent.Find(pair[1]) ?? Resources.Load<Component>(pair[1]).transform;
+                    Func<Transform> named = () => scene.FirstOrDefault(c => c.name == pair[1])?.transform ?? parent.Find(pair[1]) ?? Resources.Load<Component>(pair[1])?.transform ?? Placeholder(typeof(RectTransform), pair[1], parent).transform; // else a new row of that name
                     if (spec.Contains('>'))
                         ((Component)field.GetValue(owner)).transform.SetParent(named(), false);
                     else
-                        field.SetValue(owner, field.FieldType == typeof(string) ? pair[1] : (object)named().GetComponent(field.FieldType));
+                        field.SetValue(owner, field.FieldType == typeof(string) ? pair[1] : field.FieldType.IsEnum ? Enum.Parse(field.FieldType, pair[1])
+                            : field.FieldType.IsPrimitive ? Convert.ChangeType(pair[1], field.FieldType, System.Globalization.CultureInfo.InvariantCulture) : (object)named().GetComponent(field.FieldType));
                 }
                 array.Add(element);
             }
             f.SetValue(target, f.FieldType.IsArray ? array.GetType().GetMethod("ToArray").Invoke(array, null) : array);
         }
+
+        /// <summary>An instance of a [Serializable] class, as a scene file's loading makes it (its constructor with no parameters, if it has one).</summary>
+        static object New(Type type) => type.GetConstructor(Everything, null, Type.EmptyTypes, null) != null ? Activator.CreateInstance(type, true) : System.Runtime.Serialization.FormatterServices.GetUninitializedObject(type);
 
         /// <summary>A script that keeps a static reference to its one instance (a panel, a window): one object in a scene.</summary>
         static bool IsSingleton(Type type)
@@ -500,8 +509,7 @@ namespace Player
                         f.SetValue(target, Activator.CreateInstance(type));
                     else if (depth < 3 && type.IsClass && type.IsSerializable && !type.IsAbstract && typeof(UnityEngine.Object).IsAssignableFrom(type) == false && type != typeof(string) && !type.IsArray && !type.IsGenericType)
                     {
-                        value = value ?? (type.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) != null
-                            ? Activator.CreateInstance(type, true) : System.Runtime.Serialization.FormatterServices.GetUninitializedObject(type));
+                        value = value ?? New(type);
                         Fill(value, parent, depth + 1, scene);
                         f.SetValue(target, value);
                     }
@@ -517,7 +525,8 @@ namespace Player
             // the asset bundles that it serves (skyboxes, grounds): each holds one material, named after its file
             foreach (var file in Directory.GetFiles(Path.Combine("VendorApi", "data", "files.example", "vision3d", "materials")))
                 EngineHost.RegisterAssetBundle(file, new Dictionary<string, UnityEngine.Object> { [Path.GetFileName(file) + ".mat"] = new Material(Shader.Find("Standard")) { name = Path.GetFileName(file) } });
-            var server = Process.Start(new ProcessStartInfo(exe, "--port 0 --attached") { UseShellExecute = false, RedirectStandardInput = true, RedirectStandardOutput = true });
+            string data = Environment.GetCommandLineArgs().FirstOrDefault(a => a.StartsWith("vendordata=")); // vendordata=DIR: the servers' data from DIR
+            var server = Process.Start(new ProcessStartInfo(exe, "--port 0 --attached" + (data == null ? "" : $" --data \"{data.Substring(11)}\"")) { UseShellExecute = false, RedirectStandardInput = true, RedirectStandardOutput = true });
             string line;
             while ((line = server.StandardOutput.ReadLine()) != null)
             {
