@@ -104,6 +104,7 @@ namespace Player
             ["InfinityScrollDragableListBase`1.childSize"] = new Vector2(170, 105), ["InfinityScrollDragableListBase`1.Spacing"] = new Vector2(0, 10), // the canvas list: one column of thumbnails
             ["InfinityScrollDragableListBase`1.LockRow"] = true, ["InfinityScrollDragableListBase`1.Row"] = 1,
             ["UserCustomLogoPanel.AnchorDropDownSet.options"] = Enumerable.Range(0, 9).Select(i => new UnityEngine.UI.Dropdown.OptionData(((TextAnchor)i).ToString())).ToList(), // the nine anchor cells
+            ["SVGShapePropertiesPanel.JoinLineType.options"] = new[] { "miter", "round" }.Select(n => new UnityEngine.UI.Dropdown.OptionData(n)).ToList(), // the shape's join types
             ["IN_NumberBox.step"] = 0.1f, // a number box's ± buttons: their step
         };
 

@@ -56,8 +56,8 @@ public class SVGShapePropertiesPanel : EditorPanel<SVGShapePropertiesPanel>
         FillColor.OnValueChanged.AddListener(FillColorChanged);
         FillAlpha.OnValueChanged.AddListener(FillColorAlphaChanged);
         Control_1.OnValueChanged.AddListener((float value) => { SetSVGControl(1, value); });
-        Control_2.OnValueChanged.AddListener((float value) => { SetSVGControl(1, value); });
-        Control_3.OnValueChanged.AddListener((float value) => { SetSVGControl(1, value); });
+        Control_2.OnValueChanged.AddListener((float value) => { SetSVGControl(2, value); });
+        Control_3.OnValueChanged.AddListener((float value) => { SetSVGControl(3, value); });
         JoinLineType.onValueChanged.AddListener(OnJoinTypeChanged);
        
         OnVisibleChanged.AddListener(OnPanelVisibleChanged);
@@ -126,7 +126,11 @@ public class SVGShapePropertiesPanel : EditorPanel<SVGShapePropertiesPanel>
 
     private void SetSVGControl(int v, float value)
     {
-        if (LockeventChange) return;
+        if (LockeventChange || !SVG) return;
+        var shape = SVG.module.ToSVG(); // the shape's controls (control1..3) are kept in its config
+        shape.GetType().GetField("control" + v)?.SetValue(shape, value);
+        SVG.module.Config = shape.GetConfig();
+        SVG.ReDraw();
     }
 
     private void FillColorAlphaChanged(float arg0)
