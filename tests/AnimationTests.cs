@@ -23,8 +23,9 @@ namespace Vision.Tests
         }
 
         // 1 and 3. The animation panel's "add" opens the catalogue for the selected item (a new text); its second entry
-        // animation (fade in) is added to the item's canvas; the save writes it into the project (animate.ainf), and the
-        // project opened again restores it (saved again, it holds the same).
+        // animation (fade in) is added to the item's canvas, then the emphasis tab's "rotate and enlarge" (its Resources
+        // clip); the save writes them into the project (animate.ainf), and the project opened again restores them (saved
+        // again, it holds the same).
         [Fact]
         public void AnimationIsAddedSavedAndRestored()
         {
@@ -32,20 +33,24 @@ namespace Vision.Tests
             string saved = Path.Combine(dir, "animated-saved.fsv"), again = Path.Combine(dir, "animated-again.fsv");
             File.Delete(saved);
             File.Delete(again);
-            int restored = 0;
+            int restored = 0, made = 0;
             var (_, log) = StartTests.RunPlayer("mode=high", line =>
                 line.Contains("[Player] scene 1 (HomePage) loaded") ? $"file {opened}\nclick OpenExistProject" :
                 line == "0" && ++restored == 1 ? HomePageTests.Later("click GroupPlayControl/First\nclick toggle[1]\nclick CreateTextButton\nclick AnimationPanel") :
                 line == "[Player] click AnimationPanel" ? HomePageTests.Later( // the new text is selected a moment after it is made
-                    $"click AddAnimate\nclick AnimateEnumPanel/prefab(Clone)[1]\nfile {saved}\nkeys LeftControl+LeftShift+S") : null,
+                    "click AddAnimate\nclick AnimateEnumPanel/prefab(Clone)[1]") :
+                line == "[Player] click AnimateEnumPanel/prefab(Clone)[1]" ? HomePageTests.Later("click CreateTextButton") : // a second new text
+                line == "[Player] click CreateTextButton" && ++made == 2 ? HomePageTests.Later($"click AddAnimate\nclick 强调动画\nclick AnimateEnumPanel/prefab(Clone)\nfile {saved}\nkeys LeftControl+LeftShift+S") : null,
                 done: _ => ReadAnimates(saved) != null);
 
             var animates = ReadAnimates(saved);
             Assert.True(animates != null, log);
             var group = ProjectTests.ReadProject(saved).Data.Single();
-            var clip = new AnimateClipConstructInfo(animates[group.Canvas.uid].Single());
-            Assert.Equal(typeof(A_YA_MviFadeIn).FullName, clip.TypeName);
-            Assert.Contains(group.Texts.Single(t => t.PlainText != "欢迎").uid, clip.config);
+            var clips = animates[group.Canvas.uid].Select(a => new AnimateClipConstructInfo(a)).ToArray();
+            Assert.Equal(new[] { typeof(A_YA_MviFadeIn).FullName, typeof(A_YA_MviSizeChange).FullName }, clips.Select(c => c.TypeName));
+            var texts = group.Texts.Where(t => t.PlainText != "欢迎").ToArray();
+            Assert.Contains(texts[0].uid, clips[0].config);
+            Assert.Contains(texts[1].uid, clips[1].config);
 
             var (_, log2) = StartTests.RunPlayer("mode=high", line =>
                 line.Contains("[Player] scene 1 (HomePage) loaded") ? $"file {saved}\nclick OpenExistProject" :

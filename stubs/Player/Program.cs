@@ -245,6 +245,7 @@ namespace Player
                     EngineHost.RegisterResource(prefab.Key, component);
                 }
             EngineHost.RegisterResource("EditorConfig", ScriptableObject.CreateInstance(Type.GetType("Vision.Config.EditorConfig, Assembly-CSharp", true))); // the editor's configuration (blank: no translations)
+            EngineHost.RegisterResource("Animations/AYAsysAnimate/SizeChangeAndRotate", new AnimationClip { name = "SizeChangeAndRotate", legacy = true }); // the "rotate and enlarge" animation's clip (blank)
             for (int i = 0; i < Scenes.Length; i++)
             {
                 var objects = i < SceneObjects.Length ? SceneObjects[i] : new string[0];
