@@ -33,6 +33,21 @@ namespace Vision.Tests
             Assert.True(first > 0 && end > first && quit > end && log.LastIndexOf("JumpPage 0") > quit, log);
         }
 
+        // 4. In a new empty project (no canvas) "preview all" is refused with a tip (VisionTipsText); the tips, the loading
+        // block, the cursor and the console (which shows the last log line) live in the persistent canvas, in the editor too.
+        [Fact]
+        public void PreviewWithoutACanvasShowsATip()
+        {
+            var (_, log) = StartTests.RunPlayer("mode=high", line =>
+                line.Contains("[Player] scene 1 (HomePage) loaded") ? "click CreateNewVisionProject\nclick CreateEmpty" :
+                line.Contains("[Player] scene 2 (Editor) loaded") ? HomePageTests.Later("click PreviewAll\nfind LoadingBlock\nfind CustomCursor\ntext VisionEditorConsole\ntext displayText") : null,
+                done: all => all.Contains("[Player] text displayText:"));
+            Assert.Contains("[Player] text displayText: 为创建任何画布,暂不支持预览", log);
+            Assert.Contains("[Player] found GlobalCanvas/LoadingBlock\n", log.Replace("\r", ""));
+            Assert.Contains("[Player] found GlobalCanvas/CustomCursor\n", log.Replace("\r", ""));
+            Assert.Matches(@"\[Player\] text VisionEditorConsole: \S", log);
+        }
+
         // 4. The preview's player, as EditorPreview makes it: a canvas's clips wait for a step (a fade-in hides its text
         // at once, then shows it over its duration); the next step past them goes to the next canvas, the camera easing to
         // its observation point over its enter time (the first canvas's, 0, is reached at once).

@@ -50,7 +50,8 @@ namespace Player
         static readonly string[] Scenes = { "Launcher", "HomePage", "Editor", "Previewer", "Loading", "MovieDirector" };
 
         /// <summary>The scenes' objects that the code looks up, each by its script.</summary>
-        static readonly string[][] SceneObjects = { new[] { "ApplicationLauncher", "GlobalCanvas", "UnityEngine.VisionFontSelection>GlobalCanvas", "VisionControlBoxGlobal>GlobalCanvas", "VisionControlBox>GlobalCanvas", "ControlBoxUserConduct>VisionControlBox", "ButtonColor@LoginLabel>ControlBoxUserConduct" }, new[] { "VisionUpgradeWindow", "EwbManager", "HomePageEventHandler", "MenuGroup", "HomePageCreateProjectOptions", "HomePageOpenTemplate", "LastOpenTemplateListManager", "HomePageDownloadTemplate", "HomePageTemplateDownloadHandler", "EventSystems.EventSystem", "Canvas", "HomePageTitleBar>Canvas" },
+        static readonly string[][] SceneObjects = { new[] { "ApplicationLauncher", "GlobalCanvas", "UnityEngine.VisionFontSelection>GlobalCanvas", "VisionControlBoxGlobal>GlobalCanvas", "VisionControlBox>GlobalCanvas", "ControlBoxUserConduct>VisionControlBox", "ButtonColor@LoginLabel>ControlBoxUserConduct",
+                "VisionTipsText>GlobalCanvas", "LoadingBlock>GlobalCanvas", "CustomCursor>GlobalCanvas", "VisionEditorConsole>GlobalCanvas" }, new[] { "VisionUpgradeWindow", "EwbManager", "HomePageEventHandler", "MenuGroup", "HomePageCreateProjectOptions", "HomePageOpenTemplate", "LastOpenTemplateListManager", "HomePageDownloadTemplate", "HomePageTemplateDownloadHandler", "EventSystems.EventSystem", "Canvas", "HomePageTitleBar>Canvas" },
             new[] { "EventSystems.EventSystem", "CameraView@Main Camera#MainCamera", "Vision2DEditorRaycaster@2D#2d", "Transform@3D#3d", "TextPropertiesPanel", "VisionEditorPanel", "VisionAnimationSystem", "EditorMenuTools", "UnityEngine.GroupPlayControl", "Evravel.ColorPicker",
                 "PrefabAndPropertiesPanelController", "LocalImageCollectionsPanel", "TextPrefabsPanel", "EnviournmentSetting", "SkyboxPreviewPanel", "ImagePropertiesPanel", "MultipleTextPropertiesPanel", "MixedPropertiesPanel", "EditorPanelManager", "MainSettingPanel", "EditorPreview", "CanvasSettingPanel", "UserCustomLogoPanel", "SVGShapePanel", "SVGShapePropertiesPanel", "MutiMediaInsertPannel", "VideoPropertiesPanel", "DragDropDisplay", "SelectionRectangle", "Canvas@AnimationCanvas", "AnimationSettingPanel>AnimationCanvas", "AnimateEnumPanel", "AnimatePropertiesPanel",
                 "AnimationSettingExtent>AnimationSettingPanel", "CanvasSwitchAnimationSettingPanel>AnimationSettingPanel", "EditorSystem",
@@ -106,6 +107,7 @@ namespace Player
             ["UserCustomLogoPanel.AnchorDropDownSet.options"] = Enumerable.Range(0, 9).Select(i => new UnityEngine.UI.Dropdown.OptionData(((TextAnchor)i).ToString())).ToList(), // the nine anchor cells
             ["SVGShapePropertiesPanel.JoinLineType.options"] = new[] { "miter", "round" }.Select(n => new UnityEngine.UI.Dropdown.OptionData(n)).ToList(), // the shape's join types
             ["IN_NumberBox.step"] = 0.1f, // a number box's ± buttons: their step
+            ["CustomCursor.cursorAnimator.runtimeAnimatorController"] = new RuntimeAnimatorController(new AnimationClip[0], new AnimatorControllerParameter { name = "SerializeIndex", type = AnimatorControllerParameterType.Float }), // the cursor's states
         };
 
         /// <summary>Serialized arrays (Script.field) and their elements' fields, "field=value ..." (see SetElements); the rest is filled as usual.</summary>
@@ -116,6 +118,7 @@ namespace Player
                 "itemName=TextPropertiesPanel panel=TextPropertiesPanel toggle>group", "itemName=TextsPropertiesPanel panel=MultipleTextPropertiesPanel toggle>group", "itemName=MixedPropertiesPanel panel=MixedPropertiesPanel toggle>group",
                 "itemName=ShapeOn panel=SVGShapePanel toggle>group", "itemName=SVGShapePropertiesPanel panel=SVGShapePropertiesPanel toggle>group",
                 "itemName=MutiMediaInsertPannel panel=MutiMediaInsertPannel toggle>group", "itemName=VideoPropertiesPanel panel=VideoPropertiesPanel toggle>group" },
+            ["CustomCursor.Styles"] = Enumerable.Range(-1, 23).Select(i => "Name=" + Enum.GetName(Type.GetType("CursorType, Assembly-CSharp", true), i)).ToArray(), // a style per cursor type (None first)
             ["VAEditor.StaticTimelines"] = new[] { "TimelineGUI_Camera" }, // the camera's row (an object of the scene, by its name)
             ["TimelinePrefabs.list"] = new[] { "type=timeline_chars Prefab=Timeline/Character PrefabChanel=Timeline/CharacterChannel" }, // the 3D editor's timeline: rows by type
             ["VideoOutputFramerateConfig.connecters"] = new string[0], ["VideoOutputResolutionConfig.connecters"] = new string[0], ["ExeOutputConfig.Connecters"] = new string[0], // the output windows' choices: their defaults (24 fps, 480p)
