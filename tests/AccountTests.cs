@@ -247,5 +247,32 @@ namespace Vision.Tests
                 Assert.Contains("升级魅演3D", purchase.Source);
             }
         }
+
+        // 3. From the start, signed in with the remembered (unpaid) account: in the editor, the model library's network
+        // assets (a paid choice) are refused and open the purchase page on the editor scene's own web pages (EwbManager).
+        [Fact]
+        public void PaidChoiceInTheEditorOpensThePurchasePageThere()
+        {
+            var cfg = VisionHelper.SysConfig;
+            cfg["Account"]["Email"].Set("demo@vision.example");
+            cfg["Account"]["Password"].Set(Convert.ToBase64String(new RC4("YOUR_RC4_KEY").Encrypt("demo123")));
+            cfg.Flush();
+            try
+            {
+                var (_, log) = StartTests.RunPlayer("mode=high", line =>
+                    line.Contains("[Player] scene 1 (HomePage) loaded") ? "click CreateNewVisionProject\nclick CreateEmpty" :
+                    line.Contains("[Player] scene 2 (Editor) loaded") ? HomePageTests.Later("click Network") :
+                    line.Contains("purchase/v2?") ? "find ZalnefenPurchaseRoot" : null,
+                    done: all => all.Contains("[Player] find ZalnefenPurchaseRoot"));
+                Assert.Matches(@"GET https://www\.vendor\.example/client/webpage/purchase/v2\?app=YOUR_APP_ID&userId=10001&userToken=\w+ -> 200", log);
+                Assert.Contains("[Player] found EwbManager/ZalnefenPurchaseRoot\n", log.Replace("\r", ""));
+            }
+            finally
+            {
+                cfg["Account"]["Email"].Set("");
+                cfg["Account"]["Password"].Set("");
+                cfg.Flush(); // later starts remember no one
+            }
+        }
     }
 }
