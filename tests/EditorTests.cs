@@ -124,16 +124,24 @@ namespace Vision.Tests
         }
 
         // 5. Ctrl+C and Ctrl+V copy A (two arrows), Ctrl+X and Ctrl+V move B (50 to the right and down in the canvas), Delete
-        // deletes it; Ctrl+Z brings it back (saved as undo.fsv), Ctrl+Y deletes it again.
+        // deletes it; Ctrl+Z brings it back (saved as undo.fsv), Ctrl+Y deletes it again. Then Ctrl+D duplicates the arrow
+        // clicked (cloned.fsv) and Ctrl+Z takes the duplicate back (uncloned.fsv); Ctrl+C and Ctrl+V on it place the copy
+        // where the duplicate was (pasted.fsv).
         [Fact]
         public void ClipboardAndDeleteAreUndoneAndRedone()
         {
-            string undone = Saved("undo.fsv"), redone = Saved("redo.fsv");
-            File.Delete(undone);
-            string log = RunSteps(redone, TwoShapes.Concat(new[] { "mouse 500 512", "keys LeftControl+C", "keys LeftControl+V", "mouse 1400 512", "keys LeftControl+X", "keys LeftControl+V",
-                "keys Delete", "keys LeftControl+Z", $"file {undone}\nkeys LeftControl+LeftShift+S", "keys LeftControl+Y", $"file {redone}\nkeys LeftControl+LeftShift+S" }).ToArray());
+            string undone = Saved("undo.fsv"), redone = Saved("redo.fsv"), cloned = Saved("cloned.fsv"), uncloned = Saved("uncloned.fsv"), pasted = Saved("pasted.fsv");
+            foreach (var file in new[] { undone, redone, cloned, uncloned }) File.Delete(file);
+            string log = RunSteps(pasted, TwoShapes.Concat(new[] { "mouse 500 512", "keys LeftControl+C", "keys LeftControl+V", "mouse 1400 512", "keys LeftControl+X", "keys LeftControl+V",
+                "keys Delete", "keys LeftControl+Z", $"file {undone}\nkeys LeftControl+LeftShift+S", "keys LeftControl+Y", $"file {redone}\nkeys LeftControl+LeftShift+S",
+                "mouse 500 512", "keys LeftControl+D", $"file {cloned}\nkeys LeftControl+LeftShift+S", "keys LeftControl+Z", $"file {uncloned}\nkeys LeftControl+LeftShift+S",
+                "mouse 500 512", "keys LeftControl+C", "keys LeftControl+V", $"file {pasted}\nkeys LeftControl+LeftShift+S" }).ToArray());
 
-            Assert.True(File.Exists(redone), log);
+            Assert.True(File.Exists(pasted), log);
+            UnityEngine.Vector3[] Places(string file) => ProjectTests.ReadProject(file).Data.Single().Shapes.Select(s => s.location.Position).OrderBy(p => p.x).ThenBy(p => p.y).ToArray();
+            Assert.Equal(3, Places(cloned).Length);
+            Assert.Equal(Places(redone), Places(uncloned));
+            Assert.Equal(Places(cloned), Places(pasted));
             var shapes = ProjectTests.ReadProject(undone).Data.Single().Shapes;
             Assert.Equal(new[] { "SvgShape_Circle", "SvgShape_DoubleArrowHorizontal", "SvgShape_DoubleArrowHorizontal" }, shapes.Select(s => s.svgModule.Type).OrderBy(t => t));
             float pixel = 2 * 0.94f * UnityEngine.Mathf.Tan(30 * UnityEngine.Mathf.Deg2Rad) / 1024;

@@ -702,7 +702,8 @@ namespace Vision.Editor
 
         private void Clone()
         {
-
+            Copy();
+            Paste();
         }
 
         bool Copiable()
