@@ -77,19 +77,34 @@ namespace Vision.Tests
 
         // 2. An image uploaded into a new canvas is listed in the image library's local page (本地, the filter's last
         // category, after the vendor's one); a local item, pressed and released with the pointer on an empty spot of the
-        // editor, adds a second image to the canvas; both are saved.
+        // editor, adds a second image to the canvas; back on the vendor's page, its picture's item, dropped the same way,
+        // downloads the picture and adds it as a third; all are saved, the vendor's picture with its data.
         [Fact]
         public void LocalImageIsDraggedIntoTheEditor()
         {
-            string path = ProjectTests.WriteProject("local.fsv"), first = Png(Path.GetDirectoryName(path), "first.png", 16, 8);
-            int restored = 0;
+            string path = ProjectTests.WriteProject("local.fsv"), first = Png(Path.GetDirectoryName(path), "first.png", 16, 8), url = "http://files.example/vision3d/pictures/sky.png";
+            string crc = sha_1.Get_SHA1(File.ReadAllBytes(Path.Combine("VendorApi", "data", "files.example", "vision3d", "pictures", "sky.png")));
+            int restored = 0, dropped = 0;
+            bool shown = false;
             var (_, log) = StartTests.RunPlayer("mode=high", line =>
-                line.Contains("[Player] scene 1 (HomePage) loaded") ? $"file {path}\nclick OpenExistProject" :
-                line == "0" && ++restored == 1 ? $"click CreateNew\nmouse 1800 100\nclick toggle[0]\nfile {first}\nclick Upload" :
-                line.Contains("[FileBrowser] -> " + first) ? HomePageTests.Later("click ImageFilter\nclick Item 1\nclick prefab(Clone)") :
-                line == "[Player] click prefab(Clone)" ? HomePageTests.Later("keys LeftControl+S\nclose") : null);
+            {
+                if (line == "[Player] click toggle[0]" && dropped == 1) shown = true; // the panel shown again: the vendor's page
+                if (shown && line.Contains("GET http://images.example/client/resource/fsvs-picture?catid="))
+                {
+                    shown = false;
+                    return HomePageTests.Later("click prefab(Clone)"); // its picture's item, dropped
+                }
+                return line.Contains("[Player] scene 1 (HomePage) loaded") ? $"file {path}\nclick OpenExistProject" :
+                    line == "0" && ++restored == 1 ? $"click CreateNew\nmouse 1800 100\nclick toggle[0]\nfile {first}\nclick Upload" :
+                    line.Contains("[FileBrowser] -> " + first) ? HomePageTests.Later("click ImageFilter\nclick Item 1\nclick prefab(Clone)") :
+                    line == "[Player] click prefab(Clone)" && ++dropped == 1 ? HomePageTests.Later("click toggle[0]") :
+                    dropped == 2 && line.Contains($"GET {url} -> 200") ? HomePageTests.Later("keys LeftControl+S\nclose") : null;
+            });
 
-            Assert.True(ProjectTests.ReadProject(path).Data[1].Images.Count == 2, log);
+            var images = ProjectTests.ReadProject(path).Data[1].Images;
+            Assert.True(images.Count == 3 && images[2].ImageCRC == crc, log);
+            using (var zip = ZipFile.Read(path))
+                Assert.True(zip.ContainsEntry(crc + ".img"));
         }
 
         // 2. The image library's local page: each image of the program's assets (one loaded from a file) gets an item of
