@@ -54,16 +54,22 @@ namespace Vision.Tests
 
         // 5. A project's background music (____bgm: its file, looped) plays in the preview through NAudio on the sound device,
         // round and round (LoopStream) at its volume until the preview is left: the device plays far more than the file holds.
-        [Fact]
-        public void BackgroundMusicLoopsInThePreview()
+        // An MP3 (made by ffmpeg from the WAV) plays the same, decoded by NLayer (32-bit float samples).
+        [Theory]
+        [InlineData("music.wav", 16)]
+        [InlineData("music.mp3", 32)]
+        public void BackgroundMusicLoopsInThePreview(string music, int bits)
         {
-            string path = ProjectTests.WriteProject("music.fsv"), wav = Path.Combine(Path.GetDirectoryName(path), "music.wav");
+            string path = ProjectTests.WriteProject("music.fsv"), wav = Path.Combine(Path.GetDirectoryName(path), "music.wav"), file = Path.Combine(Path.GetDirectoryName(path), music);
             using (var writer = new WaveFileWriter(wav, new WaveFormat(8000, 16, 1)))
                 writer.Write(new byte[4000], 0, 4000); // a quarter of a second
+            if (file != wav)
+                using (var ffmpeg = Process.Start(new ProcessStartInfo("ffmpeg", $"-y -loglevel error -i \"{wav}\" \"{file}\"") { UseShellExecute = false }))
+                    ffmpeg.WaitForExit();
             using (var zip = ZipFile.Read(path))
             {
-                zip.AddEntry("music.wav", File.ReadAllBytes(wav));
-                zip.AddEntry("____bgm", "{\"fileName\":\".fsv~/music.wav\",\"LoopPlay\":true,\"Volume\":0.5}");
+                zip.AddEntry(music, File.ReadAllBytes(file));
+                zip.AddEntry("____bgm", "{\"fileName\":\".fsv~/" + music + "\",\"LoopPlay\":true,\"Volume\":0.5}");
                 zip.Save();
             }
             int restored = 0;
@@ -72,9 +78,9 @@ namespace Vision.Tests
                 line == "0" && ++restored == 1 ? "click PreviewAll" :
                 line == "Play" ? HomePageTests.Later(HomePageTests.Later("keys Escape")) : null, done: all => all.Contains("[winmm] device closed"));
 
-            Assert.Contains("[winmm] device opened: 8000 Hz, 1 channels, 16 bits", log);
+            Assert.Contains($"[winmm] device opened: 8000 Hz, 1 channels, {bits} bits", log);
             var played = Regex.Match(log, @"\[winmm\] device closed: (\d+) bytes played at volume 0\.50");
-            Assert.True(played.Success && long.Parse(played.Groups[1].Value) > 4 * 4000, log);
+            Assert.True(played.Success && long.Parse(played.Groups[1].Value) > 4 * 2000 * bits / 8, log);
             Assert.True(played.Index > log.IndexOf("[Player] keys Escape"), log);
         }
     }

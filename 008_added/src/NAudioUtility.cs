@@ -14,6 +14,6 @@ public static class NAudioUtility
         stream.Position = start;
         if (n == 4 && head[0] == 'R' && head[1] == 'I' && head[2] == 'F' && head[3] == 'F')
             return new WaveFileReader(stream);
-        return new Mp3FileReader(stream);
+        return new Mp3FileReader(stream, format => new NLayer.NAudioSupport.Mp3FrameDecompressor(format)); // managed MP3 decoding (NLayer), not Windows' ACM
     }
 }
