@@ -135,21 +135,27 @@ namespace Vision.Tests
         }
 
         // 5. Ctrl+C and Ctrl+V copy A (two arrows, the copy 50 to the right and down in the canvas), Ctrl+X and Ctrl+V move B
-        // (as far), Delete deletes it; Ctrl+Z brings it back (saved as undo.fsv), Ctrl+Y deletes it again. The canvas
-        // (clicked above the shapes) copied and pasted: a second canvas with the two arrows, saved.
+        // (as far), Delete deletes it; Ctrl+Z brings it back (saved as undo.fsv), Ctrl+Y deletes it again. Then Ctrl+D duplicates the arrow
+        // clicked (cloned.fsv) and Ctrl+Z takes the duplicate back (uncloned.fsv); Ctrl+C and Ctrl+V on it place the copy
+        // where the duplicate was (pasted.fsv). The canvas (clicked above the shapes) copied and pasted: a second canvas with the same shapes, saved.
         [Fact]
         public void ClipboardAndDeleteAreUndoneAndRedone()
         {
-            string undone = Saved("undo.fsv"), redone = Saved("redo.fsv"), pasted = Saved("paste-canvas.fsv");
-            File.Delete(undone);
-            File.Delete(redone);
-            string log = RunSteps(pasted, TwoShapes.Concat(new[] { "mouse 500 512", "keys LeftControl+C", "keys LeftControl+V", "mouse 1400 512", "keys LeftControl+X", "keys LeftControl+V",
+            string undone = Saved("undo.fsv"), redone = Saved("redo.fsv"), cloned = Saved("cloned.fsv"), uncloned = Saved("uncloned.fsv"), pasted = Saved("pasted.fsv"), canvas = Saved("paste-canvas.fsv");
+            foreach (var file in new[] { undone, redone, cloned, uncloned, pasted }) File.Delete(file);
+            string log = RunSteps(canvas, TwoShapes.Concat(new[] { "mouse 500 512", "keys LeftControl+C", "keys LeftControl+V", "mouse 1400 512", "keys LeftControl+X", "keys LeftControl+V",
                 "keys Delete", "keys LeftControl+Z", $"file {undone}\nkeys LeftControl+LeftShift+S", "keys LeftControl+Y", $"file {redone}\nkeys LeftControl+LeftShift+S",
-                "mouse 960 900", "keys LeftControl+C", "keys LeftControl+V", $"file {pasted}\nkeys LeftControl+LeftShift+S" }).ToArray());
+                "mouse 500 512", "keys LeftControl+D", $"file {cloned}\nkeys LeftControl+LeftShift+S", "keys LeftControl+Z", $"file {uncloned}\nkeys LeftControl+LeftShift+S",
+                "mouse 500 512", "keys LeftControl+C", "keys LeftControl+V", $"file {pasted}\nkeys LeftControl+LeftShift+S",
+                "mouse 960 900", "keys LeftControl+C", "keys LeftControl+V", $"file {canvas}\nkeys LeftControl+LeftShift+S" }).ToArray());
 
-            Assert.True(File.Exists(pasted), log);
-            Assert.All(ProjectTests.ReadProject(pasted).Data, g => Assert.Equal(new[] { "SvgShape_DoubleArrowHorizontal", "SvgShape_DoubleArrowHorizontal" }, g.Shapes.Select(s => s.svgModule.Type)));
-            Assert.Equal(2, ProjectTests.ReadProject(pasted).Data.Length);
+            Assert.True(File.Exists(canvas), log);
+            UnityEngine.Vector3[] Places(string file) => ProjectTests.ReadProject(file).Data.Single().Shapes.Select(s => s.location.Position).OrderBy(p => p.x).ThenBy(p => p.y).ToArray();
+            Assert.Equal(3, Places(cloned).Length);
+            Assert.Equal(Places(redone), Places(uncloned));
+            Assert.Equal(Places(cloned), Places(pasted));
+            Assert.Equal(2, ProjectTests.ReadProject(canvas).Data.Length);
+            Assert.All(ProjectTests.ReadProject(canvas).Data, g => Assert.Equal(3, g.Shapes.Count));
             var shapes = ProjectTests.ReadProject(undone).Data.Single().Shapes;
             Assert.Equal(new[] { "SvgShape_Circle", "SvgShape_DoubleArrowHorizontal", "SvgShape_DoubleArrowHorizontal" }, shapes.Select(s => s.svgModule.Type).OrderBy(t => t));
             float pixel = 2 * 0.94f * UnityEngine.Mathf.Tan(30 * UnityEngine.Mathf.Deg2Rad) / 1024;

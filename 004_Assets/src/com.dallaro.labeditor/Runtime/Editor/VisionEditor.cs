@@ -701,7 +701,8 @@ namespace Vision.Editor
 
         private void Clone()
         {
-
+            Copy();
+            Paste();
         }
 
         bool Copiable()
