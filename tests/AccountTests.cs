@@ -172,6 +172,26 @@ namespace Vision.Tests
             }
         }
 
+        // 1 (web), from the start: on the web login page that the top bar's login button opens, the user sends email and
+        // password (the page posts them to the sign-in service and hands its answer to the program); a wrong password
+        // shows the service's message and signs in nobody, the right one signs in, unpaid (the account panel).
+        [Fact]
+        public void WebLoginFromTheStart()
+        {
+            int posts = 0;
+            var (code, log) = StartTests.RunPlayer("mode=high", line =>
+                line.Contains("[Player] scene 1 (HomePage) loaded") ? HomePageTests.Later("click Login") :
+                line == "登录页面已加载" ? "login demo@vision.example wrong" :
+                line.Contains("the page shows") ? "text LoginLabel\nlogin demo@vision.example demo123" :
+                line.Contains("POST https://www.vendor.example/meiyan/clientapi/login/ -> 200") && ++posts == 2 ? HomePageTests.Later("text LoginLabel\nclick Login\ntext Plan\nclose") : null);
+
+            Assert.Equal(0, code);
+            Assert.Contains("Browser: the page shows 邮箱或密码错误", log);
+            Assert.Contains("[Player] text LoginLabel: 登录/注册", log);
+            Assert.Contains("[Player] text LoginLabel: 演示用户", log);
+            Assert.Contains("[Player] text Plan: 当前版本:免费版", log);
+        }
+
         // 1 (web) and 3. The top bar's login button opens the web login page (EwbLogin); the page hands the sign-in
         // service's answer to the client, which logs in. Then a frame rate above 24 (paid plans) is refused for this unpaid
         // account: the choice falls back to 24 and the purchase page (EwbUpgrade, with the user's id and token) opens.

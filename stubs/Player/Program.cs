@@ -25,7 +25,8 @@
 // "text NAME" prints what the text named NAME shows (or showed last, if hidden since), or the animations that the model named
 // NAME plays; "find NAME" prints the paths of the objects whose path ends with /NAME, "(hidden)" after an inactive one.
 // "rclick NAME X Y" moves the pointer to X Y, where the object named NAME (a right-click area) takes a click of the right button;
-// "where NAME" prints where the objects whose path ends with /NAME are and their heading.
+// "where NAME" prints where the objects whose path ends with /NAME are and their heading. "login EMAIL PASSWORD" is what the
+// user types and sends on the web login page shown (its browser sends the form, stubs/ZenFulcrum).
 // It runs in the program's working folder (the one holding Managed/); when started elsewhere it moves to its own folder.
 // As this machine's setting for the vendor's servers, it starts their stand-in (VendorApi/VendorApi.exe beside it) and
 // points the proxy at it, so that the code's URLs reach it as written (https too: it trusts the stand-in's certificate).
@@ -688,6 +689,11 @@ namespace Player
                     break;
                 case "file":
                     Environment.SetEnvironmentVariable("FILEBROWSER_ANSWER", arg.Length > 0 ? arg : "cancel");
+                    break;
+                case "login": // on the web login page shown: the user types email and password and sends them
+                    var page = UnityEngine.Object.FindObjectsOfType<ZenFulcrum.EmbeddedBrowser.Browser>().FirstOrDefault(b => b.IsLoaded && b.Source.Contains("<form"));
+                    if (page) page.SubmitForm(arg.Split(' '));
+                    else Console.WriteLine("[Player] no login page shown");
                     break;
                 case "find": // the objects (of the scenes, and assets) whose path ends with /NAME, hidden or not
                     foreach (var t in Resources.FindObjectsOfTypeAll<Transform>().Where(t => Named(t, arg)))
