@@ -16,7 +16,8 @@ namespace Vision.Tests
             return action;
         }
 
-        // 1 and 2. The home page lists the templates of the first category (taxonomy, then a page with thumbnails); "use"
+        // 1 and 2. The home page lists the templates of the first category (taxonomy, then a page with thumbnails: its two,
+        // not the other category's); "use"
         // downloads the template into Download/_template and opens it in the editor; back home, using it again opens the
         // downloaded file without fetching it again.
         [Fact]
@@ -29,13 +30,14 @@ namespace Vision.Tests
             var (_, log) = StartTests.RunPlayer("mode=high", line =>
             {
                 if (line.Contains("GET http://www.vendor.example/client/resource/fsvs-template2?"))
-                    return Later("click DownAndUse"); // once the page's cards are shown
+                    return Later("find DownAndUse\nclick DownAndUse"); // once the page's cards are shown
                 return line == "0" && ++opened == 1 ? "click HomePage" : null; // "0": the editor restored the project
             }, done: _ => opened == 2);
 
             Assert.Equal(2, opened);
             Assert.Contains("GET http://www.templates.example/client/resource/fsvs-template2/taxonomy -> 200", log);
             Assert.Matches(@"GET http://www\.vendor\.example/client/resource/fsvs-template2\?catid=1&version=1&page=1&pagesize=\d+ -> 200", log);
+            Assert.Equal(2, Regex.Matches(log.Substring(0, log.IndexOf("[Player] click DownAndUse")), @"Prefab\(Clone\)/DownAndUse$", RegexOptions.Multiline).Count);
             Assert.Single(Regex.Matches(log, Regex.Escape($"GET {template} -> 200")).Cast<Match>());
             Assert.True(File.Exists(downloaded));
             Assert.Equal(2, Regex.Matches(log, Regex.Escape("[Player] scene 2 (Editor) loaded")).Count);

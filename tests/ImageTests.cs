@@ -2,6 +2,7 @@ using System.Drawing;
 using System.Drawing.Imaging;
 using System.IO;
 using System.Linq;
+using System.Text.RegularExpressions;
 using Ionic.Zip;
 using UnityEngine;
 using UnityEngine.UI;
@@ -73,6 +74,25 @@ namespace Vision.Tests
             Assert.Equal(crc, ProjectTests.ReadProject(path).Data[1].Images.Single().ImageCRC);
             using (var zip = ZipFile.Read(path))
                 Assert.True(zip.ContainsEntry(crc + ".img"));
+        }
+
+        // 2. The picture library lists the vendor's pictures that match the keyword typed: a word no picture has lists
+        // nothing, "草" only the grass.
+        [Fact]
+        public void PictureListFollowsTheKeyword()
+        {
+            string path = ProjectTests.WriteProject("pictures.fsv");
+            const string listed = "Container/prefab(Clone)"; // an item shown ("(hidden)": put back)
+            var (_, log) = StartTests.RunPlayer("mode=high", line =>
+                line.Contains("[Player] scene 1 (HomePage) loaded") ? $"file {path}\nclick OpenExistProject" :
+                line.Contains("fsvs-picture?catid=0&") ? HomePageTests.Later("click toggle[0]") : // the editor's first list is in
+                Regex.IsMatch(line, @"fsvs-picture\?catid=1&.*&search= -> 200") ? HomePageTests.Later($"find {listed}\nclick Keyword\ntype 没有\\n") :
+                line.EndsWith("&search=%E6%B2%A1%E6%9C%89 -> 200") ? HomePageTests.Later($"find {listed}\nclick Keyword\ntype 草\\n") :
+                line.EndsWith("&search=%E8%8D%89 -> 200") ? HomePageTests.Later($"find {listed}\ntext {listed}/title\nclose") : null);
+
+            var shown = Regex.Split(log, @"\[Player\] click Keyword").Select(part => Regex.Matches(part, "found .*/" + Regex.Escape(listed) + "$", RegexOptions.Multiline).Count).ToArray();
+            Assert.True(new[] { 2, 0, 1 }.SequenceEqual(shown), log); // both pictures, none, the grass
+            Assert.Contains($"[Player] text {listed}/title: 草地", log);
         }
 
         // 2. An image uploaded into a new canvas is listed in the image library's local page (本地, the filter's last
