@@ -23,7 +23,7 @@ namespace Vision.Tests
         }
 
         // frames until the condition holds, for up to 30 seconds (the sign-in service answers on its own time)
-        static bool Until(Func<bool> condition)
+        internal static bool Until(Func<bool> condition)
         {
             var clock = System.Diagnostics.Stopwatch.StartNew();
             while (!EngineHost.RunUntil(condition, 10))

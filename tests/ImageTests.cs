@@ -1,3 +1,4 @@
+using System;
 using System.Drawing;
 using System.Drawing.Imaging;
 using System.IO;
@@ -112,6 +113,32 @@ namespace Vision.Tests
             Assert.True(ProjectTests.ReadProject(path).Data[1].Images.Count == 2, log);
         }
 
+        // The image library's panel as the editor's scene holds it (inactive until the caller shows it): its container of
+        // thumbnails of this size, their prefab, the page control box, the category dropdown, the keyword field.
+        static (ImageItemsContainer, LimitedPanel, GraphicPreviewItem) Library(Vector2 size)
+        {
+            var go = new GameObject("ImagesContainer", typeof(RectTransform));
+            go.SetActive(false);
+            var container = go.AddComponent<ImageItemsContainer>();
+            var panel = PropertyTests.Child<LimitedPanel>(go, "Container");
+            PropertyTests.SetSerialized(panel, "size", size);
+            var prefab = PropertyTests.Child<GraphicPreviewItem>(panel.gameObject, "prefab");
+            PropertyTests.SetSerialized(prefab, "preview", PropertyTests.Child<RawImage>(prefab.gameObject, "preview"));
+            PropertyTests.SetSerialized(prefab, "title", PropertyTests.Child<Text>(prefab.gameObject, "title"));
+            PropertyTests.SetSerialized(container, "Container", panel);
+            PropertyTests.SetSerialized(container, "prefab", prefab);
+            var box = PropertyTests.Child<LimitedPanelControlBox>(go, "ControlBox");
+            foreach (var button in new[] { "First", "Previour", "Next", "Last", "Go" })
+                PropertyTests.SetSerialized(box, button, PropertyTests.Child<Button>(box.gameObject, button));
+            PropertyTests.SetSerialized(box, "pageInputField", PropertyTests.Child<InputField>(box.gameObject, "page"));
+            PropertyTests.SetSerialized(box, "PagesTexts", PropertyTests.Child<Text>(box.gameObject, "pages"));
+            PropertyTests.SetSerialized(container, "ControlBox", box);
+            PropertyTests.SetSerialized(container, "ImageFilter", PropertyTests.Child<Dropdown>(go, "ImageFilter"));
+            container.Keyword = PropertyTests.Child<InputField>(go, "Keyword");
+            container.search = PropertyTests.Child<Button>(go, "search");
+            return (container, panel, prefab);
+        }
+
         // 2. The image library's local page: each image of the program's assets (one loaded from a file) gets an item of
         // the container (a copy of its hidden prefab), showing its thumbnail and its file's name.
         [Fact]
@@ -120,25 +147,31 @@ namespace Vision.Tests
             EngineHost.Reset();
             Assert.True(ImageAsset.CreateFromFile(Png(Path.GetTempPath(), "local.png", 12, 6), out var asset));
             VisionApp.assets.AddImage(asset);
-            var go = new GameObject("ImagesContainer", typeof(RectTransform));
-            go.SetActive(false);
-            var container = go.AddComponent<ImageItemsContainer>();
-            var panel = PropertyTests.Child<LimitedPanel>(go, "Container");
-            PropertyTests.SetSerialized(panel, "size", new Vector2(120, 90));
-            var prefab = PropertyTests.Child<GraphicPreviewItem>(panel.gameObject, "prefab");
-            PropertyTests.SetSerialized(prefab, "preview", PropertyTests.Child<RawImage>(prefab.gameObject, "preview"));
-            PropertyTests.SetSerialized(prefab, "title", PropertyTests.Child<Text>(prefab.gameObject, "title"));
-            PropertyTests.SetSerialized(container, "Container", panel);
-            PropertyTests.SetSerialized(container, "prefab", prefab);
-            PropertyTests.SetSerialized(container, "ControlBox", PropertyTests.Child<LimitedPanelControlBox>(go, "ControlBox"));
-            container.Keyword = PropertyTests.Child<InputField>(go, "Keyword");
-            container.search = PropertyTests.Child<Button>(go, "search");
-            go.SetActive(true);
+            var (container, panel, prefab) = Library(new Vector2(120, 90));
+            container.gameObject.SetActive(true);
             EngineHost.Step();
 
             var item = panel.GetComponentsInChildren<GraphicPreviewItem>().Single(i => i != prefab);
             Assert.Equal("local", item.GetComponentInChildren<Text>().text);
             Assert.Equal(12, item.GetComponentInChildren<RawImage>().texture.width);
+        }
+
+        // 2. The vendor's pictures page by page: with one thumbnail a page, the first page lists the first picture, and
+        // the next page (the control box's "next") the second only.
+        [Fact]
+        public void PicturePagesDoNotRepeat()
+        {
+            EngineHost.Reset();
+            using (new VendorApiHost())
+            {
+                DownloadHelper.CheckSUM(); // the downloader, as the launcher starts it
+                var (container, panel, prefab) = Library(new Vector2(300, Screen.height)); // the panel's width and height: one a page
+                Func<string> shown = () => string.Join(",", panel.GetComponentsInChildren<GraphicPreviewItem>().Where(i => i != prefab && i.gameObject.activeSelf).Select(i => i.GetComponentInChildren<Text>().text));
+                container.gameObject.SetActive(true);
+                Assert.True(AccountTests.Until(() => shown() == "蓝天"), shown());
+                container.transform.Find("ControlBox/Next").GetComponent<Button>().onClick.Invoke();
+                Assert.True(AccountTests.Until(() => shown() == "草地"), shown());
+            }
         }
     }
 }
