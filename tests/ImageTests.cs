@@ -1,7 +1,9 @@
+using System;
 using System.Drawing;
 using System.Drawing.Imaging;
 using System.IO;
 using System.Linq;
+using System.Text.RegularExpressions;
 using Ionic.Zip;
 using UnityEngine;
 using UnityEngine.UI;
@@ -75,6 +77,25 @@ namespace Vision.Tests
                 Assert.True(zip.ContainsEntry(crc + ".img"));
         }
 
+        // 2. The picture library lists the vendor's pictures that match the keyword typed: a word no picture has lists
+        // nothing, "草" only the grass.
+        [Fact]
+        public void PictureListFollowsTheKeyword()
+        {
+            string path = ProjectTests.WriteProject("pictures.fsv");
+            const string listed = "Container/prefab(Clone)"; // an item shown ("(hidden)": put back)
+            var (_, log) = StartTests.RunPlayer("mode=high", line =>
+                line.Contains("[Player] scene 1 (HomePage) loaded") ? $"file {path}\nclick OpenExistProject" :
+                line.Contains("fsvs-picture?catid=0&") ? HomePageTests.Later("click toggle[0]") : // the editor's first list is in
+                Regex.IsMatch(line, @"fsvs-picture\?catid=1&.*&search= -> 200") ? HomePageTests.Later($"find {listed}\nclick Keyword\ntype 没有\\n") :
+                line.EndsWith("&search=%E6%B2%A1%E6%9C%89 -> 200") ? HomePageTests.Later($"find {listed}\nclick Keyword\ntype 草\\n") :
+                line.EndsWith("&search=%E8%8D%89 -> 200") ? HomePageTests.Later($"find {listed}\ntext {listed}/title\nclose") : null);
+
+            var shown = Regex.Split(log, @"\[Player\] click Keyword").Select(part => Regex.Matches(part, "found .*/" + Regex.Escape(listed) + "$", RegexOptions.Multiline).Count).ToArray();
+            Assert.True(new[] { 2, 0, 1 }.SequenceEqual(shown), log); // both pictures, none, the grass
+            Assert.Contains($"[Player] text {listed}/title: 草地", log);
+        }
+
         // 2. An image uploaded into a new canvas is listed in the image library's local page (本地, the filter's last
         // category, after the vendor's one); a local item, pressed and released with the pointer on an empty spot of the
         // editor, adds a second image to the canvas; back on the vendor's page, its picture's item, dropped the same way,
@@ -107,6 +128,32 @@ namespace Vision.Tests
                 Assert.True(zip.ContainsEntry(crc + ".img"));
         }
 
+        // The image library's panel as the editor's scene holds it (inactive until the caller shows it): its container of
+        // thumbnails of this size, their prefab, the page control box, the category dropdown, the keyword field.
+        static (ImageItemsContainer, LimitedPanel, GraphicPreviewItem) Library(Vector2 size)
+        {
+            var go = new GameObject("ImagesContainer", typeof(RectTransform));
+            go.SetActive(false);
+            var container = go.AddComponent<ImageItemsContainer>();
+            var panel = PropertyTests.Child<LimitedPanel>(go, "Container");
+            PropertyTests.SetSerialized(panel, "size", size);
+            var prefab = PropertyTests.Child<GraphicPreviewItem>(panel.gameObject, "prefab");
+            PropertyTests.SetSerialized(prefab, "preview", PropertyTests.Child<RawImage>(prefab.gameObject, "preview"));
+            PropertyTests.SetSerialized(prefab, "title", PropertyTests.Child<Text>(prefab.gameObject, "title"));
+            PropertyTests.SetSerialized(container, "Container", panel);
+            PropertyTests.SetSerialized(container, "prefab", prefab);
+            var box = PropertyTests.Child<LimitedPanelControlBox>(go, "ControlBox");
+            foreach (var button in new[] { "First", "Previour", "Next", "Last", "Go" })
+                PropertyTests.SetSerialized(box, button, PropertyTests.Child<Button>(box.gameObject, button));
+            PropertyTests.SetSerialized(box, "pageInputField", PropertyTests.Child<InputField>(box.gameObject, "page"));
+            PropertyTests.SetSerialized(box, "PagesTexts", PropertyTests.Child<Text>(box.gameObject, "pages"));
+            PropertyTests.SetSerialized(container, "ControlBox", box);
+            PropertyTests.SetSerialized(container, "ImageFilter", PropertyTests.Child<Dropdown>(go, "ImageFilter"));
+            container.Keyword = PropertyTests.Child<InputField>(go, "Keyword");
+            container.search = PropertyTests.Child<Button>(go, "search");
+            return (container, panel, prefab);
+        }
+
         // 2. The image library's local page: each image of the program's assets (one loaded from a file) gets an item of
         // the container (a copy of its hidden prefab), showing its thumbnail and its file's name.
         [Fact]
@@ -115,25 +162,31 @@ namespace Vision.Tests
             EngineHost.Reset();
             Assert.True(ImageAsset.CreateFromFile(Png(Path.GetTempPath(), "local.png", 12, 6), out var asset));
             VisionApp.assets.AddImage(asset);
-            var go = new GameObject("ImagesContainer", typeof(RectTransform));
-            go.SetActive(false);
-            var container = go.AddComponent<ImageItemsContainer>();
-            var panel = PropertyTests.Child<LimitedPanel>(go, "Container");
-            PropertyTests.SetSerialized(panel, "size", new Vector2(120, 90));
-            var prefab = PropertyTests.Child<GraphicPreviewItem>(panel.gameObject, "prefab");
-            PropertyTests.SetSerialized(prefab, "preview", PropertyTests.Child<RawImage>(prefab.gameObject, "preview"));
-            PropertyTests.SetSerialized(prefab, "title", PropertyTests.Child<Text>(prefab.gameObject, "title"));
-            PropertyTests.SetSerialized(container, "Container", panel);
-            PropertyTests.SetSerialized(container, "prefab", prefab);
-            PropertyTests.SetSerialized(container, "ControlBox", PropertyTests.Child<LimitedPanelControlBox>(go, "ControlBox"));
-            container.Keyword = PropertyTests.Child<InputField>(go, "Keyword");
-            container.search = PropertyTests.Child<Button>(go, "search");
-            go.SetActive(true);
+            var (container, panel, prefab) = Library(new Vector2(120, 90));
+            container.gameObject.SetActive(true);
             EngineHost.Step();
 
             var item = panel.GetComponentsInChildren<GraphicPreviewItem>().Single(i => i != prefab);
             Assert.Equal("local", item.GetComponentInChildren<Text>().text);
             Assert.Equal(12, item.GetComponentInChildren<RawImage>().texture.width);
+        }
+
+        // 2. The vendor's pictures page by page: with one thumbnail a page, the first page lists the first picture, and
+        // the next page (the control box's "next") the second only.
+        [Fact]
+        public void PicturePagesDoNotRepeat()
+        {
+            EngineHost.Reset();
+            using (new VendorApiHost())
+            {
+                DownloadHelper.CheckSUM(); // the downloader, as the launcher starts it
+                var (container, panel, prefab) = Library(new Vector2(300, Screen.height)); // the panel's width and height: one a page
+                Func<string> shown = () => string.Join(",", panel.GetComponentsInChildren<GraphicPreviewItem>().Where(i => i != prefab && i.gameObject.activeSelf).Select(i => i.GetComponentInChildren<Text>().text));
+                container.gameObject.SetActive(true);
+                Assert.True(AccountTests.Until(() => shown() == "蓝天"), shown());
+                container.transform.Find("ControlBox/Next").GetComponent<Button>().onClick.Invoke();
+                Assert.True(AccountTests.Until(() => shown() == "草地"), shown());
+            }
         }
     }
 }
