@@ -93,12 +93,17 @@ namespace Vision.Tests
         }
 
         // Job 5: a .ttf picked through the add button is copied into Managed/Fonts, registered, applied to the text and
-        // offered by name; a file that is not a font is refused with its message.
+        // offered by name, and so is a second one added after it, each listed in the picker; the first added again, or a
+        // file that is not a font, is refused with its message.
         [Fact]
         public void AddButtonImportsAFontFileAndRefusesOthers()
         {
             EngineHost.Reset();
-            File.Delete("Managed/Fonts/DejaVuSans.ttf");
+            foreach (var name in new[] { "DejaVuSans", "DejaVuSerif-Bold" })
+            {
+                File.Delete("Managed/Fonts/" + name + ".ttf");
+                objectDao.TryRemoveFontByFontName(name); // the fonts added before (history.db)
+            }
             StartFonts();
             var picker = Picker();
             var text = Text();
@@ -114,6 +119,18 @@ namespace Vision.Tests
             FontUtil_MovieDirector.UpdateFontDetailDatabase();
             FontUtil_MovieDirector.FetchDataFromDatabase();
             Assert.Contains(FontUtil_MovieDirector.ListFont(), f => f.Source == Path.GetFullPath("Managed/Fonts/DejaVuSans.ttf"));
+
+            added = Add(picker, Dejavu + "DejaVuSerif-Bold.ttf", said => text.Font == "DejaVuSerif-Bold");
+            Assert.True(text.Font == "DejaVuSerif-Bold", added);
+            Assert.Equal(File.ReadAllBytes(Dejavu + "DejaVuSerif-Bold.ttf"), File.ReadAllBytes("Managed/Fonts/DejaVuSerif-Bold.ttf"));
+            foreach (var name in new[] { "DejaVuSans", "DejaVuSerif-Bold" })
+            {
+                picker.Filter.text = name;
+                picker.Slider.value = 1; // the list's end, where an added font comes
+                Assert.Contains(name, picker.GetComponentsInChildren<PanelFontItem>().Where(i => i.Reference != null).Select(i => i.name));
+            }
+            string again = Add(picker, Dejavu + "DejaVuSans.ttf", s => s.Contains("[MessageBox]"));
+            Assert.Contains("[MessageBox] : 该字体已经加入到字体库咯；", again);
 
             string notFont = Path.GetFullPath("notes.ttf");
             File.WriteAllText(notFont, "not a font");

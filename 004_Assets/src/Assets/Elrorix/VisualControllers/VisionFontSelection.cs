@@ -148,8 +148,6 @@ namespace UnityEngine
 
             vp_CN = new FontListVirtualPanel(cn);
             vp_EN = new FontListVirtualPanel(en);
-
-            RegisterEvent();
         }
 
         private void RegisterEvent()
@@ -181,7 +179,7 @@ namespace UnityEngine
                 };
                 Func<bool> fontNameOverride = () =>
                 {
-                    return CalraRio.Win32.MessageBox.ShowTopMost("是否重命名字体名称?否则会覆盖之前的字体", "提示", CalraRio.Win32.DefaultButtons.YesNo) == CalraRio.Win32.DialogResult.OK;
+                    return CalraRio.Win32.MessageBox.ShowTopMost("是否重命名字体名称?否则会覆盖之前的字体", "提示", CalraRio.Win32.DefaultButtons.YesNo) == CalraRio.Win32.DialogResult.Yes;
                 };
 
                 var file = VisionApp.FontCollection.CreateFontFile(fontFile, true, whenIsFont, whenIsInvalidFile, whenConfirmOverXT, fontNameOverride);
@@ -191,6 +189,8 @@ namespace UnityEngine
                     if(font != null)
                     {
                         FontManager.RegisterFont(font);
+                        FontManager.RegisterFont(new VisionFontCreateInfoBase { fontFileReference = file, thunbnail = FontFilePreviewCollection.GetThumbnail(file), CNSupport = font.CN_Support, FontName = font.FontName });
+                        VisionApp.FontCollection.Add(file);
                         Global.Log.Normal("注册字体:" + file.TrueTypeName);
                         FontManager.FontNamesOverride.Add(file.FontName, file.TrueTypeName);
                         init();
@@ -335,6 +335,7 @@ namespace UnityEngine
         public static void Init()
         {
             singleton.init();
+            singleton.RegisterEvent();
         }
 
         internal static void SelectFont(VisionFont vfont)
