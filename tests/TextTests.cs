@@ -66,6 +66,21 @@ namespace Vision.Tests
             Assert.Equal(0f, undone.Style.LineSpacing);
         }
 
+        // Job 1 (issue 25): a new text lands in the middle of the canvas, where it takes only the clicks on it: a click beside
+        // it, on the shape A, selects A (Backspace deletes it).
+        [Fact]
+        public void NewTextLandsInTheMiddleAndAClickBesideSelectsAnother()
+        {
+            string saved = EditorTests.Saved("text-middle.fsv");
+            string log = EditorTests.RunSteps(saved, EditorTests.TwoShapes[0], EditorTests.TwoShapes[1], "click toggle[1]\nclick CreateTextButton", "mouse 500 512", "keys Backspace",
+                $"file {saved}\nkeys LeftControl+S");
+
+            Assert.True(File.Exists(saved), log);
+            var canvas = ProjectTests.ReadProject(saved).Data.Single();
+            Assert.Empty(canvas.Shapes);
+            Assert.True(Vector3.Distance(new Vector3(0, 0, 0.94f), canvas.Texts.Single().location.Position) < 0.05f, log);
+        }
+
         // Job 2: two selected texts take, from the texts panel, the font picked in the font picker that its button opens, a
         // bigger size, the colour item's colour and italics.
         [Fact]

@@ -188,6 +188,7 @@ namespace Player
             ["CharacterImportWindow.CharacterPreview"] = "size=256,256", // the character's thumbnail
             ["HierarchyItem3D"] = "size=200,20", // a row of the 3D object list
             ["BoxCollider@Ground"] = "scale=100 at=0,-51,0", // the movie director's ground: its top 1 m below the camera
+            ["MonoVisionText"] = "size=0.44,0.1", // the text prefab: a line of text (in metres, as the editor sizes a text)
         };
 
         /// <summary>The child objects (by their component) that an object or placeholder of a script holds, as the scene's objects do; a field of the script of that type points to it.</summary>
@@ -237,6 +238,8 @@ namespace Player
                         input.textViewport.SetParent(go.transform, false);
                         input.textComponent = new GameObject("Text", typeof(RectTransform)).AddComponent<TMPro.TextMeshProUGUI>();
                         input.textComponent.transform.SetParent(input.textViewport, false);
+                        foreach (var area in new[] { input.textViewport, input.textComponent.rectTransform })
+                            (area.anchorMin, area.anchorMax, area.sizeDelta) = (Vector2.zero, Vector2.one, Vector2.zero); // stretched over their parent
                         script.GetField("_txtComponent", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(component, input.textComponent);
                     }
                     Fill(component, go.transform, 0, new List<Component>());
