@@ -81,6 +81,21 @@ namespace Vision.Tests
             Assert.True(Vector3.Distance(new Vector3(0, 0, 0.94f), canvas.Texts.Single().location.Position) < 0.05f, log);
         }
 
+        // Job 3 (issue 25): a preset of the text preset list (Data/Text's, its item at 1740 791) dragged onto the selected
+        // canvas adds a text in its font where it is dropped (0.22 m below the middle).
+        [Fact]
+        public void PresetOfTheListIsDraggedOntoTheCanvas()
+        {
+            string saved = EditorTests.Saved("text-preset-list.fsv");
+            string log = EditorTests.RunSteps(saved, "click CreateNew\nclick toggle[1]", "drag 1740 791 960 300", $"file {saved}\nkeys LeftControl+S");
+
+            Assert.True(File.Exists(saved), log);
+            var text = ProjectTests.ReadProject(saved).Data.Single().Texts.Single();
+            float pixel = 2 * 0.94f * Mathf.Tan(30 * Mathf.Deg2Rad) / 1024;
+            Assert.True(Vector3.Distance(new Vector3(0, -212 * pixel, 0.94f), text.location.Position) < 0.06f, log); // within a line of the drop point (its new size moves it)
+            Assert.EndsWith("SourceHanSansCN.ttf", text.Font.FontName); // the preset's font, the default font of the start's scan
+        }
+
         // Job 2: two selected texts take, from the texts panel, the font picked in the font picker that its button opens, a
         // bigger size, the colour item's colour and italics.
         [Fact]
