@@ -55,7 +55,7 @@ namespace Player
         static readonly string[][] SceneObjects = { new[] { "ApplicationLauncher", "GlobalCanvas", "UnityEngine.VisionFontSelection>GlobalCanvas", "VisionControlBoxGlobal>GlobalCanvas", "VisionControlBox>GlobalCanvas", "ControlBoxUserConduct>VisionControlBox", "ButtonColor@LoginLabel>ControlBoxUserConduct",
                 "VisionTipsText>GlobalCanvas", "LoadingBlock>GlobalCanvas", "CustomCursor>GlobalCanvas", "VisionEditorConsole>GlobalCanvas" }, new[] { "VisionUpgradeWindow", "EwbManager", "HomePageEventHandler", "MenuGroup", "HomePageCreateProjectOptions", "HomePageOpenTemplate", "LastOpenTemplateListManager", "HomePageDownloadTemplate", "HomePageTemplateDownloadHandler", "EventSystems.EventSystem", "Canvas", "HomePageTitleBar>Canvas", "JoinQQGroupChatItem" },
             new[] { "EventSystems.EventSystem", "CameraView@Main Camera#MainCamera", "Vision2DEditorRaycaster@2D#2d", "Transform@3D#3d", "TextPropertiesPanel", "VisionEditorPanel", "VisionAnimationSystem", "EditorMenuTools", "UnityEngine.GroupPlayControl", "Evravel.ColorPicker",
-                "PrefabAndPropertiesPanelController", "LocalImageCollectionsPanel", "TextPrefabsPanel", "EnviournmentSetting", "SkyboxPreviewPanel", "ImagePropertiesPanel", "MultipleTextPropertiesPanel", "MixedPropertiesPanel", "EditorPanelManager", "MainSettingPanel", "EditorPreview", "CanvasSettingPanel", "UserCustomLogoPanel", "SVGShapePanel", "SVGShapePropertiesPanel", "MutiMediaInsertPannel", "VideoPropertiesPanel", "DragDropDisplay", "SelectionRectangle", "Canvas@AnimationCanvas", "AnimationSettingPanel>AnimationCanvas", "AnimateEnumPanel", "AnimatePropertiesPanel",
+                "PrefabAndPropertiesPanelController", "LocalImageCollectionsPanel", "TextPrefabsPanel", "TextPrefabList>TextPrefabsPanel", "EnviournmentSetting", "SkyboxPreviewPanel", "ImagePropertiesPanel", "MultipleTextPropertiesPanel", "MixedPropertiesPanel", "EditorPanelManager", "MainSettingPanel", "EditorPreview", "CanvasSettingPanel", "UserCustomLogoPanel", "SVGShapePanel", "SVGShapePropertiesPanel", "MutiMediaInsertPannel", "VideoPropertiesPanel", "DragDropDisplay", "SelectionRectangle", "Canvas@AnimationCanvas", "AnimationSettingPanel>AnimationCanvas", "AnimateEnumPanel", "AnimatePropertiesPanel",
                 "AnimationSettingExtent>AnimationSettingPanel", "CanvasSwitchAnimationSettingPanel>AnimationSettingPanel", "EditorSystem",
                 "EditorOutputPanel", "VideoOutputConfig>EditorOutputPanel", "VideoOutputFramerateConfig>VideoOutputConfig", "VideoOutputResolutionConfig>VideoOutputConfig", "ExeOutputConfig>EditorOutputPanel", "VisionVideoOutputProgressBar", "VisionProgressBar", "UnityEngine.CameraScreenShoter",
                 "VisionCursor", "LayerTools", "VisionHierarchy", "CanvasLayerPanel", "HierarchyIndeControlExtent", "Canvas@Handles", "Vision2DEditorDisplayer>Handles", "VisionOperateTagreporter@ResizeHandle>Handles", "VisionOperateTagreporter@RotateHandle>Handles",
@@ -209,6 +209,8 @@ namespace Player
             ["Camera@Main Camera"] = "at=0,1,-10", // the movie director's camera, where a new scene's is: above the ground, facing the origin
             ["CharacterImportWindow"] = "closed", ["VAEditor.characterAnimationClipPropertiesEditWindow"] = "closed", // the movie director's windows
             ["TimelineManagerGUI.ProviderRoot"] = "corner=0,0 pivot=0,0 size=0,20", // the timeline's ruler: along the bottom of its GUI
+            ["MonoVisionText"] = "size=0.44,0.1", // the text prefab: a line of text (in metres, as the editor sizes a text)
+            ["TextPrefabList"] = "at=1655,854,0", // the text presets: at the top left of their area on the right (TextPrefabList.MouseOn)
         };
 
         /// <summary>The child objects (by their component) that an object or placeholder of a script holds, as the scene's objects do; a field of the script of that type points to it.</summary>
@@ -259,6 +261,8 @@ namespace Player
                         input.textViewport.SetParent(go.transform, false);
                         input.textComponent = new GameObject("Text", typeof(RectTransform)).AddComponent<TMPro.TextMeshProUGUI>();
                         input.textComponent.transform.SetParent(input.textViewport, false);
+                        foreach (var area in new[] { input.textViewport, input.textComponent.rectTransform })
+                            (area.anchorMin, area.anchorMax, area.sizeDelta) = (Vector2.zero, Vector2.one, Vector2.zero); // stretched over their parent
                         script.GetField("_txtComponent", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(component, input.textComponent);
                     }
                     Fill(component, go.transform, 0, new List<Component>());
