@@ -25,7 +25,7 @@ namespace CalraRio.Unity
 
         public bool CanUndo => undos.Count > 0;
         public bool CanRedo => redos.Count > 0;
-        public object LastStep => CanUndo ? undos[undos.Count - 1] : null;
+        public object LastStep => depth > 0 ? new object() : CanUndo ? undos[undos.Count - 1] : null; // 记录未结束时：与任何一步都不同
 
         public void Undo()
         {
