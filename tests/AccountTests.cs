@@ -269,7 +269,8 @@ namespace Vision.Tests
         }
 
         // 3. From the start, signed in with the remembered (unpaid) account: in the editor, the model library's network
-        // assets (a paid choice) are refused and open the purchase page on the editor scene's own web pages (EwbManager).
+        // assets (a paid choice) are refused and open the purchase page on the editor scene's own web pages (EwbManager); so
+        // is the output's 60 fps (issue 22, job 6): its purchase page opens a second time.
         [Fact]
         public void PaidChoiceInTheEditorOpensThePurchasePageThere()
         {
@@ -279,11 +280,13 @@ namespace Vision.Tests
             cfg.Flush();
             try
             {
+                int pages = 0;
                 var (_, log) = StartTests.RunPlayer("mode=high", line =>
                     line.Contains("[Player] scene 1 (HomePage) loaded") ? "click CreateNewVisionProject\nclick CreateEmpty" :
                     line.Contains("[Player] scene 2 (Editor) loaded") ? HomePageTests.Later("click Network") :
-                    line.Contains("purchase/v2?") ? "find ZalnefenPurchaseRoot" : null,
-                    done: all => all.Contains("[Player] find ZalnefenPurchaseRoot"));
+                    line.Contains("purchase/v2?") && ++pages == 1 ? "click Output\nclick 60fps/toggle" :
+                    line.Contains("purchase/v2?") ? "find ZalnefenPurchaseRoot\nfind 24fps/toggle" : null, // the second: 60 fps refused
+                    done: all => all.Contains("[Player] find 24fps/toggle"));
                 Assert.Matches(@"GET https://www\.vendor\.example/client/webpage/purchase/v2\?app=YOUR_APP_ID&userId=10001&userToken=\w+ -> 200", log);
                 Assert.Contains("[Player] found EwbManager/ZalnefenPurchaseRoot\n", log.Replace("\r", ""));
             }
