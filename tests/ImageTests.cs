@@ -103,8 +103,8 @@ namespace Vision.Tests
         [Fact]
         public void LocalImageIsDraggedIntoTheEditor()
         {
-            string path = ProjectTests.WriteProject("local.fsv"), first = Png(Path.GetDirectoryName(path), "first.png", 16, 8), url = "http://files.example/vision3d/pictures/sky.png";
-            string crc = sha_1.Get_SHA1(File.ReadAllBytes(Path.Combine("VendorApi", "data", "files.example", "vision3d", "pictures", "sky.png")));
+            string path = ProjectTests.WriteProject("local.fsv"), first = Png(Path.GetDirectoryName(path), "first.png", 16, 8), url = "http://files.example/vision3d/pictures/grass.png"; // the list's item clicked: its last, 草地
+            string crc = sha_1.Get_SHA1(File.ReadAllBytes(Path.Combine("VendorApi", "data", "files.example", "vision3d", "pictures", "grass.png")));
             int restored = 0, dropped = 0;
             bool shown = false;
             var (_, log) = StartTests.RunPlayer("mode=high", line =>
