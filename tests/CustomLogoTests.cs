@@ -134,7 +134,7 @@ namespace Vision.Tests
             Assert.Equal(TextAnchor.LowerRight, UserCustomLogoPanel.Logo.Anchor);
             panel.Apply.onClick.Invoke();
             CustomLogo saved = null;
-            for (int i = 0; i < 100 && saved?.url != "example.com/logo"; i++, Thread.Sleep(50))
+            for (int i = 0; i < 400 && saved?.url != "example.com/logo"; i++, Thread.Sleep(50)) // written on the thread pool (Task.Run), which a long test run can keep busy for seconds
                 try { saved = CustomLogo.FromFile(vlf); } catch (IOException) { }
             Assert.Equal(("example.com/logo", TextAnchor.LowerRight, -50, 50), (saved.url, saved.Anchor, saved.x, saved.y));
 
