@@ -28,5 +28,18 @@ namespace Vision.Tests
             Assert.Contains("[Player] no button to click: Import", log); // the window is closed
             Assert.Single(Regex.Matches(log, @"(?m)^\[Player\] found CharacterImportWindow/.*/背包$")); // its preset, once, at the second opening
         }
+
+        // The movie director's menu: BackHome loads the home page again (through the loading scene).
+        [Fact]
+        public void BackHomeLeavesTheMovieDirectorForTheHomePage()
+        {
+            int homes = 0;
+            var (_, log) = StartTests.RunPlayer("mode=high", line =>
+                line.Contains("[Player] scene 1 (HomePage) loaded") && ++homes == 1 ? HomePageTests.Later("click MovieDirecter") :
+                line.Contains("[Player] scene 5 (MovieDirector) loaded") ? HomePageTests.Later("click BackHome") : null,
+                done: all => Regex.Matches(all, @"scene 1 \(HomePage\) loaded").Count == 2);
+
+            Assert.Matches(@"scene 5 \(MovieDirector\) loaded[\s\S]*scene 4 \(Loading\) loaded[\s\S]*scene 1 \(HomePage\) loaded", log);
+        }
     }
 }

@@ -54,7 +54,7 @@ namespace Vision.Tests
                 bool cleared = actions.Contains("Clear");
                 Assert.True(Same(cleared ? null : "grass_ground", Entry(path, "____ground")) && Same(cleared ? null : "sunny_sky", Entry(path, "____skybox")), log);
                 var skybox = Regex.Matches(log, @"\[Player\] text Main Camera: (.*)").Cast<Match>().Select(m => m.Groups[1].Value.Trim()).ToList();
-                Assert.Equal(cleared ? new[] { "sunny_sky", "" } : new[] { "sunny_sky" }, skybox); // chosen, or restored, then cleared
+                Assert.Equal(cleared ? new[] { "sunny_sky", "defaultSkybox" } : new[] { "sunny_sky" }, skybox); // chosen, or restored, then cleared: the default skybox
             }
         }
     }

@@ -65,7 +65,7 @@ namespace Player
                 "EwbManager" }, // the editor's own web pages (login, purchase), as the home page's
             new string[0], new string[0], // the previewer and the loading scene: nothing that the code looks up
             new[] { "EventSystems.EventSystem", "Camera@Main Camera#MainCamera", "Transform@3D#3d", "Transform@2D#2d", "Battlehub.RTEditor.RuntimeEditor, Battlehub", "TimelineGUIOffset", "DynamicPropertiesDrawer",
-                "VAEditor", "CharacterImportWindow", "CharacterListPresetContainer>CharacterImportWindow", "VisionPopupMenu", "PathEditor", "BoxCollider@Ground", "TimelineGUI_Camera>VAEditor", "ViewController" } }; // the 3D character editor (movie director; ViewController: its camera's mouse controls)
+                "VAEditor", "CharacterImportWindow", "CharacterListPresetContainer>CharacterImportWindow", "VisionPopupMenu", "PathEditor", "BoxCollider@Ground", "TimelineGUI_Camera>VAEditor", "ViewController", "VAEditorMenu" } }; // the 3D character editor (movie director; ViewController: its camera's mouse controls; VAEditorMenu: its menu, BackHome)
 
         /// <summary>The prefabs that the program loads from Resources (path: script), blank but for their script and what it points to (also those that a scene's field points to, Links).</summary>
         static readonly Dictionary<string, string> Prefabs = new Dictionary<string, string>
@@ -270,6 +270,7 @@ namespace Player
                     EngineHost.RegisterResource(prefab.Key, component);
                 }
             EngineHost.RegisterResource("EditorConfig", ScriptableObject.CreateInstance(Type.GetType("Vision.Config.EditorConfig, Assembly-CSharp", true))); // the editor's configuration (blank: no translations)
+            EngineHost.RegisterResource("defaultSkybox", new Material(Shader.Find("Skybox/6 Sided")) { name = "defaultSkybox" }); // the skybox that clearing one applies (blank)
             EngineHost.RegisterResource("Animations/AYAsysAnimate/SizeChangeAndRotate", new AnimationClip { name = "SizeChangeAndRotate", legacy = true }); // the "rotate and enlarge" animation's clip (blank)
             for (int i = 0; i < Scenes.Length; i++)
             {
