@@ -33,8 +33,9 @@ namespace Vision.Tests
             Assert.True(first > 0 && end > first && quit > end && log.LastIndexOf("JumpPage 0") > quit, log);
         }
 
-        // 4. In a new empty project (no canvas) "preview all" is refused with a tip (VisionTipsText); the tips, the loading
-        // block, the cursor and the console (which shows the last log line) live in the persistent canvas, in the editor too.
+        // 4. In a new empty project (no canvas) "preview all" is refused with a tip (VisionTipsText); the tips, the cursor
+        // and the console (which shows the last log line) live in the persistent canvas, in the editor too; the loading
+        // block is the editor scene's (issue 29).
         [Fact]
         public void PreviewWithoutACanvasShowsATip()
         {
@@ -43,7 +44,7 @@ namespace Vision.Tests
                 line.Contains("[Player] scene 2 (Editor) loaded") ? HomePageTests.Later("click PreviewAll\nfind LoadingBlock\nfind CustomCursor\ntext VisionEditorConsole\ntext displayText") : null,
                 done: all => all.Contains("[Player] text displayText:"));
             Assert.Contains("[Player] text displayText: 为创建任何画布,暂不支持预览", log);
-            Assert.Contains("[Player] found GlobalCanvas/LoadingBlock\n", log.Replace("\r", ""));
+            Assert.Contains("[Player] found LoadingBlock\n", log.Replace("\r", ""));
             Assert.Contains("[Player] found GlobalCanvas/CustomCursor\n", log.Replace("\r", ""));
             Assert.Matches(@"\[Player\] text VisionEditorConsole: \S", log);
         }

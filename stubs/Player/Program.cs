@@ -53,7 +53,7 @@ namespace Player
 
         /// <summary>The scenes' objects that the code looks up, each by its script.</summary>
         static readonly string[][] SceneObjects = { new[] { "ApplicationLauncher", "GlobalCanvas", "UnityEngine.VisionFontSelection>GlobalCanvas", "VisionControlBoxGlobal>GlobalCanvas", "VisionControlBox>GlobalCanvas", "ControlBoxUserConduct>VisionControlBox", "ButtonColor@LoginLabel>ControlBoxUserConduct",
-                "VisionTipsText>GlobalCanvas", "LoadingBlock>GlobalCanvas", "CustomCursor>GlobalCanvas", "VisionEditorConsole>GlobalCanvas" }, new[] { "VisionUpgradeWindow", "EwbManager", "HomePageEventHandler", "MenuGroup", "HomePageCreateProjectOptions", "HomePageOpenTemplate", "LastOpenTemplateListManager", "HomePageDownloadTemplate", "HomePageTemplateDownloadHandler", "EventSystems.EventSystem", "Canvas", "HomePageTitleBar>Canvas", "JoinQQGroupChatItem" },
+                "VisionTipsText>GlobalCanvas", "CustomCursor>GlobalCanvas", "VisionEditorConsole>GlobalCanvas" }, new[] { "VisionUpgradeWindow", "EwbManager", "HomePageEventHandler", "MenuGroup", "HomePageCreateProjectOptions", "HomePageOpenTemplate", "LastOpenTemplateListManager", "HomePageDownloadTemplate", "HomePageTemplateDownloadHandler", "EventSystems.EventSystem", "Canvas", "HomePageTitleBar>Canvas", "JoinQQGroupChatItem" },
             new[] { "EventSystems.EventSystem", "CameraView@Main Camera#MainCamera", "Vision2DEditorRaycaster@2D#2d", "Transform@3D#3d", "TextPropertiesPanel", "VisionEditorPanel", "VisionAnimationSystem", "EditorMenuTools", "UnityEngine.GroupPlayControl", "Evravel.ColorPicker",
                 "PrefabAndPropertiesPanelController", "LocalImageCollectionsPanel", "TextPrefabsPanel", "TextPrefabList>TextPrefabsPanel", "EnviournmentSetting", "SkyboxPreviewPanel", "ImagePropertiesPanel", "MultipleTextPropertiesPanel", "MixedPropertiesPanel", "EditorPanelManager", "MainSettingPanel", "EditorPreview", "CanvasSettingPanel", "UserCustomLogoPanel", "SVGShapePanel", "SVGShapePropertiesPanel", "MutiMediaInsertPannel", "VideoPropertiesPanel", "DragDropDisplay", "SelectionRectangle", "Canvas@AnimationCanvas", "AnimationSettingPanel>AnimationCanvas", "AnimateEnumPanel", "AnimatePropertiesPanel",
                 "AnimationSettingExtent>AnimationSettingPanel", "CanvasSwitchAnimationSettingPanel>AnimationSettingPanel", "EditorSystem",
@@ -62,7 +62,8 @@ namespace Player
                 "GroundSelectTable", "VisionFake3DEditor", "RoamingModePanel", "EditorOperateMask", "VisionRuntimeEditor", "Battlehub.RTEditor.RuntimeEditor, Battlehub",
                 "Canvas@UI", "UnityEngine.GroupPreviewController>UI",
                 "VisionPrefabsPreviewControllerLimitedPanel", "HomePageOptionsContainer", "HierarchyPanel", "ObjectPropertiesPanel", "AddAnimationPlayEventWindow", "Battlehub.RTHandles.RuntimeSceneInput, Battlehub",
-                "EwbManager" }, // the editor's own web pages (login, purchase), as the home page's
+                "EwbManager", // the editor's own web pages (login, purchase), as the home page's
+                "HomePageOpenTemplate", "LoadingBlock", "EditorTitle>UI", "UI.Button@ShowMenu>EditorTitle", "EditorMenuSample>UI" }, // the editor's own project opener and loading block; its title and File menu, at its top left
             new string[0], new string[0], // the previewer and the loading scene: nothing that the code looks up
             new[] { "EventSystems.EventSystem", "Camera@Main Camera#MainCamera", "Transform@3D#3d", "Transform@2D#2d", "Battlehub.RTEditor.RuntimeEditor, Battlehub", "TimelineGUIOffset", "DynamicPropertiesDrawer",
                 "VAEditor", "CharacterImportWindow", "CharacterListPresetContainer>CharacterImportWindow", "VisionPopupMenu", "PathEditor", "BoxCollider@Ground", "TimelineGUI_Camera>VAEditor", "ViewController" } }; // the 3D character editor (movie director; ViewController: its camera's mouse controls)
@@ -96,6 +97,7 @@ namespace Player
             ["VAEditor.CharacterImportWindow"] = "CharacterImportWindow", ["CharacterImportWindow.CharListContainer"] = "CharacterListPresetContainer",
             ["VAEditor.GUIOffset"] = "TimelineGUIOffset", ["TimelineManagerGUI.GUIOffset"] = "TimelineGUIOffset", ["TimelineGUI_Camera_Chanel.offsetProvider"] = "TimelineGUIOffset",
             ["HomePageOptionsContainer.panel"] = "VisionPrefabsPreviewControllerLimitedPanel", // the model library's category buttons
+            ["EditorTitle.ShowMenu"] = "ShowMenu", ["EditorMenuSample.SetOnButton"] = "ShowMenu", // the title's button opens the File menu
         };
 
         /// <summary>Serialized values (Script.field, or Script.field.property: of the object the field points to) that the scenes set.</summary>
@@ -192,7 +194,7 @@ namespace Player
         /// <summary>
         /// How the scenes lay out an object or placeholder of a script (or of a field, Script.field): "world" (its canvas is
         /// in world space, seen by the main camera), "size=W,H", "scale=S", "at=X,Y,Z" (its position), "in=FIELD" (placed under the object of that
-        /// field of the same script), "corner=X,Y" (anchored at that corner of its parent), "pivot=X,Y", "under=Object/field" (once the
+        /// field of the same script), "corner=X,Y" (anchored at that corner of its parent), "offset=X,Y" (from there), "pivot=X,Y", "under=Object/field" (once the
         /// scene is filled: placed on the object of that field of that scene object), "closed" (inactive until the program opens it).
         /// </summary>
         static readonly Dictionary<string, string> Rects = new Dictionary<string, string>
@@ -211,6 +213,7 @@ namespace Player
             ["TimelineManagerGUI.ProviderRoot"] = "corner=0,0 pivot=0,0 size=0,20", // the timeline's ruler: along the bottom of its GUI
             ["MonoVisionText"] = "size=0.44,0.1", // the text prefab: a line of text (in metres, as the editor sizes a text)
             ["TextPrefabList"] = "at=1655,854,0", // the text presets: at the top left of their area on the right (TextPrefabList.MouseOn)
+            ["EditorTitle"] = "corner=0,1 pivot=0,1 size=240,32", ["EditorMenuSample"] = "corner=0,1 pivot=0,1 offset=16,-32 size=224,268", // the title at the top left, the File menu below it (EditorMenuSample.mouseNostay)
         };
 
         /// <summary>The child objects (by their component) that an object or placeholder of a script holds, as the scene's objects do; a field of the script of that type points to it.</summary>
@@ -431,6 +434,7 @@ namespace Player
                     case "at": var at = pair[1].Split(',').Select(float.Parse).ToArray(); rt.localPosition = new Vector3(at[0], at[1], at[2]); break;
                     case "in": rt.SetParent(((Component)owner.GetType().GetField(pair[1], Everything).GetValue(owner)).transform, false); break;
                     case "corner": rt.anchorMin = rt.anchorMax = xy(); rt.anchoredPosition = Vector2.zero; break;
+                    case "offset": rt.anchoredPosition = xy(); break;
                     case "pivot": rt.pivot = xy(); break;
                     case "closed": go.SetActive(false); break;
                     case "under" when owner is List<Component> scene:
