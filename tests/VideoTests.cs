@@ -1,4 +1,6 @@
+using System;
 using System.Diagnostics;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Security.Cryptography;
@@ -60,6 +62,41 @@ namespace Vision.Tests
                 line == "0" ? $"file {again}\nkeys LeftControl+LeftShift+S" : null, done: _ => File.Exists(again) && ZipFile.IsZipFile(again, true));
             Assert.Equal(md5, ProjectTests.ReadProject(again).Data[0].Videos.Single().mediaName);
             Assert.DoesNotContain("Error Get Video Component", log2);
+        }
+
+        // issue 29, job 3: a video item selected on the canvas shows its play controls (VideoPlayControlFloatHub, hidden until then) above
+        // the outline; pause stops its video (its time stays), play starts it again, the mute switch and the volume slider (a click half
+        // way along it) act on its sound, and a click on the controls leaves the video selected (they stay shown).
+        [Fact]
+        public void SelectedVideoIsPlayedPausedAndMutedFromItsControls()
+        {
+            string path = ProjectTests.WriteProject("video-controls.fsv"), mp4 = Path.Combine(Path.GetDirectoryName(path), "controls.mp4");
+            File.Delete(mp4);
+            using (var ffmpeg = Process.Start(new ProcessStartInfo("ffmpeg", $"-loglevel error -f lavfi -i testsrc=size=64x48:rate=10 -f lavfi -i sine -t 20 -shortest \"{mp4}\"") { UseShellExecute = false }))
+                ffmpeg.WaitForExit();
+            const string video = "text MonoVisionVideo(Clone)";
+            int restored = 0, plays = 0, texts = 0;
+            var (_, log) = StartTests.RunPlayer("mode=high", line =>
+            {
+                var slider = Regex.Match(line, @"VideoPlayControlFloatHub/volume at \(([\d.]+), ([\d.]+)"); // 70 wide, at the controls' right edge: its middle
+                return line.Contains("[Player] scene 1 (HomePage) loaded") ? $"file {path}\nclick OpenExistProject" :
+                    line == "0" && ++restored == 1 ? $"find VideoPlayControlFloatHub\nclick toggle[1]\nclick GroupPlayControl/First\nclick toggle[10]\nfile {mp4}\nclick insertVideoButton" :
+                    line == "MonoVisionVideo(Clone) paused." ? "find VideoPlayControlFloatHub\nclick play" : // once its thumbnail is taken
+                    line == "[Player] click play" ? HomePageTests.Later(++plays == 1 ? $"{video}\nclick pause" : video) :
+                    line.StartsWith($"[Player] {video}: ") ? (++texts == 1 ? HomePageTests.Later(video) : texts == 2 ? HomePageTests.Later($"{video}\nclick play") :
+                        texts == 4 ? "click VideoPlayControlFloatHub/mute_audio\nwhere VideoPlayControlFloatHub/volume" : null) :
+                    slider.Success ? $"mouse {Math.Round(float.Parse(slider.Groups[1].Value, CultureInfo.InvariantCulture) - 35)} {Math.Round(float.Parse(slider.Groups[2].Value, CultureInfo.InvariantCulture))}" :
+                    line.StartsWith("[Player] mouse ") ? HomePageTests.Later($"{video}\nfind VideoPlayControlFloatHub\nanswer No\nclose") : null;
+            });
+
+            Assert.Equal(new[] { " (hidden)", "", "" }, Regex.Matches(log, @"\[Player\] found Handles/VideoPlayControlFloatHub(.*)").Cast<Match>().Select(m => m.Groups[1].Value.TrimEnd()));
+            var states = Regex.Matches(log, @"\[Player\] text MonoVisionVideo\(Clone\): ([\d.]+) s, (\w+), volume ([\d.]+)(, muted)?").Cast<Match>().ToArray();
+            Assert.True(states.Length == 5, log);
+            Func<int, double> time = i => double.Parse(states[i].Groups[1].Value, CultureInfo.InvariantCulture);
+            Assert.Equal(new[] { "playing", "paused", "paused", "playing", "playing" }, states.Select(m => m.Groups[2].Value));
+            Assert.True(time(0) > 0.5 && time(1) >= time(0) && time(2) == time(1) && time(3) > time(2) + 0.5, log); // it stays put while paused
+            Assert.Equal(new[] { "1.00", "1.00", "1.00", "1.00", "0.50" }, states.Select(m => m.Groups[3].Value));
+            Assert.Equal(new[] { "", "", "", "", ", muted" }, states.Select(m => m.Groups[4].Value));
         }
 
         static string Md5(string file)

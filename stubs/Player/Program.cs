@@ -24,7 +24,7 @@
 // see stubs/FileBrowser); "answer BUTTON" is the button (Yes, No, Cancel, OK...) that the user presses in the next
 // message box (else its default); "type TEXT" types TEXT into the field that has the focus ("\n" in it: Return);
 // "text NAME" prints what the text named NAME shows (or showed last, if hidden since), or the animations that the model named
-// NAME plays, or the material of the skybox of the camera named NAME; "find NAME" prints the paths of the objects whose path ends with /NAME, "(hidden)" after an inactive one.
+// NAME plays, or the material of the skybox of the camera named NAME, or the time, state and sound of the video item named NAME; "find NAME" prints the paths of the objects whose path ends with /NAME, "(hidden)" after an inactive one.
 // "rclick NAME X Y" moves the pointer to X Y, where the object named NAME (a right-click area) takes a click of the right button;
 // "where NAME" prints where the objects whose path ends with /NAME are and their heading. "login EMAIL PASSWORD" is what the
 // user types and sends on the web login page shown (its browser sends the form, stubs/ZenFulcrum).
@@ -58,7 +58,7 @@ namespace Player
                 "PrefabAndPropertiesPanelController", "LocalImageCollectionsPanel", "TextPrefabsPanel", "TextPrefabList>TextPrefabsPanel", "EnviournmentSetting", "SkyboxPreviewPanel", "ImagePropertiesPanel", "MultipleTextPropertiesPanel", "MixedPropertiesPanel", "EditorPanelManager", "MainSettingPanel", "EditorPreview", "CanvasSettingPanel", "UserCustomLogoPanel", "SVGShapePanel", "SVGShapePropertiesPanel", "MutiMediaInsertPannel", "VideoPropertiesPanel", "DragDropDisplay", "SelectionRectangle", "Canvas@AnimationCanvas", "AnimationSettingPanel>AnimationCanvas", "AnimateEnumPanel", "AnimatePropertiesPanel",
                 "AnimationSettingExtent>AnimationSettingPanel", "CanvasSwitchAnimationSettingPanel>AnimationSettingPanel", "EditorSystem",
                 "EditorOutputPanel", "VideoOutputConfig>EditorOutputPanel", "VideoOutputFramerateConfig>VideoOutputConfig", "VideoOutputResolutionConfig>VideoOutputConfig", "ExeOutputConfig>EditorOutputPanel", "VisionVideoOutputProgressBar", "VisionProgressBar", "UnityEngine.CameraScreenShoter",
-                "VisionCursor", "LayerTools", "VisionHierarchy", "CanvasLayerPanel", "HierarchyIndeControlExtent", "Canvas@Handles", "Vision2DEditorDisplayer>Handles", "VisionOperateTagreporter@ResizeHandle>Handles", "VisionOperateTagreporter@RotateHandle>Handles",
+                "VisionCursor", "LayerTools", "VisionHierarchy", "CanvasLayerPanel", "HierarchyIndeControlExtent", "Canvas@Handles", "Vision2DEditorDisplayer>Handles", "VisionOperateTagreporter@ResizeHandle>Handles", "VisionOperateTagreporter@RotateHandle>Handles", "VideoPlayControlFloatHub>Handles", // a video item's play controls over the outline
                 "GroundSelectTable", "VisionFake3DEditor", "RoamingModePanel", "EditorOperateMask", "VisionRuntimeEditor", "Battlehub.RTEditor.RuntimeEditor, Battlehub",
                 "Canvas@UI", "UnityEngine.GroupPreviewController>UI",
                 "VisionPrefabsPreviewControllerLimitedPanel", "HomePageOptionsContainer", "HierarchyPanel", "ObjectPropertiesPanel", "AddAnimationPlayEventWindow", "Battlehub.RTHandles.RuntimeSceneInput, Battlehub",
@@ -124,6 +124,7 @@ namespace Player
                 "itemName=MutiMediaInsertPannel panel=MutiMediaInsertPannel toggle>group", "itemName=VideoPropertiesPanel panel=VideoPropertiesPanel toggle>group" },
             ["CustomCursor.Styles"] = Enumerable.Range(-1, 23).Select(i => "Name=" + Enum.GetName(Type.GetType("CursorType, Assembly-CSharp", true), i)).ToArray(), // a style per cursor type (None first)
             ["VAEditor.StaticTimelines"] = new[] { "TimelineGUI_Camera" }, // the camera's row (an object of the scene, by its name)
+            ["VideoPlayControlFloatHub.FollowTargets"] = new[] { "Vision2DEditorDisplayer/stL", "Vision2DEditorDisplayer/stR", "Vision2DEditorDisplayer/sbL", "Vision2DEditorDisplayer/sbR" }, // the outline's screen corners
             ["TimelinePrefabs.list"] = new[] { "type=timeline_chars Prefab=Timeline/Character PrefabChanel=Timeline/CharacterChannel" }, // the 3D editor's timeline: rows by type
             ["VideoOutputFramerateConfig.connecters"] = new[] { "name=24fps Count=24 toggle>24fps toggle.m_IsOn=True", "name=30fps Count=30 toggle>30fps", "name=60fps Count=60 toggle>60fps" }, // the video output's frame rates and resolutions, each a toggle in its row (24fps/toggle...)
             ["VideoOutputResolutionConfig.connecters"] = new[] { "name=r_480p resolution=r_480p toggle>480P toggle.m_IsOn=True", "name=r_XGA_HD resolution=r_XGA_HD toggle>1024x768", "name=r_720P resolution=r_720P toggle>1280x720",
@@ -185,6 +186,9 @@ namespace Player
             ["CharacterAnimationsWindow.prefab"] = new[] { typeof(UnityEngine.UI.Text) }, // an animation's button: its name
             ["HierarchyItem3D"] = new[] { typeof(UnityEngine.UI.Image) }, // a row of the 3D object list: its background marks the selection
             ["ColorBlockItem.btn"] = new[] { typeof(UnityEngine.UI.Image) }, // a used colour's swatch
+            ["VideoPlayControlFloatHub"] = new[] { typeof(UnityEngine.UI.Image) }, ["VideoPlayControlFloatHub.volume"] = new[] { typeof(UnityEngine.UI.Image) }, // the video controls' background and the volume slider's, which take the pointer
+            ["VideoPlayControlFloatHub.play"] = new[] { typeof(UnityEngine.UI.Image) }, ["VideoPlayControlFloatHub.pause"] = new[] { typeof(UnityEngine.UI.Image) }, ["VideoPlayControlFloatHub.mute_audio"] = new[] { typeof(UnityEngine.UI.Image) }, // its buttons' pictures
+            ["Vision2DEditorDisplayer.stL"] = new[] { typeof(UnityEngine.UI.Image) }, ["Vision2DEditorDisplayer.stR"] = new[] { typeof(UnityEngine.UI.Image) }, ["Vision2DEditorDisplayer.sbL"] = new[] { typeof(UnityEngine.UI.Image) }, ["Vision2DEditorDisplayer.sbR"] = new[] { typeof(UnityEngine.UI.Image) }, // the outline's screen corners
             ["MonoVisionCanvas"] = new[] { typeof(UnityEngine.UI.Image) }, ["Vision2DEditorDisplayer"] = new[] { typeof(CanvasGroup) }, ["VisionOperateTagreporter"] = new[] { typeof(UnityEngine.UI.Image) },
             ["VAEditor.GUI"] = new[] { typeof(Canvas), typeof(UnityEngine.UI.GraphicRaycaster) }, ["TimelineManagerGUI.ProviderRoot"] = new[] { typeof(UnityEngine.UI.Image), Type.GetType("ClickGraphic, Assembly-CSharp", true) }, // the timeline's GUI and its ruler, which takes clicks
         };
@@ -201,6 +205,10 @@ namespace Player
             ["Vision2DEditorDisplayer.RT"] = "scale=0.01", // the selection's outline, sized 100 times an item's size (a tenth of a canvas's)
             ["Vision2DEditorDisplayer.tL"] = "in=RT corner=0,1", ["Vision2DEditorDisplayer.tR"] = "in=RT corner=1,1",
             ["Vision2DEditorDisplayer.bL"] = "in=RT corner=0,0", ["Vision2DEditorDisplayer.bR"] = "in=RT corner=1,0",
+            ["Vision2DEditorDisplayer.stL"] = "size=0,0", ["Vision2DEditorDisplayer.stR"] = "size=0,0", ["Vision2DEditorDisplayer.sbL"] = "size=0,0", ["Vision2DEditorDisplayer.sbR"] = "size=0,0", // points: no area that takes the pointer
+            ["VideoPlayControlFloatHub"] = "corner=0,1 size=196,46", // the video controls: at the screen's top left, moved by the code to just above the outline's top left corner
+            ["VideoPlayControlFloatHub.play"] = "corner=0,0.5 pivot=0,0.5 size=40,40", ["VideoPlayControlFloatHub.pause"] = "corner=0,0.5 pivot=0,0.5 size=40,40", // one of the two shown, at the left
+            ["VideoPlayControlFloatHub.mute_audio"] = "size=40,40", ["VideoPlayControlFloatHub.volume"] = "corner=1,0.5 pivot=1,0.5 size=70,20", // the mute switch in the middle, the volume at the right
             ["Vision2DEditorDisplayer.textRewidth"] = "size=0,0", /* a text's width mark: no area that takes the pointer */ ["VisionOperateTagreporter"] = "size=20,20 under=Vision2DEditorDisplayer/sbR", // on the outline's screen corner
             ["VisionOperateTagreporter@RotateHandle"] = "size=20,20 under=Vision2DEditorDisplayer/sbL",
             ["CharacterImportWindow.CharacterPreview"] = "size=256,256", // the character's thumbnail
@@ -355,9 +363,9 @@ namespace Player
             var array = (System.Collections.IList)Activator.CreateInstance(typeof(List<>).MakeGenericType(type));
             for (int i = 0; i < specs.Length; i++)
             {
-                if (typeof(Component).IsAssignableFrom(type)) // an object of the scene, by its name
+                if (typeof(Component).IsAssignableFrom(type)) // an object of the scene, by its name (Object/child: that object's child)
                 {
-                    array.Add(scene.First(c => c.name == specs[i]).GetComponent(type));
+                    array.Add((scene.FirstOrDefault(c => c.name == specs[i])?.transform ?? scene.First(c => c.name == specs[i].Split('/')[0]).transform.Find(specs[i].Split('/')[1])).GetComponent(type));
                     continue;
                 }
                 var element = New(type);
@@ -509,6 +517,12 @@ namespace Player
                             dropdown.template.SetParent(go.transform, false);
                             dropdown.template.gameObject.SetActive(false);
                             (dropdown.itemText = new GameObject("Item Label", typeof(RectTransform), typeof(UnityEngine.UI.Text)).GetComponent<UnityEngine.UI.Text>()).transform.SetParent(item, false);
+                        }
+                        if (component is UnityEngine.UI.Slider slider && go.GetComponent<UnityEngine.UI.Image>()) // a slider that takes the pointer: its fill, over it
+                        {
+                            var fill = new GameObject("Fill", typeof(RectTransform)).GetComponent<RectTransform>();
+                            fill.SetParent(go.transform, false);
+                            slider.fillRect = fill;
                         }
                         if (singleton)
                             scene.Add(component);
@@ -747,6 +761,8 @@ namespace Player
                         Console.WriteLine($"[Player] text {arg}: " + string.Join(",", model.Cast<AnimationState>().Where(a => a.enabled).Select(a => a.name)));
                     foreach (var sky in UnityEngine.Object.FindObjectsOfType<Skybox>().Where(s => Named(s, arg))) // a camera: its skybox's material
                         Console.WriteLine($"[Player] text {arg}: " + (sky.material ? sky.material.name : ""));
+                    foreach (var video in UnityEngine.Object.FindObjectsOfType<UnityEngine.Video.VideoPlayer>().Where(v => Named(v, arg))) // a video item: its video's time, playing or not, and its sound
+                        Console.WriteLine($"[Player] text {arg}: {video.time:F2} s, {(video.isPlaying ? "playing" : "paused")}, volume {video.GetDirectAudioVolume(0):F2}{(video.GetDirectAudioMute(0) ? ", muted" : "")}");
                     break;
             }
         }
