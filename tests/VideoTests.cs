@@ -25,8 +25,7 @@ namespace Vision.Tests
             string mp4 = Path.Combine(folder, "clip.mp4"), bad = Path.Combine(folder, "notavideo.mp4"), undone = Path.Combine(folder, "video-undone.fsv");
             File.Delete(mp4);
             File.Delete(undone);
-            using (var ffmpeg = Process.Start(new ProcessStartInfo("ffmpeg", $"-loglevel error -f lavfi -i testsrc=size=64x48:rate=10 -f lavfi -i sine -t 1 -shortest \"{mp4}\"") { UseShellExecute = false }))
-                ffmpeg.WaitForExit();
+            WriteClip(mp4, 1);
             File.WriteAllText(bad, "not a video");
             string md5 = Md5(mp4), badMd5 = Md5(bad);
             File.Delete(Path.Combine("Media", badMd5));
@@ -72,8 +71,7 @@ namespace Vision.Tests
         {
             string path = ProjectTests.WriteProject("video-controls.fsv"), mp4 = Path.Combine(Path.GetDirectoryName(path), "controls.mp4");
             File.Delete(mp4);
-            using (var ffmpeg = Process.Start(new ProcessStartInfo("ffmpeg", $"-loglevel error -f lavfi -i testsrc=size=64x48:rate=10 -f lavfi -i sine -t 20 -shortest \"{mp4}\"") { UseShellExecute = false }))
-                ffmpeg.WaitForExit();
+            WriteClip(mp4, 20);
             const string video = "text MonoVisionVideo(Clone)";
             int restored = 0, plays = 0, texts = 0;
             var (_, log) = StartTests.RunPlayer("mode=high", line =>
@@ -97,6 +95,13 @@ namespace Vision.Tests
             Assert.True(time(0) > 0.5 && time(1) >= time(0) && time(2) == time(1) && time(3) > time(2) + 0.5, log); // it stays put while paused
             Assert.Equal(new[] { "1.00", "1.00", "1.00", "1.00", "0.50" }, states.Select(m => m.Groups[3].Value));
             Assert.Equal(new[] { "", "", "", "", ", muted" }, states.Select(m => m.Groups[4].Value));
+        }
+
+        /// <summary>A small video with sound, this many seconds long, made by ffmpeg.</summary>
+        static void WriteClip(string mp4, int seconds)
+        {
+            using (var ffmpeg = Process.Start(new ProcessStartInfo("ffmpeg", $"-loglevel error -f lavfi -i testsrc=size=64x48:rate=10 -f lavfi -i sine -t {seconds} -shortest \"{mp4}\"") { UseShellExecute = false }))
+                ffmpeg.WaitForExit();
         }
 
         static string Md5(string file)
