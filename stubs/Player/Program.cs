@@ -369,7 +369,9 @@ namespace Player
             {
                 if (typeof(Component).IsAssignableFrom(type)) // an object of the scene, by its name (Object/child: that object's child)
                 {
-                    array.Add((scene.FirstOrDefault(c => c.name == specs[i])?.transform ?? scene.First(c => c.name == specs[i].Split('/')[0]).transform.Find(specs[i].Split('/')[1])).GetComponent(type));
+                    var names = specs[i].Split('/');
+                    var found = scene.First(c => c.name == names[0]).transform;
+                    array.Add((names.Length > 1 ? found.Find(names[1]) : found).GetComponent(type));
                     continue;
                 }
                 var element = New(type);
