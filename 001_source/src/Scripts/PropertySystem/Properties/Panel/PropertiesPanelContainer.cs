@@ -8,6 +8,7 @@ public class PropertiesPanelContainer : IPropertiesContainer, IList<IProperty>, 
     public PropertiesPanelContainer()
     {
         m_Dats = new List<IProperty>();
+        m_CurrentPosition = -1;
     }
 
     public IProperty this[int index] { get => m_Dats[index]; set => m_Dats[index] = value; }
@@ -103,7 +104,7 @@ public class PropertiesPanelContainer : IPropertiesContainer, IList<IProperty>, 
 
     public void Reset()
     {
-        m_CurrentPosition = 0;
+        m_CurrentPosition = -1;
     }
 
     IEnumerator IEnumerable.GetEnumerator()
