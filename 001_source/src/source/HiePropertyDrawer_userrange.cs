@@ -16,6 +16,7 @@ public class HiePropertyDrawer_userrange : CalraRio.PropertyDrawer<HieProperty_U
     [SerializeField] Text field_min;
     [SerializeField] Text field_max;
     [SerializeField] List<Toggle> enums = new List<Toggle>();
+    bool updatingBounds;
 
 
     // Start is called before the first frame update
@@ -86,8 +87,10 @@ public class HiePropertyDrawer_userrange : CalraRio.PropertyDrawer<HieProperty_U
         }
 
 
+        updatingBounds = true;
         slider.minValue = minValue;
         slider.maxValue = maxValue;
+        updatingBounds = false;
         Refresh();
     }
 
@@ -99,6 +102,8 @@ public class HiePropertyDrawer_userrange : CalraRio.PropertyDrawer<HieProperty_U
 
     private void sliderValueChanged(float arg0)
     {
+        if (updatingBounds)
+            return;
         reference.Value = arg0;
         Refresh();
     }
