@@ -93,7 +93,8 @@ public class RemoteAssetUtil
     static IEnumerator DownloadAndSaveFileAsync(string url, string savefile, action finish,Action<float> setprogress, action_s networkErr)
     {
         UnityWebRequest request = new UnityWebRequest(url);
-        DownloadHandlerFile handlerFile = new DownloadHandlerFile(savefile);
+        string part = savefile + "." + Guid.NewGuid().ToString("N") + ".part";
+        DownloadHandlerFile handlerFile = new DownloadHandlerFile(part);
         request.downloadHandler = handlerFile;
         var operation = request.SendWebRequest();
         while (!operation.isDone)
@@ -115,9 +116,14 @@ public class RemoteAssetUtil
         }
         else
         {
+            if (!File.Exists(savefile) || new FileInfo(savefile).Length == 0)
+            {
+                File.Delete(savefile);
+                File.Move(part, savefile);
+            }
             finish();
         }
-       
+        File.Delete(part);
 
          yield return null;
     }
@@ -244,6 +250,8 @@ public partial class AssetLibTexture : AssetLib<Texture>
         if (m_Map.ContainsKey(addr))
         {
             res.value = m_Map[addr];
+            res.Complete = true;
+            res.noerror = true;
             return result;
         }
         var corFunc = DownloadAssetAsync(addr,res,loger);
@@ -259,6 +267,12 @@ public partial class AssetLibTexture : AssetLib<Texture>
         if(!assetLib.ContainsKey(url))
         {
             yield return DownloadAssetToLocal(url,loger);
+        }
+        if (!assetLib.ContainsKey(url))
+        {
+            res.Complete = true;
+            res.noerror = false;
+            yield break;
         }
         string filepath = "file:///" + assetLib[url].GetFileName();
         var rq = UnityWebRequestTexture.GetTexture(filepath);
