@@ -155,7 +155,7 @@ public class VAEditor : MonoBehaviour
     private TimelineHierarchy[] GetExistTimelines()
     {
         List<TimelineHierarchy> result = new List<TimelineHierarchy>();
-        result.AddRange(ActiveTimelines);
+        if (ActiveTimelines != null) result.AddRange(ActiveTimelines);
         result.AddRange(StaticTimelines);
         return result.ToArray();
     }
@@ -488,6 +488,6 @@ public class VAEditor : MonoBehaviour
     {
         clickPosition = UserInputUtility.MousePositionv2.x - 252;
         clickPosition = clickPosition - Editor.GUIOffset.Offset;
-        return (clickPosition) / 100 / Time.TimeScale;
+        return GetTimespanByWidth(clickPosition);
     }
 }
