@@ -404,6 +404,7 @@ public static class FontUtil_MovieDirector
         proinfo.UseShellExecute = false;
         proinfo.RedirectStandardOutput = true;
         Process proc = Process.Start(proinfo);
+        proc.StandardOutput.ReadToEnd();
         while (!proc.HasExited)
         {
             Thread.Sleep(100);
@@ -591,7 +592,8 @@ class localFileDetail : IFontDetailsProvider
             FontName = fontName,
             FontNameOriginal = fontName,
             FontNameSystem = fontName,
-            fontThumb = null
+            fontThumb = null,
+            originPath = fontName
         } };
     }
 
