@@ -57,7 +57,8 @@ public class LocalBundleManager
         {
             var abr = AssetBundle.LoadFromFileAsync(fileName);
             yield return abr;
-            Bundles.Add(abFile.Name, abr.assetBundle);
+            if (!Bundles.ContainsKey(abFile.Name))
+                Bundles.Add(abFile.Name, abr.assetBundle);
         }
         if (!Bundles[abFile.Name])
         {
