@@ -740,7 +740,11 @@ public class PlayerBuilder : IVisionBuilder
 		}
 
 		if (project.Data == null || project.Data.Length == 0)
+		{
+			logHandle(1, $"完成实例化");
+			onfinished(true, "0");
 			yield break;
+		}
 		
 		for (int i = 0; i < project.Data.Length; i++)
 		{
