@@ -59,7 +59,7 @@ namespace Vision.Editor
                 isRecording = true;
             }
 
-            if (UserInputUtility.Get(0))
+            if (UserInputUtility.Get(0) && isRecording && paris != null)
             {
 
                 VisionApp.Selecter.UpdateSelect();
@@ -119,7 +119,7 @@ namespace Vision.Editor
                 isRecording = true;
             }
 
-            if (UserInputUtility.Get(0))
+            if (UserInputUtility.Get(0) && isRecording)
             {
                 VisionEditorUtility.Editor.Data.CurrentSelect.transform.position = point +
                      VisionEditorUtility.Caster.HitPoint - downPoint;
