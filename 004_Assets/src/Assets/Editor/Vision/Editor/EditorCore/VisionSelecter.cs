@@ -334,7 +334,7 @@ namespace Vision.Editor
             {
                 Data.CurrentSelectedCanvas = mvi as MonoVisionCanvas;
             }
-            else
+            else if (mvi)
             {
                 Data.CurrentSelectedCanvas = mvi.transform.parent.GetComponent<MonoVisionCanvas>();
             }
