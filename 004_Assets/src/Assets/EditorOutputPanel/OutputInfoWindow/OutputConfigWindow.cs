@@ -90,7 +90,22 @@ public class ExeOutputConfig : OutputConfigWindow
         }
         isVerifyingString = true;
         arg0 = Regex.Replace(arg0, string.Format("[{0}]", Regex.Escape("<>|\"" + "*?")), string.Empty);
-        var pDir = new FileInfo(arg0);
+        FileInfo pDir;
+        try
+        {
+            pDir = new FileInfo(arg0);
+        }
+        catch (Exception e)
+        {
+            MessageBox.ShowTopMost(e.ToString().Split('\n')[0], "发生了错误");
+            pDir = null;
+        }
+        if (pDir == null || pDir.Directory == null)
+        {
+            UrlInputField.text = OutputPath;
+            isVerifyingString = false;
+            return;
+        }
         if (!pDir.Directory.Exists)
         {
             var result = MessageBox.ShowTopMost("输出文件夹不存在，是否创建文件夹？", "提示", DefaultButtons.YesNo);
@@ -227,7 +242,9 @@ public class ExeOutputConfig : OutputConfigWindow
         {
             if (!b)
             {
-                throw new Exception(s);
+                continueoutput = false;
+                Debug.LogError(s);
+                MessageBox.ShowTopMost("无法保存项目文件，停止输出中，请注意保存项目");
             }
             finished = true;
         };
@@ -266,6 +283,13 @@ public class ExeOutputConfig : OutputConfigWindow
         while (!tsk.IsCompleted && !tsk.IsFaulted)
         {
             yield return new WaitForEndOfFrame();
+        }
+        if (tsk.IsFaulted)
+        {
+            continueoutput = false;
+            Debug.LogError(tsk.Exception);
+            MessageBox.ShowTopMost("无法准备项目文件，停止输出中，请注意保存项目");
+            yield break;
         }
         yield return new WaitForEndOfFrame();
     }
