@@ -82,6 +82,7 @@ namespace UnityEngine
         private void PersonalScrollWheel()
         {
             var vcs = GetData();
+            if (vcs == null) return;
             var contentLength = 115 * vcs.Length;
             var windowHeight = Screen.height - 65 - 178;
             var scrollHeight = contentLength - windowHeight;
