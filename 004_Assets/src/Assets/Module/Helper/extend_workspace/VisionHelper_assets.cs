@@ -32,6 +32,13 @@ public static partial class VisionHelper
         {
             yield return new WaitForEndOfFrame();
         }
+        if (start.IsFaulted)
+        {
+            Debug.LogException(start.Exception);
+            AssetsUtility.IsAssetsbundleLoading = false;
+            LoadingBlock.SetOff(" Async load bundle asset utility");
+            yield break;
+        }
         var request = AssetBundle.LoadFromMemoryAsync(start.Result);
         yield return request;
         while (!request.isDone)
