@@ -144,12 +144,16 @@ public static partial class VisionHelper
         if (direction.x == 0)
             return new Vector2(vector.y, vector.z).GetMiniSizeRatio(new Vector2(direction.y, direction.z));
         else if (direction.y == 0)
-            return vector.x / direction.x;
+            return new Vector2(vector.x, vector.z).GetMiniSizeRatio(new Vector2(direction.x, direction.z));
 
+        float ratio;
         if (Mathf.Abs(vector.x / direction.x) < Mathf.Abs(vector.y / direction.y))
-            return vector.x / direction.x;
+            ratio = vector.x / direction.x;
         else
-            return vector.y / direction.y;
+            ratio = vector.y / direction.y;
+        if (direction.z != 0 && Mathf.Abs(vector.z / direction.z) < Mathf.Abs(ratio))
+            ratio = vector.z / direction.z;
+        return ratio;
     }
     /// <summary>
     /// 得到此目录下所有文件和子目录下的文件的<see cref="FileInfo"/>
