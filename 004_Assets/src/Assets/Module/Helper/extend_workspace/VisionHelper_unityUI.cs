@@ -30,7 +30,7 @@ public static partial class VisionHelper
         {
             return -1;
         }
-        float tan = Mathf.Tan(cam.fieldOfView * Mathf.PI / 180f);
+        float tan = Mathf.Tan(cam.fieldOfView * 0.5f * Mathf.PI / 180f);
         return height / 2 / tan;
     }
 
