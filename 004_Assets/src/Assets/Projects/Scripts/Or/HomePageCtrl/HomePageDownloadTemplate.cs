@@ -153,13 +153,14 @@ public class HomePageDownloadTemplate : MonoBehaviour
 
     private void IfCancelOrOpenLater()
     {
-        if (task.complete)
+        if (task == null || task.complete)
         {
-            OpenTemplate();
+            CheckoutLater();
         }
         else
         {
-            BackgroundDownload();
+            CancelDownad();
+            window.Close();
         }
     }
 
@@ -210,13 +211,13 @@ public class HomePageDownloadTemplate : MonoBehaviour
 
     private void IfOpenOrDownloadBackground()
     {
-        if (task.complete)
+        if (task == null || task.complete)
         {
-            CheckoutLater();
+            OpenTemplate();
         }
         else
         {
-            CancelDownad();
+            BackgroundDownload();
         }
     }
 
