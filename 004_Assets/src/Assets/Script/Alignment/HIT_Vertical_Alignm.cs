@@ -300,13 +300,14 @@ public abstract class InfinityScrollListBase<T> : UIBehaviour
         List<InfinityScrollItem<T>> pick = new List<InfinityScrollItem<T>>();//挑出来等待回收的对象
         foreach (var item in alreadyDisplay)
         {
-            if (!InDisplayArea(item.DataIndex))
+            if (range.TryGetPair((kvp) => kvp.Value.Equals(item.Data), out KeyValuePair<int, T> pair))
+            {
+                item.SetData(pair.Key, pair.Value);
+                range.Remove(pair.Key);
+            }
+            else
             {
                 pick.Add(item);
-            }
-            if (range.ContainsValue(item.Data))
-            {
-                range.RemoveWhere((kvp) => kvp.Value.Equals(item.Data));
             }
         }
 
