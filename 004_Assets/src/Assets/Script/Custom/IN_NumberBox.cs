@@ -77,6 +77,9 @@ public abstract class IN_NumberBox : UIBehaviour
 		if (!string.IsNullOrEmpty(str)) {
 			str = Regex.Replace(str, numberPattern, string.Empty);
 			if (float.TryParse(str, out float fl)) {
+				if (Type == NumberBoxType.Percentage) {
+					fl /= 100f;
+				}
 				ChangeKernelValue(fl, true);
 				return true;
 			}
@@ -181,6 +184,9 @@ public abstract class IN_NumberBox : UIBehaviour
 		string valueString = Regex.Replace(stringValue, numberPattern, string.Empty);
 		if (!float.TryParse(valueString, out float result)) {
 			result = 0;
+		}
+		if (Type == NumberBoxType.Percentage) {
+			result /= 100f;
 		}
 		ChangeKernelValue(result);
 	}
