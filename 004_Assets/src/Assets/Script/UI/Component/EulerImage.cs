@@ -51,14 +51,15 @@ public class EulerImage : Graphic
 
     private bool testMaterial()
     {
-        if (!material)
+        if (!m_Material)
         {
             var shader = Shader.Find("vision/LineGridShader");
             if (shader)
             {
-                return (bool)new Material(shader); 
+                material = new Material(shader);
+                return true;
             }
         }
-        return material;
+        return m_Material;
     }
 }
