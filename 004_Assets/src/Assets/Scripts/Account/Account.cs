@@ -38,8 +38,8 @@ internal static class Global
     public const string OnlineHelpUrl = "http://www.vendor.example/help-517.html";
     public const string ProductUrl = "http://www.vendor.example/meiyan/";
     public const string WelcomeUrl = "http://www.vendor.example/client/webpage/meiyan-promotion.html";
-    public const string LoginServer = "http://www.vendor.example/meiyan/clientapi/login/";
-    public const string RegisterServer = "http://www.vendor.example/meiyan/clientapi/register";
+    public const string LoginServer = "https://www.vendor.example/meiyan/clientapi/login/";
+    public const string RegisterServer = "https://www.vendor.example/meiyan/clientapi/register";
 
     public const string TemplateTaxonomy = "http://www.vendor.example/client/resource/fsvs-template2/taxonomy";
     public const string TemplateCategoryDetail = "http://www.vendor.example/client/resource/fsvs-template2?catid={0}&version={1}&page={2}&pagesize={3}";
