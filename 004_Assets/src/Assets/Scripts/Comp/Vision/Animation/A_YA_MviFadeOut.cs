@@ -21,11 +21,11 @@ public class A_YA_MviFadeOut : YieldableAnimateClip
     {
         get
         {
-           return Mvi.isAnimating;
+           return Mvi && Mvi.isAnimating;
         }
         set
         {
-            Mvi.isAnimating = value;
+            if (Mvi) Mvi.isAnimating = value;
         }
     }
 
