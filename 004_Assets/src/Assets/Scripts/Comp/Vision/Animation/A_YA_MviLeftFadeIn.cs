@@ -31,7 +31,9 @@ public class A_YA_MviLeftFadeIn : YieldableMVIAnimateClip
         if (hasRecordPosition)
         {
             Mvi.Rect.anchoredPosition = recordedPosition;
+            Mvi.GetGraphic()?.CrossFadeAlpha(1, 0, true);
         }
+        hasInit = false;
     }
 
     public override IEnumerator WaitAnimate()
