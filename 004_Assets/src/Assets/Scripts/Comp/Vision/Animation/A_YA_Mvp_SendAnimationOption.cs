@@ -68,7 +68,7 @@ public class
     {
         if (!string.IsNullOrEmpty(fallbackAnimate.ParmName))
         {
-            target.Controller.UpdateState(fallbackAnimate);
+            target?.Controller?.UpdateState(fallbackAnimate);
         }
         else
         {
