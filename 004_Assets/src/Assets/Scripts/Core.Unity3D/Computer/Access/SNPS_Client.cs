@@ -23,6 +23,7 @@ public class SNPS_Client : IServiceClient
                 while (true)
                 {
                     var cmd = sr.ReadLine();
+                    if (cmd == null) break;
                     OnRevClient?.Invoke(cmd);
                 }
             }
