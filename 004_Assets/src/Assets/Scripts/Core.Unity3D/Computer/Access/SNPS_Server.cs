@@ -38,7 +38,10 @@ public class SNPS_Server: IServiceServer
 
     public void SendString(string info)
     {
-        cmdStack.Push(info);
+        lock (cmdStack)
+        {
+            cmdStack.Push(info);
+        }
     }
 
     public void Remove(IStringHandler handle)
@@ -57,11 +60,22 @@ public class SNPS_Server: IServiceServer
             {
                 while (true)
                 {
-                    if (cmdStack.Count > 0)
+                    string[] msgs = null;
+                    lock (cmdStack)
                     {
-                        var msg = cmdStack.Pop();
-                        sw.WriteLine(msg);
-                        Thread.Sleep(20);
+                        if (cmdStack.Count > 0)
+                        {
+                            msgs = cmdStack.ToArray();
+                            cmdStack.Clear();
+                        }
+                    }
+                    if (msgs != null)
+                    {
+                        for (int i = msgs.Length - 1; i >= 0; i--)
+                        {
+                            sw.WriteLine(msgs[i]);
+                            Thread.Sleep(20);
+                        }
                     }
 
                     Thread.Sleep(20);
