@@ -188,6 +188,8 @@ public class CanvasLayerPanel : EditorPanel<CanvasLayerPanel>, IRangeProvider
                 ScrollBarValueChanged(0);
                 return true;
             }
+            scrollRange = 0;
+            PositionScrollBar.value = 0;
         }
         else
         {
