@@ -128,7 +128,7 @@ public class ViewCtrl_TMBase : IViewContoller
 			if (ete)
 			{
 				var bounds = ete.CalculateBounds(0.1f);
-				float size = bounds.size.sqrMagnitude;
+				float size = bounds.size.magnitude;
 				var viewdir = cam.transform.forward;
 				this.vctmb.transform.position = bounds.center - viewdir * size * 0.65f;
 				this.vctmb.transform.LookAt(bounds.center);
