@@ -152,6 +152,7 @@ public class PathEditor : MonoBehaviour, ICursorDescriptionDriver
 		ActivePath = path;
 		onEndEditCallback = onfinish;
 		ActivePath.Show();
+		TryRedrawflags();
 		isEnable = true;
 		VAEditor.Editor.OnPathEditStart();
 	}
