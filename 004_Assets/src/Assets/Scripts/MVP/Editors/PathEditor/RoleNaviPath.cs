@@ -57,12 +57,12 @@ public class RoleNaviPath
 		{
 			
 			RoleNaviPathPoint item = m_Points[i];
-			if (item.LengthTotal < length)
+			if (item.LengthTotal <= length && item != lastOne)
 			{
 				start = item;
 			}
 
-			if (end == null && item.LengthTotal > length)
+			if (end == null && item.LengthTotal >= length && item != start)
 			{
 				end = item;
 			}
@@ -91,12 +91,12 @@ public class RoleNaviPath
 		{
 
 			RoleNaviPathPoint item = m_Points[i];
-			if (item.LengthTotal < length)
+			if (item.LengthTotal <= length && item != lastOne)
 			{
 				start = item;
 			}
 
-			if (end == null && item.LengthTotal > length)
+			if (end == null && item.LengthTotal >= length && item != start)
 			{
 				end = item;
 			}
@@ -119,12 +119,12 @@ public class RoleNaviPath
 		{
 
 			RoleNaviPathPoint item = m_Points[i];
-			if (item.LengthTotal < length)
+			if (item.LengthTotal <= length && item != lastOne)
 			{
 				start = item;
 			}
 
-			if (end == null && item.LengthTotal > length)
+			if (end == null && item.LengthTotal >= length && item != start)
 			{
 				end = item;
 			}
