@@ -164,6 +164,7 @@ public class VideoOutputConfig : OutputConfigWindow
         catch (Exception ex)
         {
             Debug.LogError(ex);
+            MessageBox.ShowTopMost(ex.ToString().Split('\n')[0], "发生了错误");
         }
         IsWaterMarkFinished = true;
         IsRenering = false;
@@ -220,7 +221,21 @@ public class VideoOutputConfig : OutputConfigWindow
             lockInputFieldEvent = false;
             return;
         }
-        FileInfo finfo = new FileInfo(arg0);
+        FileInfo finfo = null;
+        try
+        {
+            finfo = new FileInfo(arg0);
+        }
+        catch (Exception ex)
+        {
+            Debug.LogError(ex);
+        }
+        if (finfo == null || finfo.Directory == null)
+        {
+            UrlInputField.text = OutputPath;
+            lockInputFieldEvent = false;
+            return;
+        }
         if (!finfo.Directory.Exists)
         {
             var a = MessageBox.ShowTopMost("输出文件夹不存在，是否创建文件夹？", "提示", DefaultButtons.NoButton2);
