@@ -61,7 +61,7 @@ public class VisionFont
 
     void rebuildTmpFont()
     {
-        string name = TMPFont.name;
+        string name = TMPFont ? TMPFont.name : FontName;
         if (CN_Support)
         {
             TMPFont = TMP_FontAsset.CreateFontAsset(UnityFont, 64, 5, UnityEngine.TextCore.LowLevel.GlyphRenderMode.SDFAA_HINTED, 1024, 1024, AtlasPopulationMode.Dynamic, true);
