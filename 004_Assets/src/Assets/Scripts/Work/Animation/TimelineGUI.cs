@@ -531,7 +531,7 @@ public class TimelineChannelKeySizeFilter : MonoBehaviour, ICursorDescriptionDri
             left.position =(leftc.position);
             right.position = (rightc.position);
             CursorDescription.Draw(null);
-            key.UnLockLocation();
+            key?.UnLockLocation();
         }
     }
 
@@ -855,6 +855,10 @@ public class TimelineHeadContainer : MonoBehaviour
                 alreadyInstiate.Add(item);
                 var tl = item.GetTimelineObject();
                 var tlh = DrawTimeline(tl);
+                if (tlh == null)
+                {
+                    continue;
+                }
                 tlh.SetReference(item);
                 tls.Add(tlh);
             }
