@@ -136,6 +136,7 @@ public class INFSParent : MonoBehaviour
             Vector2 pre = offset + new Vector2(ChildSize.x + Spacing.x, 0) * j;
             if (!data.Contains(j) && inRECT(pre))
             {
+                data.Add(j);
                 dataIndex.dataIndex = j;
                 return j;
             }
