@@ -61,7 +61,7 @@ public class Band
     internal void FlashFirst()
     {
         Current = First;
-        Current.execute();
+        Current?.execute();
     }
 
     internal void StepForward()
@@ -85,7 +85,7 @@ public class Band
     internal void FlashLast()
     {
         Current = Last;
-        Current.execute();
+        Current?.execute();
     }
 
     #region norm
@@ -94,7 +94,7 @@ public class Band
     {
         get
         {
-            return (Current.Index + 1) / (Last.Index + 1.0f);
+            return Current == null ? 0f : (Current.Index + 1) / (Last.Index + 1.0f);
         }
     }
 
@@ -105,7 +105,7 @@ public class Band
     {
         get
         {
-            return Current.Index == Last.Index;
+            return Current == null || Current.Index == Last.Index;
         }
     }
 
@@ -113,7 +113,7 @@ public class Band
     {
         get
         {
-            return Current.Index == First.Index;
+            return Current == null || Current.Index == First.Index;
         }
     }
     #endregion
