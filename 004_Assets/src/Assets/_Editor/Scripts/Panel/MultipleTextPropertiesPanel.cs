@@ -290,12 +290,16 @@ public class MultipleTextPropertiesPanel : EditorPanel<MultipleTextPropertiesPan
     uint startColor;
     private void CreateColorPoint(MonoVisionText mvi)
     {
+        if (!mvi)
+            return;
         var txt = mvi.txtComponent as TMP_Text;
 
         VisionApp.Editor.UndoSystem.BeginRecordValue(txt, VisionItem.Property.Text.txtColorField);
     }
     private void SealColorPoint(MonoVisionText mvi)
     {
+        if (!mvi)
+            return;
         var txt = mvi.txtComponent as TMP_Text;
 
         VisionApp.Editor.UndoSystem.EndRecordValue(txt, VisionItem.Property.Text.txtColorField);
@@ -334,6 +338,8 @@ public class MultipleTextPropertiesPanel : EditorPanel<MultipleTextPropertiesPan
 
         Action<MonoVisionText> changeTextColor = (mvi) =>
         {
+            if (!mvi)
+                return;
             (mvi.txtComponent as Graphic).color = fontColor;
         };
         EnummviMethod(changeTextColor);
