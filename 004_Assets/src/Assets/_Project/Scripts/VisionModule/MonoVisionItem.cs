@@ -97,7 +97,7 @@ namespace Vision.Module
             if (this is MonoVisionImage && UserInputUtility.Shift) {
                 Rect.sizeDelta = GetOriginScaleSize();
                 var d2 = Rect.sizeDelta - lockedSize;
-                var m = d2.magnitude / div2.magnitude * dtrans;
+                var m = div2.magnitude > 0f ? d2.magnitude / div2.magnitude * dtrans : dtrans;
                 transform.position = lockedPosition + m;
             }
             return after - ori;
