@@ -30,6 +30,7 @@ namespace Vision.Module
             group.Images.Clear ();
             group.Texts.Clear ();
             group.Shapes.Clear ();
+            group.Videos.Clear ();
         }
 
         public static bool Contains (this VisionGroup group, VisionImage item)
