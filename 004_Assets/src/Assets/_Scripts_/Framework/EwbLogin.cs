@@ -235,7 +235,7 @@ namespace Scripts.Ewb
                 if ((!string.Equals("false", token)) && !string.IsNullOrEmpty(token))
                 {
                     string host = "https://" + EwbLogin.host;
-                    url = host + "/?app=YOUR_APP_ID" + "&autologin=" + token;
+                    url = host + "/?app=YOUR_APP_ID" + "&autologin=" + Uri.EscapeDataString(token);
                     return url;
                 }
             }
