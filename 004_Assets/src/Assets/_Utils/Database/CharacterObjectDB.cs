@@ -57,6 +57,7 @@ public static class CharacterObjectDB
 
     internal static List<CharacterObject> GetCharacters()
     {
+        if (sample == null) return new List<CharacterObject>();
         return new List<CharacterObject>() { sample };
     }
 }
