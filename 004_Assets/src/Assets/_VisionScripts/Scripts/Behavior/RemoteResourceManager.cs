@@ -2,6 +2,7 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Net;
 using System.Threading;
 using CalraRio.Network;
@@ -36,7 +37,9 @@ public class RemoteResourceManager
                 onfinished?.Invoke();
                 return;
             }
-            SQLDAO.WriteConfig(main_json_file_sync_time, files.UpdateTime.ToString(), false);
+            int pending = files.Jsons.Count();
+            bool failed = false;
+            if (pending == 0) SQLDAO.WriteConfig(main_json_file_sync_time, files.UpdateTime.ToString(), false);
 
             Debug.Log("update local databese");
             foreach (string jsonf in files.Jsons)
@@ -56,9 +59,12 @@ public class RemoteResourceManager
                         }
                         catch (System.Exception e)
                         {
+                            failed = true;
                             Debug.LogError(e.ToString());
                         }
                     }
+                    if (--pending == 0 && !failed)
+                        SQLDAO.WriteConfig(main_json_file_sync_time, files.UpdateTime.ToString(), false);
                 });
             }
             onfinished?.Invoke();
@@ -123,6 +129,7 @@ public class RemoteResourceManager
                 	waittimeout -= 200;
                 }
                 if (!ass.isDone) throw new Exception("下载超时");
+                if (!string.IsNullOrEmpty(www.error)) throw new Exception(www.error);
                 byte[] downloadData = www.downloadHandler.data;
                 File.WriteAllBytes(saveNameInfo.FullName, downloadData);
                 CoroutineHelper.PushJob(() => Debug.LogFormat("Finished download file:{0} to {1} ", addr,saveNameInfo.FullName));
@@ -259,6 +266,8 @@ public class RemoteResourceManager
             if (string.IsNullOrEmpty(getDependenceUrl))
             {
                 Debug.LogError("Get no addr form bundle " + bundleName);
+                OnError?.Invoke();
+                yield break;
             }
             LoadingBlock.SetText($"下载{bundleName}中");
             DownloadHelper.DownloadOrReload(getDependenceUrl, downloadData => {
