@@ -48,7 +48,7 @@ public class UserSwitch : UIBehaviour, IPointerClickHandler, IPointerEnterHandle
     }
     public virtual void OnPointerClick(PointerEventData eventData)
     {
-        IsOn = !IsOn;
+        isOn = !isOn;
         AnimateStatus();
     }
     void AnimateStatus()
@@ -61,8 +61,10 @@ public class UserSwitch : UIBehaviour, IPointerClickHandler, IPointerEnterHandle
         CoroutineHelper.Run(AnimateStateAnimation(isOn));
     }
     bool isAnimate;
+    int animateVersion;
     IEnumerator AnimateStateAnimation(bool value)
     {
+        int version = ++animateVersion;
         yield return null;
         if (isAnimate)
         {
@@ -73,7 +75,7 @@ public class UserSwitch : UIBehaviour, IPointerClickHandler, IPointerEnterHandle
         float step = destinate / Mathf.Abs(destinate) / speed * 9;
         if (DotImage)
         {
-            while (!AlmostEqual(DotAnchorPosition.x, destinate))
+            while (version == animateVersion && !AlmostEqual(DotAnchorPosition.x, destinate))
             {
                 Vector2 cur = DotAnchorPosition;
                 cur.x += step * Time.deltaTime;
