@@ -337,5 +337,37 @@ namespace Vision.Tests
             (T)target.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).GetValue(target);
 
         internal static void Click(Component owner, string field) => ((Button)owner.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(owner)).onClick.Invoke();
+        // A path being created, cancelled from its right-click menu, adds nothing; the next path takes points and is added.
+        [Fact]
+        public void PathCreationCancelledAddsNothingAndTheNextPathIsCreated()
+        {
+            StartEditor();
+            var ground = new GameObject("Ground").AddComponent<BoxCollider>();
+            ground.size = new Vector3(100, 1, 100);
+            ground.transform.position = new Vector3(0, -0.5f, 0);
+            Camera.main.transform.position = new Vector3(0, 20, 0);
+            Camera.main.transform.rotation = Quaternion.Euler(90, 0, 0);
+            var channel = PlaceCharacter();
+            void Point()
+            {
+                Input.SetMousePosition(Camera.main.WorldToScreenPoint(new Vector3(4, 0, 0)));
+                foreach (bool down in new[] { true, false }) { Input.SetMouseButton(0, down); EngineHost.Step(); }
+            }
+            void LongRightPress() { Input.SetMouseButton(1, true); EngineHost.Step(70); Input.SetMouseButton(1, false); EngineHost.Step(); }
+
+            Menu(552, () => channel.ChanelClickIndex(1), "插入移动线路");
+            EngineHost.Step(20);
+            Point();
+            Menu(552, () => typeof(TimelineGUI_Character_Chanel).GetMethod("DrawPathEditExtraMenu", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(channel, null), "取消路径编辑");
+            EngineHost.Step(20);
+            LongRightPress();
+            Assert.Null(channel.GetComponentInChildren<TimelineGUI_Character_ChannelKey_CharMotivation>());
+
+            Menu(552, () => channel.ChanelClickIndex(1), "插入移动线路");
+            EngineHost.Step(20);
+            Point();
+            LongRightPress();
+            Assert.NotNull(channel.GetComponentInChildren<TimelineGUI_Character_ChannelKey_CharMotivation>());
+        }
     }
 }

@@ -341,6 +341,8 @@ public class TimelineGUI_Character_Chanel : TimelineHierarchy_Chanel
 
   private void event_cancelPathCreating()
   {
+    isCreatingPath = false;
+    PathEditor.Singleton.DisablePathEditor();
     EnablePathEditor();
   }
 
@@ -441,7 +443,7 @@ public class TimelineGUI_Character_Chanel : TimelineHierarchy_Chanel
     Transform trans = new GameObject().transform;
     trans.position = TimelineGUI.Ctrl.transform.position;
     path.AddPath(trans);
-    PathEditor.Singleton.EnablePathEditor(path, () => { CreatePath(path); }, PathEditor.Mode.CreateNew);
+    PathEditor.Singleton.EnablePathEditor(path, () => { if (isCreatingPath) CreatePath(path); }, PathEditor.Mode.CreateNew);
   }
 
   private void SetAsExitTime()
