@@ -122,8 +122,8 @@ public class AnimateEnumPanel : EditorPanel<AnimateEnumPanel> {
                 if (text) {
                     var displayName = text.text;
                     //if is "special animations"
-                    if(string.Equals(displayName,specialAnimName)&&specialAnimations!=null) {
-                        foreach (var item2 in specialAnimations) {
+                    if(string.Equals(displayName,specialAnimName)) {
+                        foreach (var item2 in specialAnimations ?? new string[0]) {
                             var control = Ds.GetT();
                             control.SetAnimateName(item2);
                             Ds.alreadyDisplay.Add(control);
@@ -181,6 +181,8 @@ public class AnimateEnumPanel : EditorPanel<AnimateEnumPanel> {
                 VisionAnimationSystem.AddAnimationClip(target, anim);
             };
             NoneAnimateSetGo.SetActive(false);
+            specialAnimations = target.GetSpecialAnimations();
+            SpecialAnimateTitle.gameObject.SetActive(specialAnimations != null && specialAnimations.Length > 0);
             SetOn();
         }
     }
