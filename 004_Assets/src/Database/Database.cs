@@ -92,6 +92,9 @@ public class objectDao
             record.displayName = Path.GetFileNameWithoutExtension( fileName);
             record.extension = Path.GetExtension( fileName);
             record.time = DateTime.Now;
+
+            Conn.Query<FileRecord>("delete from FileRecord where filePath = ?", fileName);
+            Add(record);
         }
     }
 
