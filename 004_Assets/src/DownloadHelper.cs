@@ -161,7 +161,7 @@ public class DownloadHelper : MonoBehaviour
                 savePath.Directory.Create();
             }
             File.WriteAllBytes(savePath.FullName, dat);
-            downloadRecord.Add(uri, savePath.FullName);
+            downloadRecord[uri] = savePath.FullName;
             onfinished(dat);
         });
         return true;
@@ -183,7 +183,17 @@ public class DownloadHelper : MonoBehaviour
                 {
                     webrequest.downloadHandler = new DownloadHandlerBuffer();
                     yield return webrequest.SendWebRequest();
-                    que.OnFinished(webrequest.downloadHandler.text);
+                    bool failed = webrequest.isHttpError || webrequest.isNetworkError;
+                    if (failed)
+                        Debug.LogErrorFormat("网络错误，无法从{0}下载", que.url);
+                    try
+                    {
+                        que.OnFinished(failed ? string.Empty : webrequest.downloadHandler.text);
+                    }
+                    catch (Exception e)
+                    {
+                        Debug.LogException(e);
+                    }
                 }
             }
             yield return new WaitForEndOfFrame();
@@ -259,6 +269,11 @@ public class DownloadHelper : MonoBehaviour
             url = uri,
             OnFinished = (byte[] tdat) =>
             {
+                if (tdat == null)
+                {
+                    onfinished?.Invoke(null);
+                    return;
+                }
                 var tex2d = new Texture2D(1, 1);
                 tex2d.LoadImage(tdat);
                 ThumbCollection.Add(uri, tex2d);
