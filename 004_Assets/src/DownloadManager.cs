@@ -127,6 +127,8 @@ internal class DownloadFileDetails : IDownloadTaskDetail
             catch (Exception e)
             {
                 Debug.LogError(e);
+                State = DownloadTaskState.Failure;
+                CalraRio.Unity.CoroutineHelper.DoInLater(OnFailure, 0f);
             }
         });
     }
