@@ -79,7 +79,7 @@ public class AutoSizePanel : MonoBehaviour
             }
         }
 
-        var v12 = Mathf.Abs(maxY - minY);
+        var v12 = maxY < minY ? 0f : Mathf.Abs(maxY - minY);
         v12 = Mathf.Clamp(v12, 5, 65535);
         v12 += SizeOffset;
         var s = rect.sizeDelta;
