@@ -61,7 +61,10 @@ public class CameraView : MonoBehaviour, ICameraDirector
                 SpeedCuve = VisionApp.Para[key].To<AnimationCurve>();
             }
             else
+            {
                 Debug.LogWarning("could not get curve " + key);
+                SpeedCuve = AnimationCurve.Linear(0f, 0f, 1f, 1f);
+            }
         }
         VisionHelper.Config["SYSTEM"]["Editor"]["Camera"].Set(1);
         if (Config_DragRotateSpeed <= 0.0001f)
