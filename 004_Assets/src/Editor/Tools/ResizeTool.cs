@@ -74,6 +74,7 @@ namespace Vision.Editor
                         EndRecordValue(SelectDatas[i]);
 
                     }
+                    VisionApp.History.EndRecordTransform(VisionEditorUtility.Editor.Data.MultipleSelectFakeRectangle);
                     VisionApp.History.EndRecord();
                     isRecording = false;
                 }
@@ -131,6 +132,12 @@ namespace Vision.Editor
             if (UserInputUtility.GetUp(0))
             {
                 VisionApp.Selecter.UpdateSelect(null);
+                if (Special_isRecording)
+                {
+                    VisionApp.History.EndRecordTransform(mvi.transform);
+                    VisionApp.History.EndRecord();
+                    Special_isRecording = false;
+                }
             }
         }
         void HandleMvi(Module.MonoVisionItem mvi)
