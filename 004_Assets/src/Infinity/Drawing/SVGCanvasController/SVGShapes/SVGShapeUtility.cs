@@ -46,7 +46,7 @@ public static class SvgShape
             }
         }
         List<Vector2> points = new List<Vector2>();
-        for (int i = 0; i < datas.Count; i++)
+        for (int i = 0; i + 1 < datas.Count; i++)
         {
             if (i % 2 == 0)
             {
@@ -120,6 +120,7 @@ public static class SvgShape
             switch (inner)
             {
                 case 'Z':
+                case 'z':
                     continue;
                 case 'Q':
                     sb.AppendFormat("{0} {1} {2} {3} ", points[count].x, points[count].y, points[count + 1].x, points[count + 1].y);
