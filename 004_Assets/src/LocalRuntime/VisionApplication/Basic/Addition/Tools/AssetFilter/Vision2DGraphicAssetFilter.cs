@@ -95,7 +95,13 @@ public class Vision2DGraphicAssetFilter : MonoBehaviour
         {
             return;
         }
-        onDestinateChange(GetPageUrl());
+        string url = GetPageUrl();
+        string itemKeyWord = GetKeyword();
+        if (!string.IsNullOrEmpty(itemKeyWord))
+        {
+            url = string.Format("{0}&search={1}", url, itemKeyWord);
+        }
+        onDestinateChange(url);
     }
 
     private bool WorkIfSpecial()
