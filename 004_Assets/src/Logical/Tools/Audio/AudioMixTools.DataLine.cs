@@ -81,7 +81,7 @@ namespace ffmpeg.Data
         {
             if (string.IsNullOrEmpty(keyword)) return;
             int a = fullLine.IndexOf(':');
-            var info = fullLine.Substring(a, fullLine.Length - a);
+            var info = a < 0 ? string.Empty : fullLine.Substring(a + 1).Trim();
 
             if (Channel == null)
             {
