@@ -141,5 +141,14 @@ namespace Vision.Tests
             Assert.True(played.Success && long.Parse(played.Groups[1].Value) > 4 * 2000 * bits / 8, log);
             Assert.True(played.Index > log.IndexOf("[Player] keys Escape"), log);
         }
+
+        // An .avi or .mkv's stream line has no [id](lang) after the stream number: it is read all the same.
+        [Fact]
+        public void StreamLineWithoutTagIsRead()
+        {
+            var desc = new ffmpeg.AudioMixTools.lineStreamDesc("Stream #0:0: Video: mpeg4 (Simple Profile) (FMP4 / 0x34504D46), yuv420p, 64x48 [SAR 1:1 DAR 4:3], 10 fps, 10 tbr, 10 tbn");
+            Assert.Equal(ffmpeg.AudioMixTools.lineStreamType.Video, desc.Type);
+            Assert.Equal(64, desc.GetVideoInfo().width);
+        }
     }
 }

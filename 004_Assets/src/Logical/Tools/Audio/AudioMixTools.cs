@@ -187,7 +187,7 @@ namespace ffmpeg
                 var cs = strs[0].Substring(s + 1, strs[0].Length - s - 1);
                 channel = int.Parse(cs.Trim());
                 s = strs[1].IndexOfAny(new[] { '[', '(' });
-                index = int.Parse(strs[1].Substring(0, s));
+                index = int.Parse(s < 0 ? strs[1].Trim() : strs[1].Substring(0, s));
                 if (!Enum.TryParse<lineStreamType>(strs[2].Trim(), out Type))
                 {
                     Type = lineStreamType.Unknow;
@@ -248,7 +248,7 @@ namespace ffmpeg
                     height = int.Parse(str[1]);
 
                     str = arges[6].Trim().Split(' ');
-                    fps = float.Parse(str[0].Trim());
+                    fps = float.Parse(str[0].Trim(), System.Globalization.CultureInfo.InvariantCulture);
                     UnityEngine.Debug.Log(parm);
                 }
                 catch (Exception e)
