@@ -388,7 +388,7 @@ public class MonoVisionText : MonoVisionCanvasItem
     private Material[] GetMaterials()
     {
         var list = new List<Material>();
-        list.AddRange(txtComponent.fontSharedMaterials);
+        list.AddRange(txtComponent.fontMaterials);
         return list.ToArray();
     }
 
