@@ -25,6 +25,7 @@ public class MonoVisionSVG : MonoVisionCanvasItem
 
     private RawImage display;
     private float lockRedrawTime;
+    private Texture drawnTexture;
 
     public RawImage RawImage
     {
@@ -88,7 +89,13 @@ public class MonoVisionSVG : MonoVisionCanvasItem
             Debug.LogWarningFormat("{0}的shape对象为空，无法渲染", base.name);
             return;
         }
-        RawImage.texture = SvgUtil.DrawSVG(SvgUtil.ToSVGXML(Shape.svgModule), Shape.Size);
+        Texture previousTexture = drawnTexture;
+        drawnTexture = SvgUtil.DrawSVG(SvgUtil.ToSVGXML(Shape.svgModule), Shape.Size);
+        RawImage.texture = drawnTexture;
+        if (previousTexture != null && previousTexture != drawnTexture)
+        {
+            UnityEngine.Object.Destroy(previousTexture);
+        }
     }
 
     public void SetSize(Vector2 value)
@@ -112,6 +119,7 @@ public class MonoVisionSVG : MonoVisionCanvasItem
         VisionShape visionShape = SerializeHelper.SerializeClone<VisionShape>(this.Shape);
         monoVisionSVG.Shape = visionShape;
         monoVisionSVG.Shape.GenerateUid("svg_shape_");
+        monoVisionSVG.Redraw();
         return monoVisionSVG;
     }
 
