@@ -63,10 +63,24 @@ namespace Vision.Video
                 Arguments = args
             };
 
-            var p = Process.Start(psi);
+            Process p;
+            try
+            {
+                p = Process.Start(psi);
+            }
+            catch (Exception e)
+            {
+                OnError(e.Message);
+                return;
+            }
             while(p.HasExited == false)
             {
                 System.Threading.Thread.Sleep(100);
+            }
+            if (p.ExitCode != 0)
+            {
+                OnError("ffmpeg exited with code " + p.ExitCode);
+                return;
             }
             Done();
         }
