@@ -196,6 +196,7 @@ public class VisionProjectListFilter : MonoBehaviour
     void OnNetworkError(string error_msg)
     {
         Debug.LogError(error_msg);
+        SetCategoryState(categoryState.networkerror);
     }
 
     [Obsolete("", true)]
