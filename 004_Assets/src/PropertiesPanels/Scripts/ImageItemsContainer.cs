@@ -233,7 +233,6 @@ public class ImageItemsContainer : MonoBehaviour {
         string url = string.Format(server, currentCategory.id, ControlBox.Page, maxAmount) + Uri.EscapeDataString(Keyword.text ?? string.Empty);
         NetworkInUse = true;
         if (!DownloadHelper.DownloadJsonAsync(url, (json) => {
-            json = Regex.Unescape(json);
             try {
                 if (string.IsNullOrEmpty(json)) {
                     Debug.LogError("网络错误，无法下载资料");
