@@ -305,7 +305,10 @@ public class SQLDAO
             System.Text.StringBuilder sb = new System.Text.StringBuilder();
             for (int i = 0; i < properties.Length; ++i)
             {
-                sb.Append(string.Format(properties[i].PropertyType.Equals(type_string) ? " {0} = '{1}'" : " {0} = {1}", properties[i].Name, properties[i].GetValue(bundleitem)));
+                var value = properties[i].GetValue(bundleitem);
+                if (properties[i].PropertyType.Equals(type_string) && value != null)
+                    value = ((string)value).Replace("'", "''");
+                sb.Append(string.Format(properties[i].PropertyType.Equals(type_string) ? " {0} = '{1}'" : " {0} = {1}", properties[i].Name, value));
                 if (i + 1 < properties.Length)
                     sb.Append(',');
             }
