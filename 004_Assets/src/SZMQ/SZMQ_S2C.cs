@@ -24,13 +24,20 @@ public class SZMQ_S2C
             {
                 while (true)
                 {
-                    if (request.Count == 0)
+                    Request_s2c cmd = default(Request_s2c);
+                    bool has;
+                    lock (request)
+                    {
+                        has = request.Count > 0;
+                        if (has)
+                            cmd = request.Pop();
+                    }
+                    if (!has)
                     {
                         Thread.Sleep(10);
                         continue;
                     }
 
-                    var cmd = request.Pop();
                     socket.SendFrame(cmd.request);
                     cmd.resultHandle?.Invoke(socket.ReceiveFrameString());
                 }
@@ -45,6 +52,13 @@ public class SZMQ_S2C
         if (handle == null)
             handle = s => { };
 
-        request.Push(new Request_s2c { request = cmd, resultHandle = handle });
+        lock (request)
+        {
+            var items = request.ToArray();
+            request.Clear();
+            request.Push(new Request_s2c { request = cmd, resultHandle = handle });
+            for (int i = items.Length - 1; i >= 0; i--)
+                request.Push(items[i]);
+        }
     }
 }
