@@ -13,6 +13,9 @@ public class MixedPropertiesPanel : EditorPanel<MixedPropertiesPanel>
     public NumberBox Alpha;
     public NumberBox AngleZ;
 
+    private float lastOffsetX;
+    private float lastOffsetY;
+
     void Start()
     {
         offsetX.OnValueChanged.AddListener(value => SetOffsetX(value));
@@ -32,6 +35,7 @@ public class MixedPropertiesPanel : EditorPanel<MixedPropertiesPanel>
     {
         if (!visible)
             return;
+        lastOffsetX = 0; lastOffsetY = 0;
         offsetX.SetValue(0); offsetY.SetValue(0);
         Alpha.SetValue(1); AngleZ.SetValue(0);
     }
@@ -101,17 +105,21 @@ public class MixedPropertiesPanel : EditorPanel<MixedPropertiesPanel>
 
     void SetOffsetY(float value)
     {
+        float delta = value - lastOffsetY;
+        lastOffsetY = value;
         EnummviMethod(mvi=>
         {
-            mvi.Rect.anchoredPosition += Vector2.up * value;
+            mvi.Rect.anchoredPosition += Vector2.up * delta;
         });
     }
 
     private void SetOffsetX(float value)
     {
+        float delta = value - lastOffsetX;
+        lastOffsetX = value;
         EnummviMethod(mvi=>
         {
-            mvi.Rect.anchoredPosition += Vector2.right * value;
+            mvi.Rect.anchoredPosition += Vector2.right * delta;
         });
     }
 }
