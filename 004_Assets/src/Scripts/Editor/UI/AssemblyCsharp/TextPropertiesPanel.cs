@@ -405,7 +405,8 @@ public class TextPropertiesPanel : EditorPanel<TextPropertiesPanel>
                 ShadowAngle.SetValue(-1);
                 Color c = ShadowColor.Color;
                 c.a = ShadowAlpha.Value <= 0.1 ? .5f : ShadowAlpha.Value;
-                OnShadowColorChanged(c);
+                ShadowAlpha.SetValue(c.a, false);
+                OnShadowColorAlphaChanged(c.a);
             }
             else
             {
