@@ -65,6 +65,11 @@ public class MediaManager
 
     ~MediaManager()
     {
+        SaveMedias();
+    }
+
+    private static void SaveMedias()
+    {
         if (medias == null || medias.Count == 0)
             return;
         StringBuilder content = new StringBuilder();
@@ -150,6 +155,7 @@ public class MediaManager
 
         }
         medias.Add(md5, sk);
+        SaveMedias();
         return sk;
     }
 
@@ -169,7 +175,9 @@ public class MediaManager
 
     private static string ComputeMd5(string filename)
     {
-        byte[] hashValue = MD5.Create().ComputeHash(File.OpenRead(filename));
+        byte[] hashValue;
+        using (var fs = File.OpenRead(filename))
+            hashValue = MD5.Create().ComputeHash(fs);
         StringBuilder sb = new StringBuilder();
         for (int i = 0; i < hashValue.Length; i++)
         {
