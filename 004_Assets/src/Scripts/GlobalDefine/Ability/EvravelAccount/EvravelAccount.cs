@@ -51,6 +51,7 @@ public class EvravelAccount : IEvravelAccount
                  if(status==1)
                  {
                     User = user;
+                    onloginResponse.Invoke(status, message);
                  }
                  else
                  {
