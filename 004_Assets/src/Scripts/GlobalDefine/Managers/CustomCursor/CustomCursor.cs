@@ -163,6 +163,11 @@ public class CustomCursor : MonoBehaviour, ICursorDriver
             CursorDriverStack.Pop();
         }
 
+        while (!Stateriver.StateInControl)
+        {
+            cursorStateDrivers.Pop();
+        }
+
         if (InControl)
         {
             UnityEngine.Debug.LogError(string.Format("{0}: cursor driver is null, this may cause some error.", DateTime.Now));
@@ -213,16 +218,23 @@ public class CustomCursor : MonoBehaviour, ICursorDriver
         CursorDriverStack.Push(driver);
     }
     /// <summary>
-    /// Pops the top cursor driver.
+    /// Removes the given cursor driver.
     /// 
     /// <para>Need UnReg if your object pushed a cursor driver.</para>
     /// </summary>
     /// <param name="driver"></param>
-    /// <returns>whether the popped driver is the given one</returns>
+    /// <returns>whether the given driver was removed</returns>
     public static bool UnRegisterController(ICursorDriver driver)
     {
-        var item = CursorDriverStack.Pop();
-        bool ret = item.Equals(driver);
+        var items = new List<ICursorDriver>(CursorDriverStack);
+        int index = items.IndexOf(driver);
+        bool ret = index >= 0 && index < items.Count - 1;
+        if (ret)
+        {
+            items.RemoveAt(index);
+            items.Reverse();
+            CursorDriverStack = new Stack<ICursorDriver>(items);
+        }
         return ret;
     }
     #endregion
