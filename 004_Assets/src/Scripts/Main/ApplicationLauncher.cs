@@ -513,7 +513,7 @@ public class ApplicationLauncher : MonoBehaviour
     {
         //IPC Port
         string[] args = Environment.GetCommandLineArgs();
-        if (int.TryParse(args[0], out var port))
+        if (args.Length > 1 && int.TryParse(args[1], out var port))
         {
             IPCPort = port;
         }
