@@ -106,6 +106,7 @@ public class HierarchyItem3D : MonoBehaviour, IRecyclable
     public void Recycle()
     {
         MarkAsObjectDeSelect();
+        m_isSelected = false;
         gameObject.SetActive(false);
     }
 
