@@ -73,7 +73,7 @@ public class ObjectPropertiesPanel : EditorPanel<ObjectPropertiesPanel>
     void ObjectDirtyCheck()
     {
         GameObject go = VisionRuntimeEditor.instance.Editor.Selection.activeGameObject;
-        if (go && go != activeGameobject)
+        if (go != activeGameobject)
         {
             OnDisplayPropertiesPanel();
         }
