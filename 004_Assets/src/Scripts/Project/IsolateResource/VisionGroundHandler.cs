@@ -49,6 +49,12 @@ public class VisionGroundHandler : IProjModuleHandle<VisionGround> {
 
     public static void SetGroundWithBundle(AssetBundle bundle) 
     {
+        if (!bundle)
+        {
+            Debug.LogWarning("Ground bundle could not be loaded. do not instantiate Ground Setting.");
+            LoadingBlock.SetOff("vision ground handler. AsyncLoadGround");
+            return;
+        }
         Material[] mts = bundle.LoadAllAssets<Material>();
 
         if (mts.Length > 0)
