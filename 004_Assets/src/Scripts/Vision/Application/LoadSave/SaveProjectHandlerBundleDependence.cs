@@ -23,7 +23,7 @@ public class SaveProjectHandlerBundleDependence : ISaveProjectHandler
         List<string> allBundle = new List<string>();
         VisionPlayable[] gos = project.Playbles.ToArray();
         for (int j = 0; j < gos.Length; j++) {
-            if (!allBundle.Contains(gos[j].ObjectInfo?.BundleFileName))
+            if (gos[j].ObjectInfo != null && !allBundle.Contains(gos[j].ObjectInfo.BundleFileName))
             {
                 allBundle.Add(gos[j].ObjectInfo.BundleFileName);
                 yield return new WaitForEndOfFrame();
