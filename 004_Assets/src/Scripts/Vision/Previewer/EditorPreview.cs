@@ -212,6 +212,7 @@ public class EditorPreview : EditorPanel<EditorPreview>
         cineFov = DestCineFov = cineme.fieldOfView;
         cineFov = Mathf.Clamp(cineFov, 55, 75);
         LoadSceneSettings(ProjectManagerUtility.Current);
+        if (ProjectManagerUtility.Current == null) return;
         GenerateVisionStagePlayer();
         GenUserLogos();
         PlayLogo.SetActive(!IsAutoPlay);
