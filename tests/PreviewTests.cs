@@ -114,5 +114,28 @@ namespace Vision.Tests
             EditorSystem.PreviewCurrent(0);
             Assert.False(EditorSystem.InPreviewing);
         }
+
+        // Auto-play turned off while a canvas's stay runs out, then on again, still moves on to the next canvas.
+        [Fact]
+        public void AutoPlayOffDuringAStayThenOnAgainMovesOn()
+        {
+            EngineHost.Reset();
+            EngineHost.FrameDeltaTime = 0.1f;
+            var point = new VirtualTransform { Position = Vector3.zero, Rotation = Quaternion.identity };
+            var project = new VisionProject { Data = new[] {
+                new VisionGroup { Canvas = new VisionCanvas { StayTime = 1 }, Index = 1, ObservationPoint = point },
+                new VisionGroup { Canvas = new VisionCanvas(), Index = 2, ObservationPoint = point } }, EditorModule = new VisionModuleEditor { viewInfo = new ViewInfo() } };
+            File.Delete(".fsv~/animate.ainf");
+            var player = new VisionStagePlayer(project, new GameObject("Cinema").AddComponent<VisionCameraDirector>()) { muteAudio = true };
+            player.GetReady();
+            EngineHost.Step(3);
+            player.Play();
+            player.AutoPlay = true;
+            player.AutoPlay = false;
+            EngineHost.Step(15);
+            player.AutoPlay = true;
+            EngineHost.Step(15);
+            Assert.Equal(1, player.Position);
+        }
     }
 }

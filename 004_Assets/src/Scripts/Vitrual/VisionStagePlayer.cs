@@ -185,6 +185,7 @@ public class VisionStagePlayer : IVisionStagePlayer
 			this.Jump(page);
 			runJumpwaitTest = false;
 		}
+		runJumpwaitTest = false;
 		runJumpwaitTest_excuteid = string.Empty;
 	}
 
