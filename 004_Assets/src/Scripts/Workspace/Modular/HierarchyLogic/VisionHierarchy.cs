@@ -258,6 +258,7 @@ public class VisionHierarchy : EditorPanel<VisionHierarchy>, IPointerEnterHandle
         {
             needsToDisplay = new List<HierarchyItem>();
         }
+        needsToDisplay.Clear();
 
         for (int i = 0; i < VirtualView.Count; i++)
         {
@@ -296,7 +297,7 @@ public class VisionHierarchy : EditorPanel<VisionHierarchy>, IPointerEnterHandle
         }
 
         VirtualView.UpdateView();
-        flexableRange = VirtualView.Count * VirtualView.ItemCapcity - ContainerHeight;
+        flexableRange = Mathf.Max(0, VirtualView.Count * VirtualView.ItemCapcity - ContainerHeight);
     }
     #endregion
 
