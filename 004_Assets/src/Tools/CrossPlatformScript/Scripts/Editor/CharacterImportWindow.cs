@@ -65,7 +65,6 @@ public class CharacterImportWindow : MonoBehaviour
             }
             else
             {
-                Instantiate(CharPrefab);
                 Debug.LogWarning("can not seek " + path);
                 return;
             }
