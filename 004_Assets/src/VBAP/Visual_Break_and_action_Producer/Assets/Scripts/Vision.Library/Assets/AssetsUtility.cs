@@ -289,6 +289,10 @@ namespace Vision.Assets
                     onfinished(null);
                 }
             }
+            else
+            {
+                onfinished(null);
+            }
         }
 
         public bool HasImageCode(string v)
@@ -373,7 +377,8 @@ namespace Vision.Assets
                 {
                     AssetBundleCreateRequest request = AssetBundle.LoadFromFileAsync(path);
                     yield return request;
-                    bundles.Add(packName, request.assetBundle);
+                    if (!bundles.ContainsKey(packName))
+                        bundles.Add(packName, request.assetBundle);
                 }
                 else
                 {
@@ -553,7 +558,8 @@ namespace Vision.Assets
                     }
                 }
             }
-            AssetBundle b = bundles[packName];
+            AssetBundle b;
+            bundles.TryGetValue(packName, out b);
             if (b)
             {
                 return (GameObject)b.LoadAsset(objectName);
@@ -647,7 +653,8 @@ namespace Vision.Assets
                 ab = VisionHelper.GetAssetsBundle(VisionApp.assets.BundleCollections[key]);
                 foreach (var itm in ab.LoadAllAssets())
                 {
-                    unityobjects.Add(itm.name, itm);
+                    if (!unityobjects.ContainsKey(itm.name))
+                        unityobjects.Add(itm.name, itm);
                 }
                 Loaded = true;
             }
@@ -671,7 +678,8 @@ namespace Vision.Assets
                     itm.ab = _ab;
                     foreach (var obj in itm.ab.LoadAllAssets())
                     {
-                        itm.unityobjects.Add(obj.name, obj);
+                        if (!itm.unityobjects.ContainsKey(obj.name))
+                            itm.unityobjects.Add(obj.name, obj);
                     }
                     itm.Loaded = true;
                 });
