@@ -591,7 +591,7 @@ public class ApplicationLauncherV2 : MonoBehaviour
     {
         string[] commandLineArgs = Environment.GetCommandLineArgs();
         int result;
-        if (int.TryParse(commandLineArgs[0], out result))
+        if (commandLineArgs.Length > 1 && int.TryParse(commandLineArgs[1], out result))
         {
             IPCPort = result;
         }
