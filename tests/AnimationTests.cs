@@ -150,5 +150,26 @@ namespace Vision.Tests
             go.transform.Find("ApplyDutationToAll").GetComponent<UnityEngine.UI.Button>().onClick.Invoke();
             Assert.Equal(2.5f, clips[1].animate.Duration);
         }
+
+        // A project whose animations name a type that no longer exists opens and is saved again, without that clip.
+        [Fact]
+        public void AnimationOfAnUnknownTypeIsDroppedAndTheProjectSaves()
+        {
+            string opened = ProjectTests.WriteProject("unknown-animation.fsv"), again = Path.Combine(Path.GetDirectoryName(opened), "unknown-animation-again.fsv");
+            File.Delete(again);
+            string uid = ProjectTests.ReadProject(opened).Data.Single().Canvas.uid;
+            using (var zip = ZipFile.Read(opened))
+            {
+                zip.AddEntry("animate.ainf", JsonMapper.ToJson(new Dictionary<string, string[]> { [uid] = new[] { new AnimateClipConstructInfo { TypeName = "A_YA_Gone", config = "" }.ToString() } }));
+                zip.Save();
+            }
+            int restored = 0;
+            var (_, log) = StartTests.RunPlayer("mode=high", line =>
+                line.Contains("[Player] scene 1 (HomePage) loaded") ? $"file {opened}\nclick OpenExistProject" :
+                line == "0" && ++restored == 1 ? $"file {again}\nkeys LeftControl+LeftShift+S" : null,
+                done: _ => ReadAnimates(again) != null, seconds: 60);
+            Assert.True(ReadAnimates(again) != null, log);
+            Assert.Empty(ReadAnimates(again)[uid]);
+        }
     }
 }

@@ -338,6 +338,8 @@ public class VisionAnimationSystem : MonoUISingleton<VisionAnimationSystem>
                 {
                     var configObj = new AnimateClipConstructInfo(va);
                     var yieldObj = ToClip(configObj);
+                    if (yieldObj == null)
+                        continue;
                     var animInfo = new AnimateInfo(Animations.GetAnimateInfo(configObj.TypeName), yieldObj);
                     animateListInCanvas.Add(animInfo);
                 }
