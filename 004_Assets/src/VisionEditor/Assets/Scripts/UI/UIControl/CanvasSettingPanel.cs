@@ -139,8 +139,8 @@ public class CanvasSettingPanel : MonoBehaviour
             transform.position = pos;
 
             m_ShowOnCurrentOnly.isOn = !reference.canvas.AlwaysDisplay;
-            m_StayTime.SetValue((int)reference.canvas.StayTime);
-            m_EnterTime.SetValue((int)reference.canvas.EnterTime);
+            m_StayTime.SetValue(reference.canvas.StayTime);
+            m_EnterTime.SetValue(reference.canvas.EnterTime);
             FillBg.SetValues(reference.canvas.FillBackGround, reference.canvas.BackgroundColor, reference.canvas.BackgroundAlpha);
 
             canStore = mvc.canvas.SerializeClone();
