@@ -14,7 +14,7 @@ public class TimelineGUI_Camera_ChanelKey_Flag : TimelineChannelKey<TimelineGUI_
     public TimelineGUI_Camera_Chanel.CameraLocationFlag Flag { get; private set; }
 
 
-    public float RepresentTime => (Rect.anchoredPosition.x / 100 / VAEditor.Time.TimeScale);
+    public float RepresentTime => VAEditor.GetTimespanByWidth(Rect.anchoredPosition.x);
 
     protected void Start()
     {
@@ -73,6 +73,7 @@ public class TimelineGUI_Camera_ChanelKey_Flag : TimelineChannelKey<TimelineGUI_
         }
         Flag.TransformSnapshot = new TransformSnapshot(Camera.main.transform);
         this.Flag.isFlash = !v;
+        isDirty = true;
     }
 
     public IEnumerable<popupmenudata> GetMenu()
@@ -157,6 +158,7 @@ public class TimelineGUI_Camera_ChanelKey_Flag : TimelineChannelKey<TimelineGUI_
     internal void SetData(TimelineGUI_Camera_Chanel.CameraLocationFlag cameraLocationFlag)
     {
         Flag = cameraLocationFlag;
+        isDirty = true;
     }
 
     internal void SetData(TransformSnapshot transformSnapshot)
