@@ -47,7 +47,7 @@ public class TimeChannel
         {
             for (int i = 0; i < m_clips.Count; i++)
             {
-                if (m_clips[i].Start > needsToInsert)
+                if (m_clips[i].End >= needsToInsert)
                 {
                     Next = m_clips[i];
                     break;
@@ -270,6 +270,10 @@ public class TimeChannel
                 {
                     Next.Prior = null;
                 }
+            }
+            else if (index > 0)
+            {
+                m_clips[index - 1].Next = null;
             }
             return m_clips.Remove(clip);
         }
