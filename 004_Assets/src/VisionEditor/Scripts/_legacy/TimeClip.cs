@@ -50,12 +50,13 @@ public class TimeChannelClip
             v -= Offset;
             if (Prior != null)
             {
-                return Prior.ForceMoveReverse(v);
+                v = Prior.ForceMoveReverse(v);
             }
-            else
+            if (v <= 0)
             {
-                return v;
+                Offset = 0;
             }
+            return v;
         }
     }
 
