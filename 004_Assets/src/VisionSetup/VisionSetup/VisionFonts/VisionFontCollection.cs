@@ -285,7 +285,10 @@ public class VisionFontCollection
 
         var diff = System.DateTime.Now - dt;
 
-        Debug.Log("Fresh font list finished. cost " + diff.TotalMilliseconds.ToString("F"));
+        if (job.IsFaulted)
+            Debug.LogError(job.Exception);
+        else
+            Debug.Log("Fresh font list finished. cost " + diff.TotalMilliseconds.ToString("F"));
         if (onfinish != null) onfinish();
     }
 
@@ -399,7 +402,7 @@ public class VisionFontCollection
         for (int i = 0; i < 999; i++)
         {
             var fName = string.Format("{0}_({1})", fontName, i);
-            if (!File.Exists(fName))
+            if (!objectDao.HasFontFile_FontName(fName))
             {
                 return fName;
             }
