@@ -41,7 +41,9 @@ public class VisionFontUtil
     {
         if (!File.Exists(fileName))
             return string.Empty;
-        byte[] hash = MD5_Cryptography.ComputeHash(File.OpenRead(fileName));
+        byte[] hash;
+        using (FileStream fs = File.OpenRead(fileName))
+            hash = MD5_Cryptography.ComputeHash(fs);
         StringBuilder sb = new StringBuilder();
         for (int i = 0; i < hash.Length; i++)
         {
