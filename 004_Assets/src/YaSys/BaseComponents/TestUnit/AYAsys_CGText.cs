@@ -160,7 +160,7 @@ public class A_YA_MviRotateIn : YieldableMVIAnimateClip
         float volume = -600 * liner.Evaluate(1 - t);
         float v2 = 100 * sWave1.Evaluate(t);
         Mvi.Rect.anchoredPosition = (anchorPosition + new Vector2(volume, v2));
-        Vector3 scale = Vector3.one * liner.Evaluate(t) * 1000;
+        Vector3 scale = Vector3.one * liner.Evaluate(t);
         Mvi.Rect.localScale = scale;
         Vector3 eulerAngles = new Vector3(0, 0, sWave2.Evaluate(t) * 360);
         Mvi.Rect.localEulerAngles = eulerAngles;
@@ -194,7 +194,7 @@ public class A_YA_MviSizeChange : YieldableMVIAnimateClip
 
     readonly string animateName = "SizeChangeAndRotate";
     Animation lagcyAnimateSystem;
-    AnimationClip GetClip() => Resources.Load<AnimationClip>("Animations\\AYAsysAnimate\\" + animateName);
+    AnimationClip GetClip() => Resources.Load<AnimationClip>("Animations/AYAsysAnimate/" + animateName);
     public A_YA_MviSizeChange()
     {
         clip = GetClip();
