@@ -36,7 +36,15 @@ namespace VisionManager.Assets.Image
         }
         public override Texture2D Get()
         {
-            return GameObject.Instantiate(Thumbnail);
+            if (!HasLoaded)
+            {
+                texture = new Texture2D(1, 1);
+                UnityEngine.ImageConversion.LoadImage(texture, this.Data);
+                texture.filterMode = FilterMode.Trilinear;
+                texture.wrapMode = TextureWrapMode.Repeat;
+                HasLoaded = true;
+            }
+            return GameObject.Instantiate(texture);
         }
 
         /// <summary>
