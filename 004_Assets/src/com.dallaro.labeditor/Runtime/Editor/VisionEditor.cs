@@ -821,7 +821,6 @@ namespace Vision.Editor
         private void HandleCutPaste()
         {
             UnityEngine.Debug.Log("paste ........cut.");
-            isObjectsCut = false;
             //如果焦点在输入框内部
             TMPro.TMP_InputField[] itxt = GameObject.FindObjectsOfType<TMPro.TMP_InputField>();
             for (int i = 0; i < itxt.Length; i++)
@@ -865,6 +864,7 @@ namespace Vision.Editor
                 VisionApp.History.EndRecordTransform(c.gameObject.transform);
                 VisionApp.Selecter.ManaulSelect(c);
                 SetCanvasDatasDirty();
+                isObjectsCut = false;
                 UnityEngine.Debug.Log("Move Canvas");
                 return;
             }
@@ -914,6 +914,7 @@ namespace Vision.Editor
             VisionApp.History.EndRecord();
             VisionApp.Selecter.ManaulSelect(cps);
             UnityEngine.Debug.Log("End parse cuted value");
+            isObjectsCut = false;
 
             markAsCuts = null;
 
@@ -930,6 +931,7 @@ namespace Vision.Editor
                 return;
             }
 
+            RestoreCutItems();
             markAsCuts = new MonoVisionItem[selecteds.Length];
 
             for (int i = 0; i < selecteds.Length; i++)
@@ -945,6 +947,7 @@ namespace Vision.Editor
 
         private void Copy()
         {
+            RestoreCutItems();
             ClearCopiesItem();
 
             MonoVisionItem[] selecteds = Data.SelectedItems.ToArray();
@@ -972,6 +975,21 @@ namespace Vision.Editor
 
                 }
             }
+            Copies = null;
+        }
+
+        private void RestoreCutItems()
+        {
+            if (isObjectsCut && markAsCuts != null)
+            {
+                for (int i = 0; i < markAsCuts.Length; i++)
+                {
+                    if (markAsCuts[i])
+                        markAsCuts[i].gameObject.SetActive(true);
+                }
+            }
+            isObjectsCut = false;
+            markAsCuts = null;
         }
 
         #endregion
