@@ -91,12 +91,19 @@ public class SkyboxData
         UNIT.AssetBundleCreateRequest bundleLoader = UNIT.AssetBundle.LoadFromMemoryAsync(data);
         yield return bundleLoader;
         UNIT.AssetBundle bundle = bundleLoader.assetBundle;
+        if (bundle == null)
+        {
+            LoadingBlock.SetOff("");
+            onfinish?.Invoke();
+            yield break;
+        }
         UNIT.Material[] mats = bundle.LoadAllAssets<UNIT.Material>();
         bundle.Unload(false);
         _skybox = mats != null ? mats[0] : null;
         SkyInfo.AssetsBundleData = Convert.ToBase64String(data);
         VisionApp.Editor.SetSkybox(this);
         LoadingBlock.SetOff("");
+        onfinish?.Invoke();
     }
 
     public SkyboxData(string fullName, SkyboxInfo skyinf)
