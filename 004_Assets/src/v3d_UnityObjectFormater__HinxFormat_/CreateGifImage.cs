@@ -37,6 +37,7 @@ public class CreateGifImage : MonoBehaviour
             if (datas[i] == null || datas[i].Length == 0)
             {
                 Debug.LogError("Dat is Null");
+                continue;
             }
             if (g.LoadImage(datas[i]))
                 tArray[i] = g;
