@@ -251,7 +251,7 @@ namespace com.unity.anim.expose
 
         internal void Init(Animator anim)
         {
-            this.defaultStateHash = anim.GetCurrentAnimatorStateInfo(defaultLayer).shortNameHash;
+            this.defaultStateHash = anim.GetCurrentAnimatorStateInfo(0).shortNameHash;
             this.controller = anim;
             var amtorparms = anim.parameters;
             motions = new AnimateOption[amtorparms.Length];
