@@ -28,6 +28,13 @@ namespace CalraRio.Unity
             }
         }
 
+        [RuntimeInitializeOnLoadMethod(RuntimeInitializeLoadType.AfterSceneLoad)]
+        static void Init()
+        {
+            mainThread = System.Threading.Thread.CurrentThread;
+            _ = Host;
+        }
+
         /// <summary>
         /// 排入队列，在下一帧开始运行（可从其他线程调用）
         /// </summary>
@@ -36,7 +43,7 @@ namespace CalraRio.Unity
         {
             lock (pushed)
                 pushed.Enqueue(routine);
-            if (!runner)
+            if (!runner && System.Threading.Thread.CurrentThread == mainThread)
                 _ = Host;
             return routine;
         }
@@ -48,7 +55,7 @@ namespace CalraRio.Unity
         {
             lock (jobs)
                 jobs.Enqueue(job);
-            if (!runner)
+            if (!runner && System.Threading.Thread.CurrentThread == mainThread)
                 _ = Host;
         }
 

@@ -21,7 +21,8 @@
 //   Input.SetKey/SetMouseButton/SetMousePosition/SetMouseScrollDelta/SetAxis/ClearAxes/SetInputString/
 //         SetCompositionString/SetTouchCount        input state (see Input.cs)
 //
-// A frame (Step): time and input advance; queued main-thread work runs; requested scene loads happen; asynchronous
+// A frame (Step): time and input advance; queued main-thread work runs; requested scene loads happen; the first frame
+// after the start or a Reset calls the [RuntimeInitializeOnLoadMethod] methods of the loaded assemblies; asynchronous
 // operations due complete; pending Start; FixedUpdate (as many fixed steps as game time allows, WaitForFixedUpdate
 // after each); Start; Update; Invoke timers; coroutines (yield null, WaitForSeconds, AsyncOperation, ...); Start;
 // LateUpdate; WaitForEndOfFrame coroutines; Destroy. Awake (and OnEnable) run when a component is added to an active
@@ -691,6 +692,19 @@ namespace UnityEngine
             while (n-- > 0 && s_MainQueue.TryDequeue(out var a)) Protect(a, null);
         }
 
+        static bool s_Initialized;
+
+        static void RunInitializeOnLoadMethods()
+        {
+            foreach (var asm in AppDomain.CurrentDomain.GetAssemblies().Where(a => !a.IsDynamic && a.GetReferencedAssemblies().Any(r => r.Name == "UnityEngine")))
+            {
+                Type[] types;
+                try { types = asm.GetTypes(); } catch (ReflectionTypeLoadException e) { types = e.Types.Where(t => t != null).ToArray(); }
+                foreach (var m in types.SelectMany(t => t.GetMethods(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic)))
+                    if (m.IsDefined(typeof(RuntimeInitializeOnLoadMethodAttribute), false)) Protect(() => m.Invoke(null, null), null);
+            }
+        }
+
         internal static void Frame()
         {
             if (s_InFrame) throw new InvalidOperationException("EngineHost.Step cannot be called from inside a frame.");
@@ -702,6 +716,7 @@ namespace UnityEngine
                 Input.BeginFrame();
                 DrainMainQueue();
                 SceneManager.ProcessPending();
+                if (!s_Initialized) { s_Initialized = true; RunInitializeOnLoadMethods(); }
                 var due = s_DueOps.Where(p => p.Key < Time.frameCount).ToList();
                 s_DueOps.RemoveAll(p => p.Key < Time.frameCount);
                 foreach (var p in due) p.Value();
@@ -738,6 +753,7 @@ namespace UnityEngine
             s_Scripts.Clear(); s_Coroutines.Clear(); s_Invokes.Clear(); s_PendingDestroy.Clear(); s_DueOps.Clear(); s_Destroying.Clear();
             while (s_MainQueue.TryDequeue(out _)) { }
             s_AssetScope = 0;
+            s_Initialized = false;
             s_InFrame = false;
             SceneManager.ResetAll();
             Resources.ResetAll();
