@@ -11,9 +11,9 @@ using RestSharp;
 public static class EvravelAccountUtility
 {
     // 同 Global.LoginServer / Global.RegisterServer
-    const string LoginServer = "http://www.vendor.example/meiyan/clientapi/login/";
-    const string RegisterServer = "http://www.vendor.example/meiyan/clientapi/register";
-    const string ActivateServer = "http://www.vendor.example/meiyan/clientapi/activate";
+    const string LoginServer = "https://www.vendor.example/meiyan/clientapi/login/";
+    const string RegisterServer = "https://www.vendor.example/meiyan/clientapi/register";
+    const string ActivateServer = "https://www.vendor.example/meiyan/clientapi/activate";
     static readonly RestClient client = new RestClient();
     static string lastEmail;
 
