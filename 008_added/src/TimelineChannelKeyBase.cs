@@ -38,7 +38,8 @@ public abstract class TimelineChannelKeyBase : MonoBehaviour, IPointerEnterHandl
     public void OnPointerEnter(PointerEventData eventData)
     {
         isHover = true;
-        Record();
+        if (Operation == KeyOperate.None)
+            Record();
         if (VAEditor.ChannelKeySizeFilter)
             VAEditor.ChannelKeySizeFilter.SetOn(this);
         PointerEnter();
