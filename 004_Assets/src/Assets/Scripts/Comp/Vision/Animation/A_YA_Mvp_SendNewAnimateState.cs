@@ -62,7 +62,7 @@ public class A_YA_Mvp_SendNewAnimateState : YieldableAnimateClip
         {
             for (int j = 0; j < state.Opts.Length; j++)
             {
-                target.Controller.UpdateState(state.Opts[j]);
+                target?.Controller?.UpdateState(state.Opts[j]);
             }
         }
     }
