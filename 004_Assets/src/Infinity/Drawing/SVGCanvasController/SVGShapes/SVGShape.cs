@@ -100,6 +100,10 @@ public abstract class SVGShape
     /// </summary>
     public override string ToString()
     {
+        var culture = System.Threading.Thread.CurrentThread.CurrentCulture;
+        System.Threading.Thread.CurrentThread.CurrentCulture = System.Globalization.CultureInfo.InvariantCulture;
+        try
+        {
         return
         $"<svg version=\"{version}\"" +
             $" x=\"{x}\"" +
@@ -112,6 +116,8 @@ public abstract class SVGShape
             ">" +
             GetBody() +
             "</svg>";
+        }
+        finally { System.Threading.Thread.CurrentThread.CurrentCulture = culture; }
     }
 
     public static implicit operator bool(SVGShape shape)
