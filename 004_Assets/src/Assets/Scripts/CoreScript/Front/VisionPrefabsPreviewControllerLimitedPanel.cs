@@ -177,7 +177,6 @@ public class VisionPrefabsPreviewControllerLimitedPanel : MonoBehaviour
         var url = string.Format("http://resources.example/client/resource/fsvs-model/?catid={0}&page={1}&pagesize={2}", current.id, page, maxCount) + "&search=" + SearchOptions.GetKeyWords();
         DownloadHelper.DownloadJsonAsync(url, json =>
         {
-            json = Regex.Unescape(json);
             var respone = JsonMapper.ToObject<EvravelRespone>(json);
             onfinished?.Invoke(respone?.data);
         });
