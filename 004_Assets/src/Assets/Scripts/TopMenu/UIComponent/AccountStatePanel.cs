@@ -61,6 +61,7 @@ public class AccountStatePanel : MonoUISingleton<AccountStatePanel>
             {
                 Debug.Log(account.User.uimage);
                 DownloadHelper.DownloadThumbnailAsync(account.User.uimage, (t) => {
+                    if (!t) return;
                     t.wrapMode = TextureWrapMode.Repeat;
 
                     HeadRawImg.transform.parent.gameObject.SetActive(true);
