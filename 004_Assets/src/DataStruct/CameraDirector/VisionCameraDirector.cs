@@ -19,7 +19,7 @@ public class VisionCameraDirector : MonoBehaviour, ICameraDirector
         }
     }
     private void EasingMethod() {
-        var func = VisionApp.Para["power"].To<AnimationCurve>();
+        var func = VisionApp.Para.HasCurve("power") ? VisionApp.Para["power"].To<AnimationCurve>() : AnimationCurve.Linear(0f, 0f, 1f, 1f);
         var time01 = easingT01 * easingSpeed;
         var percent = func.Evaluate(time01);
         transform.position = locationData.Position + percent * d_position;
