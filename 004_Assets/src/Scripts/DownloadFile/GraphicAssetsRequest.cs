@@ -48,6 +48,7 @@ public class GraphicAssetsRequest
 		{
 			DownloadHelper.DownloadImgAsyncOnNet(this.watermark, (watermark) =>
 			{
+				if (!watermark) return;
 				m_watermark.gameObject.SetActive(true);
 				m_watermark.texture = watermark;
 				m_watermark.SetNativeSize();
