@@ -12,7 +12,7 @@ using ZenFulcrum.EmbeddedBrowser;
 
 namespace Vision.Tests
 {
-    /// <summary>The account (issue 12): log in, register, log out and access rights, against the sign-in service's stand-in.</summary>
+    /// <summary>The account: log in, register, log out and access rights, against the sign-in service's stand-in.</summary>
     public class AccountTests
     {
         static T Child<T>(Component parent, string name) where T : Component
@@ -66,7 +66,7 @@ namespace Vision.Tests
             return p;
         }
 
-        // 1. The login form: a wrong password shows the service's message; the right one, with "remember me", logs in,
+        // The login form: a wrong password shows the service's message; the right one, with "remember me", logs in,
         // shows the name and plan in the account panel and keeps the password RC4-encrypted in the configuration, which
         // the next start's form fills in and the start's login uses.
         [Fact]
@@ -120,7 +120,7 @@ namespace Vision.Tests
             }
         }
 
-        // 2. Register: only with the terms ticked and both passwords alike; the new account logs in, and "log out" in the
+        // Register: only with the terms ticked and both passwords alike; the new account logs in, and "log out" in the
         // account panel clears the user.
         [Fact]
         public void RegisterNeedsTheTermsAndMatchingPasswordsAndLogoutClearsTheUser()
@@ -268,9 +268,9 @@ namespace Vision.Tests
             }
         }
 
-        // 3. From the start, signed in with the remembered (unpaid) account: in the editor, the model library's network
+        // From the start, signed in with the remembered (unpaid) account: in the editor, the model library's network
         // assets (a paid choice) are refused and open the purchase page on the editor scene's own web pages (EwbManager); so
-        // is the output's 60 fps (issue 22, job 6): its purchase page opens a second time.
+        // is the output's 60 fps: its purchase page opens a second time.
         [Fact]
         public void PaidChoiceInTheEditorOpensThePurchasePageThere()
         {

@@ -7,7 +7,7 @@ using Xunit;
 
 namespace Vision.Tests
 {
-    /// <summary>Animations (issue 9), run from the start (the Player) with the editor's buttons and keys.</summary>
+    /// <summary>Animations, run from the start (the Player) with the editor's buttons and keys.</summary>
     public class AnimationTests
     {
         /// <summary>The animations that a saved project holds (animate.ainf): canvas uid → its clips, in order; null if none.</summary>
@@ -60,7 +60,7 @@ namespace Vision.Tests
             Assert.Equal(animates[group.Canvas.uid], ReadAnimates(again)?[group.Canvas.uid]);
         }
 
-        // 2. Two new texts get a fade-in and a rotate-in; the rotate-in's row is selected and moved up (AnimationSettingExtent),
+        // Two new texts get a fade-in and a rotate-in; the rotate-in's row is selected and moved up (AnimationSettingExtent),
         // the canvas enter time is stepped down in CanvasSwitchAnimationSettingPanel, and the save holds both in the new order;
         // then the rotate-in is deleted through its settings (AnimatePropertiesPanel), the fade-in's type is changed there to a
         // rotate-in (the catalogue), and the next save holds that one only.
@@ -93,7 +93,7 @@ namespace Vision.Tests
             Assert.Equal(clips[1].config.Split('|')[2], left.config.Split('|')[2]); // on the fade-in's text
         }
 
-        // 2. Two new texts get a fade-in and a rotate-in; the rotate-in's row (the panel's rows lie under its middle, 46
+        // Two new texts get a fade-in and a rotate-in; the rotate-in's row (the panel's rows lie under its middle, 46
         // apart) is dragged up to the fade-in's height (AnimationSettingPanel.GetPointerPointItem: 302 below the top), and the
         // save holds the rotate-in first.
         [Fact]
@@ -120,7 +120,7 @@ namespace Vision.Tests
                 animates[group.Canvas.uid].Select(a => new AnimateClipConstructInfo(a).TypeName));
         }
 
-        // 2. A clip's settings (AnimatePropertiesPanel): the duration and delay typed are the clip's (a delay that is no
+        // A clip's settings (AnimatePropertiesPanel): the duration and delay typed are the clip's (a delay that is no
         // number is shown and taken as 0); "apply to all" gives every clip of every canvas the duration typed.
         [Fact]
         public void ClipDurationAndDelayAreEditedAndAppliedToAll()

@@ -6,7 +6,7 @@ using Xunit;
 
 namespace Vision.Tests
 {
-    /// <summary>The editor camera (issue 11, job 1), run from the start (the Player) with the mouse and keys.</summary>
+    /// <summary>The editor camera, run from the start (the Player) with the mouse and keys.</summary>
     public class CameraTests
     {
         // CameraView: the wheel eases the camera in, and back out to where it was; Alt with the right button turns it; the

@@ -4,10 +4,10 @@ using Xunit;
 
 namespace Vision.Tests
 {
-    /// <summary>The 2D editor's canvas list and canvas settings (issue 6), run from the start (the Player).</summary>
+    /// <summary>The 2D editor's canvas list and canvas settings, run from the start (the Player).</summary>
     public class CanvasTests
     {
-        // 1. The canvas list shows the canvases in order (one column of items 115 apart below the screen's middle, as the
+        // The canvas list shows the canvases in order (one column of items 115 apart below the screen's middle, as the
         // scene places it); dragging the first item onto the second swaps them; an item's settings button opens the
         // canvas settings, whose "show on this canvas only" and "apply" change that canvas; an item's delete removes its
         // canvas, Ctrl+Z brings it back; after a second delete "last" selects the last canvas left, where a text is added.

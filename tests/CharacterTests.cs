@@ -3,7 +3,7 @@ using Xunit;
 
 namespace Vision.Tests
 {
-    /// <summary>Characters of the 3D editor (issue 11), from the start (the Player).</summary>
+    /// <summary>Characters of the 3D editor, from the start (the Player).</summary>
     public class CharacterTests
     {
         // From the home page, the movie director (scene 5): its character button opens the import window on the character

@@ -15,7 +15,7 @@ using Xunit;
 namespace Vision.Tests
 {
     /// <summary>
-    /// Custom logos (issue 10) and the project save's logo handler (issue 4), run from the start (the Player) as a user does:
+    /// Custom logos and the project save's logo handler, run from the start (the Player) as a user does:
     /// the editor's custom logo button, the logo panel's buttons, the file dialog's answer ("file PATH") and Ctrl+S.
     /// </summary>
     public class CustomLogoTests

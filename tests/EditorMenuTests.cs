@@ -9,7 +9,7 @@ using Xunit;
 
 namespace Vision.Tests
 {
-    /// <summary>The editor's title and File menu (issue 29, job 1), from the start (the Player) as a user runs them.</summary>
+    /// <summary>The editor's title and File menu, from the start (the Player) as a user runs them.</summary>
     public class EditorMenuTests
     {
         /// <summary>The user's actions, pairs of a line to wait for and what to do a second after it, in turn.</summary>

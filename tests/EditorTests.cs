@@ -6,7 +6,7 @@ using Xunit;
 
 namespace Vision.Tests
 {
-    /// <summary>The 2D editor (issue 6), run from the start (the Player) with the editor's buttons and keys.</summary>
+    /// <summary>The 2D editor, run from the start (the Player) with the editor's buttons and keys.</summary>
     public class EditorTests
     {
         // 1 and 2. Canvases and items: "new" adds a canvas and selects it, the image panel's "upload" adds an image file
@@ -48,7 +48,7 @@ namespace Vision.Tests
 
         internal static string Saved(string name) => Path.Combine(Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "vision-editor-tests")).FullName, name);
 
-        // 3. Selection with the mouse, among the shapes A, B and C (a triangle at 960 300): a click selects (C), one in
+        // Selection with the mouse, among the shapes A, B and C (a triangle at 960 300): a click selects (C), one in
         // empty space (left of the canvas) clears it, so Backspace deletes nothing; on the selected canvas a rubber band
         // around A selects it (deleted); a click on B, Shift and a click on C, Ctrl and a click on C leave B alone
         // selected (deleted). C alone is saved.
@@ -63,7 +63,7 @@ namespace Vision.Tests
             Assert.Equal(new[] { "SvgShape_Triangle" }, ProjectTests.ReadProject(saved).Data.Single().Shapes.Select(s => s.svgModule.Type));
         }
 
-        // 4. Dragging the selected A moves it with the pointer (200 pixels right and down: 0.212 in the canvas' plane,
+        // Dragging the selected A moves it with the pointer (200 pixels right and down: 0.212 in the canvas' plane,
         // 1.085 high); B dragged up 200 pixels is moved back by Ctrl+Z.
         [Fact]
         public void SelectionIsMovedWithTheMouseAndUndone()
@@ -86,7 +86,7 @@ namespace Vision.Tests
             return $"click CreateNew\nclick toggle[0]\nfile {png}\nclick Upload";
         }
 
-        // 4. A 16x8 picture is added in the middle of the canvas (350 long: 0.313 x 0.157); its outline's handle at the
+        // A 16x8 picture is added in the middle of the canvas (350 long: 0.313 x 0.157); its outline's handle at the
         // bottom right corner (1108 438 on the screen), dragged 100 pixels right and down, makes it 0.106 wider and higher;
         // Ctrl+Z takes it back. The same drag with Shift keeps the picture's aspect (2:1, as long as that diagonal).
         [Fact]
@@ -106,7 +106,7 @@ namespace Vision.Tests
             Assert.True(UnityEngine.Vector2.Distance(size, new UnityEngine.Vector2(442.2f, 221.1f)) < 3, size.ToString());
         }
 
-        // 4. B (240 x 240: 226 pixels) resized by its handle (1513 399) 100 pixels right and down; Ctrl+Z takes it back.
+        // B (240 x 240: 226 pixels) resized by its handle (1513 399) 100 pixels right and down; Ctrl+Z takes it back.
         [Fact]
         public void ShapeIsResizedByItsHandleAndUndone()
         {
@@ -117,7 +117,7 @@ namespace Vision.Tests
             Assert.Equal(new[] { 240f, 240f }, ProjectTests.ReadProject(saved).Data.Single().Shapes.Select(s => s.svgModule.Width));
         }
 
-        // 4. The picture's rotate handle at the outline's bottom left corner (812 438), dragged a quarter turn
+        // The picture's rotate handle at the outline's bottom left corner (812 438), dragged a quarter turn
         // anticlockwise around its middle (960 512) to 1034 364, turns it 90 degrees; Ctrl+Z takes it back.
         [Fact]
         public void SelectionIsRotatedByItsHandleAndUndone()
@@ -134,7 +134,7 @@ namespace Vision.Tests
             Assert.True(System.Math.Abs((angle + 540) % 360 - 180) < 1, angle.ToString());
         }
 
-        // 5. Ctrl+C and Ctrl+V copy A (two arrows, the copy 50 to the right and down in the canvas), Ctrl+X and Ctrl+V move B
+        // Ctrl+C and Ctrl+V copy A (two arrows, the copy 50 to the right and down in the canvas), Ctrl+X and Ctrl+V move B
         // (as far), Delete deletes it; Ctrl+Z brings it back (saved as undo.fsv), Ctrl+Y deletes it again. Then Ctrl+D duplicates the arrow
         // clicked (cloned.fsv) and Ctrl+Z takes the duplicate back (uncloned.fsv); Ctrl+C and Ctrl+V on it place the copy
         // where the duplicate was (pasted.fsv). The canvas (clicked above the shapes) copied and pasted: a second canvas with the same shapes, saved.
@@ -163,7 +163,7 @@ namespace Vision.Tests
             Assert.Contains(shapes, s => UnityEngine.Vector3.Distance(new UnityEngine.Vector3(-460 * pixel + 0.05f, -0.05f, 0.94f), s.location.Position) < 0.005f);
             Assert.Equal(new[] { "SvgShape_DoubleArrowHorizontal", "SvgShape_DoubleArrowHorizontal" }, ProjectTests.ReadProject(redone).Data.Single().Shapes.Select(s => s.svgModule.Type));
         }
-        // 6. The layer buttons reorder the selection among the canvas' items (A, B, C): A to the top (B C A), C one up
+        // The layer buttons reorder the selection among the canvas' items (A, B, C): A to the top (B C A), C one up
         // (B A C), A, the second, one down (A B C), C to the bottom leave C, A, B.
         [Fact]
         public void LayerButtonsReorderTheSelection()
@@ -176,7 +176,7 @@ namespace Vision.Tests
             Assert.Equal(new[] { "SvgShape_Triangle", "SvgShape_DoubleArrowHorizontal", "SvgShape_Circle" }, ProjectTests.ReadProject(saved).Data.Single().Shapes.Select(s => s.svgModule.Type));
         }
 
-        // 7. A, B and a picture (in the canvas' middle) selected together (Shift): the mixed properties panel moves them
+        // A, B and a picture (in the canvas' middle) selected together (Shift): the mixed properties panel moves them
         // 100 to the right in the canvas (0.1 in the world), turns them by 30 degrees, makes them 300 wide and the
         // picture's alpha 0.4.
         [Fact]

@@ -7,7 +7,7 @@ using Xunit;
 
 namespace Vision.Tests
 {
-    /// <summary>Ground and skybox (issue 11, job 3), run from the start (the Player) with their lists.</summary>
+    /// <summary>Ground and skybox, run from the start (the Player) with their lists.</summary>
     public class EnvironmentTests
     {
         static readonly string Materials = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "VendorApi", "data", "files.example", "vision3d", "materials");

@@ -10,7 +10,7 @@ using Xunit;
 
 namespace Vision.Tests
 {
-    /// <summary>Export (issue 10): video, .exe, screenshots; run from the start (the Player) with the output panel's buttons, or in the test process.</summary>
+    /// <summary>Export: video, .exe, screenshots; run from the start (the Player) with the output panel's buttons, or in the test process.</summary>
     public class ExportTests
     {
         /// <summary>What ffmpeg reads of a media file (its streams), or of a missing one its error.</summary>
@@ -26,12 +26,12 @@ namespace Vision.Tests
 
         static readonly string Folder = Path.Combine(Path.GetTempPath(), "vision-export-tests");
 
-        // 1. A video inserted into the project's canvas (with its "play video" animation), the project saved; the output panel's
-        // video window: 60 fps and 1080p, picked, are refused (paid; not signed in: the login page opens, issue 22); the path
+        // A video inserted into the project's canvas (with its "play video" animation), the project saved; the output panel's
+        // video window: 60 fps and 1080p, picked, are refused (paid; not signed in: the login page opens); the path
         // picked in the file dialog loses its illegal characters and gets ".mp4"; the output plays
         // the project while capturing at 480p (the unpaid size), mixes the video's audio, from where it played, with the
         // background music, and leaves an .mp4 with video and audio; the progress bar ends at 100%. A canvas added after the
-        // save is filmed too: the output films the editor's content (issue 21, job 4).
+        // save is filmed too: the output films the editor's content.
         [Fact]
         public void VideoIsOutputWithTheMixedAudio()
         {
@@ -67,7 +67,7 @@ namespace Vision.Tests
             Assert.Contains("JumpPage 2", log); // past the canvas added after the save, the second
         }
 
-        // 1. The video path typed in the field: a missing folder is offered; refused (the box's default, No), the path stays;
+        // The video path typed in the field: a missing folder is offered; refused (the box's default, No), the path stays;
         // accepted, the folder is made and the path, without its illegal characters, ends in ".mp4".
         [Fact]
         public void TypedVideoPathOffersItsMissingFolder()
@@ -91,9 +91,9 @@ namespace Vision.Tests
             Assert.True(Directory.Exists(missing));
         }
 
-        // 2. The output panel's .exe window: the project is saved and packed into the chosen file (".exe" added), an archive
-        // holding it under the player's password; output to a path that a folder holds fails, and the failure is reported
-        // (issue 21, job 5): the progress bar ends in "错误", not "输出完成".
+        // The output panel's .exe window: the project is saved and packed into the chosen file (".exe" added), an archive
+        // holding it under the player's password; output to a path that a folder holds fails, and the failure is reported:
+        // the progress bar ends in "错误", not "输出完成".
         [Fact]
         public void ExeIsOutputWithTheProjectAndAFailureIsReported()
         {
@@ -123,7 +123,7 @@ namespace Vision.Tests
             }
         }
 
-        // 3. F12 in the editor: the screenshot camera (CameraScreenShoter) captures the main camera's view at 1920x1080 and
+        // F12 in the editor: the screenshot camera (CameraScreenShoter) captures the main camera's view at 1920x1080 and
         // gives the texture to EditorMainCameraScreenShot, which saves it as a PNG where the file dialog says.
         [Fact]
         public void F12SavesAScreenshot()

@@ -92,7 +92,7 @@ namespace Vision.Tests
                 return r.ReadToEnd();
         }
 
-        // Job 5: a .ttf picked through the add button is copied into Managed/Fonts, registered, applied to the text and
+        // A .ttf picked through the add button is copied into Managed/Fonts, registered, applied to the text and
         // offered by name, and so is a second one added after it, each listed in the picker; the first added again, or a
         // file that is not a font, is refused with its message.
         [Fact]
@@ -141,7 +141,7 @@ namespace Vision.Tests
             Assert.False(FontManager.HasVisionFont("notes"));
         }
 
-        // Job 4: the picker lists the English fonts or, toggled, the Chinese ones, narrowed by the filter box; a font file the
+        // The picker lists the English fonts or, toggled, the Chinese ones, narrowed by the filter box; a font file the
         // test adds (English only) is found by the filter in the English list alone, and a click on it gives the text that font.
         [Fact]
         public void PickerFiltersEachLanguageAndAClickAppliesTheFont()
@@ -175,7 +175,7 @@ namespace Vision.Tests
             Assert.False(picker.gameObject.activeSelf);
         }
 
-        // Job 6: a text's font name is looked up by name, by the fallback table (FontRequestFallBack.cfg), without the file
+        // A text's font name is looked up by name, by the fallback table (FontRequestFallBack.cfg), without the file
         // extension of a saved name, and by display name; anything else gets the default font.
         [Fact]
         public void GetVisionFontFindsByEachKindOfName()

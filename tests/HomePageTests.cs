@@ -6,7 +6,7 @@ using Xunit;
 
 namespace Vision.Tests
 {
-    /// <summary>The home page online (issue 5), from the start, against the vendor's servers' stand-in.</summary>
+    /// <summary>The home page online, from the start, against the vendor's servers' stand-in.</summary>
     public class HomePageTests
     {
         /// <summary>An action a second later, once the program has handled what was just logged.</summary>
@@ -43,8 +43,8 @@ namespace Vision.Tests
             Assert.Equal(2, Regex.Matches(log, Regex.Escape("[Player] scene 2 (Editor) loaded")).Count);
         }
 
-        // 2. A template whose file is gone from the server: its download shows in the download list, fails, is reported,
-        // and nothing is opened, kept or listed among the recently used templates (issue 22).
+        // A template whose file is gone from the server: its download shows in the download list, fails, is reported,
+        // and nothing is opened, kept or listed among the recently used templates.
         [Fact]
         public void FailedDownloadIsReportedAndOpensNothing()
         {
@@ -62,7 +62,7 @@ namespace Vision.Tests
             Assert.DoesNotContain(objectDao.Database.GetOpenTemlate(), t => t.url == template); // not among the recently used templates
         }
 
-        // 1. The category filter (issue 22), with the vendor's data of the test's own (two categories, two templates that
+        // The category filter, with the vendor's data of the test's own (two categories, two templates that
         // share a thumbnail): a click on the second category asks for its page; both cards get the shared thumbnail.
         [Fact]
         public void CategoryClickAsksForItsPageAndCardsShareAThumbnail()
@@ -87,7 +87,7 @@ namespace Vision.Tests
             Assert.DoesNotContain("Exception", log); // the second card's request for the shared thumbnail takes the first one's entry
         }
 
-        // 3. Help menu: "online help" opens the help page in the browser; "check for updates" asks the vendor and opens the
+        // Help menu: "online help" opens the help page in the browser; "check for updates" asks the vendor and opens the
         // upgrade window (its buttons become clickable) with the newer version it serves. The QQ group entry, clicked under
         // the pointer, opens the group's page.
         [Fact]
@@ -105,7 +105,7 @@ namespace Vision.Tests
             Assert.DoesNotContain("no button to click: Ignore", log);
         }
 
-        // 4. The window's control box on the home page: "maximise" toggles between the full work area and the normal
+        // The window's control box on the home page: "maximise" toggles between the full work area and the normal
         // window (the host's window follows), "close" asks and ends the program.
         [Fact]
         public void ControlBoxResizesAndClosesTheWindow()
@@ -121,7 +121,7 @@ namespace Vision.Tests
             Assert.Contains("[MessageBox] 退出程序: 是否退出程序", log);
         }
 
-        // 4. The title bar drags the window: pressed on it (its placeholder lies in the middle of its canvas), the pointer
+        // The title bar drags the window: pressed on it (its placeholder lies in the middle of its canvas), the pointer
         // moved and released, the window follows the pointer.
         [Fact]
         public void TitleBarDragsTheWindow()
@@ -141,7 +141,7 @@ namespace Vision.Tests
             Assert.Equal($"{before[0] + 40},{before[1] + 30}", lastPosition(log).Groups[1].Value); // down the screen: up in Unity's y
         }
 
-        // 4. The help menu closes on any mouse click: its items are gone until it is opened again.
+        // The help menu closes on any mouse click: its items are gone until it is opened again.
         [Fact]
         public void MenuClosesOnAnyClick()
         {

@@ -13,7 +13,7 @@ using Xunit;
 
 namespace Vision.Tests
 {
-    /// <summary>Images (issue 8, jobs 1 and 2), run from the start (the Player) with the editor's buttons and boxes.</summary>
+    /// <summary>Images, run from the start (the Player) with the editor's buttons and boxes.</summary>
     public class ImageTests
     {
         static string Png(string folder, string name, int width, int height)
@@ -24,7 +24,7 @@ namespace Vision.Tests
             return png;
         }
 
-        // 1. An image uploaded into a new canvas is selected, replaced by another file (30x10) and edited in the image
+        // An image uploaded into a new canvas is selected, replaced by another file (30x10) and edited in the image
         // panel: native size, a height, keep aspect, position, colour (picker's hex box), alpha, rotation, flip; all saved.
         // ("Image0 BY 2": the image's object, named by MonoVisionImage after its place and its canvas's group index.)
         [Fact]
@@ -55,7 +55,7 @@ namespace Vision.Tests
             Assert.True(image.HorizonFlip && !image.VerticalFlip);
         }
 
-        // 2. The picture list is fetched from the vendor (taxonomy, then a page), and the address of one of its pictures,
+        // The picture list is fetched from the vendor (taxonomy, then a page), and the address of one of its pictures,
         // downloaded in the image panel, adds that picture to the selected canvas; it is saved with the project.
         [Fact]
         public void PictureDownloadedIsAddedToTheCanvas()
@@ -77,7 +77,7 @@ namespace Vision.Tests
                 Assert.True(zip.ContainsEntry(crc + ".img"));
         }
 
-        // 2. The picture library lists the vendor's pictures that match the keyword typed: a word no picture has lists
+        // The picture library lists the vendor's pictures that match the keyword typed: a word no picture has lists
         // nothing, "草" only the grass.
         [Fact]
         public void PictureListFollowsTheKeyword()
@@ -96,7 +96,7 @@ namespace Vision.Tests
             Assert.Contains($"[Player] text {listed}/title: 草地", log);
         }
 
-        // 2. An image uploaded into a new canvas is listed in the image library's local page (本地, the filter's last
+        // An image uploaded into a new canvas is listed in the image library's local page (本地, the filter's last
         // category, after the vendor's one); a local item, pressed and released with the pointer on an empty spot of the
         // editor, adds a second image to the canvas; back on the vendor's page, its picture's item, dropped the same way,
         // downloads the picture and adds it as a third; all are saved, the vendor's picture with its data.
@@ -154,7 +154,7 @@ namespace Vision.Tests
             return (container, panel, prefab);
         }
 
-        // 2. The image library's local page: each image of the program's assets (one loaded from a file) gets an item of
+        // The image library's local page: each image of the program's assets (one loaded from a file) gets an item of
         // the container (a copy of its hidden prefab), showing its thumbnail and its file's name.
         [Fact]
         public void LocalImagesAreListed()
@@ -171,7 +171,7 @@ namespace Vision.Tests
             Assert.Equal(12, item.GetComponentInChildren<RawImage>().texture.width);
         }
 
-        // 2. The vendor's pictures page by page: with one thumbnail a page, the first page lists the first picture, and
+        // The vendor's pictures page by page: with one thumbnail a page, the first page lists the first picture, and
         // the next page (the control box's "next") the second only.
         [Fact]
         public void PicturePagesDoNotRepeat()

@@ -5,10 +5,10 @@ using Xunit;
 
 namespace Vision.Tests
 {
-    /// <summary>Layers (issue 6, job 6), run from the start (the Player): the hierarchy panel's list of canvases and items.</summary>
+    /// <summary>Layers, run from the start (the Player): the hierarchy panel's list of canvases and items.</summary>
     public class LayerTests
     {
-        // 6. The hierarchy tab lists the canvas and its shapes A and B (a shape's number: its layer as last saved),
+        // The hierarchy tab lists the canvas and its shapes A and B (a shape's number: its layer as last saved),
         // the layer panel counts the canvas's two; A's row
         // clicked selects A, which Backspace deletes: B alone is saved.
         [Fact]
@@ -24,7 +24,7 @@ namespace Vision.Tests
             Assert.Equal(new[] { "SvgShape_Circle" }, ProjectTests.ReadProject(saved).Data.Single().Shapes.Select(s => s.svgModule.Type));
         }
 
-        // 6. A to the top by the toolbar's top-most: the layer panel's rows follow, B's first (number 1, above), A's second.
+        // A to the top by the toolbar's top-most: the layer panel's rows follow, B's first (number 1, above), A's second.
         // Then in the layer panel A's row clicked and "MoveUp" (one place back among the canvas's children) put A before B.
         [Fact]
         public void LayerPanelMovesTheClickedRowsItem()

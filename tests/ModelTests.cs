@@ -11,11 +11,11 @@ namespace Vision.Tests
 {
     using Animation = UnityEngine.Animation;
 
-    /// <summary>3D models (issue 11, job 4) and their animation events (issue 9, job 5), run from the start (the Player): the
+    /// <summary>3D models and their animation events, run from the start (the Player): the
     /// model library lists the tree of the local bundle Data/models (Data/models.prel, category 环境 in global.ini).</summary>
     public class ModelTests
     {
-        // 4. With the properties panel open, the tree clicked in the model library's 环境 category is placed under the 3D
+        // With the properties panel open, the tree clicked in the model library's 环境 category is placed under the 3D
         // root and listed in the hierarchy panel; its row selects it (the view frames it); the properties panel, following
         // the selection, moves it (x typed) and changes its default animation to wave. The save holds the tree where it was moved,
         // and its bundle.
@@ -35,7 +35,7 @@ namespace Vision.Tests
             Assert.Equal(("models", "tree"), (tree.ObjectInfo.BundleFileName, tree.ObjectInfo.ObjectName));
             Assert.Equal(3f, tree.location.Position.x, 3);
             using (var zip = Ionic.Zip.ZipFile.Read(saved))
-                Assert.NotNull(zip["models"]); // the tree's bundle (Data/models), packed for a machine without it (issue 21, job 3)
+                Assert.NotNull(zip["models"]); // the tree's bundle (Data/models), packed for a machine without it
             Assert.DoesNotContain("Error: models", log);
             var camera = project.EditorModule.viewInfo.CameraPosition.Position; // framing the tree (1 x 2 x 1 around y 1, at x 0 then) at 60°
             Assert.True(Vector3.Distance(new Vector3(0, 1, -Mathf.Sqrt(1.5f) * 2), camera) < 0.01f, camera.ToString());

@@ -8,10 +8,10 @@ using Xunit;
 
 namespace Vision.Tests
 {
-    /// <summary>Preview playback (issue 9): the editor's preview (EditorSystem, EditorPreview) and its player (VisionStagePlayer).</summary>
+    /// <summary>Preview playback: the editor's preview (EditorSystem, EditorPreview) and its player (VisionStagePlayer).</summary>
     public class PreviewTests
     {
-        // 4. The editor's "preview all" plays the project from its first canvas (the new text's fade-in waits for a step);
+        // The editor's "preview all" plays the project from its first canvas (the new text's fade-in waits for a step);
         // Space steps (the fade, then past the last canvas: the end), Esc goes back to the editor, which previews again.
         [Fact]
         public void PreviewStepsWithKeysAndEscReturnsToTheEditor()
@@ -33,9 +33,9 @@ namespace Vision.Tests
             Assert.True(first > 0 && end > first && quit > end && log.LastIndexOf("JumpPage 0") > quit, log);
         }
 
-        // 4. In a new empty project (no canvas) "preview all" is refused with a tip (VisionTipsText); the tips, the cursor
+        // In a new empty project (no canvas) "preview all" is refused with a tip (VisionTipsText); the tips, the cursor
         // and the console (which shows the last log line) live in the persistent canvas, in the editor too; the loading
-        // block is the editor scene's (issue 29).
+        // block is the editor scene's.
         [Fact]
         public void PreviewWithoutACanvasShowsATip()
         {
@@ -49,7 +49,7 @@ namespace Vision.Tests
             Assert.Matches(@"\[Player\] text VisionEditorConsole: \S", log);
         }
 
-        // 4. The preview's player, as EditorPreview makes it: a canvas's clips wait for a step (a fade-in hides its text
+        // The preview's player, as EditorPreview makes it: a canvas's clips wait for a step (a fade-in hides its text
         // at once, then shows it over its duration); the next step past them goes to the next canvas, the camera easing to
         // its observation point over its enter time (the first canvas's, 0, is reached at once).
         [Fact]
@@ -100,7 +100,7 @@ namespace Vision.Tests
             finally { File.Delete(".fsv~/animate.ainf"); }
         }
 
-        // 4. With no canvas the preview is refused (a tip), the editor stays; with one, while something loads (LoadingBlock) too.
+        // With no canvas the preview is refused (a tip), the editor stays; with one, while something loads (LoadingBlock) too.
         [Fact]
         public void PreviewIsRefusedWithoutACanvasOrWhileLoading()
         {

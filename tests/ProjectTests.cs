@@ -15,7 +15,7 @@ using Vector3 = UnityEngine.Vector3;
 namespace Vision.Tests
 {
     /// <summary>
-    /// Projects (issue 4), run from the start (the Player) as a user does: the home page's buttons, the editor's keys, and
+    /// Projects, run from the start (the Player) as a user does: the home page's buttons, the editor's keys, and
     /// the file dialog's answer ("file PATH").
     /// </summary>
     public class ProjectTests
@@ -129,7 +129,7 @@ namespace Vision.Tests
                 Assert.NotNull(zip[before.Images[0].ImageCRC + ".img"]);
         }
 
-        // 4. Autosave and continue: a minute into editing, the autosave writes the project beside the working folder's copy
+        // Autosave and continue: a minute into editing, the autosave writes the project beside the working folder's copy
         // (.fsv~/____config.bak); the next start offers "continue", which reopens it from there.
         [Fact]
         public void AutosavedProjectIsContinued()
@@ -155,7 +155,7 @@ namespace Vision.Tests
             Assert.Single(group.Shapes);
         }
 
-        // 3. A file that is not a project shows its error and the program stays on the home page.
+        // A file that is not a project shows its error and the program stays on the home page.
         [Fact]
         public void CorruptFileIsRefused()
         {
@@ -170,7 +170,7 @@ namespace Vision.Tests
             Assert.DoesNotContain("scene 2 (Editor)", log);
         }
 
-        // 5. Recent files: a project opened is listed on the home page the next time; a listed file that is gone by the time
+        // Recent files: a project opened is listed on the home page the next time; a listed file that is gone by the time
         // its row is clicked is refused with its message.
         [Fact]
         public void RecentFileThatIsGoneIsRefused()
@@ -190,8 +190,8 @@ namespace Vision.Tests
             Assert.Contains("[MessageBox] : 文件已经丢失，无法打开", log);
         }
 
-        // 6. Quit with unsaved changes: a canvas added (GroupPlayControl's "new") makes the project changed, so closing
-        // asks; Cancel keeps the program running. Right after Ctrl+S closing asks only whether to quit (issue 21, job 2; No
+        // Quit with unsaved changes: a canvas added (GroupPlayControl's "new") makes the project changed, so closing
+        // asks; Cancel keeps the program running. Right after Ctrl+S closing asks only whether to quit (No
         // stays); another canvas added, Yes saves the project where it was opened from and quits.
         [Fact]
         public void QuitWithUnsavedChangesAsksAndSaves()

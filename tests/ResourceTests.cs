@@ -5,7 +5,7 @@ using Xunit;
 
 namespace Vision.Tests
 {
-    /// <summary>Remote resources and the local bundle database (issue 12), in the working folder the tests run in.</summary>
+    /// <summary>Remote resources and the local bundle database, in the working folder the tests run in.</summary>
     public class ResourceTests
     {
         static void Sql(string command)
@@ -18,7 +18,7 @@ namespace Vision.Tests
             }
         }
 
-        // 6. The local bundle database follows the files of Data/ and Download/: new files are found by name, a changed
+        // The local bundle database follows the files of Data/ and Download/: new files are found by name, a changed
         // one gets its new checksum, a file that is gone is no longer found.
         [Fact]
         public void LocalDatabaseFollowsDataAndDownload()
@@ -45,7 +45,7 @@ namespace Vision.Tests
             }
         }
 
-        // 4. Remote resources: the vendor's update.json lists its resource files, each recorded in the database; a file
+        // Remote resources: the vendor's update.json lists its resource files, each recorded in the database; a file
         // asked for by name is then downloaded into Download/ from the vendor.
         [Fact]
         public void RemoteListIsRecordedAndItsFileDownloaded()
@@ -66,7 +66,7 @@ namespace Vision.Tests
             }
         }
 
-        // 5. Downloads: a file is downloaded once and then read from the download cache (the server may be gone); a
+        // Downloads: a file is downloaded once and then read from the download cache (the server may be gone); a
         // failed request reports to its caller once, with nothing.
         [Fact]
         public void DownloadIsCachedAndAFailureIsReportedOnce()

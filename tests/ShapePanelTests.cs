@@ -6,7 +6,7 @@ using Xunit;
 
 namespace Vision.Tests
 {
-    /// <summary>The editor's shape panel (issue 6 job 2, issue 8 job 3), run from the start (the Player) as a user does.</summary>
+    /// <summary>The editor's shape panel, run from the start (the Player) as a user does.</summary>
     public class ShapePanelTests
     {
         // A new project with a canvas (GroupPlayControl's "new"): the shape panel (the "ShapeOn" toggle, the panel group's

@@ -7,7 +7,7 @@ using Xunit;
 namespace Vision.Tests
 {
     /// <summary>
-    /// The start (issue 3): the start command, `mono Player.exe ARGS` in the working folder (the tests' output folder, which
+    /// The start: the start command, `mono Player.exe ARGS` in the working folder (the tests' output folder, which
     /// holds Managed/ and Player.exe), runs ApplicationLauncher; the tests read its output and exit code.
     /// </summary>
     public class StartTests

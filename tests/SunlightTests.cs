@@ -3,7 +3,7 @@ using Xunit;
 
 namespace Vision.Tests
 {
-    /// <summary>The sunlight (issue 11, job 2), run from the start (the Player) with the light panel (EnviournmentSetting).</summary>
+    /// <summary>The sunlight, run from the start (the Player) with the light panel (EnviournmentSetting).</summary>
     public class SunlightTests
     {
         // The light panel's switch turns the sun on, "reset" gives it its default intensity and angles; Ctrl+S keeps it in

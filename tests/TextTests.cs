@@ -12,7 +12,7 @@ using static Vision.Tests.PropertyTests;
 
 namespace Vision.Tests
 {
-    /// <summary>Texts (issue 7): the text panels and presets.</summary>
+    /// <summary>Texts: the text panels and presets.</summary>
     public class TextTests
     {
         // The project's texts once a save has written the text that `made` finds (the editor saves in the background).
@@ -28,7 +28,7 @@ namespace Vision.Tests
             return null;
         }
 
-        // Job 1: a new text (in edit mode) edited from the text panel: its string typed, bold, bigger, centred, red picked
+        // A new text (in edit mode) edited from the text panel: its string typed, bold, bigger, centred, red picked
         // by hex, half alpha, line and character spacing typed, shadow off; the save holds each, and after the text is left,
         // Ctrl+Z takes the editing back.
         [Fact]
@@ -66,7 +66,7 @@ namespace Vision.Tests
             Assert.Equal(0f, undone.Style.LineSpacing);
         }
 
-        // Job 1 (issue 25): a new text lands in the middle of the canvas, where it takes only the clicks on it: a click beside
+        // A new text lands in the middle of the canvas, where it takes only the clicks on it: a click beside
         // it, on the shape A, selects A (Backspace deletes it).
         [Fact]
         public void NewTextLandsInTheMiddleAndAClickBesideSelectsAnother()
@@ -81,7 +81,7 @@ namespace Vision.Tests
             Assert.True(Vector3.Distance(new Vector3(0, 0, 0.94f), canvas.Texts.Single().location.Position) < 0.05f, log);
         }
 
-        // Job 3 (issue 25): a preset of the text preset list (Data/Text's, its item at 1740 791) dragged onto the selected
+        // A preset of the text preset list (Data/Text's, its item at 1740 791) dragged onto the selected
         // canvas adds a text in its font where it is dropped (0.22 m below the middle).
         [Fact]
         public void PresetOfTheListIsDraggedOntoTheCanvas()
@@ -96,7 +96,7 @@ namespace Vision.Tests
             Assert.EndsWith("SourceHanSansCN.ttf", text.Font.FontName); // the preset's font, the default font of the start's scan
         }
 
-        // Job 2: two selected texts take, from the texts panel, the font picked in the font picker that its button opens, a
+        // Two selected texts take, from the texts panel, the font picked in the font picker that its button opens, a
         // bigger size, the colour item's colour and italics.
         [Fact]
         public void SelectedTextsTakeFontSizeColourAndStyleTogether()
@@ -151,7 +151,7 @@ namespace Vision.Tests
             }
         }
 
-        // Job 3: the presets panel's create button adds a text (the default preset); a font picked for it in the picker (found
+        // The presets panel's create button adds a text (the default preset); a font picked for it in the picker (found
         // by its filter) is remembered: the preset dragged from the panel into the editor adds a text in that font.
         [Fact]
         public void PresetsAddTextsAndTheLastFontPickedIsRemembered()

@@ -12,7 +12,7 @@ using Xunit;
 
 namespace Vision.Tests
 {
-    /// <summary>The 3D side's timeline and subtitles (issue 11).</summary>
+    /// <summary>The 3D side's timeline and subtitles.</summary>
     public class TimelineTests
     {
         internal static void Set(object target, string name, object value) =>

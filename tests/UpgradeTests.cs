@@ -15,7 +15,7 @@ namespace Vision.Tests
             return go.AddComponent<T>();
         }
 
-        // 4. Upgrade check: the vendor API replacement serves a newer version (its upgrade/latest-editor), so the check
+        // Upgrade check: the vendor API replacement serves a newer version (its upgrade/latest-editor), so the check
         // the launcher runs after the home page opens the upgrade window with the version and its notes; "ignore"
         // records that version, and the next check does not offer it again.
         [Fact]

@@ -11,13 +11,13 @@ using Xunit;
 
 namespace Vision.Tests
 {
-    /// <summary>Videos and music (issue 8, jobs 4 and 5), run from the start (the Player) with the editor's buttons and keys.</summary>
+    /// <summary>Videos and music, run from the start (the Player) with the editor's buttons and keys.</summary>
     public class VideoTests
     {
-        // 4. The multimedia panel's button inserts the .mp4 picked in the file dialog into the selected canvas: ffmpeg gives its
+        // The multimedia panel's button inserts the .mp4 picked in the file dialog into the selected canvas: ffmpeg gives its
         // size, its file goes to Media/ by its MD5 and the saved project holds both; a file that ffmpeg cannot read is refused with
         // ffmpeg's message, before it is copied: nothing is added. Ctrl+Z twice takes back the video and the text added before it.
-        // Reopened (issue 21, job 1), the project restores the video.
+        // Reopened, the project restores the video.
         [Fact]
         public void VideoIsInsertedAndSavedWithItsFile()
         {
@@ -63,7 +63,7 @@ namespace Vision.Tests
             Assert.DoesNotContain("Error Get Video Component", log2);
         }
 
-        // issue 29, job 3: a video item selected on the canvas shows its play controls (VideoPlayControlFloatHub, hidden until then) above
+        // A video item selected on the canvas shows its play controls (VideoPlayControlFloatHub, hidden until then) above
         // the outline; pause stops its video (its time stays), play starts it again, the mute switch and the volume slider (a click half
         // way along it) act on its sound, and a click on the controls leaves the video selected (they stay shown).
         [Fact]
@@ -110,7 +110,7 @@ namespace Vision.Tests
                 return string.Concat(MD5.Create().ComputeHash(stream).Select(b => b.ToString("X2"))) + ".mp4";
         }
 
-        // 5. A project's background music (____bgm: its file, looped) plays in the preview through NAudio on the sound device,
+        // A project's background music (____bgm: its file, looped) plays in the preview through NAudio on the sound device,
         // round and round (LoopStream) at its volume until the preview is left: the device plays far more than the file holds.
         // An MP3 (made by ffmpeg from the WAV) plays the same, decoded by NLayer (32-bit float samples).
         [Theory]
