@@ -2,7 +2,6 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.IO;
-using System.Linq;
 using System.Net;
 using System.Threading;
 using CalraRio.Network;
@@ -37,7 +36,7 @@ public class RemoteResourceManager
                 onfinished?.Invoke();
                 return;
             }
-            int pending = files.Jsons.Count();
+            int pending = files.Jsons.Count;
             bool failed = false;
             if (pending == 0) SQLDAO.WriteConfig(main_json_file_sync_time, files.UpdateTime.ToString(), false);
 
