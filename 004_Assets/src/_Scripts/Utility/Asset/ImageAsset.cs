@@ -21,20 +21,17 @@ namespace VisionManager.Assets.Image
             {
                 if (_sp_thumb != null)
                     return _sp_thumb;
-                if (!HasLoaded)
-                {
-                    texture = new Texture2D(1, 1);
-                    UnityEngine.ImageConversion.LoadImage(texture, this.Data);
-                    texture.filterMode = FilterMode.Trilinear;
-                    texture.wrapMode = TextureWrapMode.Repeat;
-                    HasLoaded = true;
-                }
-                return texture;
+                return LoadedTexture();
             }
 
             protected internal set => _sp_thumb = value;
         }
         public override Texture2D Get()
+        {
+            return GameObject.Instantiate(LoadedTexture());
+        }
+
+        private Texture2D LoadedTexture()
         {
             if (!HasLoaded)
             {
@@ -44,7 +41,7 @@ namespace VisionManager.Assets.Image
                 texture.wrapMode = TextureWrapMode.Repeat;
                 HasLoaded = true;
             }
-            return GameObject.Instantiate(texture);
+            return texture;
         }
 
         /// <summary>
