@@ -8,11 +8,11 @@ using System.Threading.Tasks;
 public class SZMQ_S2C
 {
     private RequestSocket socket;
-    private Stack<Request_s2c> request;
+    private Queue<Request_s2c> request;
     public SZMQ_S2C()
     {
         socket=new RequestSocket(@">tcp://localhost:5774");
-        request=new Stack<Request_s2c>();
+        request=new Queue<Request_s2c>();
     }
 
     public void StartClient()
@@ -30,7 +30,7 @@ public class SZMQ_S2C
                     {
                         has = request.Count > 0;
                         if (has)
-                            cmd = request.Pop();
+                            cmd = request.Dequeue();
                     }
                     if (!has)
                     {
@@ -54,11 +54,7 @@ public class SZMQ_S2C
 
         lock (request)
         {
-            var items = request.ToArray();
-            request.Clear();
-            request.Push(new Request_s2c { request = cmd, resultHandle = handle });
-            for (int i = items.Length - 1; i >= 0; i--)
-                request.Push(items[i]);
+            request.Enqueue(new Request_s2c { request = cmd, resultHandle = handle });
         }
     }
 }
