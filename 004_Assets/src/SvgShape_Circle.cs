@@ -1,4 +1,3 @@
-using System.Globalization;
 using CalraRio.SVG;
 
 public class SvgShape_Circle : SVGShape
@@ -11,7 +10,7 @@ public class SvgShape_Circle : SVGShape
     {
         float width = viewBox.width;
         float height = viewBox.height;
-        return string.Format(CultureInfo.InvariantCulture, "<ellipse cx=\"{0}\" cy=\"{1}\" rx=\"{2}\" ry=\"{3}\" {4} />", new object[]
+        return string.Format("<ellipse cx=\"{0}\" cy=\"{1}\" rx=\"{2}\" ry=\"{3}\" {4} />", new object[]
         {
             width / 2f,
             height / 2f,

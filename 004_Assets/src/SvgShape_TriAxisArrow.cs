@@ -1,5 +1,4 @@
 using System;
-using System.Globalization;
 using CalraRio.SVG;
 using UnityEngine;
 
@@ -81,6 +80,6 @@ public class SvgShape_TriAxisArrow : SVGShape
         float _i = height - control3;
         float _j = height;
 
-        return string.Format(CultureInfo.InvariantCulture, "<g transform=\"translate({0} {0})\"><polygon points=\"{3},{10} {5},{1} {7},{10} {6},{10} {6},{12} {8},{12} {8},{11} {9},{13} {8},{15} {8},{14} {2},{14} {2},{15} {1},{13} {2},{11} {2},{12} {4},{12} {4},{10} \" {16}/></g>", new object[] { Style.Width / 2f, zero, __, __l, __m, ___, _m, _l, _, width2, __k, __j, __i, __h, _i, _j, Style.ToString() });
+        return string.Format("<g transform=\"translate({0} {0})\"><polygon points=\"{3},{10} {5},{1} {7},{10} {6},{10} {6},{12} {8},{12} {8},{11} {9},{13} {8},{15} {8},{14} {2},{14} {2},{15} {1},{13} {2},{11} {2},{12} {4},{12} {4},{10} \" {16}/></g>", new object[] { Style.Width / 2f, zero, __, __l, __m, ___, _m, _l, _, width2, __k, __j, __i, __h, _i, _j, Style.ToString() });
     }
 }

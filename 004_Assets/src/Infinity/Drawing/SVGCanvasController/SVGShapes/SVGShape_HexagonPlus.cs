@@ -18,7 +18,7 @@ public class SvgShape_Hexagon : SVGShape
         float y = 0.5f * _height;
         float _y = _height;
 
-        return string.Format(System.Globalization.CultureInfo.InvariantCulture, "<g transform=\"translate({0} {0})\">" +
+        return string.Format("<g transform=\"translate({0} {0})\">" +
             "<polygon points=" +
             "\"{2},{1} {3},{1} {4},{5} {3},{6} {2},{6} {1},{5}\" {7} />" +
             "</g>",
