@@ -15,8 +15,8 @@ public class EvravelAccount : IEvravelAccount
         [Obsolete("Using LoginAddr and RegisterAddr instead.", true)]
         public string ServerAddr { private get; set; }
 
-        private string loginAddr => $"http://www.account-service.example/clientapi/login/";
-        private string registerAddr => $"http://www.account-service.example/clientapi/register";
+        private string loginAddr => $"https://www.account-service.example/clientapi/login/";
+        private string registerAddr => $"https://www.account-service.example/clientapi/register";
 
         public EvravelUser User { get; private set; }
 
