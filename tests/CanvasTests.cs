@@ -1,5 +1,8 @@
 using System.Linq;
 using System.Text.RegularExpressions;
+using UnityEngine;
+using UnityEngine.UI;
+using Vision.Module;
 using Xunit;
 
 namespace Vision.Tests
@@ -37,6 +40,37 @@ namespace Vision.Tests
             Assert.Equal(new[] { 2f, 1f, 0.25f }, new[] { groups[1].Canvas.StayTime, groups[1].Canvas.EnterTime, groups[1].Canvas.BackgroundAlpha });
             Assert.False(groups[1].Canvas.FillBackGround);
             Assert.Equal(new[] { "欢迎", "示例文本" }, groups[1].Texts.Select(t => t.PlainText.TrimEnd('\u200b')));
+        }
+
+        // The play order panel, with no list in its field, takes the canvas list of the scene: opening the panel shows
+        // the list, and "apply" numbers each canvas as its item stands in the list.
+        [Fact]
+        public void PlayQueuePanelTakesTheSceneCanvasListAndAppliesTheOrder()
+        {
+            EngineHost.Reset();
+            new GameObject("2D").tag = "2d";
+            Vision.Editor.VisionEditorUtility.Initialize();
+            var list = new GameObject("ItemList", typeof(RectTransform)).AddComponent<MonoCanvasPreviewList>();
+            PropertyTests.SetSerialized(list, "prefab", new GameObject("prefab", typeof(RectTransform)).AddComponent<MonoCanvasPreviewItem>());
+            var panel = new GameObject("PlayQueueAdjust", typeof(RectTransform), typeof(CanvasGroup)).AddComponent<PlayQueueAdjust>();
+            panel.TimeInput = new GameObject("TimeInput", typeof(RectTransform)).AddComponent<InputField>();
+            panel.ApplyTimeConfig = new GameObject("ApplyTimeConfig", typeof(RectTransform)).AddComponent<Button>();
+            panel.Cancel = new GameObject("Cancel", typeof(RectTransform)).AddComponent<Button>();
+            panel.ApplySetting = new GameObject("ApplySetting", typeof(RectTransform)).AddComponent<Button>();
+            panel.Close = new GameObject("Close", typeof(RectTransform)).AddComponent<Button>();
+            EngineHost.Step();
+            panel.SetOn();
+            Assert.True(list.Display);
+
+            var canvas = new GameObject("canvas").AddComponent<MonoVisionCanvas>();
+            canvas.SetVisionCanvas(new VisionCanvas { GroupIndex = 1 });
+            var item = new GameObject("item", typeof(RectTransform)).AddComponent<MonoCanvasPreviewItem>();
+            item.Data = canvas;
+            item.indexTemp = 1; // moved to the second place
+            item.IndexLabel = new GameObject("IndexLabel", typeof(RectTransform)).AddComponent<Text>();
+            panel.ApplySetting.onClick.Invoke();
+            Assert.Equal(2, canvas.DisplayIndex);
+            Assert.Equal("2", item.IndexLabel.text);
         }
     }
 }

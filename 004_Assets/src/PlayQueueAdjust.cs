@@ -19,11 +19,11 @@ public class PlayQueueAdjust : EditorPanel<PlayQueueAdjust>
 
     void Start()
     {
-        SubscribeEvents();
         if (!ItemList)
         {
             ItemList = FindObjectOfType<MonoCanvasPreviewList>();
         }
+        SubscribeEvents();
         ItemList.LoadData();
         this.OnVisibleChanged.AddListener(PlayQueueAdjustPanelVisibleChange);
     }
