@@ -66,9 +66,9 @@ namespace Vision.Tests
             return p;
         }
 
-        // The login form: a wrong password shows the service's message; the right one, with "remember me", logs in,
-        // shows the name and plan in the account panel and keeps the password RC4-encrypted in the configuration, which
-        // the next start's form fills in and the start's login uses.
+        // The login form: a wrong password shows the service's message; the right one logs in, closes the form and shows
+        // the name and plan in the account panel, and with "remember me" keeps the password RC4-encrypted in the
+        // configuration, which the next start's form fills in and the start's login uses.
         [Fact]
         public void LoginShowsTheAccountAndTheRememberedPasswordServesTheNextStart()
         {
@@ -91,7 +91,17 @@ namespace Vision.Tests
                 Assert.True(Until(() => login.Logtext.text == "邮箱或密码错误"), login.Logtext.text);
                 Assert.Equal(AccountState.未登录, Account.account.AccountState);
 
+                // the right one without "remember me": signed in, the account panel shown and the form closed, nothing kept
                 login.PasswdInput.text = "demo123";
+                login.RemenberPasswd.isOn = false;
+                login.LoginBtn.onClick.Invoke();
+                Assert.True(Until(() => state.gameObject.activeSelf));
+                Assert.False(login.gameObject.activeSelf);
+                Assert.Equal("", (string)cfg["Account"]["Email"]);
+                Account.account.Logout();
+                state.gameObject.SetActive(false);
+                login.gameObject.SetActive(true);
+
                 login.RemenberPasswd.isOn = true;
                 login.LoginBtn.onClick.Invoke();
                 Assert.True(Until(() => state.gameObject.activeSelf));

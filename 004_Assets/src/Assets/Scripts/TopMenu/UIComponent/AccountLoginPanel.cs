@@ -72,9 +72,9 @@ public class AccountLoginPanel : MonoUISingleton<AccountLoginPanel>
                     {
                         f_Pass64 = GetEncryptString(PasswdInput.text);
                     }
-                    AccountStatePanel.SetOn(Account.account);
-                    SetOff();
                 }
+                AccountStatePanel.SetOn(Account.account);
+                SetOff();
             }
             else
             {
