@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Linq;
 using System.Net;
 using System.Reflection;
 using System.Text;
@@ -249,6 +250,21 @@ namespace Vision.Tests
                 EngineHost.Step();
                 Assert.Equal("演示用户", bar.LoginLabel.text);
                 Assert.True(bar.Upgrade.gameObject.activeSelf);
+
+                // the page hands over the auto-login token and the password to remember: the page gets the password back,
+                // and the next login page, with auto-login on, carries the token
+                var cfg = VisionHelper.SysConfig;
+                loginPage.CallFunction("window.setAutologinToken", new JSONNode("tk_7f3e9a0c5d"));
+                loginPage.CallFunction("window.setRememberPassword", new JSONNode("demo123"));
+                loginPage.CallFunction("window.getRememberPassword");
+                Assert.Equal("[\"demo123\"]", loginPage.Calls.Last(c => c.Key == "window.clientSetRememeberPassword").Value);
+                cfg["Account"]["AutoLogin"].Set(true);
+                EwbManager.Login();
+                Assert.True(Until(() => loginPage.IsLoaded && loginPage.Url.Contains("autologin")));
+                Assert.Equal("https://www.vendor.example/account/?app=YOUR_APP_ID&autologin=tk_7f3e9a0c5d", loginPage.Url);
+                foreach (var key in new[] { "usrtoken", "Password" }) cfg["Account"][key].Set("");
+                cfg["Account"]["AutoLogin"].Set(false);
+                cfg.Flush(); // later starts remember no one
 
                 // the video output's frame rates, 24, 30 and 60; the user picks 60
                 var frameRate = new GameObject("FrameRate", typeof(RectTransform)).AddComponent<VideoOutputFramerateConfig>();

@@ -148,14 +148,14 @@ namespace Scripts.Ewb
         {//contentEvent_getrememberpasswd
          //this event response the javascript:window.clientSetRememeberPassword(pwd:string);
             string base64Code = f_Pass64;
-            string pwd = coder.Decrypt(Encoding.UTF8.GetBytes(base64Code));
+            string pwd = coder.Decrypt(Convert.FromBase64String(base64Code));
             browser.CallFunction(set_pwd_event, new JSONNode(pwd));
         }
 
         void remenberPasswdCallback(JSONNode args)
         {
-            string code = args.AsJSON;
-            string base64Code = coder.Decrypt((Encoding.UTF8.GetBytes(code)));
+            string code = (string)LitJson.JsonMapper.ToObject(args.AsJSON)[0];
+            string base64Code = Convert.ToBase64String(coder.Encrypt(code));
             f_Pass64 = base64Code;
         }
         RC4 coder = new RC4("YOUR_RC4_KEY");
@@ -165,7 +165,7 @@ namespace Scripts.Ewb
             {
                 var data = LitJson.JsonMapper.ToObject(args.AsJSON);
                 string content = (string)data[0];
-                f_token = coder.Decrypt(Encoding.UTF8.GetBytes(content));
+                f_token = Convert.ToBase64String(coder.Encrypt(content));
             }
             catch
             {
@@ -250,7 +250,7 @@ namespace Scripts.Ewb
             {
                 if (autologin)
                 {
-                    token = Encoding.UTF8.GetString(coder.Encrypt(f_token));
+                    token = coder.Decrypt(Convert.FromBase64String(f_token));
                     return true;
                 }
                 else
