@@ -23,23 +23,29 @@ namespace Vision.Tests
 
         // The title's button opens the menu, a click on it keeps it, a click outside closes it; the menu's Open opens
         // another project in the editor (its own opener), which then takes a click and Ctrl+S; the title shows the file's
-        // name, with "*" after the edit and without it once saved.
+        // name, with "*" after the edit and without it once saved. A file that is not a project is refused, and the
+        // editor is not left blocked (its operate mask hidden).
         [Fact]
         public void MenuOpensAnotherProjectAndTheTitleShowsItsState()
         {
             string first = ProjectTests.WriteProject("menu-first.fsv"), other = ProjectTests.WriteProject("menu-other.fsv");
-            var (_, log) = StartTests.RunPlayer("mode=high", Steps(HomePage, $"file {first}\nclick OpenExistProject",
+            string bad = Path.Combine(Path.GetDirectoryName(first), "menu-bad.fsv");
+            File.WriteAllText(bad, "not a project");
+            var steps = Steps(HomePage, $"file {first}\nclick OpenExistProject",
                 Restored, "text ProjectTitle\nclick ShowMenu", "[Player] click ShowMenu", "mouse 100 900", "[Player] mouse 100 900", "find EditorMenuSample",
                 "[Player] find EditorMenuSample", "mouse 960 300", "[Player] mouse 960 300", "find EditorMenuSample\nclick ShowMenu", "[Player] click ShowMenu", $"file {other}\nclick OpenProj",
                 Restored, "text ProjectTitle\nclick CreateNew", "[Player] click CreateNew", "text ProjectTitle\nkeys LeftControl+S", "[Player] keys LeftControl+S", "find ProjectTitle",
-                "[Player] find ProjectTitle", "text ProjectTitle"), // (the find once the save's frame is over, which may take over a second)
-                done: all => Regex.Matches(all, @"text ProjectTitle: ").Count == 4);
+                "[Player] find ProjectTitle", "text ProjectTitle", // (the find once the save's frame is over, which may take over a second)
+                "[Player] text ProjectTitle: menu-other.fsv", "click ShowMenu", "[Player] click ShowMenu", $"file {bad}\nclick OpenProj");
+            var (_, log) = StartTests.RunPlayer("mode=high", line => line.StartsWith("[MessageBox] Error: ") ? "find EditorOperateMask" : steps(line),
+                done: all => all.Contains("[Player] found EditorOperateMask"));
 
             var titles = Regex.Matches(log, @"\[Player\] text ProjectTitle: (\S*)").Cast<Match>().Select(m => m.Groups[1].Value);
             Assert.True(titles.SequenceEqual(new[] { "menu-first.fsv", "menu-other.fsv", "menu-other.fsv*", "menu-other.fsv" }), log);
             var found = Regex.Matches(log, @"\[Player\] found (.*EditorMenuSample.*)").Cast<Match>().Select(m => m.Groups[1].Value.Trim());
             Assert.Equal(new[] { "UI/EditorMenuSample", "UI/EditorMenuSample (hidden)" }, found); // open after a click on it, closed after one outside
             Assert.Equal(2, ProjectTests.ReadProject(other).Data.Length);
+            Assert.Contains("[Player] found EditorOperateMask (hidden)", log);
         }
 
         // New from the menu: the editor with an empty project, 新建项目, which Ctrl+S saves where the user chooses.

@@ -85,6 +85,7 @@ public class HomePageOpenTemplate : MonoBehaviour
         {
             CalraRio.Win32.MessageBox.ShowTopMost("无法加载到项目配置文件，请检查项目是否已经损坏");
             window.Close();
+            LoadingBlock.SetOff("open project error");
             yield break;
         }
 
@@ -152,6 +153,7 @@ public class HomePageOpenTemplate : MonoBehaviour
             VisionApp.LoadEditor();
             return;
         }
+        LoadingBlock.SetOff("open project error");
         CalraRio.Win32.MessageBox.ShowTopMost(log, "Error", DefaultButtons.OK, DefaultICON.Error);
     }
 
