@@ -9,7 +9,7 @@ public static class XmlLanguageHelper
 		return System.Enum.TryParse(tagstring, out tag);
 	}
 
-	public static string ToString(this XmlLanguageTag tag) {
+	public static string ToXmlLanguageTagString(this XmlLanguageTag tag) {
 		return tag.ToString().Replace('_', '-');
 	}
 }
